@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class BusyCursor : MonoBehaviour {
+
+    void Start() {
+
+    }
+
+    void Update() {
+
+    }
+}

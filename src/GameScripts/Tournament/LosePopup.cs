@@ -1,0 +1,9 @@
+using Messages;
+using CommonLib;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LosePopup : BaseGameEndPopup
+{
+    
+}

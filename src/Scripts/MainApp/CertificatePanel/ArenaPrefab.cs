@@ -1,0 +1,15 @@
+using Messages;
+using UnityEngine;
+
+public class ArenaPrefab : MonoBehaviour
+{ 
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

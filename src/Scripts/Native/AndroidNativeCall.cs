@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+public class AndroidNativeCall : BaseNativeCall
+{
+    public AndroidNativeCall()
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class RoundRobinTournamentCreationPanel : MonoBehaviour {
+
+    void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,15 @@
+namespace Messages
+{
+    public class CancelTimeSlotResponse : BaseMessage
+    {
+        public long tID { get; set; }
+        public int tableNumber { get; set; }
+        public int currentRound { get; set; }
+        public int categoryID { get; set; }
+        public int boardNumber { get; set; }
+
+        public CancelTimeSlotResponse() : base(-1, 1, "", MessageType.CANCEL_TIME_SLOT_RESPONSE)
+        {
+        }
+    }
+}

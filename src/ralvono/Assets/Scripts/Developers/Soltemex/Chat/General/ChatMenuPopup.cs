@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class ChatMenuPopup : BasePopup 
+{
+
+    public void OnNewGroup()
+    {
+        hidePopup();
+        AudioObject.Instance.PlayButtonClick();
+        BaseController.Instance.ShowCreateChatGroupPopup();
+    }
+
+    public void OnNewChat()
+    {
+    }
+
+}
