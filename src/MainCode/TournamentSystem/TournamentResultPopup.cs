@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using CommonLib;
+using static CommonLib.CommonUtils;
 using CommonLib.WaitForResult;
 using CommonLib.AsyncTask;
 using DataContracts;

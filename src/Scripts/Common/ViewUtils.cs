@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using static CommonLib.CommonUtils;
-using static Messages;
+using Messages;
 
 public class ViewUtils
 {

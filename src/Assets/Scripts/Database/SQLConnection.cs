@@ -1,5 +1,6 @@
 using CommonLib;
 using Messages;
+using static Messages.MessageDataConstants;
 using SQLite4Unity3d;
 using System;
 using System.Collections;

@@ -1032,6 +1032,13 @@ public class Board : MonoBehaviour
         recordList.Clear();
     }
 
+    public List<string[]> LogsContainer { get { return recordList; } }
+
+    public string GetRecordFEN()
+    {
+        return Utilities.GetFENStringFromArray(currentBoardSetup);
+    }
+
     public bool ShowPuzzleDescriptionInput
     {
         set

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Messages;
-using Messages.MessageDataConstants;
+using static Messages.MessageDataConstants;
 
 public class MarkOnTheBoardAnswerWindow : CourseBaseAnswerWindow
 {

@@ -1,7 +1,7 @@
 using Messages;
 using System.Collections.Generic;
 using UnityEngine;
-using Messages.MessageDataConstants;
+using static Messages.MessageDataConstants;
 
 public class PuzzleAnswerWindow : CourseBaseAnswerWindow
 {

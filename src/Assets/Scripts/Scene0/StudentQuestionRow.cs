@@ -1,5 +1,5 @@
 using Messages;
-using Messages.MessageDataConstants;
+using static Messages.MessageDataConstants;
 using Mosframe;
 using UnityEngine;
 using UnityEngine.EventSystems;

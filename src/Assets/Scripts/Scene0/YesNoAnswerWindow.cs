@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Messages;
-using Messages.MessageDataConstants;
+using static Messages.MessageDataConstants;
 
 public class YesNoAnswerWindow : CourseBaseAnswerWindow
 {

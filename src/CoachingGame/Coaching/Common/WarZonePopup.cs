@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Messages;
+using CommonLib;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -16,6 +16,9 @@ public class BaseCertificateHolder : MonoBehaviour {
     [SerializeField] protected RectTransform scoreHolder;
     [SerializeField] protected GameObject profilePicHolder;
     [SerializeField] protected Image profilepic;
+    protected Sprite garreviaSign => santuSign;
+    protected Sprite chessEraLogo => evteFenLogo;
+    protected GameObject centerGarreviaSign => centerSantuSign;
 
     protected const int SIGN_MAX_HEIGHT = 70;
     protected const int SIGN_MAX_WIDTH = 200;

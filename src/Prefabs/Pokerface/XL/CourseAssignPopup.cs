@@ -1,4 +1,5 @@
 using CommonLib;
+using static CommonLib.CommonUtils;
 using Messages;
 using System.Collections.Generic;
 using TMPro;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Messages;
+using static Messages.MessageDataConstants;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;

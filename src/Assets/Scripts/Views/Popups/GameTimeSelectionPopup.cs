@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using CommonLib.CommonUtils;
+using static CommonLib.CommonUtils;
 using TMPro;
 
 public class GameTimeSelectionPopup : BasePopup

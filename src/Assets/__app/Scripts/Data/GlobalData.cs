@@ -19,11 +19,11 @@ public class GlobalData
 	public const string STAGE_SERVER_NAME = "203.0.113.95";
 	public const string LOCAL_SERVER_NAME = "192.168.0.109";
 
-	public readonly Dictionary<string,string> PRODUCTION_SERVER = new Dictionary<string, string>() { {PRODUCTION_SERVER_NAME,"8085"}, {PRODUCTION_SERVER_NAME,"8096"}, {PRODUCTION_SERVER_NAME,"8097"},
+	public readonly System.Collections.Specialized.NameValueCollection PRODUCTION_SERVER = new System.Collections.Specialized.NameValueCollection() { {PRODUCTION_SERVER_NAME,"8085"}, {PRODUCTION_SERVER_NAME,"8096"}, {PRODUCTION_SERVER_NAME,"8097"},
 	                                                                                        {PRODUCTION_SERVER_NAME,"8098"}, {PRODUCTION_SERVER_NAME,"8099"}, {PRODUCTION_SERVER_NAME,"8013"} };
 
 
-	private Dictionary<string,string> currentConfig;
+	private Dictionary<string,string> currentConfig = new Dictionary<string, string>();
 	public string GetConfigValue(string configName)
 	{
 		return currentConfig[configName];
@@ -146,7 +146,7 @@ public class GlobalData
 	
 	#region Stored Bi-directional socket messages
 
-	private Dictionary<Type, BaseMessage> storedMessages;
+	private Dictionary<Type, BaseMessage> storedMessages = new Dictionary<Type, BaseMessage>();
 
 	public void StoreSocketMessage(BaseMessage message)
 	{
@@ -211,7 +211,7 @@ public class GlobalData
 
 	#region Non-played Players
 
-	private Dictionary<string, NonPlayedPlayersResponse> nonPlayedPlayers;
+	private Dictionary<string, NonPlayedPlayersResponse> nonPlayedPlayers = new Dictionary<string, NonPlayedPlayersResponse>();
 	
 	private string getNonPlayedPlayersKey(long tId,int roundNo,int categoryId)
 	{
@@ -247,7 +247,7 @@ public class GlobalData
 
 	#region App Launch Data
 
-	private Dictionary<string,string> launchData;
+	private Dictionary<string,string> launchData = new Dictionary<string, string>();
 	public Dictionary<string, string> LaunchData
 	{
 		get { return launchData; }
@@ -297,7 +297,7 @@ public class GlobalData
 	
 	#region State Details
 
-	private Dictionary<string, List<StateDetails>> stateDetailsList;
+	private Dictionary<string, List<StateDetails>> stateDetailsList = new Dictionary<string, List<StateDetails>>();
 
 	public void SetStateDetails(StateListResponse listResponse)
 	{
@@ -350,11 +350,11 @@ public class GlobalData
 		get { return Application.version.Contains("G") || Application.version.Contains("g"); }
 	}
 
-	public Dictionary<long, List<TablesToMonitor>> SelectedWatchAllTablesList { get; set; }
+	public Dictionary<long, List<TablesToMonitor>> SelectedWatchAllTablesList { get; set; } = new Dictionary<long, List<TablesToMonitor>>();
 
 	#region VideoCall
 
-	private Dictionary<MessageDataConstants.VideoCallPlace, VideoOptionResponse> VideoOptionData { get; set; }
+	private Dictionary<MessageDataConstants.VideoCallPlace, VideoOptionResponse> VideoOptionData { get; set; } = new Dictionary<MessageDataConstants.VideoCallPlace, VideoOptionResponse>();
 
 	public void SetVideoCallOption(VideoOptionResponse videoOption)
 	{

@@ -1,6 +1,7 @@
 using Byn.Awrtc.Unity;
 using CommonLib;
 using Messages;
+using static Messages.MessageDataConstants;
 using NativeGalleryNamespace;
 using System;
 using System.Collections.Generic;

@@ -42,7 +42,7 @@ public class TrackingUtility : MonoBehaviour
 		}
 	}
 
-    public void LogEvent(string eventAction, string eventCategory, string eventLabel, int eventValue)
+    public void LogEvent(string eventAction, string eventCategory, string eventLabel = "", int eventValue = 0)
     {
         gua.sendEventHit(eventCategory, eventAction, eventLabel, eventValue);
     }

@@ -1,5 +1,5 @@
 using System;
-using CommonLib.CommonUtils;
+using static CommonLib.CommonUtils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

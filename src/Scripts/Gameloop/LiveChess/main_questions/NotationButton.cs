@@ -1,4 +1,4 @@
-using CommonLib.CommonUtils;
+using static CommonLib.CommonUtils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -519,6 +519,10 @@ public class GameTableController : BaseController
     {
         gameViewHandler.SendMoveSuggestion(replyChatId, moveNames, moveNotations, startingMoveNumber, isWhiteMove);
     }
+    public void SendMoveSuggestion(int replyChatId, string moveNames, string moveNotations, int startingMoveNumber, bool isWhiteMove, string pgn, string fen, long userID)
+    {
+        SendMoveSuggestion(replyChatId, moveNames, moveNotations, startingMoveNumber, isWhiteMove);
+    }
     public void SendVoteRequest(int chatID, bool vote)
     {
         ChatVoteRequest voteRequest = new ChatVoteRequest();

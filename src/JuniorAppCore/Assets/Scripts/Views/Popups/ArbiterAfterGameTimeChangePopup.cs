@@ -4,9 +4,10 @@ using AdvancedInputFieldPlugin;
 using Object = UnityEngine.Object;
 using TMPro;
 using Messages;
+using PairingColourType = Messages.MessageDataConstants.PairingColourType;
 using UnityEngine;
 using UnityEngine.UI;
-using CommonLib.CommonUtils;
+using static CommonLib.CommonUtils;
 using UnityEngine.Networking;
 using DG.Tweening;
 

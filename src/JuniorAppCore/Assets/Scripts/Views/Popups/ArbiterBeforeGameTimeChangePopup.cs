@@ -7,7 +7,7 @@ using TMPro;
 using Messages;
 using UnityEngine;
 using UnityEngine.UI;
-using CommonLib.CommonUtils;
+using static CommonLib.CommonUtils;
 using UnityEngine.Networking;
 using DG.Tweening;
 

@@ -1,4 +1,5 @@
 using Messages;
+using UserProfile = Messages.BasePlayer;
 using System.Collections.Generic;
 using CommonLib;
 using UnityEngine;

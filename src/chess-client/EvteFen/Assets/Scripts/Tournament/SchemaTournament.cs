@@ -88,6 +88,7 @@ namespace Messages
         public TournamentOrganiser organiser { get; set; }
         public List<TournamentOrganiser> sponsorers { get; set; }
         public string santuName { get; set; }
+        [Newtonsoft.Json.JsonIgnore] public string garreviaName { get { return santuName; } }
         public string stanyName { get; set; }
         public List<string> tieBreaks { get; set; }
         public long walkoverTime { get; set; }

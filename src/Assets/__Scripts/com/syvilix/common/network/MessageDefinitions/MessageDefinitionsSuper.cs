@@ -36,11 +36,11 @@ namespace Messages
 		public List<string> selectedGroupNames {get;set;}
 		public List<long> selectedGroupList {get;set;}
 		public int computerLevel {get;set;}
-		public BaseGameLink(long playerId, int appNo, string sessionId, int messageId) : base(playerId, appNo, sessionId, messageId) {}
+		public BaseGameLink(long playerId = -1, int messageType = 1, string sessionId = "", int messageId = 0) : base(playerId, messageType, sessionId, messageId) {}
 	}
 	public class BaseGameMessage:BaseMessage{
 		public long boardId {get;set;}
-		public BaseGameMessage(long playerId, int appNo, string sessionId, int messageId) : base(playerId, appNo, sessionId, messageId) {}
+		public BaseGameMessage(long playerId = -1, int messageType = 1, string sessionId = "", int messageId = 0) : base(playerId, messageType, sessionId, messageId) {}
 	}
 	public class BaseGameTemplate:BaseMessage{
 		public int gameType {get;set;}
@@ -53,7 +53,7 @@ namespace Messages
 		public int gameSubVariation {get;set;}
 		public string initialFen {get;set;}
 		public long walkoverTime {get;set;}
-		public BaseGameTemplate(long playerId, int appNo, string sessionId, int messageId) : base(playerId, appNo, sessionId, messageId) {}
+		public BaseGameTemplate(long playerId = -1, int messageType = 1, string sessionId = "", int messageId = 0) : base(playerId, messageType, sessionId, messageId) {}
 	}
 	public class BasePlayer:BaseMessage{
 		public string name {get;set;}
@@ -66,7 +66,7 @@ namespace Messages
 		public List<int> fide {get;set;}
 		public int birthYear {get;set;}
 		public string gender {get;set;}
-		public BasePlayer(long playerId, int appNo, string sessionId, int messageId) : base(playerId, appNo, sessionId, messageId) {}
+		public BasePlayer(long playerId = -1, int messageType = 1, string sessionId = "", int messageId = 0) : base(playerId, messageType, sessionId, messageId) {}
 	}
 	public class BasePuzzleVariation:BaseMessage{
 		public string moveNames {get;set;}

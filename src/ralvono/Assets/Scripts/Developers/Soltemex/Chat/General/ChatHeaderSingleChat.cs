@@ -1,4 +1,5 @@
 using Messages;
+using CommonLib;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

@@ -1,5 +1,6 @@
 using Mosframe;
 using Messages;
+using CommonLib;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

@@ -1,0 +1,39 @@
+// The scenes the app's build holds: index -> the root objects and the controller each scene file would hold.
+using System;
+using Messages;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class SceneTable
+{
+    public static void Declare()
+    {
+        Resources.TypeNames["SettingsPrefab"] = typeof(Settings);
+        Resources.TypeNames["onoff_switch"] = typeof(OnOffSwitch);
+        Resources.TypeNames["VideoCallApp"] = typeof(Byn.Unity.Examples.CallApp);
+        Resources.TypeNames["menu_icon"] = typeof(MenuBar);
+        Resources.TypeNames["settings_icon"] = typeof(SettingsIcon);
+        Resources.TypeNames["Player_buttons"] = typeof(PlayerButtons);
+        Resources.TypeNames["thought_pannel"] = typeof(ThoughtPannel);
+        Resources.TypeNames["UploadImagePopUpNew"] = typeof(UploadImagePopUp);
+
+        SceneManager.Declare(0, "Scene0", () =>
+        {
+            GameObject root = Resources.BuildPrefab(typeof(Scene0Controller));
+            foreach (Type t in new[] { typeof(SQLConnection), typeof(TrackingUtility), typeof(AudioObject), typeof(DisconnectionView),
+                typeof(MessageHandler), typeof(HeartbeatHandler) })
+                Resources.AddBlank(root, t);
+            Spawn(root);
+            foreach (Type t in new[] { typeof(PopupLayer), typeof(LoginHandler), typeof(CommonSprites), typeof(UtilsLayer), typeof(Toast), typeof(ShortcutsLayer) })
+                Spawn(Resources.BuildPrefab(t));
+        });
+        SceneManager.Declare(1, "Splash", () => Spawn(Resources.BuildPrefab(typeof(SplashController))));
+        SceneManager.Declare(2, "Login", () => Spawn(Resources.BuildPrefab(typeof(LoginController))));
+        SceneManager.Declare(3, "Lobby", () => Spawn(Resources.BuildPrefab(typeof(LobbyController))));
+        SceneManager.Declare(4, "Chat", () => Spawn(Resources.BuildPrefab(typeof(ChatController))));
+        SceneManager.Declare(5, "GameTable", () => Spawn(Resources.BuildPrefab(typeof(GameTableController))));
+        SceneManager.Declare(6, "TournamentLobby", () => Spawn(Resources.BuildPrefab(typeof(TournamentLobbyController))));
+    }
+
+    static void Spawn(GameObject root) { Engine.Spawn(root); }
+}

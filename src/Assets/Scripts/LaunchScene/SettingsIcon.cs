@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class SettingsIcon : MonoBehaviour
+{
+    public void OnSettingsClick()
+    {
+        AudioObject.Instance.PlayButtonClick();
+        BaseController.Instance.ShowSettingsPopUp();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GameMasker : MonoBehaviour
+{
+    public void OnMaskClick()
+    {
+        Destroy(gameObject);
+    }
+}

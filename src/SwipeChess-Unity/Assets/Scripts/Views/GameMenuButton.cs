@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class GameMenuButton : MonoBehaviour
+{
+    public void OnMenuClick()
+    {
+        AudioObject.Instance.PlayButtonClick();
+        GameTableController.Instance.ShowGameMenu();
+    }
+}

@@ -1,0 +1,10 @@
+namespace CRM
+{
+    public static class UserInfo
+    {
+        public static long userID
+        {
+            get { return CommonLib.PlayerInfo.Instance.playerId; }
+        }
+    }
+}

@@ -1,0 +1,141 @@
+// Stand-in for UnityEngine.Resources: a blank prefab in place of each prefab file, built from the type its path names.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+        static Dictionary<string, Type> typesByName;
+
+        /// <summary>Prefab names that differ from the type they carry (e.g. "SettingsPrefab" -> Settings), filled by the start.</summary>
+        public static readonly Dictionary<string, Type> TypeNames = new Dictionary<string, Type>();
+
+        /// <summary>Stand-in types to use for a serialized field of an abstract engine type.</summary>
+        public static readonly Dictionary<Type, Type> ConcreteTypes = new Dictionary<Type, Type>();
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+
+        public static Object Load(string path, Type type)
+        {
+            if (type == typeof(Sprite)) return Blank(type, path);
+            if (type == typeof(Texture2D) || type == typeof(Texture)) return Blank(typeof(Texture2D), path);
+            if (type == typeof(Font) || type == typeof(AudioClip) || type == typeof(Material)) return Blank(type, path);
+            if (loaded.TryGetValue(path, out Object prefab) && prefab) return prefab;
+            string name = path.Substring(path.LastIndexOf('/') + 1);
+            Type component = FindType(name);
+            if (component == null) return null;
+            prefab = BuildPrefab(component, name);
+            loaded[path] = prefab;
+            return prefab;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
+        public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(); op.Complete(); return op; }
+
+        static Object Blank(Type type, string path)
+        {
+            Object o = type == typeof(Texture2D) ? new Texture2D(2, 2) : (Object)Activator.CreateInstance(type, true);
+            o.name = path.Substring(path.LastIndexOf('/') + 1);
+            return o;
+        }
+
+        /// <summary>The MonoBehaviour type a prefab name stands for.</summary>
+        public static Type FindType(string name)
+        {
+            if (TypeNames.TryGetValue(name, out Type t)) return t;
+            if (typesByName == null)
+            {
+                typesByName = new Dictionary<string, Type>();
+                foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    Type[] types;
+                    try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
+                    foreach (Type x in types)
+                        if (typeof(MonoBehaviour).IsAssignableFrom(x) && !x.IsAbstract && !x.IsGenericTypeDefinition && !typesByName.ContainsKey(x.Name)) typesByName[x.Name] = x;
+                }
+            }
+            return typesByName.TryGetValue(name, out t) ? t : null;
+        }
+
+        /// <summary>A blank prefab: a GameObject carrying the component, each serialized object field filled with a child of its own.</summary>
+        public static GameObject BuildPrefab(Type component, string name = null)
+        {
+            bool was = Engine.BuildingAsset;
+            Engine.BuildingAsset = true;
+            try
+            {
+                GameObject go = new GameObject(name ?? component.Name);
+                if (!typeof(Transform).IsAssignableFrom(component)) AddBlank(go, component);
+                return go;
+            }
+            finally { Engine.BuildingAsset = was; }
+        }
+
+        /// <summary>Adds a component to a blank prefab, filling its serialized object fields as BuildPrefab does.</summary>
+        public static Component AddBlank(GameObject prefab, Type component)
+        {
+            bool was = Engine.BuildingAsset;
+            Engine.BuildingAsset = true;
+            try
+            {
+                Component c = prefab.AddComponent(component);
+                Fill(c, new HashSet<Type> { component });
+                return c;
+            }
+            finally { Engine.BuildingAsset = was; }
+        }
+
+        static void Fill(Component c, HashSet<Type> chain)
+        {
+            foreach (FieldInfo f in Engine.Fields(c.GetType()).Where(Engine.Serialized).ToList())
+            {
+                if (f.GetValue(c) is Object existing && existing) continue;
+                object value = Make(f.FieldType, f.Name, c.gameObject, chain);
+                if (value != null) f.SetValue(c, value);
+            }
+        }
+
+        static Type Concrete(Type t)
+        {
+            if (ConcreteTypes.TryGetValue(t, out Type c)) return c;
+            return t.IsAbstract ? null : t;
+        }
+
+        static object Make(Type type, string fieldName, GameObject owner, HashSet<Type> chain)
+        {
+            if (type == typeof(GameObject))
+            {
+                GameObject child = new GameObject(fieldName);
+                child.transform.SetParent(owner.transform, false);
+                return child;
+            }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                Type concrete = Concrete(type);
+                if (concrete == null || chain.Contains(concrete)) return null;
+                GameObject child = new GameObject(fieldName);
+                child.transform.SetParent(owner.transform, false);
+                if (typeof(Transform).IsAssignableFrom(concrete)) return child.transform;
+                Component c = child.AddComponent(concrete);
+                chain.Add(concrete);
+                Fill(c, chain);
+                chain.Remove(concrete);
+                return c;
+            }
+            if (type == typeof(Sprite) || type == typeof(Texture2D) || type == typeof(Texture) || type == typeof(Font) || type == typeof(AudioClip) || type == typeof(Material))
+                return Blank(type == typeof(Texture) ? typeof(Texture2D) : type, fieldName);
+            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            if (typeof(Events.UnityEventBase).IsAssignableFrom(type) && !type.IsAbstract) return Activator.CreateInstance(type);
+            if (type.IsClass && type != typeof(string) && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Object).IsAssignableFrom(type))
+                return Activator.CreateInstance(type);
+            return null;
+        }
+    }
+}
