@@ -96,7 +96,7 @@ public class ProgressViewPopup : BasePopup
         isPreselecting = false;
     }
 
-    public void SetData(List<HomeworkDataRange> homeworkDataRangeList, int dataDiffType, bool checkForMissingData)
+    public void SetData(List<HomeworkDataRange> homeworkDataRangeList, int dataDiffType, bool checkForMissingData = true)
     {
         reloadButton.SetActive(!showCollectiveData);
         this.dataDiffType = dataDiffType;

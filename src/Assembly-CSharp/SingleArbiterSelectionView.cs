@@ -118,7 +118,7 @@ public class SingleArbiterSelectionView : MonoBehaviour
         playerDetailsAccessSelected.SetActive(arbiter.playerDetailsAccess);
     }
 
-    public void OnArbiterTypeChanged(bool sendCallback)
+    public void OnArbiterTypeChanged(bool sendCallback = false)
     {
         arbiterTypeSelectionPanel.SelectButton(MessageDataConstants.ArbiterTypeList[arbiter.arbiterType], false);
         if (arbiter.arbiterType == 0)

@@ -17,7 +17,7 @@ public class WebRTCVideoCallLayer : BaseVideoCallLayer
     [SerializeField] WebRTCSingleVideoCall singleVideoCall;
     List<WebRTCSingleVideoCall> videoCallList = new List<WebRTCSingleVideoCall>();
 
-    Timer errorHandlingTimer;
+    System.Timers.Timer errorHandlingTimer;
     WebRTCSingleVideoCall dummyVideoHolder;
     public const int MAX_CODE_LENGTH = 256;
     protected IMediaNetwork mediaNetwork;
@@ -141,7 +141,7 @@ public class WebRTCVideoCallLayer : BaseVideoCallLayer
 
             if (errorCallback != null && errorHandlingTimer == null)
             {
-                errorHandlingTimer = new Timer();
+                errorHandlingTimer = new System.Timers.Timer();
                 errorHandlingTimer.Interval = 2000;
                 errorHandlingTimer.Elapsed += (sender, e) =>
                 {

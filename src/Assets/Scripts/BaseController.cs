@@ -606,7 +606,7 @@ public class BaseController : MonoBehaviour
         }
     }
 
-    public void ShowWarZonePopup(MessageDataConstants.WarsListType preselectTab, GameObject openPoint)
+    public void ShowWarZonePopup(MessageDataConstants.WarsListType preselectTab, GameObject openPoint = null)
     {
         warZonePopup = PrefabHandler.Instance.getSingleTonPrefabs<WarZonePopup>(PopupLayer.Instance.Layer2, true);
         warZonePopup.OpenClosePoint = openPoint;
@@ -740,7 +740,7 @@ public class BaseController : MonoBehaviour
     private List<CallbackAfterTournamentItemInfo> callbackAfterTournamentItemInfo = new List<CallbackAfterTournamentItemInfo>();
     public delegate void CallbackAfterTournamentItemInfo(TournamentItemInfo itemInfo);
 
-    public void SendGetTournamentItem(long tournamentID, CallbackAfterTournamentItemInfo callBack)
+    public void SendGetTournamentItem(long tournamentID, CallbackAfterTournamentItemInfo callBack = null)
     {
         callbackAfterTournamentItemInfo.Add(callBack);
 
@@ -937,7 +937,7 @@ public class BaseController : MonoBehaviour
         }
     }
 
-    public virtual TournamentItem GetTournamentItem(long tournamentID)
+    public virtual TournamentItem GetTournamentItem(long tournamentID = 0L)
     {
         if (PrefabHandler.Instance.IsOpen<TournamentResultPopup>())
         {
@@ -2300,14 +2300,14 @@ public class BaseController : MonoBehaviour
         }
     }
 
-    public void OnUploadPGNClick(bool isForNewFile, bool isCourseQuestion)
+    public void OnUploadPGNClick(bool isForNewFile = false, bool isCourseQuestion = false)
     {
         PGNListPopup pgnListPopup = PrefabHandler.Instance.getSingleTonPrefabs<PGNListPopup>(PopupLayer.Instance.Layer2, true);
         pgnListPopup.showPopup();
         pgnListPopup.CheckForData(isForNewFile, isCourseQuestion);
     }
 
-    public void OpenCourseQuestionCreator(object loadData)
+    public void OpenCourseQuestionCreator(object loadData = null)
     {
         GoToGameTable("AddCourseQuestion", loadData);
     }

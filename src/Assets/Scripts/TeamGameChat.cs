@@ -238,7 +238,7 @@ public class TeamGameChat : MonoBehaviour
         chatBox.ReceivedChatList(discussionChatList, isWhiteMove, clearChats, clearSuggestions);
     }
 
-    public void ReceivedDiscussionChat(BaseDiscussionChat discussionChat, bool isWhiteMove)
+    public void ReceivedDiscussionChat(BaseDiscussionChat discussionChat, bool isWhiteMove = true)
     {
         chatBox.ReceivedDiscussionChat(discussionChat, isWhiteMove);
     }

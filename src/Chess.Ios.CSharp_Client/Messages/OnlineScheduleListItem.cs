@@ -15,6 +15,7 @@ namespace Messages
         public long timeTaken { get; set; }
         public long timeDuration { get; set; }
         public int institutionID { get; set; }
+        public enum Status { Ongoing = 1, Completed = (int)OnlineSheduleStatus.COMPLETED }
 		public OnlineScheduleListItem() : base(-1, 1, "", MessageType.ONLINE_SCHEDULE_LIST_ITEM)
         {
 		}

@@ -14,7 +14,7 @@ public class TimeSlotView : MonoBehaviour
     private CommonUtils.GenericCallbackWithData selectCallback;
     private int timeSlotValue;
 
-    public void SetTimeSlot(int timeSlotValue, bool canChoose, bool select, CommonUtils.GenericCallbackWithData selectCallback)
+    public void SetTimeSlot(int timeSlotValue, bool canChoose, bool select = false, CommonUtils.GenericCallbackWithData selectCallback = null)
     {
         gameObject.SetActive(true);
         this.timeSlotValue = timeSlotValue;

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using static CommonLib.CommonUtils;
 using Messages;
 
-public class ViewUtils
+public static class ViewUtils
 {
     static bool applicationInPause;
     public static bool ApplicationInPause
@@ -16,21 +16,21 @@ public class ViewUtils
         get { return applicationInPause; }
     }
 
-    public static void SetXPos(Transform transform, float xPos)
+    public static void SetXPos(this Transform transform, float xPos)
     {
         Vector2 position = transform.localPosition;
         position.x = xPos;
         SetPosition(transform, position);
     }
 
-    public static void SetYPos(Transform transform, float yPos)
+    public static void SetYPos(this Transform transform, float yPos)
     {
         Vector2 position = transform.localPosition;
         position.y = yPos;
         SetPosition(transform, position);
     }
 
-    public static void SetPosition(Transform transform, float xPos, float yPos)
+    public static void SetPosition(this Transform transform, float xPos, float yPos)
     {
         Vector2 position = transform.localPosition;
         position.x = xPos;
@@ -38,33 +38,49 @@ public class ViewUtils
         SetPosition(transform, position);
     }
 
-    public static void SetPosition(Transform transform, Vector2 position)
+    public static void SetPosition(this Transform transform, Vector2 position)
     {
         transform.localPosition = position;
     }
 
-    public static void SetWidth(Transform transform, float width)
+    public static void SetWidth(this Transform transform, float width)
     {
         Vector2 size = ((RectTransform)transform).sizeDelta;
         size.x = width;
         SetSize(transform, size);
     }
 
-    public static void SetHeight(Transform transform, float height)
+    public static void SetHeight(this Transform transform, float height)
     {
         Vector2 size = ((RectTransform)transform).sizeDelta;
         size.y = height;
         SetSize(transform, size);
     }
 
-    public static void SetSize(Transform transform, float width, float height)
+    public static void SetSize(this Transform transform, float width, float height)
     {
         ((RectTransform)transform).sizeDelta = new Vector2(width, height);
     }
 
-    public static void SetSize(Transform transform, Vector2 size)
+    public static void SetSize(this Transform transform, Vector2 size)
     {
         ((RectTransform)transform).sizeDelta = size;
+    }
+
+    public static RectTransform GetRectTransform(this Transform transform)
+    {
+        return (RectTransform)transform;
+    }
+
+    public static RectTransform rectTransform(this Transform transform)
+    {
+        return GetRectTransform(transform);
+    }
+
+    public static void setOffset(this RectTransform rectTransform, float left, float bottom, float right, float top)
+    {
+        rectTransform.offsetMin = new Vector2(left, bottom);
+        rectTransform.offsetMax = new Vector2(right, top);
     }
 
     public static void SetStretchSize(Transform transform, int maxWidth, int maxHeight)
@@ -106,7 +122,7 @@ public class ViewUtils
         text.color = color;
     }
 
-    public static void SetNativeSize(Image image, int maxWidth, int maxHeight)
+    public static void SetNativeSize(this Image image, int maxWidth, int maxHeight)
     {
         image.SetNativeSize();
 
@@ -134,7 +150,7 @@ public class ViewUtils
         SetWhiteAndBlackMoves(moveNotationList, isWhiteMove, MoveCount, whiteNotationText, blackNotationText, Board.Instance.MoveSingleSideChessmen);
     }
 
-    public static void SetWhiteAndBlackMoves(List<string> moveNotationList, bool isWhiteMove, int moveCount, Text whiteNotationText, Text blackNotationText, bool isMoveSingleSide)
+    public static void SetWhiteAndBlackMoves(List<string> moveNotationList, bool isWhiteMove, int moveCount, Text whiteNotationText, Text blackNotationText, bool isMoveSingleSide = false)
     {
         whiteNotationText.text = "";
         blackNotationText.text = "";
@@ -194,6 +210,7 @@ public class ViewUtils
         blackNotationText.rectTransform.sizeDelta = new Vector2(150, blackNotationText.preferredHeight);
     }
 
+    public static void SlidePanels<T>(List<Transform> panels, T selectedPanel, bool changePosition, bool setButtonChange = false, bool snapToPosition = true) where T : Transform => SlidePanels(panels, (Transform)selectedPanel, changePosition);
     public static void SlidePanels(List<Transform> panels, Transform selectedPanel, bool animate = true, bool keepScreenActive = false, bool takeOutOfFullScreen = true)
     {
         Vector2 TempPosition = selectedPanel.localPosition;

@@ -25,7 +25,7 @@ public class HorizontalButtonScroller : MonoBehaviour {
 
 	public CommonUtils.GenericCallbackWithData buttonSelectCallback;
 
-	public void SetupButtonList(List<string> buttonNames, CommonUtils.GenericCallbackWithData selectCallback) {
+	public void SetupButtonList(List<string> buttonNames, CommonUtils.GenericCallbackWithData selectCallback = null) {
 		buttonSelectCallback = selectCallback;
 
         int requiredBnCount = buttonNames.Count;

@@ -130,7 +130,7 @@ class CountDownTimer : MonoBehaviour {
 
     public bool IsTimerRunning { get { return startCountdown; } }
 
-    public void KillTimer(bool callback) {
+    public void KillTimer(bool callback = false) {
         if (callback == false) {
             countdownCompleteCallback = null;
         }

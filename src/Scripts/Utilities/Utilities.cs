@@ -17,6 +17,7 @@ internal class Utilities
 {
     public const int MOVE_NAME_INDEX = 0;
     public const int MOVE_NOTATION_INDEX = 1;
+    public const long MILLISECONDS_IN_A_DAY = ValueConstants.ONE_DAY_MILLI, MILLISECONDS_IN_A_MINUTE = ValueConstants.ONE_MIN_MILLI;
 
     public static string MD5Hash(string originalString)
     {
@@ -1041,7 +1042,7 @@ internal class Utilities
         lastMessageTime = lastMessageTime.AddMilliseconds(-lastMessageTime.Millisecond);
         return lastMessageTime;
     }
-    public static string GetGameTimeDisplay(long duration, long increment, int gameSubVariation, bool shortTimeForm)
+    public static string GetGameTimeDisplay(long duration, long increment, int gameSubVariation, bool shortTimeForm = true)
     {
         string timeText = "";
         if (gameSubVariation == 5)  //Correspondence
@@ -1102,9 +1103,10 @@ internal class Utilities
         }
         return timeText;
     }
-    public static string GetTimeDisplay(long duration, bool shortTimeForm, bool showSeconds = true, bool colonDelimiter = true)
+    public static string GetTimeDisplay(long duration, bool shortTimeForm = false, bool showSeconds = true, bool colonDelimiter = true, bool roundOffToMinutes = false)
     {
         string timeText = "";
+        if (roundOffToMinutes) { duration = (duration + 30000) / 60000 * 60000; showSeconds = false; }
         duration = duration / 1000;
         if (duration >= 24 * 60 * 60)    //Total Day
         {
@@ -1245,11 +1247,11 @@ internal class Utilities
         return timeText;
     }
 
-    public static DateTime GetNearestDateTime(int interval, int minTimeSpan)
+    public static DateTime GetNearestDateTime(int interval = 5, int minTimeSpan = 3)
     {
         return GetNearestDateTime(DateTime.Now, interval, minTimeSpan);
     }
-    public static long GetNearestDateTime(long startTime, int interval, int minTimeSpan)
+    public static long GetNearestDateTime(long startTime, int interval = 5, int minTimeSpan = 3)
     {
         DateTime nearestStartTime = GetNearestDateTime(GetDateTime(startTime).AddHours(-5.5), interval, minTimeSpan);
 
@@ -1276,7 +1278,7 @@ internal class Utilities
         return roundTimeList;
     }
 
-    public static void GenerateRoundTimings(List<long> roundTimeList, long duration, long increment, int numberOfRounds, int nearestRoundStart, int minGapBetweenRounds)
+    public static void GenerateRoundTimings(List<long> roundTimeList, long duration, long increment, int numberOfRounds, int nearestRoundStart, int minGapBetweenRounds = 3)
     {
         long roundDuration = (duration + increment * 60) * 2;
 
@@ -1288,7 +1290,7 @@ internal class Utilities
         }
     }
 
-    public static string GetCategoryRoundsNameDisplay(List<TournamentCategory> categoryList, List<PrizeCategory> prizeCategoryList, bool withNewLine)
+    public static string GetCategoryRoundsNameDisplay(List<TournamentCategory> categoryList, List<PrizeCategory> prizeCategoryList, bool withNewLine = true)
     {
         string categoryNames = withNewLine ? "" : "(";
         bool isFirstCategory = true;
@@ -1318,7 +1320,7 @@ internal class Utilities
         return categoryNames;
 
     }
-    public static long GetResultDate(List<long> roundTimeList, long duration, long increment, int nearestRoundStart, int minGapBetweenRounds)
+    public static long GetResultDate(List<long> roundTimeList, long duration, long increment, int nearestRoundStart, int minGapBetweenRounds = 3)
     {
         long roundDuration = (duration + increment * 60) * 2;
         return GetNearestDateTime(roundTimeList[roundTimeList.Count - 1] + roundDuration, nearestRoundStart, minGapBetweenRounds);
@@ -1365,7 +1367,7 @@ internal class Utilities
         return (DateTime.Now.Ticks - offlineTickDifference) / 10000;
     }
 
-    public static string GetLeftOverTimeDisplay(long countdownTimeInMilli, bool showFullCountdown, bool hideZero = false, bool showHours = true)
+    public static string GetLeftOverTimeDisplay(long countdownTimeInMilli, bool showFullCountdown = true, bool hideZero = false, bool showHours = true)
     {
         string ret = "";
         long countdownInSec = countdownTimeInMilli / 1000;

@@ -14,7 +14,6 @@ namespace Byn.Awrtc.Unity
         bool loudspeaker;
 
         public static UnityCallFactory Instance { get { return instance; } }
-        LogLevel logLevel;
         public UnityVideoInput VideoInput { get; } = new UnityVideoInput();
 
         /// <summary>Nothing native is loaded here, so the factory is ready at once.</summary>
@@ -24,7 +23,8 @@ namespace Byn.Awrtc.Unity
             onReady?.Invoke();
         }
 
-        public void RequestLogLevel(LogLevel level) { logLevel = level; }
+        /// <summary>The stand-in writes no log.</summary>
+        public void RequestLogLevel(LogLevel level) { }
         public IMediaNetwork CreateMediaNetwork(NetworkConfig config) { return new StandInMediaNetwork(config, VideoInput); }
 
         public string[] GetVideoDevices() { return WebCamTexture.devices.Select(d => d.name).Concat(VideoInput.DeviceNames).ToArray(); }
@@ -89,7 +89,6 @@ namespace Byn.Awrtc.Unity
         readonly UnityVideoInput videoInput;
         readonly Queue<NetworkEvent> pending = new Queue<NetworkEvent>();
         readonly Queue<NetworkEvent> events = new Queue<NetworkEvent>();
-        readonly Dictionary<ConnectionId, double> volumes = new Dictionary<ConnectionId, double>();
         MediaConfig media;
         MediaConfigurationState state = MediaConfigurationState.NoConfiguration;
         string configError;
@@ -157,7 +156,8 @@ namespace Byn.Awrtc.Unity
             return videoInput.LatestFrame(media.VideoDeviceName);
         }
 
-        public void SetVolume(double volume, ConnectionId id) { volumes[id] = volume; }
+        /// <summary>No remote audio ever plays, so there is nothing to set a volume on.</summary>
+        public void SetVolume(double volume, ConnectionId id) { }
         public void SetMute(bool mute) { this.mute = mute; }
         public bool IsMute() { return mute; }
 

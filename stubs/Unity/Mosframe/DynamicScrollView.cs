@@ -44,6 +44,9 @@ namespace Mosframe
             }
         }
 
+        /// <summary>The prototype is only a template: it is never shown itself.</summary>
+        void Awake() { if (itemPrototype != null) itemPrototype.gameObject.SetActive(false); }
+
         public void Initialize() { Initialize(itemPrototype); }
 
         /// <summary>Starts over with this prototype (hidden, as it is only a template): the old rows go, a row per item is made again.</summary>

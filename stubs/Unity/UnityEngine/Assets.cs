@@ -26,7 +26,22 @@ namespace UnityEngine
         public TextureFormat format { get { return TextureFormat.RGBA32; } }
         public bool isReadable { get { return true; } }
         public Color[] GetPixels() { return pixels ?? (pixels = new Color[width * height]); }
-        public Color[] GetPixels(int x, int y, int w, int h) { return new Color[w * h]; }
+        public Color[] GetPixels(int x, int y, int w, int h)
+        {
+            Color[] all = GetPixels(), block = new Color[w * h];
+            for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) block[j * w + i] = all[(y + j) * width + x + i];
+            return block;
+        }
+        public Color32[] GetPixels32() { return Array.ConvertAll(GetPixels(), c => (Color32)c); }
+        public void SetPixels32(Color32[] colors) { pixels = Array.ConvertAll(colors, c => (Color)c); }
+        /// <summary>Raw RGBA32 bytes, four a pixel, rows from the bottom.</summary>
+        public void LoadRawTextureData(byte[] data)
+        {
+            if (data.Length < width * height * 4) throw new ArgumentException("LoadRawTextureData: not enough data provided (will result in overread).");
+            Color32[] colors = new Color32[width * height];
+            for (int i = 0; i < colors.Length; i++) colors[i] = new Color32(data[i * 4], data[i * 4 + 1], data[i * 4 + 2], data[i * 4 + 3]);
+            SetPixels32(colors);
+        }
         public Color GetPixel(int x, int y) { return GetPixels()[Math.Max(0, Math.Min(width * height - 1, y * width + x))]; }
         public void SetPixels(Color[] colors) { pixels = colors; }
         public void SetPixel(int x, int y, Color c) { GetPixels()[y * width + x] = c; }
@@ -34,7 +49,19 @@ namespace UnityEngine
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
         public bool Resize(int w, int h) { width = w; height = h; pixels = null; return true; }
         public bool Reinitialize(int w, int h) { return Resize(w, h); }
-        public void ReadPixels(Rect source, int destX, int destY) { }
+        /// <summary>Copies from the active render texture; with none active (the screen) nothing is read.</summary>
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            RenderTexture rt = RenderTexture.active;
+            if (rt == null) return;
+            Color[] from = rt.GetPixels(), to = GetPixels();
+            for (int j = 0; j < (int)source.height; j++)
+                for (int i = 0; i < (int)source.width; i++)
+                {
+                    int sx = (int)source.x + i, sy = (int)source.y + j, dx = destX + i, dy = destY + j;
+                    if (sx < rt.width && sy < rt.height && dx < width && dy < height) to[dy * width + dx] = from[sy * rt.width + sx];
+                }
+        }
         public byte[] EncodeToPNG() { return encoded; }
         public byte[] EncodeToJPG(int quality = 75) { return encoded; }
         public bool LoadImage(byte[] data) { return ImageConversion.LoadImage(this, data); }
@@ -59,10 +86,18 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
+        Color[] pixels;
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public static RenderTexture active { get; set; }
-        public void Release() { }
+        public void Release() { pixels = null; }
+        internal Color[] GetPixels() { return pixels ?? (pixels = new Color[width * height]); }
+        internal void SetPixels(Color[] colors) { pixels = colors; }
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default, RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default) { return new RenderTexture(width, height, depthBuffer); }
+        public static void ReleaseTemporary(RenderTexture temp) { temp.Release(); }
     }
+
+    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7 }
+    public enum RenderTextureReadWrite { Default, Linear, sRGB }
 
     public sealed class Sprite : Object
     {
@@ -77,7 +112,7 @@ namespace UnityEngine
     }
 
     public sealed class Font : Object { public int fontSize { get; set; } }
-    public class Material : Object { public Color color { get; set; } = Color.white; public Material(Material m) { } public Material() { } }
+    public class Material : Object { public Color color { get; set; } = Color.white; public Texture mainTexture { get; set; } public Material(Material m) { color = m.color; mainTexture = m.mainTexture; } public Material() { } }
     public class Shader : Object { public static Shader Find(string name) { return new Shader(); } }
 
     public sealed class AudioClip : Object
@@ -177,11 +212,21 @@ namespace UnityEngine
         public void Stop() { }
         public void Pause() { }
         public Color32[] GetPixels32() { return new Color32[width * height]; }
+        public Color[] GetPixels() { return new Color[width * height]; }
     }
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) { }
+        /// <summary>Copies a texture's pixels into a render texture, scaled to its size; a null target is the screen.</summary>
+        public static void Blit(Texture source, RenderTexture dest)
+        {
+            Texture2D tex = source as Texture2D;
+            if (tex == null || dest == null) return;
+            Color[] from = tex.GetPixels(), to = new Color[dest.width * dest.height];
+            for (int y = 0; y < dest.height; y++)
+                for (int x = 0; x < dest.width; x++) to[y * dest.width + x] = from[y * tex.height / dest.height * tex.width + x * tex.width / dest.width];
+            dest.SetPixels(to);
+        }
         public static void CopyTexture(Texture src, Texture dst) { }
     }
 

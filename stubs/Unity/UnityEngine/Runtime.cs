@@ -49,18 +49,19 @@ namespace UnityEngine
 
     public static class Application
     {
-        static string dataPath;
+        static string dataFolder;
         /// <summary>Where the app keeps its files; the host or a test may point it elsewhere.</summary>
         public static string persistentDataPath
         {
             get
             {
-                if (dataPath == null) dataPath = Environment.GetEnvironmentVariable("UNITY_DATA_PATH") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".chessacademy");
-                Directory.CreateDirectory(dataPath);
-                return dataPath;
+                if (dataFolder == null) dataFolder = Environment.GetEnvironmentVariable("UNITY_DATA_PATH") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".chessacademy");
+                Directory.CreateDirectory(dataFolder);
+                return dataFolder;
             }
-            set { dataPath = value; }
+            set { dataFolder = value; }
         }
+        public static string dataPath { get { return persistentDataPath; } }
         public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
         public static string streamingAssetsPath { get { return Path.Combine(persistentDataPath, "StreamingAssets"); } }
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;

@@ -24,7 +24,9 @@ public class
     {
         NotVisited = 0,
         VisitedForCoaches = 1,
-        VisitedForStudents = 2
+        VisitedForStudents = 2,
+        StudentPGN = VisitedForStudents,
+        NoState = NotVisited
     }
 
     public WinTeam Result { get; private set; }

@@ -30,6 +30,7 @@ public class CourseBaseAnswerWindow : MonoBehaviour {
 		(transform as RectTransform).sizeDelta = (transform.parent as RectTransform).sizeDelta;	
 	}
 
+	public void SetCourseQuestion(BaseQuestion question, bool IsEvaluation) => SetCourseQuestion(question);
 	public virtual void SetCourseQuestion(BaseQuestion question){
 		currentQuestion = question;
 		answerList = new List<BasePuzzleVariation>();

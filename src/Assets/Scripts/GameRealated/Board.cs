@@ -660,7 +660,7 @@ public class Board : MonoBehaviour
         setupBoard(currentBoardSetup, false);
     }
 
-    public string SetupInitialBoard(string initialFen, bool amIWhite, long gameTime, bool clearBoard=true, bool sendFenSetup=false)
+    public string SetupInitialBoard(string initialFen, bool amIWhite = true, long gameTime = 0, bool clearBoard=true, bool sendFenSetup=false)
     {
         string[] boardSetup = initialFen.Split(ValueConstants.SPACE_SPLIT_OPTION, StringSplitOptions.RemoveEmptyEntries);
         if (boardSetup.Length > 0 && !Regex.IsMatch(boardSetup[0], @"^([\w]*/){7}[\w]*$"))

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Messages;
+using UnityEngine;
 
 public class MoveCourseListNodePopup : CourseListPopup
 {

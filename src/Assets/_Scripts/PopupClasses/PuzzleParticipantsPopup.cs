@@ -71,6 +71,7 @@ public class PuzzleParticipantsPopup : BasePopup
         None
     }
 
+    public void SetData(List<PlayerPuzzle> participantsData, PuzzleRatingCalculation ratingCalculation) => SetData(participantsData, ratingCalculation, 0);
     public void SetData(List<PlayerPuzzle> participantsData, PuzzleRatingCalculation ratingCalculation, int idealTimeToSolve, PuzzleParticipantsPopupState popupState = PuzzleParticipantsPopupState.None)
     {
         clearAllLists();

@@ -38,7 +38,7 @@ public class SnapScroller: MonoBehaviour
     SnapScrollerCallback dataChangeCallback;
     CommonUtils.GenericCallbackWithData scrollPositionCallback;
 
-    public void SetData(List<string> dataList, SnapScrollerCallback changeCallback, CommonUtils.GenericCallbackWithData scrollCallback = null, float scrollerWidth = 200)
+    public void SetData(List<string> dataList, SnapScrollerCallback changeCallback = null, CommonUtils.GenericCallbackWithData scrollCallback = null, float scrollerWidth = 200)
     {
         this.dataChangeCallback = changeCallback;
         this.scrollPositionCallback = scrollCallback;

@@ -95,7 +95,7 @@ public class WarsScrollPanel : MonoBehaviour
 
             case MessageDataConstants.WarsListType.OtherRunningWars:
                 {
-                    List<GameLink> runningWarList = SQLConnection.Instance.GetRunningWars();
+                    List<BaseGameLink> runningWarList = SQLConnection.Instance.GetRunningWars();
 
                     SetWarsList(runningWarList, searchString);
                 }

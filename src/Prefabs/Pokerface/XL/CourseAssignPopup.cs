@@ -31,7 +31,7 @@ public class CourseAssignPopup : BasePopup
     private string folderPath = "";
     private bool isLoadingFromPGNFile;
 
-    public void SetData(FileStructureNode courseFile, bool isLoadingFromPGN, List<PGNLinkData> courseQuestionList, GenericCallbackWithData assignCallback, GenericCallbackWithData unassignCallback)
+    public void SetData(FileStructureNode courseFile, bool isLoadingFromPGN, List<PGNLinkData> courseQuestionList, GenericCallbackWithData assignCallback = null, GenericCallbackWithData unassignCallback = null)
     {
         questionIDList.Clear();
         this.assignCallback = assignCallback;

@@ -392,7 +392,7 @@ public class SinglePlayerCheatDetectionPopup : BasePopup
     {
         currentlySelectedData = roundAppDataResponse;
 
-        List<PlayerGameDetailedCheatData> appSwithList = new List<PlayerGameDetailedCheatData>();
+        List<global::PlayerGameDetailedCheatData> appSwithList = new List<global::PlayerGameDetailedCheatData>();
 
         bool showCategory = roundAppDataResponse.playerCategoryGameList.Count > 1;
         categoryButton.SetActive(showCategory);
@@ -496,7 +496,7 @@ public class SinglePlayerCheatDetectionPopup : BasePopup
 
                 for (int i = 0; i < size;)
                 {
-                    PlayerGameDetailedCheatData appData = new PlayerGameDetailedCheatData();
+                    global::PlayerGameDetailedCheatData appData = new global::PlayerGameDetailedCheatData();
                     
                     if (tempGameCheat.appSwitchList[i].isPause)
                     {

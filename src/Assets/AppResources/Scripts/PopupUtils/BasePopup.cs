@@ -155,7 +155,7 @@ public class BasePopup : MonoBehaviour {
 		}
 	}
 
-	public virtual void SlidePopup (int slidePlace) {
+	public virtual void SlidePopup (int slidePlace = SLIDE_FROM_LEFT) {
 		Vector2 basePosition = popupPrefab.BasePosition;
 		animatePopupOpenWithAlpha = false;
 		openClosePoint = new Vector4 ();
@@ -412,6 +412,6 @@ public class BasePopup : MonoBehaviour {
 	}
 
 	protected enum CloseType {
-		CloseButton, BackKey, OutsidePress, Timeout, External
+		CloseButton, BackKey, OutsidePress, Timeout, External, CloseBtn = CloseButton
 	}
 }

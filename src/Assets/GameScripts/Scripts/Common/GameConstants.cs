@@ -199,4 +199,13 @@ public class GameConstants
     public const int RANDOM_TEAM_ID = -100;
     public const int RANDOM_SINGLE_ID = -101;
     public const int MY_GROUP_ID = 0;
+
+    public enum QuestionType
+    {
+        SINGLE_BOARD_PUZZLE = (int)MessageDataConstants.CourseQuestionType.IdentifyBoardAfterMoves,
+        SERIES_BOARD_PUZZLE = (int)MessageDataConstants.CourseQuestionType.MoveSingleSide,
+        CHESS_TEXT_QUESTION = (int)MessageDataConstants.CourseQuestionType.Puzzle,
+        PUZZLE_ITEM = (int)MessageDataConstants.CourseQuestionType.Video,
+        TABLE_ITEM = (int)MessageDataConstants.CourseQuestionType.Theory
+    }
 }

@@ -77,6 +77,8 @@ public class PopupLayer : MonoBehaviour {
         }
     }
 
+    public static class BusyCursorType { public const long PlayerJoin = 2; }
+
     private long busyCursorID = 0;
     public void ShowBusyCursor(float viewDelay = 1f, long cursorID=0) {
         if (cursorID > 0) {

@@ -138,7 +138,7 @@ public class ChatBox : MonoBehaviour {
         }
     }
 
-    public void ReceivedChatList<T> (List<T> discussionChatList, bool isWhiteMove, bool clearChats, bool clearSuggestions) where T: BaseDiscussionChat {
+    public void ReceivedChatList<T> (List<T> discussionChatList, bool isWhiteMove, bool clearChats, bool clearSuggestions = false) where T: BaseDiscussionChat {
         if (clearSuggestions) {
             foreach (MoveSuggestion chat in currentSuggestionList) {
                 chat.gameObject.SetActive(false);
@@ -161,7 +161,7 @@ public class ChatBox : MonoBehaviour {
         }
     }
 
-    public void ReceivedDiscussionChat(BaseDiscussionChat discussionChat, bool isWhiteMove) {
+    public void ReceivedDiscussionChat(BaseDiscussionChat discussionChat, bool isWhiteMove = true) {
         switch (discussionChat.chatType) {
             case (int)MessageDataConstants.PuzzleChatType.SimpleChat: {
                     BasePlayer chatOwner = null;
@@ -185,7 +185,7 @@ public class ChatBox : MonoBehaviour {
         }
     }
 
-    public void UpdateRunningTaskOfAPlayer (OnlineCoachingPlayer runningTask, bool updateTime) {
+    public void UpdateRunningTaskOfAPlayer (OnlineCoachingPlayer runningTask, bool updateTime = true) {
         liveSolutionsPanel.UpdateRunningTaskOfAPlayer(runningTask, updateTime);
     }
 
@@ -253,14 +253,14 @@ public class ChatBox : MonoBehaviour {
     public void UpdatePuzzleSolutions(List<SubmittedPuzzleVariation> puzzleSolutions, bool isWhiteMove) {
         updateSolutions(puzzleSolutions.Count, delegate (object index) {
             int ind = (int)index;
-            currentSuggestionList[ind].SetData(puzzleSolutions[ind], isWhiteMove, onMovePlayCallback, alwaysShow: true);
+            currentSuggestionList[ind].SetData(puzzleSolutions[ind], isWhiteMove, onMovePlayCallback, showInfoButton: true);
         });
     }
 
     public void UpdateCourseSolutions(List<SubmittedCourseAnswer> courseAnswers, bool isWhiteMove) {
         updateSolutions(courseAnswers.Count, delegate (object index) {
             int ind = (int)index;
-            currentSuggestionList[ind].SetData(courseAnswers[ind], isWhiteMove, onMovePlayCallback, alwaysShow: true);
+            currentSuggestionList[ind].SetData(courseAnswers[ind], isWhiteMove, onMovePlayCallback, showInfoButton: true);
         });
     }
 
@@ -272,7 +272,7 @@ public class ChatBox : MonoBehaviour {
         updateSolutions(gameAnswers.Count, delegate (object index) {
             int ind = (int)index;
             string[] initialFENInfo = gameAnswers[ind].answer.initialFen.Split(ValueConstants.SPACE_SPLIT_OPTION, System.StringSplitOptions.RemoveEmptyEntries);
-            currentSuggestionList[ind].SetData(gameAnswers[ind], initialFENInfo[1].Equals("w", System.StringComparison.OrdinalIgnoreCase), onMovePlayCallback, alwaysShow: true);
+            currentSuggestionList[ind].SetData(gameAnswers[ind], initialFENInfo[1].Equals("w", System.StringComparison.OrdinalIgnoreCase), onMovePlayCallback, showInfoButton: true);
         });
         gameAnalysisQuestionPanel.SetData(question, delegate () {
             onPgnNotationChange(question);
@@ -283,7 +283,7 @@ public class ChatBox : MonoBehaviour {
         updateSolutions(gameAnswers.Count, delegate (object index) {
             int ind = (int)index;
             string[] initialFENInfo = gameAnswers[ind].answer.initialFen.Split(ValueConstants.SPACE_SPLIT_OPTION, System.StringSplitOptions.RemoveEmptyEntries);
-            currentSuggestionList[ind].SetData(gameAnswers[ind], initialFENInfo[1].Equals("b", System.StringComparison.OrdinalIgnoreCase), onMovePlayCallback, alwaysShow: true);
+            currentSuggestionList[ind].SetData(gameAnswers[ind], initialFENInfo[1].Equals("b", System.StringComparison.OrdinalIgnoreCase), onMovePlayCallback, showInfoButton: true);
         });
         gameAnalysisQuestionPanel.SetData(question, delegate () {
             onPgnNotationChange(question);
@@ -293,7 +293,7 @@ public class ChatBox : MonoBehaviour {
     private void updateTaskSolutions(List<SubmittedTaskAnswer> taskAnswers, bool isWhiteMove) {
         updateSolutions(taskAnswers.Count, delegate (object index) {
             int ind = (int)index;
-            currentSuggestionList[ind].SetData(taskAnswers[ind], isWhiteMove, onMovePlayCallback, alwaysShow: true);
+            currentSuggestionList[ind].SetData(taskAnswers[ind], isWhiteMove, onMovePlayCallback, showInfoButton: true);
         });
     }
 

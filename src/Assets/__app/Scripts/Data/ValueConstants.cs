@@ -13,6 +13,8 @@ public class ValueConstants
 		public const long ONE_MIN_MILLI = ONE_MIN * ONE_SEC_MILLI;
 		public const long ONE_HOUR_MILLI  = ONE_HOUR * ONE_SEC_MILLI;
 		public const long ONE_DAY_MILLI = ONE_DAY * ONE_SEC_MILLI;
+		public const long SECS_IN_MILLI = ONE_SEC_MILLI, THREE_HOURS_IN_SEC = CommonConstants.SECONDS_IN_THREE_HOURS, TWENTY_FOUR_HOURS_IN_SEC = ONE_DAY, MILLISECONDS_IN_A_DAY = ONE_DAY_MILLI;
+		public enum PopupSide { Left = MessageDataConstants.PopupSlidingDirection.Left }
 		
 		public const int EVTEFEN_ORGANISER_ID = 0;
 		public const int GLOBAL_INSTITUTION_ID = 0;

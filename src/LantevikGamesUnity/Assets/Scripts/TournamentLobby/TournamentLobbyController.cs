@@ -184,7 +184,7 @@ public class TournamentLobbyController : BaseController
             if (LocalStorageUtils.getBooleanValue("WatchedWishingVideo" + TournamentItem.tID) == false)
             {
                 WishingVideoPopup pop = PrefabHandler.Instance.getSingleTonPrefabs<WishingVideoPopup>(PopupLayer.Instance.Layer2, true);
-                pop.IsStanyBDay = TournamentInfo.isStanyBDay;
+                pop.IsCysafenBDay = TournamentInfo.isStanyBDay;
                 pop.showPopup();
                 LocalStorageUtils.storeLocally("WatchedWishingVideo" + TournamentItem.tID, true);
             }
@@ -347,7 +347,7 @@ public class TournamentLobbyController : BaseController
         }
     }
 
-    public bool HasPairingAnnounced(int categoryId)
+    public bool HasPairingAnnounced(int categoryId = -1)
     {
         if (pairingData != null && pairingData.categoryList != null && pairingData.categoryList.Count > 0)
         {
@@ -1097,7 +1097,7 @@ public class TournamentLobbyController : BaseController
         });
     }
 
-    public override TournamentItem GetTournamentItem(long tournamentID)
+    public override TournamentItem GetTournamentItem(long tournamentID = 0L)
     {
         TournamentItem item = base.GetTournamentItem(0);
         if (item != null) return item;

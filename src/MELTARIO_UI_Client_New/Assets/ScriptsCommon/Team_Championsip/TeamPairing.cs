@@ -10,6 +10,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static CommonLib.CommonUtils;
 using static Messages.MessageDataConstants;
+using TournamentType = Messages.MessageDataConstants.TournamentType;
 
 /// <summary>
 /// for team or individual pairing display

@@ -27,7 +27,8 @@ public class SQLiteConstants
     {
         AllGroups,
         OnlySingleUserGroup,
-        OnlyNonSingleUserGroup
+        OnlyNonSingleUserGroup,
+        Both = AllGroups
     }
 }
 

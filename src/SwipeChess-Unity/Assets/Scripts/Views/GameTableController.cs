@@ -213,7 +213,7 @@ public class GameTableController : BaseController
         }
         gameViewHandler.LoadQuestionFromPGN(data);
     }
-    public void SetLiveCoaching(bool isLive, bool sendLiveMessage, bool sendPresentBoardState)
+    public void SetLiveCoaching(bool isLive, bool sendLiveMessage = false, bool sendPresentBoardState = false)
     {
         if (IsOnlineCoaching)
         {
@@ -305,7 +305,7 @@ public class GameTableController : BaseController
         }
         checkAppUsageRights(tournamentItemInfo.tournamentItem, tournamentItemInfo.tournamentInfo.enableCheatDetection);
     }
-    public override TournamentItem GetTournamentItem(long tournamentID)
+    public override TournamentItem GetTournamentItem(long tournamentID = 0L)
     {
         TournamentItem tournamentItem = GlobalData.Instance.GetStoredSocketMessage<TournamentItem>();
         if (tournamentItem != null && (tournamentID <= 0 || tournamentItem.tID == tournamentID))
@@ -478,7 +478,7 @@ public class GameTableController : BaseController
         }
     }
     CommonUtils.GenericCallback callbackAfterExitCoachingTask;
-    public void SendExitCoachingTask(CommonUtils.GenericCallback callbackAfterExitCoachingTask)
+    public void SendExitCoachingTask(CommonUtils.GenericCallback callbackAfterExitCoachingTask = null)
     {
         this.callbackAfterExitCoachingTask = callbackAfterExitCoachingTask;
         ExitTaskSession exitTaskSession = new ExitTaskSession();
@@ -834,7 +834,7 @@ public class GameTableController : BaseController
     {
         gameViewHandler.OnChatVoteResponse(voteResponse);
     }
-    public void OnUploadFENClick(bool forceUploadFen)
+    public void OnUploadFENClick(bool forceUploadFen = false)
     {
         if (!forceUploadFen && TeamGameChat.Instance != null && TeamGameChat.Instance.HasAnalysisMove)
         {
@@ -1080,7 +1080,7 @@ public class GameTableController : BaseController
             gameViewHandler.OnUnmuteUser(unmuteUser);
         }
     }
-    public void OnRaiseHand(RaiseHand raiseHand, bool showToast)
+    public void OnRaiseHand(RaiseHand raiseHand, bool showToast = false)
     {
         if (showToast && AmIOnlineCoach)
         {

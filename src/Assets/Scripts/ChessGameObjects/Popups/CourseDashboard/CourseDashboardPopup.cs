@@ -68,7 +68,8 @@ public class CourseDashboardPopup : CourseListPopup
     {
         FolderDashboard = 0,
         FileDetailedDashboard = 1,
-        FileNonDetailedDashboard = 2
+        FileNonDetailedDashboard = 2,
+        OverAllProgress = FolderDashboard
     }
 
     readonly Vector2 PORTRAIT_TT = new Vector2(135, 17.5f);

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 public class ConfirmationPopup : BasePopup {
 
     public delegate void YesCallback();
@@ -28,7 +30,7 @@ public class ConfirmationPopup : BasePopup {
     }
 
     //only hace sense when buttons are active
-    public void SetCallback(YesCallback yesCallback, NoCallback noCallback) {
+    public void SetCallback(YesCallback yesCallback, NoCallback noCallback = null) {
         this.yesCallback = yesCallback;
         this.noCallback = noCallback;
     }

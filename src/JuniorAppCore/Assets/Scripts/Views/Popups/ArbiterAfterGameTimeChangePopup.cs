@@ -4,6 +4,7 @@ using AdvancedInputFieldPlugin;
 using Object = UnityEngine.Object;
 using TMPro;
 using Messages;
+using TournamentType = Messages.MessageDataConstants.TournamentType;
 using PairingColourType = Messages.MessageDataConstants.PairingColourType;
 using UnityEngine;
 using UnityEngine.UI;

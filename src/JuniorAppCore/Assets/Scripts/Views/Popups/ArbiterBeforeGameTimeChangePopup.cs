@@ -5,6 +5,7 @@ using AdvancedInputFieldPlugin;
 using Object = UnityEngine.Object;
 using TMPro;
 using Messages;
+using TournamentType = Messages.MessageDataConstants.TournamentType;
 using UnityEngine;
 using UnityEngine.UI;
 using static CommonLib.CommonUtils;

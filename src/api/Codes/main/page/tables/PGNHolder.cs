@@ -227,7 +227,7 @@ public class PGNHolder : MonoBehaviour
         ShortcutsLayer.Instance.RemoveShortcutCallback(removeKeyCombinations);
     }
     
-    public void SetAsCourseGameAnswer(bool isCourseAnswer, MessageDataConstants.GameQuestionType gameQuestionType, CommonUtils.GenericCallback refreshCallback)
+    public void SetAsCourseGameAnswer(bool isCourseAnswer, MessageDataConstants.GameQuestionType gameQuestionType, CommonUtils.GenericCallback refreshCallback = null)
     {
         refreshClickCallback = refreshCallback;
         if (isCourseAnswer)
@@ -421,7 +421,7 @@ public class PGNHolder : MonoBehaviour
         SelectNotation(linkInfo.GetLinkID(), false);
     }
 
-    public bool SelectNotation(string fenString, bool isPlaying)
+    public bool SelectNotation(string fenString, bool isPlaying = false)
     {
         if (!HasAnalysisMove)
         {

@@ -705,6 +705,7 @@ namespace Messages
         public List<PrizeCategory> prizeCategoryList { get; set; }
         
         public TournamentType() : base(-1, 1, "", 1600073) { }
+        public const int TeamTournament = (int)MessageDataConstants.TournamentType.TEAM;
     }
 
     public class UpdateTournamentSetup : BaseMessage

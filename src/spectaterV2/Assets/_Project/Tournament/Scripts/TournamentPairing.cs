@@ -116,7 +116,7 @@ public class TournamentPairing : MonoBehaviour {
 
 	public void SetPairingList(PairingListResponse pairingListResponse, TournamentItem tournamentItem, TournamentInfo tournamentInfo,
 		bool showRoundNo, TournamentCategory selectedCategory, bool isCurrentRound, int roundNo, List<TournamentTeam> teamList,
-		MessageDataConstants.ArbiterCallType arbiterCallType, CommonUtils.GenericCallbackWithData onHistoryClickCallback,
+		MessageDataConstants.ArbiterCallType arbiterCallType = MessageDataConstants.ArbiterCallType.None, CommonUtils.GenericCallbackWithData onHistoryClickCallback = null,
 		CommonUtils.GenericCallback pairingDisplayCompleteCallback = null, string searchString = "")
 	{
 		this.pairingListResponse = pairingListResponse;
@@ -246,7 +246,7 @@ public class TournamentPairing : MonoBehaviour {
 
 	public void SetWatchAllList(int busyCursorID, TournamentItem tournamentItem, TournamentInfo tournamentInfo, List<PairingItem> pairingList,
 		List<TournamentTeam> teamList, bool withVideo, float loadDelay, int refreshRate,
-		MessageDataConstants.ArbiterCallType arbiterCallType, CommonUtils.GenericCallbackWithData onHistoryClickCallback,
+		MessageDataConstants.ArbiterCallType arbiterCallType, CommonUtils.GenericCallbackWithData onHistoryClickCallback = null,
 		CommonUtils.GenericCallback pairingLoadCompleteCallback = null)
 	{
 		HideAll();
@@ -290,7 +290,7 @@ public class TournamentPairing : MonoBehaviour {
 	}
 
 	public void SetIndividualStudentPairingData(int busyCursorID, TournamentItem tournamentItem, TournamentInfo tournamentInfo,
-		List<TournamentRoundPairing> roundPairingList, List<TournamentTeam> teamList, string searchString)
+		List<TournamentRoundPairing> roundPairingList, List<TournamentTeam> teamList, string searchString = "")
 	{
 		roundList.Clear();
 		HideAll();

@@ -27,7 +27,7 @@ public class CoachingTaskHistoryPanel : MonoBehaviour {
 	public void OnTaskHistoryResponse (TaskHistoryResponse historyResponse) {
 		this.historyResponse = historyResponse;
 		if (activeCompletedPanel == null) {
-			List<CompletedTaskPanel> panelList = PrefabHandler.Instance.getPrefabList <CompletedTaskPanel>(PrefabHandler.Instance.CompletedTaskPanel, panelHolder);
+			List<CompletedTaskPanel> panelList = PrefabHandler.Instance.getPrefabList <CompletedTaskPanel>(2, panelHolder);
 			activeCompletedPanel = panelList[0];
 			inactiveCompletedPanel = panelList[1];
 			foreach (CompletedTaskPanel taskPanel in panelList) {

@@ -113,7 +113,7 @@ public class PuzzleSolver : MonoBehaviour
         puzzleQuestion = puzzle;
     }
 
-    public void PrepareGameAnsweringOptions<T>(List<T> puzzleVariations, MessageDataConstants.GameQuestionType gameAnswerType, CommonUtils.GenericCallbackWithData playCallback) where T : BasePuzzleVariation
+    public void PrepareGameAnsweringOptions<T>(List<T> puzzleVariations, MessageDataConstants.GameQuestionType gameAnswerType, CommonUtils.GenericCallbackWithData playCallback = null) where T : BasePuzzleVariation
     {
         ClearAllVariations();
         isGameAnswer = true;
@@ -145,7 +145,7 @@ public class PuzzleSolver : MonoBehaviour
                 }
     }
 
-    public void SetSavedData<T>(List<T> puzzleVariations, int puzzleStatus, string initialFEN = "", bool hasBoardViews = false,
+    public void SetSavedData<T>(List<T> puzzleVariations, int puzzleStatus = 2, string initialFEN = "", bool hasBoardViews = false,
                                 List<List<string[]>> recordList = null,
                                 bool isGameAnalysis = false) where T : BasePuzzleVariation
     {
@@ -284,7 +284,7 @@ public class PuzzleSolver : MonoBehaviour
         }
     }
 
-    public void RecordMove(List<string[]> recordList, bool validate, string variationName = "")
+    public void RecordMove(List<string[]> recordList, bool validate = false, string variationName = "")
     {
         if (CurrentVariation == null)
         {
