@@ -20,9 +20,9 @@ public static class SceneTable
         SceneManager.Declare(0, "Scene0", () =>
         {
             GameObject root = Resources.BuildPrefab(typeof(Scene0Controller));
-            foreach (Type t in new[] { typeof(SQLConnection), typeof(TrackingUtility), typeof(AudioObject), typeof(DisconnectionView),
-                typeof(MessageHandler), typeof(HeartbeatHandler) })
+            foreach (Type t in new[] { typeof(SQLConnection), typeof(TrackingUtility), typeof(AudioObject), typeof(MessageHandler), typeof(HeartbeatHandler) })
                 Resources.AddBlank(root, t);
+            Resources.BuildPrefab(typeof(DisconnectionView)).transform.SetParent(root.transform, false);
             Spawn(root);
             foreach (Type t in new[] { typeof(PopupLayer), typeof(LoginHandler), typeof(CommonSprites), typeof(UtilsLayer), typeof(Toast), typeof(ShortcutsLayer) })
                 Spawn(Resources.BuildPrefab(t));

@@ -9,6 +9,9 @@ namespace SQLite4Unity3d
     public class SQLiteConnection : SQLite.SQLiteConnection
     {
         public SQLiteConnection(string databasePath, SQLiteOpenFlags openFlags, bool storeDateTimeAsTicks = true) : base(databasePath, (SQLite.SQLiteOpenFlags)openFlags, storeDateTimeAsTicks) { }
+
+        // sqlite-net knows only its own [PrimaryKey]; the property that this one marks is named Id, which sqlite-net takes as the key when told to.
+        public new SQLite.CreateTableResult CreateTable<T>(SQLite.CreateFlags createFlags = SQLite.CreateFlags.ImplicitPK) { return base.CreateTable<T>(createFlags); }
     }
 
     public class PrimaryKeyAttribute : SQLite.PrimaryKeyAttribute { }

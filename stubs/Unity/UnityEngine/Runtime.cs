@@ -61,9 +61,8 @@ namespace UnityEngine
             }
             set { dataFolder = value; }
         }
-        public static string dataPath { get { return persistentDataPath; } }
+        public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar); } }
         public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
-        public static string streamingAssetsPath { get { return Path.Combine(persistentDataPath, "StreamingAssets"); } }
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static string version { get; set; } = "1.0";
         public static string identifier { get; set; } = "com.chessacademy.client";
