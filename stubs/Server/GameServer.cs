@@ -184,6 +184,12 @@ namespace ServerStandIn
                     institutions["institutionList"] = new JArray(account.institutionIdList.Select(state.FindInstitution).Where(i => i != null).Select(state.InstitutionMessage));
                     connection.Send(institutions);
                     break;
+                case Ids.StateListRequest:
+                    JObject stateList = frame(connection, Ids.StateListResponse);
+                    stateList["countryID"] = message["countryID"];
+                    stateList["stateDetailsList"] = state.States[(string)message["countryID"] ?? ""] ?? new JArray();
+                    connection.Send(stateList);
+                    break;
                 case Ids.ProfileInfoRequest:
                     onProfileInfo(connection, account, message);
                     break;

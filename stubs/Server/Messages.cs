@@ -26,6 +26,8 @@ namespace ServerStandIn
         public const int MyProfile = 1100019;
         public const int ProfileInfoRequest = 1100020;
         public const int ProfileInfoResponse = 1100021;
+        public const int StateListRequest = 1100069;
+        public const int StateListResponse = 1100070;
         public const int MyStorePackage = 1100022;
         public const int SeasonDetails = 1100023;
         public const int WinRatioStatistics = 1100024;

@@ -67,6 +67,7 @@ namespace ServerStandIn
         public JObject ABFeatures;
         public JObject AvailableGameTypes;
         public JObject CourseScoreCalculation;
+        public JObject States;
         public int NewPlayerRating;
 
         public static State Load(string seedFile)
@@ -82,6 +83,7 @@ namespace ServerStandIn
                 ABFeatures = (JObject)seed["abFeatures"],
                 AvailableGameTypes = (JObject)seed["availableGameTypes"],
                 CourseScoreCalculation = (JObject)seed["courseScoreCalculation"],
+                States = (JObject)seed["states"],
                 NewPlayerRating = (int)seed["newPlayerRating"]
             };
         }

@@ -20,7 +20,7 @@ namespace UnityEngine.UI
         public class OnChangeEvent : UnityEvent<string> { }
 
         [SerializeField] protected Text m_TextComponent;
-        [SerializeField] protected Graphic m_Placeholder;
+        [SerializeField] protected Text m_Placeholder;
         [SerializeField] ContentType m_ContentType;
         [SerializeField] InputType m_InputType;
         [SerializeField] char m_AsteriskChar = '*';
@@ -33,7 +33,7 @@ namespace UnityEngine.UI
         bool m_AllowInput;
 
         public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
-        public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; UpdateLabel(); } }
+        public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value as Text; UpdateLabel(); } }
         public InputType inputType { get { return m_InputType; } set { m_InputType = value; } }
         public char asteriskChar { get { return m_AsteriskChar; } set { m_AsteriskChar = value; UpdateLabel(); } }
         public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }

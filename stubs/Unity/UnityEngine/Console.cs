@@ -102,10 +102,10 @@ namespace UnityEngine
                 if (c is Behaviour b && !b.enabled) continue;
                 switch (c)
                 {
-                    case Text t: parts.Add("\"" + t.text + "\""); break;
-                    case TMPro.TMP_Text t: parts.Add("\"" + t.text + "\""); break;
-                    case InputField f: parts.Add("[input \"" + f.text + "\"]"); break;
-                    case TMPro.TMP_InputField f: parts.Add("[input \"" + f.text + "\"]"); break;
+                    case Text t: parts.Add(Quoted(t.text)); break;
+                    case TMPro.TMP_Text t: parts.Add(Quoted(t.text)); break;
+                    case InputField f: parts.Add("[input " + Quoted(f.text) + "]"); break;
+                    case TMPro.TMP_InputField f: parts.Add("[input " + Quoted(f.text) + "]"); break;
                     case UI.Toggle t: parts.Add(t.isOn ? "[x]" : "[ ]"); break;
                     case Dropdown d: parts.Add("[select " + d.value + "]"); break;
                     case TMPro.TMP_Dropdown d: parts.Add("[select " + d.value + "]"); break;
@@ -114,6 +114,8 @@ namespace UnityEngine
             }
             return string.Join(" ", parts);
         }
+
+        static string Quoted(string text) { return "\"" + text.Replace("\n", "\\n") + "\""; }
 
         static void Click(GameObject go)
         {

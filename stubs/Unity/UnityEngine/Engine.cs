@@ -130,16 +130,19 @@ namespace UnityEngine
             if (obj.destroyed) return;
             if (obj is GameObject go)
             {
-                foreach (GameObject g in Tree(go).Reverse())
-                    foreach (Component c in g.components.ToArray()) DestroyComponent(c);
+                // As in Unity: the whole hierarchy is disabled, then told it is destroyed, and only then compares equal to null.
+                List<Component> all = Tree(go).SelectMany(g => g.components.ToArray()).ToList();
+                foreach (Component c in all) Deactivate(c);
+                foreach (Component c in all) DestroyComponent(c);
                 if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
                 roots.Remove(go);
+                foreach (Component c in all) c.destroyed = true;
                 foreach (GameObject g in Tree(go)) g.destroyed = true;
             }
             else if (obj is Component c)
             {
                 if (c is Transform) DestroyNow(c.gameObject);
-                else { DestroyComponent(c); c.gameObject.components.Remove(c); }
+                else { Deactivate(c); DestroyComponent(c); c.destroyed = true; c.gameObject.components.Remove(c); }
             }
             else obj.destroyed = true;
         }
@@ -147,11 +150,9 @@ namespace UnityEngine
         static void DestroyComponent(Component c)
         {
             if (c.destroyed) return;
-            Deactivate(c);
             if (awoken.Remove(c)) Call(c, "OnDestroy");
             if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); mb.CancelInvoke(); }
             started.Remove(c);
-            c.destroyed = true;
         }
 
         /// <summary>Destroys every scene root that is not kept across scene loads, at once.</summary>

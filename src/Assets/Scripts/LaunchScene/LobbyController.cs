@@ -30,6 +30,7 @@ public class LobbyController : BaseController
 
         academyLogo.gameObject.SetActive(false);
         SetAcademyLogo();
+        academyName.text = GlobalData.Instance.CurrentInstitutionID > 0 ? GlobalData.Instance.CurrentInstitution.institutionName : "";
 
         if (GlobalData.Instance.CurrentInstitutionID > 0 && GlobalData.Instance.CurrentInstitution.isDarkBG)
         {
