@@ -91,6 +91,7 @@ namespace DG.Tweening
                 while (loopsDone < loops - 1) StepLoop();
                 bool back = loopType == LoopType.Yoyo && loops % 2 == 0;
                 ApplyAt(back ? 0f : duration);
+                if (!active) return;
                 Call(onUpdate);
                 completed = true;
                 Call(onComplete);

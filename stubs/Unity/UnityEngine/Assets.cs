@@ -176,7 +176,11 @@ namespace UnityEngine
         [SerializeField] float m_Alpha = 1f;
         [SerializeField] bool m_Interactable = true;
         [SerializeField] bool m_BlocksRaycasts = true;
-        public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
+        public float alpha
+        {
+            get { return m_Alpha; }
+            set { if (destroyed) throw new MissingReferenceException("The object of type 'CanvasGroup' has been destroyed"); m_Alpha = Mathf.Clamp01(value); }
+        }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
         public bool ignoreParentGroups { get; set; }

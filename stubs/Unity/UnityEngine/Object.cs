@@ -66,4 +66,9 @@ namespace UnityEngine
             return found.ToArray();
         }
     }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
 }
