@@ -17,7 +17,7 @@ public static class SceneTable
         Resources.TypeNames["thought_pannel"] = typeof(ThoughtPannel);
         Resources.TypeNames["UploadImagePopUpNew"] = typeof(UploadImagePopUp);
 
-        SceneManager.Declare(0, "Scene0", () =>
+        SceneManager.Declare(0, () =>
         {
             GameObject root = Resources.BuildPrefab(typeof(Scene0Controller));
             foreach (Type t in new[] { typeof(SQLConnection), typeof(TrackingUtility), typeof(AudioObject), typeof(MessageHandler), typeof(HeartbeatHandler) })
@@ -27,12 +27,12 @@ public static class SceneTable
             foreach (Type t in new[] { typeof(PopupLayer), typeof(LoginHandler), typeof(CommonSprites), typeof(UtilsLayer), typeof(Toast), typeof(ShortcutsLayer) })
                 Spawn(Resources.BuildPrefab(t));
         });
-        SceneManager.Declare(1, "Splash", () => Spawn(Resources.BuildPrefab(typeof(SplashController))));
-        SceneManager.Declare(2, "Login", () => Spawn(Resources.BuildPrefab(typeof(LoginController))));
-        SceneManager.Declare(3, "Lobby", () => Spawn(Resources.BuildPrefab(typeof(LobbyController))));
-        SceneManager.Declare(4, "Chat", () => Spawn(Resources.BuildPrefab(typeof(ChatController))));
-        SceneManager.Declare(5, "GameTable", () => Spawn(Resources.BuildPrefab(typeof(GameTableController))));
-        SceneManager.Declare(6, "TournamentLobby", () => Spawn(Resources.BuildPrefab(typeof(TournamentLobbyController))));
+        SceneManager.Declare(1, () => Spawn(Resources.BuildPrefab(typeof(SplashController))));
+        SceneManager.Declare(2, () => Spawn(Resources.BuildPrefab(typeof(LoginController))));
+        SceneManager.Declare(3, () => Spawn(Resources.BuildPrefab(typeof(LobbyController))));
+        SceneManager.Declare(4, () => Spawn(Resources.BuildPrefab(typeof(ChatController))));
+        SceneManager.Declare(5, () => Spawn(Resources.BuildPrefab(typeof(GameTableController))));
+        SceneManager.Declare(6, () => Spawn(Resources.BuildPrefab(typeof(TournamentLobbyController))));
     }
 
     static void Spawn(GameObject root) { Engine.Spawn(root); }

@@ -23,7 +23,6 @@ namespace Byn.Awrtc
     {
         public byte[] Buffer { get; }
         public int ContentLength { get; }
-        public MessageDataBuffer(byte[] buffer, int contentLength) { Buffer = buffer; ContentLength = contentLength; }
     }
 
     public struct NetworkEvent
@@ -38,10 +37,7 @@ namespace Byn.Awrtc
 
     public class IceServer
     {
-        public IceServer(string url, string username, string credential) { Urls = new List<string> { url }; Username = username; Credential = credential; }
-        public List<string> Urls { get; }
-        public string Username { get; }
-        public string Credential { get; }
+        public IceServer(string url, string username, string credential) { }
     }
 
     public class NetworkConfig

@@ -15,13 +15,13 @@ namespace DG.Tweening
     }
 
     public enum LoopType { Restart, Yoyo, Incremental }
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum RotateMode { Fast }
 
     public enum Ease
     {
         Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InQuart, OutQuart, InOutQuart,
         InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo, InCirc, OutCirc, InOutCirc, InElastic, OutElastic, InOutElastic,
-        InBack, OutBack, InOutBack, InBounce, OutBounce, InOutBounce, Flash, InFlash, OutFlash, InOutFlash
+        InBack, OutBack, InOutBack, InBounce, OutBounce, InOutBounce, Flash
     }
 
     public abstract class Tween
@@ -199,11 +199,7 @@ namespace DG.Tweening
             return this;
         }
 
-        internal Sequence Append(Tween tween) { lastStart = duration; return Add(duration, tween, null); }
         internal Sequence Join(Tween tween) { return Add(lastStart, tween, null); }
-        internal Sequence Insert(float at, Tween tween) { lastStart = at; return Add(at, tween, null); }
-        internal Sequence AppendInterval(float interval) { duration += interval; return this; }
-        internal Sequence AppendCallback(TweenCallback callback) { return Add(duration, null, callback); }
 
         internal override void ResetCallbacks()
         {

@@ -7,10 +7,6 @@ namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
-        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
-        {
-            return Tweens.Vector3(target, () => target.position, v => target.position = v, endValue, duration).SetSnap(snapping);
-        }
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
             return Tweens.Vector3(target, () => target.localPosition, v => target.localPosition = v, endValue, duration).SetSnap(snapping);
@@ -53,10 +49,6 @@ namespace DG.Tweening
         {
             return Tweens.Float(target, () => target.anchoredPosition.y, v => target.anchoredPosition = new Vector2(target.anchoredPosition.x, v), endValue, duration).SetSnap(snapping);
         }
-        public static Tweener DOSizeDelta(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
-        {
-            return Tweens.Vector2(target, () => target.sizeDelta, v => target.sizeDelta = v, endValue, duration).SetSnap(snapping);
-        }
         public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
             return Tweens.Float(target, () => target.color.a, v => { Color c = target.color; target.color = new Color(c.r, c.g, c.b, v); }, endValue, duration);
@@ -64,10 +56,6 @@ namespace DG.Tweening
         public static Tweener DOColor(this Graphic target, Color endValue, float duration)
         {
             return Tweens.Color(target, () => target.color, v => target.color = v, endValue, duration);
-        }
-        public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
-        {
-            return Tweens.Float(target, () => target.alpha, v => target.alpha = v, endValue, duration);
         }
     }
 
@@ -82,20 +70,13 @@ namespace DG.Tweening
 
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
 
-        public static Sequence Append(this Sequence s, Tween t) { return s.Append(t); }
         public static Sequence Join(this Sequence s, Tween t) { return s.Join(t); }
-        public static Sequence Insert(this Sequence s, float atPosition, Tween t) { return s.Insert(atPosition, t); }
-        public static Sequence AppendInterval(this Sequence s, float interval) { return s.AppendInterval(interval); }
-        public static Sequence AppendCallback(this Sequence s, TweenCallback callback) { return s.AppendCallback(callback); }
     }
 
     public static class TweenExtensions
     {
         public static void Kill(this Tween t, bool complete = false) { if (t != null) t.Kill(complete); }
-        public static void Complete(this Tween t) { if (t != null) t.Complete(); }
-        public static bool IsActive(this Tween t) { return t != null && t.active; }
         public static bool IsPlaying(this Tween t) { return t != null && t.active && !t.completed; }
     }
 }

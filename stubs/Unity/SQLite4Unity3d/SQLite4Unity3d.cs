@@ -3,7 +3,7 @@ namespace SQLite4Unity3d
 {
     public enum SQLiteOpenFlags
     {
-        ReadOnly = SQLite.SQLiteOpenFlags.ReadOnly, ReadWrite = SQLite.SQLiteOpenFlags.ReadWrite, Create = SQLite.SQLiteOpenFlags.Create
+        ReadWrite = SQLite.SQLiteOpenFlags.ReadWrite, Create = SQLite.SQLiteOpenFlags.Create
     }
 
     public class SQLiteConnection : SQLite.SQLiteConnection

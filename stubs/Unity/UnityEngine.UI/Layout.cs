@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's layout: layout groups, ContentSizeFitter, LayoutElement, LayoutRebuilder, LayoutUtility, AspectRatioFitter, CanvasScaler, GraphicRaycaster.
+// Stand-in for UnityEngine.UI's layout: layout groups, LayoutElement, LayoutUtility.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,20 +11,12 @@ namespace UnityEngine.UI
     public class LayoutElement : UIBehaviour, ILayoutElement, ILayoutIgnorer
     {
         [SerializeField] bool m_IgnoreLayout;
-        [SerializeField] float m_MinWidth = -1f;
-        [SerializeField] float m_MinHeight = -1f;
         [SerializeField] float m_PreferredWidth = -1f;
         [SerializeField] float m_PreferredHeight = -1f;
-        [SerializeField] float m_FlexibleWidth = -1f;
-        [SerializeField] float m_FlexibleHeight = -1f;
 
         public virtual bool ignoreLayout { get { return m_IgnoreLayout; } set { m_IgnoreLayout = value; } }
-        public virtual float minWidth { get { return m_MinWidth; } set { m_MinWidth = value; } }
-        public virtual float minHeight { get { return m_MinHeight; } set { m_MinHeight = value; } }
         public virtual float preferredWidth { get { return m_PreferredWidth; } set { m_PreferredWidth = value; } }
         public virtual float preferredHeight { get { return m_PreferredHeight; } set { m_PreferredHeight = value; } }
-        public virtual float flexibleWidth { get { return m_FlexibleWidth; } set { m_FlexibleWidth = value; } }
-        public virtual float flexibleHeight { get { return m_FlexibleHeight; } set { m_FlexibleHeight = value; } }
     }
 
     public static class LayoutUtility
@@ -45,9 +37,6 @@ namespace UnityEngine.UI
             }
             return best;
         }
-        public static float GetPreferredSize(RectTransform rect, int axis) { return Math.Max(0f, Preferred(rect, axis)); }
-        public static float GetPreferredWidth(RectTransform rect) { return GetPreferredSize(rect, 0); }
-        public static float GetPreferredHeight(RectTransform rect) { return GetPreferredSize(rect, 1); }
     }
 
     public abstract class LayoutGroup : UIBehaviour, ILayoutElement
@@ -179,8 +168,6 @@ namespace UnityEngine.UI
         [SerializeField] protected int m_ConstraintCount = 2;
 
         public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
-        public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-        public Constraint constraint { get { return m_Constraint; } set { m_Constraint = value; } }
         public int constraintCount { get { return m_ConstraintCount; } set { m_ConstraintCount = Math.Max(1, value); } }
 
         int Columns(int count)
@@ -220,91 +207,4 @@ namespace UnityEngine.UI
             }
         }
     }
-
-    public class ContentSizeFitter : UIBehaviour
-    {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-
-        [SerializeField] protected FitMode m_HorizontalFit;
-        [SerializeField] protected FitMode m_VerticalFit;
-
-        public FitMode horizontalFit { get { return m_HorizontalFit; } set { m_HorizontalFit = value; } }
-        public FitMode verticalFit { get { return m_VerticalFit; } set { m_VerticalFit = value; } }
-
-        /// <summary>Sizes the object to its preferred size on the fitted axes.</summary>
-        internal void Fit()
-        {
-            RectTransform rect = (RectTransform)transform;
-            Vector2 size = rect.sizeDelta;
-            if (m_HorizontalFit == FitMode.PreferredSize) size.x = LayoutUtility.GetPreferredWidth(rect);
-            if (m_VerticalFit == FitMode.PreferredSize) size.y = LayoutUtility.GetPreferredHeight(rect);
-            if (size != rect.sizeDelta) rect.sizeDelta = size;
-        }
-
-        protected virtual void LateUpdate() { Fit(); }
-    }
-
-    public class AspectRatioFitter : UIBehaviour
-    {
-        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
-
-        [SerializeField] AspectMode m_AspectMode;
-        [SerializeField] float m_AspectRatio = 1f;
-
-        public AspectMode aspectMode { get { return m_AspectMode; } set { m_AspectMode = value; Fit(); } }
-        public float aspectRatio { get { return m_AspectRatio; } set { m_AspectRatio = value; Fit(); } }
-
-        void Fit()
-        {
-            RectTransform rect = (RectTransform)transform;
-            Vector2 size = rect.sizeDelta;
-            if (m_AspectMode == AspectMode.WidthControlsHeight) size.y = size.x / m_AspectRatio;
-            else if (m_AspectMode == AspectMode.HeightControlsWidth) size.x = size.y * m_AspectRatio;
-            else if ((m_AspectMode == AspectMode.FitInParent || m_AspectMode == AspectMode.EnvelopeParent) && rect.parent is RectTransform parent)
-            {
-                Vector2 p = parent.sizeDelta;
-                bool byWidth = (p.y * m_AspectRatio < p.x) == (m_AspectMode == AspectMode.EnvelopeParent);
-                size = byWidth ? new Vector2(p.x, p.x / m_AspectRatio) : new Vector2(p.y * m_AspectRatio, p.y);
-            }
-            if (size != rect.sizeDelta) rect.sizeDelta = size;
-        }
-
-        protected virtual void LateUpdate() { Fit(); }
-    }
-
-    public static class LayoutRebuilder
-    {
-        /// <summary>Lays out the object and everything under it now: fitters and groups, deepest first.</summary>
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
-            if (layoutRoot == null) return;
-            foreach (Component c in layoutRoot.GetComponentsInChildren<Component>().Reverse())
-            {
-                if (c is ContentSizeFitter f && f.enabled) f.Fit();
-                else if (c is LayoutGroup g && g.enabled) g.Rebuild();
-            }
-        }
-
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
-    }
-
-    public class CanvasScaler : UIBehaviour
-    {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
-
-        [SerializeField] ScaleMode m_UiScaleMode;
-        [SerializeField] float m_ScaleFactor = 1f;
-        [SerializeField] Vector2 m_ReferenceResolution = new Vector2(800f, 600f);
-        [SerializeField] ScreenMatchMode m_ScreenMatchMode;
-        [SerializeField] float m_MatchWidthOrHeight;
-
-        public ScaleMode uiScaleMode { get { return m_UiScaleMode; } set { m_UiScaleMode = value; } }
-        public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Mathf.Max(0.01f, value); } }
-        public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; } }
-        public ScreenMatchMode screenMatchMode { get { return m_ScreenMatchMode; } set { m_ScreenMatchMode = value; } }
-        public float matchWidthOrHeight { get { return m_MatchWidthOrHeight; } set { m_MatchWidthOrHeight = value; } }
-    }
-
-    public class GraphicRaycaster : UIBehaviour { }
 }

@@ -4,7 +4,6 @@ using System;
 namespace UnityEngine.Video
 {
     public enum VideoSource { VideoClip, Url }
-    public enum VideoRenderMode { CameraFarPlane, CameraNearPlane, RenderTexture, MaterialOverride, APIOnly }
 
     public sealed class VideoClip : Object
     {
@@ -22,7 +21,6 @@ namespace UnityEngine.Video
         [SerializeField] string m_Url = "";
         [SerializeField] bool m_PlayOnAwake = true;
         [SerializeField] bool m_Looping;
-        [SerializeField] VideoRenderMode m_RenderMode;
         [SerializeField] RenderTexture m_TargetTexture;
         [SerializeField] Camera m_TargetCamera;
         bool preparing, startPending, endPending;
@@ -30,17 +28,10 @@ namespace UnityEngine.Video
         float[] volumes = { 1f };
         Texture shown;
 
-        public event EventHandler prepareCompleted;
-        public event EventHandler started;
         public event EventHandler loopPointReached;
 
         public VideoSource source { get { return m_Source; } set { m_Source = value; } }
-        public VideoClip clip { get { return m_VideoClip; } set { m_VideoClip = value; isPrepared = false; } }
         public string url { get { return m_Url; } set { m_Url = value; isPrepared = false; } }
-        public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
-        public bool isLooping { get { return m_Looping; } set { m_Looping = value; } }
-        public VideoRenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
-        public RenderTexture targetTexture { get { return m_TargetTexture; } set { m_TargetTexture = value; } }
         public Camera targetCamera { get { return m_TargetCamera; } set { m_TargetCamera = value; } }
 
         public bool isPrepared { get; private set; }
@@ -92,7 +83,6 @@ namespace UnityEngine.Video
         }
 
         public void SetDirectAudioVolume(ushort trackIndex, float volume) { if (trackIndex < volumes.Length) volumes[trackIndex] = Mathf.Clamp01(volume); }
-        public float GetDirectAudioVolume(ushort trackIndex) { return trackIndex < volumes.Length ? volumes[trackIndex] : 0f; }
 
         void Update()
         {
@@ -108,12 +98,10 @@ namespace UnityEngine.Video
             {
                 preparing = false;
                 isPrepared = true;
-                prepareCompleted?.Invoke(this);
             }
             if (startPending && isPlaying && isPrepared)
             {
                 startPending = false;
-                started?.Invoke(this);
                 endPending = true;
             }
         }

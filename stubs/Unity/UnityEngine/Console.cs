@@ -119,7 +119,7 @@ namespace UnityEngine
 
         static void Click(GameObject go)
         {
-            PointerEventData data = new PointerEventData(EventSystem.current) { pointerPress = go };
+            PointerEventData data = new PointerEventData(EventSystem.current);
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
             if (ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler) == null)

@@ -59,11 +59,6 @@ namespace UnityEngine
             return null;
         }
 
-        internal static void SendMessage(GameObject go, string name, object value)
-        {
-            foreach (Component c in go.components.ToArray()) if (Method(c.GetType(), name) != null) Call(c, name, value == null ? new object[0] : new[] { value });
-        }
-
         static bool Live(Component c) { return !c.destroyed && !c.gameObject.isAsset && c.gameObject.activeInHierarchy; }
         static bool Enabled(Component c) { return !(c is Behaviour b) || b.enabled; }
 
@@ -165,16 +160,11 @@ namespace UnityEngine
 
         public class Timer
         {
-            internal readonly MonoBehaviour owner;
             internal readonly string methodName;
             internal readonly Action action;
             internal float due;
-            internal readonly float repeat;
-            internal Timer(MonoBehaviour owner, string methodName, float delay, float repeat)
-            {
-                this.owner = owner; this.methodName = methodName; due = Time.time + delay; this.repeat = repeat;
-            }
-            internal Timer(Action action, float delay) { this.action = action; due = Time.time + delay; repeat = -1f; }
+            internal Timer(string methodName, float delay) { this.methodName = methodName; due = Time.time + delay; }
+            internal Timer(Action action, float delay) { this.action = action; due = Time.time + delay; }
         }
 
         /// <summary>One frame of the player loop: Start, Update, coroutines, timers, LateUpdate, end of frame, destruction.</summary>
@@ -200,7 +190,7 @@ namespace UnityEngine
                 foreach (Timer t in mb.invokes.ToArray())
                 {
                     if (Time.time < t.due || mb.destroyed) continue;
-                    if (t.repeat >= 0f) t.due = Time.time + Math.Max(t.repeat, Time.deltaTime); else mb.invokes.Remove(t);
+                    mb.invokes.Remove(t);
                     Call(mb, t.methodName);
                 }
             }
@@ -231,7 +221,7 @@ namespace UnityEngine
         internal static Object Instantiate(Object original, Transform parent)
         {
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null) return original is ScriptableObject so ? (Object)so.Clone() : original;
+            if (source == null) return original;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             bool wasBuilding = BuildingAsset;
             BuildingAsset = true;

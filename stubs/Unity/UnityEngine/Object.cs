@@ -33,7 +33,6 @@ namespace UnityEngine
             if (t > 0f) Engine.After(t, () => Destroy(obj));
             else Engine.Destroy(obj);
         }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) { Destroy(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -43,21 +42,10 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Instantiate(original, parent); }
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Engine.Instantiate(original, parent); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Placed((T)Engine.Instantiate(original, null), position); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return Placed((T)Engine.Instantiate(original, parent), position); }
         public static Object Instantiate(Object original) { return Engine.Instantiate(original, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Engine.Instantiate(original, parent); }
-
-        static T Placed<T>(T obj, Vector3 position) where T : Object
-        {
-            GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
-            if (go != null) go.transform.position = position;
-            return obj;
-        }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-        public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
         public static Object[] FindObjectsOfType(Type type)
         {
             List<Object> found = new List<Object>();

@@ -19,7 +19,6 @@ namespace UnityEngine
         public static readonly Dictionary<Type, Type> ConcreteTypes = new Dictionary<Type, Type>();
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
-        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
         public static Object Load(string path, Type type)
         {
@@ -34,9 +33,6 @@ namespace UnityEngine
             loaded[path] = prefab;
             return prefab;
         }
-
-        public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
-        public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(); op.Complete(); return op; }
 
         static Object Blank(Type type, string path)
         {
