@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro's controls: TMP_InputField (text, validation, label, edit events) and TMP_Dropdown.
+// Stand-in for TextMesh Pro's controls: TMP_InputField (text, label, edit events) and TMP_Dropdown.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -10,12 +10,6 @@ namespace TMPro
 {
     public class TMP_InputField : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public enum InputType { Standard, AutoCorrect, Password }
-        public enum CharacterValidation { None, Digit, Integer, Decimal, Alphanumeric, Name, Regex, EmailAddress }
-        public enum LineType { SingleLine }
-
-        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
-
         [Serializable]
         public class SubmitEvent : UnityEvent<string> { }
         [Serializable]
@@ -25,11 +19,6 @@ namespace TMPro
 
         [SerializeField] protected TMP_Text m_TextComponent;
         [SerializeField] protected Graphic m_Placeholder;
-        [SerializeField] InputType m_InputType;
-        [SerializeField] char m_AsteriskChar = '*';
-        [SerializeField] LineType m_LineType;
-        [SerializeField] CharacterValidation m_CharacterValidation;
-        [SerializeField] int m_CharacterLimit;
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] SelectionEvent m_OnSelect = new SelectionEvent();
         [SerializeField] SelectionEvent m_OnDeselect = new SelectionEvent();
@@ -37,7 +26,6 @@ namespace TMPro
         [SerializeField] protected string m_Text = "";
         bool m_AllowInput;
 
-        public OnValidateInput onValidateInput { get; set; }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
         public bool isFocused { get { return m_AllowInput; } }
 
@@ -46,62 +34,15 @@ namespace TMPro
         protected virtual void SetText(string value, bool sendCallback = true)
         {
             if (m_Text == value) return;
-            value = (value ?? "").Replace("\0", "");
-            if (m_LineType == LineType.SingleLine) value = value.Replace("\n", "").Replace("\t", "");
-            if (onValidateInput != null || m_CharacterValidation != CharacterValidation.None)
-            {
-                m_Text = "";
-                OnValidateInput validate = onValidateInput ?? Validate;
-                int count = m_CharacterLimit > 0 ? Math.Min(m_CharacterLimit, value.Length) : value.Length;
-                for (int i = 0; i < count; i++)
-                {
-                    char c = validate(m_Text, m_Text.Length, value[i]);
-                    if (c != 0) m_Text += c;
-                }
-            }
-            else m_Text = m_CharacterLimit > 0 && value.Length > m_CharacterLimit ? value.Substring(0, m_CharacterLimit) : value;
+            m_Text = (value ?? "").Replace("\0", "");
             UpdateLabel();
             if (sendCallback) m_OnValueChanged.Invoke(m_Text);
-        }
-
-        /// <summary>TMP's rules for a character typed at a position under the field's validation.</summary>
-        protected char Validate(string text, int pos, char ch)
-        {
-            switch (m_CharacterValidation)
-            {
-                case CharacterValidation.Digit:
-                    return ch >= '0' && ch <= '9' ? ch : '\0';
-                case CharacterValidation.Integer:
-                case CharacterValidation.Decimal:
-                    if (ch >= '0' && ch <= '9') return ch;
-                    if (ch == '-' && pos == 0 && !text.Contains("-")) return ch;
-                    if (m_CharacterValidation == CharacterValidation.Decimal && (ch == '.' || ch == ',') && !text.Contains(".") && !text.Contains(",")) return ch;
-                    return '\0';
-                case CharacterValidation.Alphanumeric:
-                    return char.IsLetterOrDigit(ch) && ch < 128 ? ch : '\0';
-                case CharacterValidation.Name:
-                    if (char.IsLetter(ch))
-                    {
-                        bool wordStart = pos == 0 || text[pos - 1] == ' ';
-                        return wordStart ? char.ToUpper(ch) : char.ToLower(ch);
-                    }
-                    if (ch == '\'' && !text.Contains("'") && pos > 0 && text[pos - 1] != ' ') return ch;
-                    if (ch == ' ' && pos > 0 && text[pos - 1] != ' ' && text[pos - 1] != '\'') return ch;
-                    return '\0';
-                case CharacterValidation.EmailAddress:
-                    if (char.IsLetterOrDigit(ch) && ch < 128) return ch;
-                    if (ch == '@' && text.IndexOf('@') == -1) return ch;
-                    if ("!#$%&'*+-/=?^_`{|}~".IndexOf(ch) != -1) return ch;
-                    if (ch == '.' && (pos == 0 || text[pos - 1] != '.')) return ch;
-                    return '\0';
-            }
-            return ch;
         }
 
         protected void UpdateLabel()
         {
             if (m_TextComponent != null)
-                m_TextComponent.text = m_InputType == InputType.Password ? new string(m_AsteriskChar, m_Text.Length) : m_Text;
+                m_TextComponent.text = m_Text;
             if (m_Placeholder != null) m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
         }
 

@@ -12,8 +12,6 @@ namespace UnityEngine.UI
         public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
         public enum LineType { SingleLine }
 
-        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
-
         [Serializable]
         public class EndEditEvent : UnityEvent<string> { }
         [Serializable]
@@ -26,7 +24,6 @@ namespace UnityEngine.UI
         [SerializeField] char m_AsteriskChar = '*';
         [SerializeField] LineType m_LineType;
         [SerializeField] CharacterValidation m_CharacterValidation;
-        [SerializeField] int m_CharacterLimit;
         [SerializeField] EndEditEvent m_OnDidEndEdit = new EndEditEvent();
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] protected string m_Text = "";
@@ -34,7 +31,6 @@ namespace UnityEngine.UI
 
         public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value as Text; UpdateLabel(); } }
         public LineType lineType { get { return m_LineType; } set { m_LineType = value; } }
-        public OnValidateInput onValidateInput { get; set; }
         public EndEditEvent onEndEdit { get { return m_OnDidEndEdit; } set { m_OnDidEndEdit = value; } }
         public bool isFocused { get { return m_AllowInput; } }
 
@@ -66,18 +62,16 @@ namespace UnityEngine.UI
             if (m_Text == value) return;
             value = (value ?? "").Replace("\0", "");
             if (m_LineType == LineType.SingleLine) value = value.Replace("\n", "").Replace("\t", "");
-            if (onValidateInput != null || m_CharacterValidation != CharacterValidation.None)
+            if (m_CharacterValidation != CharacterValidation.None)
             {
                 m_Text = "";
-                OnValidateInput validate = onValidateInput ?? Validate;
-                int count = m_CharacterLimit > 0 ? Math.Min(m_CharacterLimit, value.Length) : value.Length;
-                for (int i = 0; i < count; i++)
+                foreach (char typed in value)
                 {
-                    char c = validate(m_Text, m_Text.Length, value[i]);
+                    char c = Validate(m_Text, m_Text.Length, typed);
                     if (c != 0) m_Text += c;
                 }
             }
-            else m_Text = m_CharacterLimit > 0 && value.Length > m_CharacterLimit ? value.Substring(0, m_CharacterLimit) : value;
+            else m_Text = value;
             UpdateLabel();
             if (sendCallback) m_OnValueChanged.Invoke(m_Text);
         }
