@@ -16,11 +16,13 @@ public static class SceneTable
         Resources.TypeNames["Player_buttons"] = typeof(PlayerButtons);
         Resources.TypeNames["thought_pannel"] = typeof(ThoughtPannel);
         Resources.TypeNames["UploadImagePopUpNew"] = typeof(UploadImagePopUp);
+        PrefabTable.Declare();
 
         SceneManager.Declare(0, () =>
         {
             GameObject root = Resources.BuildPrefab(typeof(Scene0Controller));
-            foreach (Type t in new[] { typeof(SQLConnection), typeof(TrackingUtility), typeof(AudioObject), typeof(MessageHandler), typeof(HeartbeatHandler) })
+            // PawnSprites: Board, SinglePawn, PawnPromotionPopup and ViewUtils.PrepareBoard read its Instance in every scene
+            foreach (Type t in new[] { typeof(SQLConnection), typeof(TrackingUtility), typeof(AudioObject), typeof(MessageHandler), typeof(HeartbeatHandler), typeof(PawnSprites) })
                 Resources.AddBlank(root, t);
             Resources.BuildPrefab(typeof(DisconnectionView)).transform.SetParent(root.transform, false);
             Spawn(root);
@@ -35,5 +37,10 @@ public static class SceneTable
         SceneManager.Declare(6, () => Spawn(Resources.BuildPrefab(typeof(TournamentLobbyController))));
     }
 
-    static void Spawn(GameObject root) { Engine.Spawn(root); }
+    /// <summary>A scene's root object, under the Canvas that holds its UI (OpenHyperlinks.Start looks for it).</summary>
+    static void Spawn(GameObject root)
+    {
+        if (root.GetComponent<Canvas>() == null) root.AddComponent<Canvas>();
+        Engine.Spawn(root);
+    }
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
@@ -44,15 +45,41 @@ namespace ServerStandIn
         }
     }
 
-    public class GameServer
+    // A request handler of one area of the app, in its own file of this partial class: [Handles(Ids.X)] void on(Connection, Account, JObject)
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    public class HandlesAttribute : Attribute
+    {
+        public readonly int MessageId;
+
+        public HandlesAttribute(int messageId)
+        {
+            MessageId = messageId;
+        }
+    }
+
+    public partial class GameServer
     {
         private readonly State state;
         private readonly List<Connection> connections = new List<Connection>();
+        private readonly Dictionary<int, Action<Connection, Account, JObject>> handlers = new Dictionary<int, Action<Connection, Account, JObject>>();
         private int connectionCount = 0;
 
         public GameServer(State state)
         {
             this.state = state;
+            foreach (MethodInfo method in typeof(GameServer).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic))
+            {
+                foreach (HandlesAttribute handles in method.GetCustomAttributes<HandlesAttribute>())
+                {
+                    handlers.Add(handles.MessageId, (Action<Connection, Account, JObject>)method.CreateDelegate(typeof(Action<Connection, Account, JObject>), this));
+                }
+            }
+        }
+
+        // The logged-in connections of a player (one per device)
+        private IEnumerable<Connection> connectionsOf(long playerId)
+        {
+            return connections.Where(c => c.Account != null && c.Account.playerId == playerId).ToList();
         }
 
         public void Accept(TcpClient client)
@@ -240,6 +267,11 @@ namespace ServerStandIn
                     connection.Send(score);
                     break;
                 default:
+                    if (handlers.TryGetValue(messageId, out Action<Connection, Account, JObject> handler))
+                    {
+                        handler(connection, account, message);
+                        break;
+                    }
                     Console.WriteLine("#" + connection.Number + " ignored unknown message id " + messageId);
                     break;
             }

@@ -5,8 +5,8 @@ using Newtonsoft.Json.Linq;
 
 namespace ServerStandIn
 {
-    // The values of the app's Messages.MessageIDConstants
-    public static class Ids
+    // The values of the app's Messages.MessageIDConstants (each area's file adds its own)
+    public static partial class Ids
     {
         public const int Heartbeat = 1000001;
         public const int ValidateSession = 1000002;
@@ -63,7 +63,7 @@ namespace ServerStandIn
         LoginIdAlreadyExists
     }
 
-    public static class Messages
+    public static partial class Messages
     {
         // The BaseMessage fields that every object of the app carries
         public static JObject Nested(int messageId, long playerId)

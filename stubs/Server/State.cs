@@ -9,7 +9,7 @@ using Newtonsoft.Json.Linq;
 
 namespace ServerStandIn
 {
-    public class Account
+    public partial class Account
     {
         public long playerId;
         public string name;
@@ -53,7 +53,7 @@ namespace ServerStandIn
         public long sentTime;
     }
 
-    public class State
+    public partial class State
     {
         // The fields of the app's Institution message; the seed's other institution keys are login flags
         private static readonly string[] institutionFields = { "institutionId", "institutionName", "joinedDate", "defaultGroupId", "isDarkBG",
@@ -69,6 +69,8 @@ namespace ServerStandIn
         public JObject CourseScoreCalculation;
         public JObject States;
         public int NewPlayerRating;
+        // The whole seed, for the sections that an area's file reads
+        public JObject Seed;
 
         public static State Load(string seedFile)
         {
@@ -84,7 +86,8 @@ namespace ServerStandIn
                 AvailableGameTypes = (JObject)seed["availableGameTypes"],
                 CourseScoreCalculation = (JObject)seed["courseScoreCalculation"],
                 States = (JObject)seed["states"],
-                NewPlayerRating = (int)seed["newPlayerRating"]
+                NewPlayerRating = (int)seed["newPlayerRating"],
+                Seed = seed
             };
         }
 

@@ -185,9 +185,16 @@ namespace UnityEngine
         public Vector2 position { get; set; }
     }
 
-    /// <summary>There is no keyboard or pointer here: no key is ever down.</summary>
+    /// <summary>No key is ever down; the pointer is the typed click or drag (EngineConsole), whose button is held over its frames.</summary>
     public static class Input
     {
+        static int held = -1, down = -1, up = -1;
+
+        /// <summary>Presses a button (down this frame and held until released), releases it (up this frame), or neither (-1).</summary>
+        internal static void Press(int button) { held = down = button; up = -1; }
+        internal static void Release() { up = held; held = down = -1; }
+        internal static void EndFrame() { down = up = -1; }
+
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta { get; set; }
         public static bool multiTouchEnabled { get; set; }
@@ -195,9 +202,9 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
         public static bool GetKeyUp(KeyCode key) { return false; }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
+        public static bool GetMouseButton(int button) { return held == button || down == button; }
+        public static bool GetMouseButtonDown(int button) { return down == button; }
+        public static bool GetMouseButtonUp(int button) { return up == button; }
         public static float GetAxis(string axis) { return axis == "Mouse ScrollWheel" ? mouseScrollDelta.y : 0f; }
     }
 }

@@ -58,6 +58,7 @@ namespace UnityEngine
                     case "wait": return float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture);
                     case "quit": Application.Quit(); return 0f;
                     case "click": Click(Target(words)); break;
+                    case "drag": Drag(words.Length > 2 ? (words[1] + " " + words[2]).Split(' ') : words); break;
                     case "type": Type(Target(words), words.Length > 2 ? words[2] : ""); break;
                     case "toggle": Toggle(Target(words)); break;
                     case "select": Select(Target(words), int.Parse(words[2])); break;
@@ -117,13 +118,53 @@ namespace UnityEngine
 
         static string Quoted(string text) { return "\"" + text.Replace("\n", "\\n") + "\""; }
 
+        /// <summary>The middle of the object's rectangle on the screen, where a finger presses it.</summary>
+        static Vector3 Middle(GameObject go)
+        {
+            RectTransform rt = go.transform as RectTransform;
+            Rect r = rt == null ? new Rect() : rt.rect;
+            return go.transform.position + new Vector3(r.x + r.width / 2, r.y + r.height / 2);
+        }
+
+        /// <summary>A press at the object's middle: down in one frame, up and click in the next, as the code reads them in Update.</summary>
         static void Click(GameObject go)
         {
             PointerEventData data = new PointerEventData(EventSystem.current);
+            Input.mousePosition = Middle(go);
+            Input.Press(0);
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+            Engine.Frame();
+            Input.Release();
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
-            if (ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler) == null)
-                throw new ArgumentException(go.name + " takes no click");
+            GameObject clicked = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+            Engine.Frame();
+            if (clicked == null) throw new ArgumentException(go.name + " takes no click");
+        }
+
+        /// <summary>`drag FROM TO [right]`: presses at FROM's middle, moves over the frames to TO's middle and releases there.</summary>
+        static void Drag(string[] words)
+        {
+            if (words.Length < 3) throw new ArgumentException("drag takes two paths");
+            GameObject from = Target(words), to = Target(new[] { "", words[2] });
+            int button = words.Length > 3 && words[3] == "right" ? 1 : 0;
+            PointerEventData data = new PointerEventData(EventSystem.current) { button = (PointerEventData.InputButton)button };
+            Vector3 start = Middle(from), end = Middle(to);
+            Input.mousePosition = start;
+            Input.Press(button);
+            ExecuteEvents.ExecuteHierarchy(from, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(from, data, ExecuteEvents.beginDragHandler);
+            Engine.Frame();
+            const int steps = 4;
+            for (int i = 1; i <= steps; i++)
+            {
+                Input.mousePosition = start + (end - start) * (i / (float)steps);
+                ExecuteEvents.ExecuteHierarchy(from, data, ExecuteEvents.dragHandler);
+                Engine.Frame();
+            }
+            Input.Release();
+            ExecuteEvents.ExecuteHierarchy(from, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.ExecuteHierarchy(from, data, ExecuteEvents.endDragHandler);
+            Engine.Frame();
         }
 
         static void Type(GameObject go, string text)

@@ -204,6 +204,7 @@ namespace UnityEngine
                 pendingDestroy.Clear();
                 foreach (Object o in batch) DestroyNow(o);
             }
+            Input.EndFrame();
         }
 
         static void Guard(Action a)
@@ -325,11 +326,28 @@ namespace UnityEngine
             foreach (string part in path.Split('/'))
             {
                 if (part.Length == 0) continue;
-                current = current.transform.children.Select(t => t.gameObject).FirstOrDefault(g => g.name == part)
-                    ?? current.transform.children.Select(t => t.gameObject).FirstOrDefault(g => g.name == part + "(Clone)");
+                current = Named(current.transform.children.Select(t => t.gameObject), part);
                 if (current == null) return null;
             }
             return current;
+        }
+
+        /// <summary>The object a path segment names among siblings: "name", "name[k]" for the k-th of that name (from 0); "(Clone)" may be left out.</summary>
+        static GameObject Named(IEnumerable<GameObject> siblings, string part)
+        {
+            int index = 0, open = part.LastIndexOf('[');
+            if (open > 0 && part.EndsWith("]") && int.TryParse(part.Substring(open + 1, part.Length - open - 2), out index)) part = part.Substring(0, open);
+            else index = 0;
+            List<GameObject> list = siblings.ToList();
+            return list.Where(g => g.name == part).ElementAtOrDefault(index) ?? list.Where(g => g.name == part + "(Clone)").ElementAtOrDefault(index);
+        }
+
+        /// <summary>A path segment that reaches this object: its name, with its index among same-named siblings after the first.</summary>
+        static string Segment(GameObject go)
+        {
+            IEnumerable<GameObject> siblings = go.transform.parent == null ? roots : go.transform.parent.children.Select(t => t.gameObject);
+            int index = siblings.Where(g => g.name == go.name).TakeWhile(g => g != go).Count();
+            return index == 0 ? go.name : go.name + "[" + index + "]";
         }
 
         internal static GameObject FindByPath(GameObject root, string path)
@@ -342,6 +360,12 @@ namespace UnityEngine
         /// <summary>The object at a path from its root, among active objects first.</summary>
         public static GameObject Find(string path)
         {
+            string[] parts = path.TrimStart('/').Split(new[] { '/' }, 2);
+            if (parts[0].EndsWith("]"))
+            {
+                GameObject root = Named(roots.ToArray(), parts[0]);
+                return root == null || parts.Length == 1 ? root : FindChildByPath(root, parts[1]);
+            }
             GameObject inactive = null;
             foreach (GameObject root in roots.ToArray())
             {
@@ -354,8 +378,8 @@ namespace UnityEngine
 
         public static string PathOf(GameObject go)
         {
-            string path = go.name;
-            for (Transform t = go.transform.parent; t != null; t = t.parent) path = t.gameObject.name + "/" + path;
+            string path = Segment(go);
+            for (Transform t = go.transform.parent; t != null; t = t.parent) path = Segment(t.gameObject) + "/" + path;
             return path;
         }
 

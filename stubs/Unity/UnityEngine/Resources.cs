@@ -15,6 +15,9 @@ namespace UnityEngine
         /// <summary>Prefab names that differ from the type they carry (e.g. "SettingsPrefab" -> Settings), filled by the start.</summary>
         public static readonly Dictionary<string, Type> TypeNames = new Dictionary<string, Type>();
 
+        /// <summary>What a prefab file holds that its types don't tell, by component type and field name: filled by the start.</summary>
+        public static readonly Dictionary<(Type, string), PrefabFact> Facts = new Dictionary<(Type, string), PrefabFact>();
+
         /// <summary>Stand-in types to use for a serialized field of an abstract engine type.</summary>
         public static readonly Dictionary<Type, Type> ConcreteTypes = new Dictionary<Type, Type>();
 
@@ -68,6 +71,7 @@ namespace UnityEngine
             {
                 GameObject go = new GameObject(name ?? component.Name);
                 if (!typeof(Transform).IsAssignableFrom(component)) AddBlank(go, component);
+                if (!was) Share(go);
                 return go;
             }
             finally { Engine.BuildingAsset = was; }
@@ -82,6 +86,7 @@ namespace UnityEngine
             {
                 Component c = prefab.AddComponent(component);
                 Fill(c, new HashSet<Type> { component });
+                if (!was) Share(prefab);
                 return c;
             }
             finally { Engine.BuildingAsset = was; }
@@ -92,9 +97,46 @@ namespace UnityEngine
             foreach (FieldInfo f in Engine.Fields(c.GetType()).Where(Engine.Serialized).ToList())
             {
                 if (f.GetValue(c) is Object existing && existing) continue;
-                object value = Make(f.FieldType, f.Name, c.gameObject, chain);
+                PrefabFact fact = FactFor(c.GetType(), f.Name);
+                if (fact?.Shared == true && typeof(Component).IsAssignableFrom(f.FieldType)) continue;
+                object value = fact?.Value ?? Make(f.FieldType, f.Name, c.gameObject, chain, fact);
                 if (value != null) f.SetValue(c, value);
+                if (fact != null) Apply(fact, value);
             }
+        }
+
+        static PrefabFact FactFor(Type owner, string field)
+        {
+            for (Type t = owner; t != null; t = t.BaseType)
+                if (Facts.TryGetValue((t, field), out PrefabFact fact)) return fact;
+            return null;
+        }
+
+        /// <summary>The prefab's state that no code sets: hidden objects, default texts, positions.</summary>
+        static void Apply(PrefabFact fact, object value)
+        {
+            IEnumerable<Object> objects = value is IEnumerable list && !(value is string) ? list.OfType<Object>() : new[] { value as Object };
+            foreach (Object o in objects.Where(x => x != null))
+            {
+                GameObject go = o is GameObject g ? g : (o as Component)?.gameObject;
+                if (go == null) continue;
+                if (fact.Hidden) go.SetActive(false);
+                if (fact.Position.HasValue) go.transform.localPosition = fact.Position.Value;
+                if (fact.Text != null)
+                {
+                    if (go.GetComponent<UI.Text>() is UI.Text text) text.text = fact.Text;
+                    else if (go.GetComponent<TMPro.TMP_Text>() is TMPro.TMP_Text tmp) tmp.text = fact.Text;
+                }
+            }
+        }
+
+        /// <summary>Fields that the prefab file points at one object of the prefab: each gets the first of its type there.</summary>
+        static void Share(GameObject prefab)
+        {
+            foreach (Component c in prefab.GetComponentsInChildren<Component>(true).ToList())
+                foreach (FieldInfo f in Engine.Fields(c.GetType()).Where(Engine.Serialized))
+                    if (FactFor(c.GetType(), f.Name)?.Shared == true && typeof(Component).IsAssignableFrom(f.FieldType) && !(f.GetValue(c) is Object o && o))
+                        f.SetValue(c, prefab.GetComponentInChildren(f.FieldType, true));
         }
 
         static Type Concrete(Type t)
@@ -103,17 +145,34 @@ namespace UnityEngine
             return t.IsAbstract ? null : t;
         }
 
-        static object Make(Type type, string fieldName, GameObject owner, HashSet<Type> chain)
+        static object Make(Type type, string fieldName, GameObject owner, HashSet<Type> chain, PrefabFact fact = null)
         {
-            if (type == typeof(GameObject))
+            Type element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+            if (element != null && fact != null && fact.Elements > 0)
+            {
+                IList items = type.IsArray ? Array.CreateInstance(element, fact.Elements) : (IList)Activator.CreateInstance(type);
+                for (int i = 0; i < fact.Elements; i++)
+                {
+                    object item = Make(element, fieldName, owner, chain, new PrefabFact { Carries = fact.Carries });
+                    if (type.IsArray) items[i] = item; else items.Add(item);
+                }
+                return items;
+            }
+            if (type == typeof(GameObject) || (type == typeof(RectTransform) && fact?.Carries != null))
             {
                 GameObject child = new GameObject(fieldName);
                 child.transform.SetParent(owner.transform, false);
-                return child;
+                if (fact?.Carries != null && !chain.Contains(fact.Carries))
+                {
+                    chain.Add(fact.Carries);
+                    Fill(child.AddComponent(fact.Carries), chain);
+                    chain.Remove(fact.Carries);
+                }
+                return type == typeof(GameObject) ? (object)child : child.transform;
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
-                Type concrete = Concrete(type);
+                Type concrete = fact?.Carries ?? Concrete(type);
                 if (concrete == null || chain.Contains(concrete)) return null;
                 GameObject child = new GameObject(fieldName);
                 child.transform.SetParent(owner.transform, false);
@@ -133,5 +192,24 @@ namespace UnityEngine
                 return Activator.CreateInstance(type);
             return null;
         }
+    }
+
+    /// <summary>One fact of a prefab file about a serialized field (see Resources.Facts).</summary>
+    public class PrefabFact
+    {
+        /// <summary>The component the field's object carries (a row prototype typed GameObject or RectTransform).</summary>
+        public Type Carries;
+        /// <summary>How many built elements a serialized list or array holds.</summary>
+        public int Elements;
+        /// <summary>The object starts inactive.</summary>
+        public bool Hidden;
+        /// <summary>The label's text as the prefab stores it.</summary>
+        public string Text;
+        /// <summary>Where the object sits in its parent.</summary>
+        public Vector3? Position;
+        /// <summary>A plain field's stored value.</summary>
+        public object Value;
+        /// <summary>The field points at the prefab's one object of its type, not an object of its own.</summary>
+        public bool Shared;
     }
 }

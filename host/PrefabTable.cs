@@ -1,0 +1,38 @@
+// What the prefab files hold that the blank-prefab builder can't read off the types, keyed by component type and field name:
+// the component a row prototype carries, template lists, the state no code sets, and fields that point at one shared object.
+// Only facts that a job of src/ needs, each traceable to the code that reads it; never what the code computes.
+using UnityEngine;
+
+public static class PrefabTable
+{
+    static void Fact<T>(string field, PrefabFact fact) { Resources.Facts[(typeof(T), field)] = fact; }
+
+    public static void Declare()
+    {
+        // Account and app shell
+
+        // Academy
+
+        // Chat
+
+        // Wars
+
+        // Play: the game table, the board editor, the PGN list
+
+        // Tournaments, setup
+
+        // Tournaments, running
+
+        // Arbiter calls
+
+        // Puzzles
+
+        // Courses, the library
+
+        // Courses, answering
+
+        // Online coaching
+
+        // Media
+    }
+}
