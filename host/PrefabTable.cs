@@ -10,6 +10,23 @@ public static class PrefabTable
     public static void Declare()
     {
         // Account and app shell
+        // ProfileViewPopUp.Awake and SetData copy their first row
+        Fact<ProfileViewPopUp>("tournamentGamesList", new PrefabFact { Elements = 1 });
+        Fact<ProfileViewPopUp>("categoryButtonList", new PrefabFact { Elements = 1 });
+        // PlayerProfilePopup compares the stored gender with these labels and sends them
+        Fact<PlayerProfilePopup>("maleText", new PrefabFact { Text = "Male" });
+        Fact<PlayerProfilePopup>("femaleText", new PrefabFact { Text = "Female" });
+        // SetData shows the stored gender through OnMaleSelected/OnFemalSelected, which act only on a toggle that is on: both start on
+        Fact<PlayerProfilePopup>("maleButton", new PrefabFact { On = true });
+        Fact<PlayerProfilePopup>("femaleButton", new PrefabFact { On = true });
+        // OnOffSwitch reads its state off the sign of the knob's x: it starts off, to the left
+        Fact<OnOffSwitch>("onoffhider", new PrefabFact { Position = new Vector3(-20, 0, 0) });
+        // RatingPopup: the rating is the count of the chosen row's stars
+        Fact<RatingPopup>("excellentStars", new PrefabFact { Elements = 5 });
+        Fact<RatingPopup>("veryGoodStars", new PrefabFact { Elements = 4 });
+        Fact<RatingPopup>("goodStars", new PrefabFact { Elements = 3 });
+        Fact<RatingPopup>("okayStars", new PrefabFact { Elements = 2 });
+        Fact<RatingPopup>("notBadStars", new PrefabFact { Elements = 1 });
 
         // Academy
 

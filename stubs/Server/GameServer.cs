@@ -404,6 +404,8 @@ namespace ServerStandIn
                 .Select(c => c.Account.playerId).Distinct());
             connection.Send(online);
 
+            sendAppUpgrade(connection, request);
+
             // The stand-in runs no games, coaching sessions or arbiter calls: nothing to rejoin
             JObject currentGame = frame(connection, Ids.CurrentGameInfo);
             currentGame["boardId"] = 0;
@@ -456,8 +458,8 @@ namespace ServerStandIn
             response["selectedPlayerId"] = selectedPlayerId;
             response["myProfile"] = Messages.MyProfile(selected, selected == account, formats);
             response["myStorePackage"] = Messages.FreePackage(selected);
-            response["academyStatistics"] = new JArray(formats.Select((f, i) => Messages.FormatStatistics(i + 1, selected.ratings.ElementAtOrDefault(i))));
-            response["globalStatistics"] = new JArray(formats.Select((f, i) => Messages.FormatStatistics(i + 1, selected.ratings.ElementAtOrDefault(i))));
+            response["academyStatistics"] = new JArray(formats.Select((f, i) => Messages.FormatStatistics(i + 1, selected.ratings.ElementAtOrDefault(i), selected.Record(i))));
+            response["globalStatistics"] = new JArray(formats.Select((f, i) => Messages.FormatStatistics(i + 1, selected.ratings.ElementAtOrDefault(i), selected.Record(i))));
             response["allTimeRatingList"] = new JArray(selected.ratings);
             response["currentSeasonRatingList"] = new JArray(selected.ratings);
             connection.Send(response);

@@ -142,22 +142,22 @@ namespace ServerStandIn
             JObject profile = Nested(Ids.MyProfile, account.playerId);
             profile["email"] = withContacts ? account.email : "";
             profile["mobile1"] = withContacts ? account.mobile : "";
-            profile["mobile2"] = "";
+            profile["mobile2"] = withContacts ? account.mobile2 : "";
             profile["dob"] = account.dob;
-            profile["language"] = "";
+            profile["language"] = account.language;
             profile["fideRating"] = 0;
-            profile["fideID"] = 0;
+            profile["fideID"] = account.fideID;
             profile["name"] = account.name;
             profile["gender"] = account.gender;
-            profile["fatherName"] = "";
-            profile["motherName"] = "";
+            profile["fatherName"] = account.fatherName;
+            profile["motherName"] = account.motherName;
             profile["country"] = account.country;
-            profile["countryID"] = "";
+            profile["countryID"] = account.countryID;
             profile["state"] = account.state;
-            profile["stateID"] = "";
+            profile["stateID"] = account.stateID;
             profile["city"] = account.city;
-            profile["description"] = "";
-            profile["contactMe"] = false;
+            profile["description"] = account.description;
+            profile["contactMe"] = account.contactMe;
             profile["profileImageType"] = account.profilePicType;
             profile["fbID"] = account.fbId;
             profile["institutionIdList"] = new JArray(account.institutionIdList);
@@ -168,13 +168,15 @@ namespace ServerStandIn
             return profile;
         }
 
-        public static JObject FormatStatistics(int format, int rating)
+        // record: the games won, lost and drawn with white and with black (ww, wb, lw, lb, dw, db)
+        public static JObject FormatStatistics(int format, int rating, List<int> record)
         {
             JObject winRatio = Nested(Ids.WinRatioStatistics, -1);
             winRatio["gameFormat"] = format;
-            foreach (string result in new[] { "ww", "wb", "lw", "lb", "dw", "db" })
+            string[] results = { "ww", "wb", "lw", "lb", "dw", "db" };
+            for (int i = 0; i < results.Length; i++)
             {
-                winRatio[result] = 0; // the stand-in plays no games
+                winRatio[results[i]] = record.ElementAtOrDefault(i);
             }
             JObject statistics = Nested(Ids.GameFormatStatistics, -1);
             statistics["highestRating"] = rating;

@@ -138,10 +138,10 @@ namespace UnityEngine
         public bool isFrontFacing { get; set; }
     }
 
-    /// <summary>No camera device is attached here: the device list is empty and a texture never plays.</summary>
+    /// <summary>One blank camera: the device list names it and its texture plays blank frames.</summary>
     public sealed class WebCamTexture : Texture
     {
-        public static WebCamDevice[] devices { get { return new WebCamDevice[0]; } }
+        public static WebCamDevice[] devices { get { return new[] { new WebCamDevice { name = "Camera" } }; } }
         public WebCamTexture() { }
         public void Play() { }
         public void Stop() { }

@@ -122,6 +122,7 @@ namespace UnityEngine
                 if (go == null) continue;
                 if (fact.Hidden) go.SetActive(false);
                 if (fact.Position.HasValue) go.transform.localPosition = fact.Position.Value;
+                if (fact.On && go.GetComponent<UI.Toggle>() is UI.Toggle toggle) toggle.SetIsOnWithoutNotify(true);
                 if (fact.Text != null)
                 {
                     if (go.GetComponent<UI.Text>() is UI.Text text) text.text = fact.Text;
@@ -207,6 +208,8 @@ namespace UnityEngine
         public string Text;
         /// <summary>Where the object sits in its parent.</summary>
         public Vector3? Position;
+        /// <summary>The toggle starts on.</summary>
+        public bool On;
         /// <summary>A plain field's stored value.</summary>
         public object Value;
         /// <summary>The field points at the prefab's one object of its type, not an object of its own.</summary>
