@@ -95,7 +95,7 @@ namespace ServerStandIn
                 target.profilePicType = (int?)profile["profileImageType"] ?? target.profilePicType;
                 target.isProfileDataFilled = target.name.Length > 0 && target.dob.Length > 0 && target.gender.Length > 0;
                 response["status"] = (int)UpdateProfileStatus.Success;
-                Console.WriteLine("profile of player " + target.playerId + " updated: " + target.name + ", " + target.city);
+                Console.WriteLine("profile of player " + target.playerId + " updated: " + target.name + ", " + target.city + ", picture type " + target.profilePicType);
             }
             // The stand-in knows no FIDE ratings
             response["fideRating"] = 0;
