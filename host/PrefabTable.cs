@@ -1,6 +1,7 @@
 // What the prefab files hold that the blank-prefab builder can't read off the types, keyed by component type and field name:
 // the component a row prototype carries, template lists, the state no code sets, and fields that point at one shared object.
 // Only facts that a job of src/ needs, each traceable to the code that reads it; never what the code computes.
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class PrefabTable
@@ -12,6 +13,20 @@ public static class PrefabTable
         // Account and app shell
 
         // Academy
+        Fact<UsersScrollPanel>("itemPrototype", new PrefabFact { Carries = typeof(UserLinkPrefab) });
+        // BatchesScrollList.Initialize gives its list view no prototype: the list view's own is the row
+        Fact<BatchesScrollList>("dynamicScrolLView", new PrefabFact { Inner = new Dictionary<string, PrefabFact> { ["itemPrototype"] = new PrefabFact { Carries = typeof(GroupSelectionRow) } } });
+        // AcademyDetailsPopup's tabs slide among its four panels; a tab's mark shows once it is picked
+        Fact<AcademyDetailsPopup>("panelList", new PrefabFact { Holds = new[] { "infoPanel", "membersList", "coachesList", "batchesList" } });
+        foreach (string selected in new[] { "infoSelectedImage", "membersSelectedImage", "coachesSelectedImage", "batchesSelectedImage" })
+            Fact<AcademyDetailsPopup>(selected, new PrefabFact { Hidden = true });
+        Fact<LeaderboardPopup>("itemPrototype", new PrefabFact { Carries = typeof(LeaderBoardPrototype) });
+        // SetSeasonEndResponse fills the list view with no Initialize: the list view's own prototype is the row
+        Fact<LeaderboardPopup>("dynamicScrollView", new PrefabFact { Inner = new Dictionary<string, PrefabFact> { ["itemPrototype"] = new PrefabFact { Carries = typeof(LeaderBoardPrototype) } } });
+        // rearrangeLeaderboard writes the three buttons' labels
+        Fact<LeaderboardPopup>("groupButton", new PrefabFact { Text = "" });
+        Fact<LeaderboardPopup>("durationButton", new PrefabFact { Text = "" });
+        Fact<LeaderboardPopup>("formatButton", new PrefabFact { Text = "" });
 
         // Chat
 

@@ -21,6 +21,7 @@ namespace ServerStandIn
         public string SessionId = "";
         public string DeviceId = "";
         public int AppNo = 1;
+        public int InstitutionId; // the academy it logged into
 
         public Connection(TcpClient client, int number)
         {
@@ -370,6 +371,7 @@ namespace ServerStandIn
             connection.DeviceId = (string)request["deviceDetails"]?["deviceId"] ?? "";
 
             JObject institution = state.CurrentInstitution(account, (int?)request["loginInstitutionID"] ?? 0);
+            connection.InstitutionId = institution == null ? 0 : (int)institution["institutionId"];
             JObject login = frame(connection, Ids.LoginResponse);
             login["status"] = (int)LoginStatus.Success;
             login["name"] = account.name;

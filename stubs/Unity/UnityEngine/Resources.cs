@@ -92,17 +92,22 @@ namespace UnityEngine
             finally { Engine.BuildingAsset = was; }
         }
 
-        static void Fill(Component c, HashSet<Type> chain)
+        static void Fill(Component c, HashSet<Type> chain, Dictionary<string, PrefabFact> inner = null)
         {
-            foreach (FieldInfo f in Engine.Fields(c.GetType()).Where(Engine.Serialized).ToList())
+            List<FieldInfo> fields = Engine.Fields(c.GetType()).Where(Engine.Serialized).ToList();
+            foreach (FieldInfo f in fields)
             {
                 if (f.GetValue(c) is Object existing && existing) continue;
-                PrefabFact fact = FactFor(c.GetType(), f.Name);
+                PrefabFact fact = inner != null && inner.TryGetValue(f.Name, out PrefabFact given) ? given : FactFor(c.GetType(), f.Name);
                 if (fact?.Shared == true && typeof(Component).IsAssignableFrom(f.FieldType)) continue;
                 object value = fact?.Value ?? Make(f.FieldType, f.Name, c.gameObject, chain, fact);
                 if (value != null) f.SetValue(c, value);
                 if (fact != null) Apply(fact, value);
             }
+            foreach (FieldInfo f in fields)
+                if (FactFor(c.GetType(), f.Name)?.Holds is string[] holds && f.GetValue(c) is IList list)
+                    foreach (string name in holds)
+                        list.Add(fields.First(x => x.Name == name).GetValue(c) is Component held ? held.transform : null);
         }
 
         static PrefabFact FactFor(Type owner, string field)
@@ -126,6 +131,7 @@ namespace UnityEngine
                 {
                     if (go.GetComponent<UI.Text>() is UI.Text text) text.text = fact.Text;
                     else if (go.GetComponent<TMPro.TMP_Text>() is TMPro.TMP_Text tmp) tmp.text = fact.Text;
+                    else ((UI.Text)Make(typeof(UI.Text), "label", go, new HashSet<Type>())).text = fact.Text; // a button's label, in a child
                 }
             }
         }
@@ -179,7 +185,7 @@ namespace UnityEngine
                 if (typeof(Transform).IsAssignableFrom(concrete)) return child.transform;
                 Component c = child.AddComponent(concrete);
                 chain.Add(concrete);
-                Fill(c, chain);
+                Fill(c, chain, fact?.Inner);
                 chain.Remove(concrete);
                 return c;
             }
@@ -203,7 +209,7 @@ namespace UnityEngine
         public int Elements;
         /// <summary>The object starts inactive.</summary>
         public bool Hidden;
-        /// <summary>The label's text as the prefab stores it.</summary>
+        /// <summary>The label's text as the prefab stores it (a child label's on an object that is no label itself).</summary>
         public string Text;
         /// <summary>Where the object sits in its parent.</summary>
         public Vector3? Position;
@@ -211,5 +217,9 @@ namespace UnityEngine
         public object Value;
         /// <summary>The field points at the prefab's one object of its type, not an object of its own.</summary>
         public bool Shared;
+        /// <summary>A list of Transforms holding the objects of these other fields of the component (e.g. a popup's tab panels).</summary>
+        public string[] Holds;
+        /// <summary>Facts for the fields of the component this field builds, by field name (e.g. the row prototype of a list view in it).</summary>
+        public Dictionary<string, PrefabFact> Inner;
     }
 }
