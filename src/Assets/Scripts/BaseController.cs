@@ -1502,8 +1502,8 @@ public class BaseController : MonoBehaviour
     public void OnLeaderboardResponse(LeaderboardResponse leaderboard)
     {
         LeaderboardPopup leaderboardPopup = PrefabHandler.Instance.getSingleTonPrefabs<LeaderboardPopup>(PopupLayer.Instance.Layer2, true);
-        leaderboardPopup.SetLeaderboardResponse(leaderboard);
         leaderboardPopup.showPopup();
+        leaderboardPopup.SetLeaderboardResponse(leaderboard);
     }
 
 

@@ -1,13 +1,12 @@
 using System.Collections.Generic;
-using CommonLib;
 using Messages;
 using UnityEngine;
 
 public class MyAcademyListPopup : BasePopup
 {
-    [SerializeField] private ListSelectionItem listItem;
+    [SerializeField] private AcademyView academyView;
 
-    private List<ListSelectionItem> addedItems = new List<ListSelectionItem>();
+    private List<AcademyView> addedItems = new List<AcademyView>();
 
     public override void showPopup(float autoCloseInSeconds = 0)
     {
@@ -15,9 +14,10 @@ public class MyAcademyListPopup : BasePopup
         base.showPopup(autoCloseInSeconds);
     }
 
+    // One AcademyView row per academy of the player; a row's switch button asks to switch to it
     private void setAcademyList()
     {
-        foreach (ListSelectionItem item in addedItems)
+        foreach (AcademyView item in addedItems)
         {
             Destroy(item.gameObject);
         }
@@ -34,44 +34,18 @@ public class MyAcademyListPopup : BasePopup
             institutionList.Add(GlobalData.Instance.CurrentInstitution);
         }
 
-        listItem.gameObject.SetActive(institutionList.Count > 0);
+        academyView.gameObject.SetActive(institutionList.Count > 0);
         for (int i = 0; i < institutionList.Count; i++)
         {
-            ListSelectionItem item = listItem;
+            AcademyView item = academyView;
             if (i > 0)
             {
-                item = Instantiate(listItem);
-                item.transform.SetParent(listItem.transform.parent, false);
+                item = Instantiate(academyView);
+                item.name = academyView.name;
+                item.transform.SetParent(academyView.transform.parent, false);
                 addedItems.Add(item);
             }
-            item.SetData(institutionList[i].institutionName, institutionList[i], onAcademySelect);
-            item.Selected = institutionList[i].institutionId == GlobalData.Instance.CurrentInstitutionID;
+            item.SetData(institutionList[i]);
         }
-    }
-
-    private void onAcademySelect(object academyName)
-    {
-        Institution selected = null;
-        foreach (ListSelectionItem item in getAllItems())
-        {
-            if (item.Key.Equals(academyName))
-            {
-                selected = (Institution)item.DataValue;
-            }
-        }
-        hidePopup();
-        if (selected != null && selected.institutionId != GlobalData.Instance.CurrentInstitutionID)
-        {
-            GlobalData.Instance.CurrentInstitution = selected;
-            LocalStorageUtils.storeLocally("currentInstitution", selected.toJSON());
-            LoginHandler.Instance.StartLogin(true);
-        }
-    }
-
-    private List<ListSelectionItem> getAllItems()
-    {
-        List<ListSelectionItem> items = new List<ListSelectionItem>(addedItems);
-        items.Insert(0, listItem);
-        return items;
     }
 }
