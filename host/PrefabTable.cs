@@ -14,6 +14,13 @@ public static class PrefabTable
         // Academy
 
         // Chat
+        // SingleChatListWindow copies these templates per message (addMyChatView, addOpponentsChatView, addGroupInfoView)
+        Fact<SingleChatListWindow>("myChatView", new PrefabFact { Hidden = true });
+        Fact<SingleChatListWindow>("opponentsChatView", new PrefabFact { Hidden = true });
+        Fact<SingleChatListWindow>("groupInfoMessageView", new PrefabFact { Hidden = true });
+        // CreateGroupPopup.OnCreateClick reads the typed name from this label; handleChatGroup's HasInstantiatedPrefab<CreateGroupPopup> tests need it gone once closed
+        Fact<CreateGroupPopup>("groupName", new PrefabFact { Input = true });
+        Fact<CreateGroupPopup>("destroyOnClose", new PrefabFact { Value = true });
 
         // Wars
 

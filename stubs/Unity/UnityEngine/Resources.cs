@@ -122,6 +122,12 @@ namespace UnityEngine
                 if (go == null) continue;
                 if (fact.Hidden) go.SetActive(false);
                 if (fact.Position.HasValue) go.transform.localPosition = fact.Position.Value;
+                if (fact.Input && go.GetComponent<UI.Text>() is UI.Text shown)
+                {
+                    Component input = go.AddComponent(typeof(UI.InputField));
+                    typeof(UI.InputField).GetField("m_TextComponent", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(input, shown);
+                    Fill(input, new HashSet<Type> { typeof(UI.InputField) });
+                }
                 if (fact.Text != null)
                 {
                     if (go.GetComponent<UI.Text>() is UI.Text text) text.text = fact.Text;
@@ -211,5 +217,7 @@ namespace UnityEngine
         public object Value;
         /// <summary>The field points at the prefab's one object of its type, not an object of its own.</summary>
         public bool Shared;
+        /// <summary>The label is the text of an InputField on its object, where a person types.</summary>
+        public bool Input;
     }
 }
