@@ -731,7 +731,7 @@ public class SQLConnection : MonoBehaviour
         {
             return chatGroupList;
         }
-        string query = " SELECT message FROM "
+        string query = " SELECT message, MAX(UpdateTime) AS UpdateTime FROM "
             + " ( SELECT * FROM SingleChatsTable ORDER BY UpdateTime ) as new_Table GROUP BY GroupID ORDER BY UpdateTime DESC ;";
 
         var messageTableList = connection.Query<SingleChatsTable>(query);
