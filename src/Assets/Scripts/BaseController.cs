@@ -154,7 +154,7 @@ public class BaseController : MonoBehaviour
                 }
             }
         }
-        else if (PrefabHandler.Instance.HasInstantiatedPrefab<CreateGroupPopup>())
+        else if (PrefabHandler.Instance.HasInstantiatedPrefab<CreateGroupPopup>() && !(this is ChatController))
         {
             PrefabHandler.Instance.getSingleTonPrefabs<CreateGroupPopup>().hidePopup();
 
