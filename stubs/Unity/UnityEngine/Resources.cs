@@ -128,6 +128,12 @@ namespace UnityEngine
                 if (fact.Hidden) go.SetActive(false);
                 if (fact.Position.HasValue) go.transform.localPosition = fact.Position.Value;
                 if (fact.On && go.GetComponent<UI.Toggle>() is UI.Toggle toggle) toggle.SetIsOnWithoutNotify(true);
+                if (fact.Input && go.GetComponent<UI.Text>() is UI.Text shown)
+                {
+                    Component input = go.AddComponent(typeof(UI.InputField));
+                    typeof(UI.InputField).GetField("m_TextComponent", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(input, shown);
+                    Fill(input, new HashSet<Type> { typeof(UI.InputField) });
+                }
                 if (fact.Text != null)
                 {
                     if (go.GetComponent<UI.Text>() is UI.Text text) text.text = fact.Text;
@@ -224,5 +230,7 @@ namespace UnityEngine
         public string[] Holds;
         /// <summary>Facts for the fields of the component this field builds, by field name (e.g. the row prototype of a list view in it).</summary>
         public Dictionary<string, PrefabFact> Inner;
+        /// <summary>The label is the text of an InputField on its object, where a person types.</summary>
+        public bool Input;
     }
 }
