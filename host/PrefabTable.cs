@@ -20,6 +20,33 @@ public static class PrefabTable
         // Play: the game table, the board editor, the PGN list
 
         // Tournaments, setup
+        // TournamentListPopup: three tab panels, each tab with its My Academy and Global lists (Awake, SetData, selectTopButton index them)
+        Fact<TournamentListPopup>("mainPanelList", new PrefabFact { Elements = 3 });
+        foreach (string tab in new[] { "running", "upcoming", "completed" })
+        {
+            Resources.Facts[(typeof(TournamentListPopup), tab + "TournamentList")] = new PrefabFact { Elements = 2 };
+            Resources.Facts[(typeof(TournamentListPopup), tab + "TournamentTransformList")] = new PrefabFact { Elements = 2 };
+            Resources.Facts[(typeof(TournamentListPopup), tab + "SelectedImage")] = new PrefabFact { Hidden = true };
+        }
+        Fact<TournamentItemListView>("tournamentListItems", new PrefabFact { Carries = typeof(TournamentItemView) });
+        // The lobby: the pairing's first TeamPairing alone in its holder (TournamentPairing.Awake takes its siblings),
+        // each TeamPairing's sample among PairingLinks only (TeamPairing.Awake), the row prototypes of its lists
+        Fact<TournamentPairing>("teamPairingList", new PrefabFact { Elements = 1, Under = "normalScrollContent" });
+        Fact<TournamentPairing>("referencePairingLink", new PrefabFact { Carries = typeof(PairingLink) });
+        Fact<TeamPairing>("pairingLinkSample", new PrefabFact { Under = "listHolder" });
+        Fact<TournamentLeaderboard>("referenceRank", new PrefabFact { Carries = typeof(RankRow) });
+        Fact<TournamentLeaderboard>("referenceTeam", new PrefabFact { Carries = typeof(TeamLeaderboard) });
+        Fact<TournamentPrizeInfoView>("itemPrototype", new PrefabFact { Carries = typeof(PrizeCategoryView) });
+        foreach (string tab in new[] { "leaderboard", "pairing", "prizes" })
+            Resources.Facts[(typeof(TournamentBottomBar), tab + "SelectedImage")] = new PrefabFact { Hidden = true };
+        // RankRow colours its three labels' Outline and Shadow (an Outline is a Shadow)
+        foreach (string label in new[] { "rankText", "nameText", "ratingText" })
+            Resources.Facts[(typeof(RankRow), label)] = new PrefabFact { With = typeof(UnityEngine.UI.Outline) };
+        // Adding participants: a batch list per category, a group view per batch, a row per student
+        Fact<TournamentAddParticipantsPopup>("selectionViewList", new PrefabFact { Elements = 1 });
+        Fact<StudentsGroupSelectionListView>("viewPrototype", new PrefabFact { Carries = typeof(CoachingSelectedGroupView) });
+        Fact<StudentsGroupSelectionListView>("addingStudentsList", new PrefabFact { Elements = 1 });
+        Fact<CoachingSelectedGroupView>("playersList", new PrefabFact { Elements = 1 });
 
         // Tournaments, running
 

@@ -103,6 +103,15 @@ namespace UnityEngine
                 if (value != null) f.SetValue(c, value);
                 if (fact != null) Apply(fact, value);
             }
+            foreach (FieldInfo f in Engine.Fields(c.GetType()).Where(Engine.Serialized).ToList())
+            {
+                PrefabFact fact = FactFor(c.GetType(), f.Name);
+                if (fact?.Under == null) continue;
+                Transform holder = f.DeclaringType.GetField(fact.Under, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(c) switch { GameObject g => g.transform, Component k => k.transform, _ => null };
+                object value = f.GetValue(c);
+                foreach (Object o in value is IEnumerable list ? list.OfType<Object>() : new[] { value as Object })
+                    (o is GameObject g ? g.transform : (o as Component)?.transform)?.SetParent(holder, false);
+            }
         }
 
         static PrefabFact FactFor(Type owner, string field)
@@ -121,6 +130,7 @@ namespace UnityEngine
                 GameObject go = o is GameObject g ? g : (o as Component)?.gameObject;
                 if (go == null) continue;
                 if (fact.Hidden) go.SetActive(false);
+                if (fact.With != null && go.GetComponent(fact.With) == null) go.AddComponent(fact.With);
                 if (fact.Position.HasValue) go.transform.localPosition = fact.Position.Value;
                 if (fact.Text != null)
                 {
@@ -211,5 +221,9 @@ namespace UnityEngine
         public object Value;
         /// <summary>The field points at the prefab's one object of its type, not an object of its own.</summary>
         public bool Shared;
+        /// <summary>The object sits under the object of this other field of the component (a template row in its holder).</summary>
+        public string Under;
+        /// <summary>Another component the field's object carries beside its own (e.g. an Outline on a label).</summary>
+        public Type With;
     }
 }

@@ -1,0 +1,681 @@
+// Stand-in for the chess academy game server: tournaments (list, lobby, setup, arbiters, participants, exclusions), answered from the state
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace ServerStandIn
+{
+    public static partial class Ids
+    {
+        public const int TournamentListRequest = 1600001;
+        public const int TournamentListResponse = 1600002;
+        public const int TournamentGameTemplate = 1600003;
+        public const int TournamentItem = 1600004;
+        public const int TournamentInfo = 1600005;
+        public const int TournamentLobbyRequest = 1600006;
+        public const int TournamentLobbyResponse = 1600007;
+        public const int TournamentPlayer = 1600008;
+        public const int PairingListRequest = 1600010;
+        public const int PairingListResponse = 1600011;
+        public const int PairingItem = 1600012;
+        public const int TournamentLeaderboardResponse = 1600016;
+        public const int TournamentPrizeInfoList = 1600017;
+        public const int PrizeCategory = 1600018;
+        public const int PrizeItem = 1600019;
+        public const int TournamentResultResponse = 1600024;
+        public const int TournamentCategory = 1600025;
+        public const int TournamentLeaderboardCategory = 1600026;
+        public const int TournamentPairingCategory = 1600027;
+        public const int TournamentOrganiser = 1600035;
+        public const int LoadTournamentPlayers = 1600042;
+        public const int TournamentSetup = 1600072;
+        public const int TournamentType = 1600073;
+        public const int UpdateTournamentSetup = 1600074;
+        public const int TournamentSetupRequest = 1600076;
+        public const int TournamentSetupResponse = 1600077;
+        public const int TournamentArbiter = 1600081;
+        public const int SetArbiterList = 1600082;
+        public const int CreateTournamentRequest = 1600083;
+        public const int CreateTournamentResponse = 1600084;
+        public const int DeleteTournamentRequest = 1600085;
+        public const int DeleteTournamentResponse = 1600086;
+        public const int GetInitialTournamentSetup = 1600087;
+        public const int InitialTournamentSetup = 1600088;
+        public const int ExcludePlayerRequest = 1600089;
+        public const int ExcludePlayerResponse = 1600090;
+        public const int GetAllTournamenCategoriesRequest = 1600092;
+        public const int GetAllTournamentCategoriesResponse = 1600093;
+        public const int LoadPlayersAfterTheRoundStart = 1600094;
+    }
+
+    // One game of a round: the players by id, its table and its state (the app's PairingItem)
+    public class Pairing
+    {
+        public long white;
+        public long black;
+        public int table;
+        public int gameStatus; // 0 not played yet; 2 white won, 3 black won, 4 draw (the app's scoring in ProfileViewPopUp)
+        public int winType;
+        public long boardId;
+        public long startTime; // epoch ms
+    }
+
+    public class Tournament
+    {
+        public long tID;
+        public int institutionId;
+        public JObject setup; // the app's TournamentSetup, categories and prize categories in its tournamentType
+        public JArray arbiters = new JArray(); // the app's TournamentArbiter list
+        public bool completed;
+        public bool canRegister;
+        public string registerLink = "";
+        public string registerLinkName = "";
+        public int resultScoreType;
+        // categoryID -> its players (ids in list order) and their excluded rounds
+        public Dictionary<int, List<long>> players = new Dictionary<int, List<long>>();
+        public Dictionary<long, List<int>> excluded = new Dictionary<long, List<int>>();
+        // categoryID -> rounds -> games
+        public Dictionary<int, List<List<Pairing>>> rounds = new Dictionary<int, List<List<Pairing>>>();
+
+        public IEnumerable<JObject> Categories { get { return setup["tournamentType"]["categoryList"].Cast<JObject>(); } }
+    }
+
+    public partial class State
+    {
+        private List<Tournament> tournaments;
+        private long nextTournamentId = 600;
+
+        // The seed's tournaments, their dates and round times counted from the server's start
+        public List<Tournament> Tournaments
+        {
+            get
+            {
+                if (tournaments == null)
+                {
+                    tournaments = new List<Tournament>();
+                    foreach (JObject seed in Seed["tournaments"].Cast<JObject>())
+                    {
+                        tournaments.Add(SeedTournament(seed));
+                    }
+                }
+                return tournaments;
+            }
+        }
+
+        public JArray TournamentCategories { get { return (JArray)Seed["tournamentCategories"]; } }
+
+        public long NextTournamentId()
+        {
+            return ++nextTournamentId;
+        }
+
+        // India time, which the app reads its date strings and server milliseconds in (Utilities.GetDateTime adds +5:30)
+        public static DateTime IndiaNow { get { return DateTime.UtcNow.AddHours(5.5); } }
+
+        public static string JavaDate(DateTime indiaTime)
+        {
+            return indiaTime.ToString("yyyy-MM-dd HH:mm:ss") + ".0";
+        }
+
+        public static DateTime FromJavaDate(string javaDate)
+        {
+            return DateTime.ParseExact(javaDate.Split('.')[0], "yyyy-MM-dd HH:mm:ss", null);
+        }
+
+        public static long EpochMs(DateTime indiaTime)
+        {
+            return (long)(indiaTime.AddHours(-5.5) - DateTime.UnixEpoch).TotalMilliseconds;
+        }
+
+        private Tournament SeedTournament(JObject seed)
+        {
+            DateTime now = IndiaNow;
+            DateTime start = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0).AddMinutes((int)seed["startInMinutes"]);
+            int gap = (int)seed["roundGapMinutes"];
+            Tournament t = new Tournament
+            {
+                tID = (long)seed["tID"],
+                institutionId = (int)seed["institutionId"],
+                completed = (bool?)seed["completed"] ?? false,
+                canRegister = (bool?)seed["canRegister"] ?? false,
+                registerLink = (string)seed["registerLink"] ?? "",
+                registerLinkName = (string)seed["registerLinkName"] ?? "",
+                resultScoreType = (int?)seed["resultScoreType"] ?? 0
+            };
+            JArray categories = new JArray();
+            foreach (JObject c in seed["categories"].Cast<JObject>())
+            {
+                JObject category = Category((int)c["categoryID"]);
+                int totalRounds = (int)c["totalRounds"];
+                category["totalRounds"] = totalRounds;
+                category["currentRound"] = c["currentRound"] ?? 0;
+                category["defaultStartTime"] = 0;
+                category["roundsTime"] = new JArray(Enumerable.Range(0, totalRounds).Select(i => EpochMs(start.AddMinutes(gap * i))));
+                categories.Add(category);
+            }
+            JObject template = (JObject)seed["template"];
+            template["messageId"] = Ids.TournamentGameTemplate;
+            t.setup = Messages.Nested(Ids.TournamentSetup, -1);
+            t.setup["tID"] = t.tID;
+            t.setup["name"] = seed["name"];
+            t.setup["startDate"] = JavaDate(start);
+            t.setup["endDate"] = JavaDate(start.AddMinutes(gap * (categories.Max(c => (int)c["totalRounds"]))));
+            t.setup["resultDate"] = JavaDate(start.AddMinutes(gap * (categories.Max(c => (int)c["totalRounds"])) + 60));
+            t.setup["template"] = template;
+            t.setup["tournamentType"] = TournamentType((int)seed["pairingType"], categories, (JArray)seed["prizeCategories"]);
+            foreach (string flag in new[] { "allowDraw", "allowResign", "videoCallEnabled", "cheatDetectionEnabled", "isPrivate" })
+            {
+                t.setup[flag] = seed[flag] ?? false;
+            }
+            t.setup["isEvteFenOrganiser"] = false;
+            t.setup["tType"] = seed["tType"] ?? 0;
+            foreach (JObject arbiter in seed["arbiters"].Cast<JObject>())
+            {
+                t.arbiters.Add(Arbiter(FindAccount((long)arbiter["playerId"]), (int)arbiter["arbiterType"]));
+            }
+            foreach (JProperty category in ((JObject)seed["players"]).Properties())
+            {
+                t.players[int.Parse(category.Name)] = category.Value.ToObject<List<long>>();
+            }
+            foreach (JProperty category in ((JObject)(seed["pairings"] ?? new JObject())).Properties())
+            {
+                int round = 0;
+                t.rounds[int.Parse(category.Name)] = category.Value.Select(games =>
+                {
+                    round++;
+                    return games.Select((g, i) => new Pairing
+                    {
+                        white = (long)g[0],
+                        black = (long)g[1],
+                        gameStatus = g.Count() > 2 ? (int)g[2] : 0,
+                        table = i + 1,
+                        boardId = g.Count() > 3 ? (long)g[3] : t.tID * 1000 + round * 100 + i + 1,
+                        startTime = EpochMs(start.AddMinutes(gap * (round - 1)))
+                    }).ToList();
+                }).ToList();
+            }
+            return t;
+        }
+
+        public JObject Category(int categoryId)
+        {
+            JObject category = (JObject)TournamentCategories.First(c => (int)c["categoryID"] == categoryId).DeepClone();
+            category["messageId"] = Ids.TournamentCategory;
+            return category;
+        }
+
+        public static JObject TournamentType(int pairingType, JArray categories, JArray prizeCategories)
+        {
+            JObject type = Messages.Nested(Ids.TournamentType, -1);
+            type["tType"] = pairingType;
+            type["startRoundImmediately"] = false;
+            type["automaticExcludePlayer"] = 0;
+            type["categoryList"] = categories;
+            type["allowBerserk"] = false;
+            type["isDoubleRR"] = false;
+            type["doubleRRPairingType"] = 0;
+            type["prizeCategoryList"] = prizeCategories ?? new JArray();
+            return type;
+        }
+
+        // A tournament arbiter: the Chief Arbiter (type 0) has every right, the others the pairing and reschedule rights to begin with
+        public JObject Arbiter(Account account, int arbiterType)
+        {
+            JObject arbiter = Messages.BasePlayerOf(Messages.Nested(Ids.TournamentArbiter, account.playerId), account);
+            arbiter["arbiterType"] = arbiterType;
+            foreach (string right in new[] { "joinArbiterCall", "respondToUsers", "passwordReset", "playerDetailsAccess", "managePlayers", "manageArbiters", "pairing", "gameReschedule" })
+            {
+                arbiter[right] = arbiterType == 0;
+            }
+            arbiter["tablesToMonitor"] = new JArray();
+            return arbiter;
+        }
+
+        public Tournament FindTournament(long tID)
+        {
+            return Tournaments.FirstOrDefault(t => t.tID == tID);
+        }
+    }
+
+    public static partial class Messages
+    {
+        public static JObject BasePlayerOf(JObject player, Account account)
+        {
+            return BasePlayer(player, account);
+        }
+    }
+
+    public partial class GameServer
+    {
+        // The tournament lobby each connection is in (set by its last TournamentLobbyRequest)
+        private readonly Dictionary<Connection, long> lobbyOf = new Dictionary<Connection, long>();
+
+        private IEnumerable<Connection> inLobby(long tID)
+        {
+            return connections.Where(c => c.Account != null && lobbyOf.TryGetValue(c, out long t) && t == tID).ToList();
+        }
+
+        private static DateTime startOf(Tournament t)
+        {
+            return State.FromJavaDate((string)t.setup["startDate"]);
+        }
+
+        private bool joined(Tournament t, long playerId)
+        {
+            return t.players.Values.Any(p => p.Contains(playerId));
+        }
+
+        private JObject tournamentItem(Tournament t, Account account)
+        {
+            DateTime now = State.IndiaNow;
+            JObject item = Messages.Nested(Ids.TournamentItem, -1);
+            item["tID"] = t.tID;
+            item["name"] = t.setup["name"];
+            item["startDate"] = t.setup["startDate"];
+            item["endDate"] = t.setup["endDate"];
+            item["startsIn"] = (long)(startOf(t) - now).TotalMilliseconds;
+            item["endsIn"] = (long)(State.FromJavaDate((string)t.setup["endDate"]) - now).TotalMilliseconds;
+            item["maxReg"] = 100;
+            item["regCount"] = t.players.Values.Sum(p => p.Count);
+            item["totalCategoryRounds"] = new JArray(t.Categories.Select(c => c["totalRounds"]));
+            item["currentCategoryRound"] = new JArray(t.Categories.Select(c => c["currentRound"]));
+            item["totalCashPrize"] = t.setup["tournamentType"]["prizeCategoryList"].SelectMany(p => p["prizeList"]).Sum(p => (int?)p["cashPrize"] ?? 0);
+            item["joined"] = joined(t, account.playerId);
+            item["template"] = t.setup["template"];
+            item["canRegister"] = t.canRegister;
+            item["isCompleted"] = t.completed;
+            item["registerLink"] = t.registerLink;
+            item["registerLinkName"] = t.registerLinkName;
+            item["registerClosesAt"] = t.canRegister ? State.EpochMs(startOf(t)) : 0;
+            item["isPrivate"] = t.setup["isPrivate"];
+            item["isEvteFenOrganiser"] = false;
+            item["tType"] = t.setup["tType"];
+            item["arbiters"] = t.arbiters;
+            item["pairingType"] = t.setup["tournamentType"]["tType"];
+            return item;
+        }
+
+        private JObject tournamentInfo(Tournament t)
+        {
+            JObject institution = state.FindInstitution(t.institutionId);
+            JObject organiser = Messages.Nested(Ids.TournamentOrganiser, -1);
+            organiser["id"] = t.institutionId;
+            organiser["name"] = institution?["institutionName"] ?? "";
+            organiser["link"] = "";
+            organiser["description"] = "";
+            organiser["personName"] = institution?["headName"] ?? "";
+            organiser["designation"] = institution?["headDesignation"] ?? "";
+            organiser["extraInfo"] = "";
+            JObject info = Messages.Nested(Ids.TournamentInfo, -1);
+            info["tID"] = t.tID;
+            info["categoryList"] = t.setup["tournamentType"]["categoryList"];
+            info["numOfSelTimeSlot"] = 1;
+            info["timeSlotChangeBefore"] = 60;
+            info["timeSlotChangeAcceptBefore"] = 30;
+            info["startTime"] = 900;
+            info["endTime"] = 2100;
+            info["slotDifference"] = 60;
+            info["showWishingVideo"] = false;
+            info["videoEnabled"] = t.setup["videoCallEnabled"];
+            info["isStanyBDay"] = false;
+            info["resultDate"] = t.setup["resultDate"];
+            info["organiser"] = organiser;
+            info["sponsorers"] = new JArray();
+            info["santuName"] = "";
+            info["stanyName"] = "";
+            info["tieBreaks"] = new JArray();
+            info["walkoverTime"] = t.setup["template"]["walkoverTime"];
+            info["appealFees"] = 0;
+            info["enableCheatDetection"] = t.setup["cheatDetectionEnabled"];
+            info["pairingColourType"] = 0;
+            info["resultScoreType"] = t.resultScoreType;
+            info["isArbiterCallEnabled"] = false;
+            info["isDoubleRR"] = false;
+            info["doubleRRPairingType"] = 0;
+            return info;
+        }
+
+        // Points from the played games of a category: win 1, draw 1/2
+        private float points(Tournament t, int categoryId, long playerId)
+        {
+            float total = 0;
+            foreach (Pairing game in t.rounds.TryGetValue(categoryId, out List<List<Pairing>> rounds) ? rounds.SelectMany(r => r) : Enumerable.Empty<Pairing>())
+            {
+                if (game.gameStatus == 4 && (game.white == playerId || game.black == playerId)) total += 0.5f;
+                else if ((game.gameStatus == 2 && game.white == playerId) || (game.gameStatus == 3 && game.black == playerId)) total += 1;
+            }
+            return total;
+        }
+
+        // A category's players in standings order: points, then list order
+        private List<long> standings(Tournament t, int categoryId)
+        {
+            List<long> players = t.players.TryGetValue(categoryId, out List<long> p) ? p : new List<long>();
+            return players.OrderByDescending(id => points(t, categoryId, id)).ThenBy(players.IndexOf).ToList();
+        }
+
+        private JObject tournamentPlayer(Tournament t, int categoryId, long playerId)
+        {
+            Account account = state.FindAccount(playerId);
+            List<long> players = t.players.TryGetValue(categoryId, out List<long> p) ? p : new List<long>();
+            JObject player = Messages.BasePlayerOf(Messages.Nested(Ids.TournamentPlayer, playerId), account);
+            player["initialStanding"] = players.IndexOf(playerId) + 1;
+            player["currentStanding"] = standings(t, categoryId).IndexOf(playerId) + 1;
+            player["points"] = points(t, categoryId, playerId);
+            player["tieBreakValues"] = new JArray();
+            player["fideRating"] = 0;
+            player["categoryName"] = t.Categories.First(c => (int)c["categoryID"] == categoryId);
+            player["teamID"] = 0;
+            player["excludedRounds"] = new JArray(t.excluded.TryGetValue(playerId, out List<int> rounds) ? rounds : new List<int>());
+            player["isStreak"] = false;
+            player["amIPaused"] = false;
+            return player;
+        }
+
+        private JObject leaderboard(Connection connection, Tournament t)
+        {
+            JObject response = frame(connection, Ids.TournamentLeaderboardResponse);
+            response["tID"] = t.tID;
+            response["categoryList"] = new JArray(t.Categories.Select(c =>
+            {
+                int id = (int)c["categoryID"];
+                JObject category = Messages.Nested(Ids.TournamentLeaderboardCategory, -1);
+                category["categoryID"] = id;
+                category["currentRound"] = c["currentRound"];
+                category["playerList"] = new JArray(standings(t, id).Select(p => tournamentPlayer(t, id, p)));
+                return category;
+            }));
+            return response;
+        }
+
+        private JObject pairingItem(Tournament t, int categoryId, Pairing game)
+        {
+            JObject item = Messages.Nested(Ids.PairingItem, -1);
+            item["boardId"] = game.boardId;
+            item["teamAPlayers"] = new JArray(tournamentPlayer(t, categoryId, game.white));
+            item["teamBPlayers"] = game.black > 0 ? new JArray(tournamentPlayer(t, categoryId, game.black)) : new JArray();
+            item["tableNumber"] = game.table;
+            item["gameStartsIn"] = game.startTime - State.EpochMs(State.IndiaNow);
+            item["selectedTimeSlot"] = 0;
+            item["requestedPlayer"] = 0;
+            item["requestedTimeSlotList"] = new JArray();
+            item["requestReason"] = "";
+            item["gameStatus"] = game.gameStatus;
+            item["winType"] = game.winType;
+            item["categoryID"] = categoryId;
+            item["boardNumber"] = game.table;
+            item["callID"] = 0;
+            return item;
+        }
+
+        // The pairings of the rounds asked per category (the current round when none is asked)
+        private JObject pairingList(Connection connection, Tournament t, List<int> categoryIds = null, List<int> roundNumbers = null)
+        {
+            JObject response = frame(connection, Ids.PairingListResponse);
+            response["tournamentId"] = t.tID;
+            response["categoryList"] = new JArray(t.Categories.Where(c => categoryIds == null || categoryIds.Contains((int)c["categoryID"])).Select(c =>
+            {
+                int id = (int)c["categoryID"];
+                int index = categoryIds == null ? -1 : categoryIds.IndexOf(id);
+                int round = index >= 0 && roundNumbers != null && index < roundNumbers.Count ? roundNumbers[index] : (int)c["currentRound"];
+                List<Pairing> games = t.rounds.TryGetValue(id, out List<List<Pairing>> rounds) && round > 0 && round <= rounds.Count ? rounds[round - 1] : new List<Pairing>();
+                JObject category = Messages.Nested(Ids.TournamentPairingCategory, -1);
+                category["categoryID"] = id;
+                category["currentRound"] = round;
+                category["pairingList"] = new JArray(games.Select(g => pairingItem(t, id, g)));
+                return category;
+            }));
+            return response;
+        }
+
+        private JObject prizeInfo(Connection connection, Tournament t)
+        {
+            JObject response = frame(connection, Ids.TournamentPrizeInfoList);
+            response["tID"] = t.tID;
+            response["prizeCategoryList"] = t.setup["tournamentType"]["prizeCategoryList"];
+            return response;
+        }
+
+        [Handles(Ids.TournamentListRequest)]
+        private void onTournamentList(Connection connection, Account account, JObject request)
+        {
+            DateTime now = State.IndiaNow;
+            int fromMonth = (int?)request["fromMonth"] ?? now.Month, fromYear = (int?)request["fromYear"] ?? now.Year;
+            int toMonth = (int?)request["toMonth"] ?? now.Month, toYear = (int?)request["toYear"] ?? now.Year;
+            DateTime from = new DateTime(fromYear, fromMonth, 1), to = new DateTime(toYear, toMonth, 1).AddMonths(1);
+            JObject response = frame(connection, Ids.TournamentListResponse);
+            // The academy's tournaments that run during the months asked, and, when the range reaches today, those not completed
+            response["itemList"] = new JArray(state.Tournaments.Where(t => account.institutionIdList.Contains(t.institutionId)
+                && ((startOf(t) < to && State.FromJavaDate((string)t.setup["endDate"]) >= from) || (!t.completed && to > now))).Select(t => tournamentItem(t, account)));
+            response["fromMonth"] = fromMonth;
+            response["fromYear"] = fromYear;
+            response["toMonth"] = toMonth;
+            response["toYear"] = toYear;
+            connection.Send(response);
+        }
+
+        [Handles(Ids.TournamentLobbyRequest)]
+        private void onTournamentLobby(Connection connection, Account account, JObject request)
+        {
+            Tournament t = state.FindTournament((long?)request["tID"] ?? 0);
+            if (t == null)
+            {
+                Console.WriteLine("#" + connection.Number + " no tournament " + request["tID"]);
+                return;
+            }
+            lobbyOf[connection] = t.tID;
+            if (t.completed)
+            {
+                connection.Send(result(connection, t, account));
+                return;
+            }
+            sendLobby(connection, t);
+        }
+
+        // What a lobby shows, in the order the app takes it: the lobby, the standings, the pairings, the prizes
+        private void sendLobby(Connection connection, Tournament t)
+        {
+            JObject lobby = frame(connection, Ids.TournamentLobbyResponse);
+            lobby["tournamentItem"] = tournamentItem(t, connection.Account);
+            lobby["tournamentInfo"] = tournamentInfo(t);
+            lobby["enableWatchAll"] = t.setup["videoCallEnabled"];
+            lobby["showPlayerPersonalData"] = t.arbiters.Any(a => (long)a["playerId"] == connection.Account.playerId);
+            connection.Send(lobby);
+            connection.Send(leaderboard(connection, t));
+            connection.Send(pairingList(connection, t));
+            connection.Send(prizeInfo(connection, t));
+        }
+
+        // The result of a completed tournament: each prize list's winners in standings order
+        private JObject result(Connection connection, Tournament t, Account account)
+        {
+            JObject response = frame(connection, Ids.TournamentResultResponse);
+            response["tID"] = t.tID;
+            response["tournamentItem"] = tournamentItem(t, account);
+            response["tournamentInfo"] = tournamentInfo(t);
+            response["prizeCategoryList"] = new JArray(t.setup["tournamentType"]["prizeCategoryList"].Select(p =>
+            {
+                JObject prizeCategory = (JObject)p.DeepClone();
+                int id = (int)prizeCategory["categoryID"];
+                List<long> order = standings(t, id);
+                foreach (JObject prize in prizeCategory["prizeList"].Cast<JObject>())
+                {
+                    int position = (int)prize["position"];
+                    prize["player"] = position <= order.Count ? tournamentPlayer(t, id, order[position - 1]) : null;
+                }
+                return prizeCategory;
+            }));
+            response["teamList"] = new JArray();
+            return response;
+        }
+
+        [Handles(Ids.PairingListRequest)]
+        private void onPairingList(Connection connection, Account account, JObject request)
+        {
+            Tournament t = state.FindTournament((long?)request["tournamentId"] ?? 0);
+            if (t != null)
+            {
+                connection.Send(pairingList(connection, t, request["categoryList"]?.ToObject<List<int>>(), request["categoryCurrentRound"]?.ToObject<List<int>>()));
+            }
+        }
+
+        // A new tournament's setup: a day ahead, the Open category, the requester as its Chief Arbiter
+        [Handles(Ids.GetInitialTournamentSetup)]
+        private void onInitialTournamentSetup(Connection connection, Account account, JObject request)
+        {
+            DateTime now = State.IndiaNow;
+            DateTime start = new DateTime(now.Year, now.Month, now.Day, now.Hour, 0, 0).AddDays(1);
+            JObject category = state.Category(1);
+            category["totalRounds"] = 1;
+            category["currentRound"] = 0;
+            category["defaultStartTime"] = 0;
+            category["roundsTime"] = new JArray(State.EpochMs(start));
+            JObject template = Messages.Nested(Ids.TournamentGameTemplate, -1);
+            template["gameType"] = 1;
+            template["name"] = "";
+            template["duration"] = 600000;
+            template["incrementTime"] = 5000;
+            template["isMoveTimeConsidered"] = false;
+            template["computerLevel"] = 0;
+            template["gameVariation"] = 1;
+            template["gameSubVariation"] = 3;
+            template["initialFen"] = "";
+            template["walkoverTime"] = 300000;
+            JObject setup = Messages.Nested(Ids.TournamentSetup, -1);
+            setup["tID"] = 0;
+            setup["name"] = "";
+            setup["startDate"] = State.JavaDate(start);
+            setup["endDate"] = State.JavaDate(start.AddMinutes(30));
+            setup["resultDate"] = State.JavaDate(start.AddMinutes(30));
+            setup["template"] = template;
+            setup["tournamentType"] = State.TournamentType(2, new JArray(category), new JArray());
+            setup["allowDraw"] = true;
+            setup["allowResign"] = true;
+            setup["videoCallEnabled"] = false;
+            setup["cheatDetectionEnabled"] = false;
+            setup["isPrivate"] = true;
+            setup["isEvteFenOrganiser"] = false;
+            setup["tType"] = 0;
+            JObject response = frame(connection, Ids.InitialTournamentSetup);
+            response["tournamentSetup"] = setup;
+            response["arbiterList"] = new JArray(state.Arbiter(account, 0));
+            connection.Send(response);
+        }
+
+        [Handles(Ids.GetAllTournamenCategoriesRequest)]
+        private void onAllTournamentCategories(Connection connection, Account account, JObject request)
+        {
+            JObject response = frame(connection, Ids.GetAllTournamentCategoriesResponse);
+            response["categoryList"] = new JArray(state.TournamentCategories.Select(c => state.Category((int)c["categoryID"])));
+            connection.Send(response);
+        }
+
+        [Handles(Ids.CreateTournamentRequest)]
+        private void onCreateTournament(Connection connection, Account account, JObject request)
+        {
+            Tournament t = new Tournament
+            {
+                tID = state.NextTournamentId(),
+                institutionId = state.CurrentInstitution(account, 0)?.Value<int>("institutionId") ?? 0,
+                setup = (JObject)request["setup"],
+                arbiters = (JArray)request["arbiterList"] ?? new JArray()
+            };
+            t.setup["tID"] = t.tID;
+            state.Tournaments.Add(t);
+            Console.WriteLine("tournament " + t.tID + " '" + t.setup["name"] + "' created by " + account.playerId);
+            JObject response = frame(connection, Ids.CreateTournamentResponse);
+            response["tID"] = t.tID;
+            response["success"] = true;
+            connection.Send(response);
+        }
+
+        [Handles(Ids.TournamentSetupRequest)]
+        private void onTournamentSetup(Connection connection, Account account, JObject request)
+        {
+            Tournament t = state.FindTournament((long?)request["tID"] ?? 0);
+            if (t == null) return;
+            JObject response = frame(connection, Ids.TournamentSetupResponse);
+            response["setup"] = t.setup;
+            connection.Send(response);
+        }
+
+        [Handles(Ids.UpdateTournamentSetup)]
+        private void onUpdateTournamentSetup(Connection connection, Account account, JObject request)
+        {
+            JObject setup = (JObject)request["setup"];
+            Tournament t = state.FindTournament((long?)setup?["tID"] ?? 0);
+            if (t == null) return;
+            t.setup = setup;
+            foreach (Connection c in inLobby(t.tID))
+            {
+                sendLobby(c, t);
+            }
+        }
+
+        [Handles(Ids.DeleteTournamentRequest)]
+        private void onDeleteTournament(Connection connection, Account account, JObject request)
+        {
+            Tournament t = state.FindTournament((long?)request["tID"] ?? 0);
+            if (t == null) return;
+            List<Connection> lobby = inLobby(t.tID).Union(new[] { connection }).ToList();
+            state.Tournaments.Remove(t);
+            foreach (Connection c in lobby)
+            {
+                lobbyOf.Remove(c);
+                JObject response = frame(c, Ids.DeleteTournamentResponse);
+                response["tID"] = t.tID;
+                response["deletedBy"] = account.name;
+                response["success"] = true;
+                c.Send(response);
+            }
+        }
+
+        [Handles(Ids.SetArbiterList)]
+        private void onSetArbiterList(Connection connection, Account account, JObject request)
+        {
+            Tournament t = state.FindTournament((long?)request["tID"] ?? 0);
+            if (t == null) return;
+            t.arbiters = (JArray)request["arbiterList"] ?? new JArray();
+            foreach (Connection c in inLobby(t.tID))
+            {
+                sendLobby(c, t);
+            }
+        }
+
+        // LoadTournamentPlayers replaces a category's players, LoadPlayersAfterTheRoundStart adds to them
+        [Handles(Ids.LoadTournamentPlayers)]
+        [Handles(Ids.LoadPlayersAfterTheRoundStart)]
+        private void onLoadTournamentPlayers(Connection connection, Account account, JObject request)
+        {
+            Tournament t = state.FindTournament((long?)request["tID"] ?? 0);
+            if (t == null) return;
+            bool replace = (int)request["messageId"] == Ids.LoadTournamentPlayers;
+            foreach (JObject list in (request["tournamentPlayerList"] ?? new JArray()).Cast<JObject>())
+            {
+                int categoryId = (int)list["categoryID"];
+                List<long> ids = list["playerIDList"].ToObject<List<long>>().Where(id => state.FindAccount(id) != null).ToList();
+                if (!t.players.ContainsKey(categoryId) || replace) t.players[categoryId] = new List<long>();
+                t.players[categoryId].AddRange(ids.Where(id => !t.players[categoryId].Contains(id)));
+            }
+            foreach (Connection c in inLobby(t.tID).Union(new[] { connection }))
+            {
+                c.Send(leaderboard(c, t));
+            }
+        }
+
+        [Handles(Ids.ExcludePlayerRequest)]
+        private void onExcludePlayer(Connection connection, Account account, JObject request)
+        {
+            Tournament t = state.FindTournament((long?)request["tID"] ?? 0);
+            JObject player = (JObject)request["player"];
+            if (t == null || player == null) return;
+            long playerId = (long)player["playerId"];
+            t.excluded[playerId] = player["excludedRounds"]?.ToObject<List<int>>() ?? new List<int>();
+            JObject response = frame(connection, Ids.ExcludePlayerResponse);
+            response["tID"] = t.tID;
+            response["player"] = tournamentPlayer(t, (int)player["categoryName"]["categoryID"], playerId);
+            connection.Send(response);
+        }
+    }
+}
