@@ -47,6 +47,16 @@ public static class PrefabTable
         Fact<StudentsGroupSelectionListView>("viewPrototype", new PrefabFact { Carries = typeof(CoachingSelectedGroupView) });
         Fact<StudentsGroupSelectionListView>("addingStudentsList", new PrefabFact { Elements = 1 });
         Fact<CoachingSelectedGroupView>("playersList", new PrefabFact { Elements = 1 });
+        // Creating and editing: one template row in each list that the popups copy (list[0])
+        Fact<ArbiterListEditPanel>("arbiterViewList", new PrefabFact { Elements = 1 });
+        Fact<HorizontalButtonScroller>("buttonList", new PrefabFact { Elements = 1 });
+        Fact<TournamentPairingTypePopup>("categoryPanelList", new PrefabFact { Elements = 1 });
+        Fact<CategoryRoundTimingPanel>("roundTimingList", new PrefabFact { Elements = 1 });
+        Fact<AddTournamentPrizesPopup>("prizePanelList", new PrefabFact { Elements = 1 });
+        Fact<CreatePrizePanel>("prizeRowList", new PrefabFact { Elements = 1 });
+        Fact<SinglePlayerExcludePopup>("roundButtonList", new PrefabFact { Elements = 1 });
+        foreach (string list in new[] { "maleAgeCategoryButtonList", "femaleAgeCategoryButtonList", "ratingCategoryButtonList", "generalCategoryButtonList" })
+            Resources.Facts[(typeof(TournamentCategoriesDisplayPopup), list)] = new PrefabFact { Elements = 1 };
 
         // Tournaments, running
 
