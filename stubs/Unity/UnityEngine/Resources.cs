@@ -108,6 +108,15 @@ namespace UnityEngine
                 if (FactFor(c.GetType(), f.Name)?.Holds is string[] holds && f.GetValue(c) is IList list)
                     foreach (string name in holds)
                         list.Add(fields.First(x => x.Name == name).GetValue(c) is Component held ? held.transform : null);
+            foreach (FieldInfo f in fields)
+            {
+                PrefabFact fact = FactFor(c.GetType(), f.Name);
+                if (fact?.Under == null) continue;
+                Transform holder = f.DeclaringType.GetField(fact.Under, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(c) switch { GameObject g => g.transform, Component k => k.transform, _ => null };
+                object value = f.GetValue(c);
+                foreach (Object o in value is IEnumerable list ? list.OfType<Object>() : new[] { value as Object })
+                    (o is GameObject g ? g.transform : (o as Component)?.transform)?.SetParent(holder, false);
+            }
         }
 
         static PrefabFact FactFor(Type owner, string field)
@@ -126,6 +135,7 @@ namespace UnityEngine
                 GameObject go = o is GameObject g ? g : (o as Component)?.gameObject;
                 if (go == null) continue;
                 if (fact.Hidden) go.SetActive(false);
+                if (fact.With != null && go.GetComponent(fact.With) == null) go.AddComponent(fact.With);
                 if (fact.Position.HasValue) go.transform.localPosition = fact.Position.Value;
                 if (fact.On && go.GetComponent<UI.Toggle>() is UI.Toggle toggle) toggle.SetIsOnWithoutNotify(true);
                 if (fact.Input && go.GetComponent<UI.Text>() is UI.Text shown)
@@ -232,5 +242,9 @@ namespace UnityEngine
         public Dictionary<string, PrefabFact> Inner;
         /// <summary>The label is the text of an InputField on its object, where a person types.</summary>
         public bool Input;
+        /// <summary>The object sits under the object of this other field of the component (a template row in its holder).</summary>
+        public string Under;
+        /// <summary>Another component the field's object carries beside its own (e.g. an Outline on a label).</summary>
+        public Type With;
     }
 }
