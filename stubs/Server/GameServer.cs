@@ -256,11 +256,6 @@ namespace ServerStandIn
                         .OrderBy(c => c.sentTime).Select(c => Messages.SingleChat(state, c)));
                     connection.Send(chats);
                     break;
-                case Ids.PuzzleListRequest:
-                    JObject puzzles = frame(connection, Ids.PuzzleListResponse);
-                    puzzles["puzzleList"] = new JArray(); // the stand-in holds no puzzles
-                    connection.Send(puzzles);
-                    break;
                 case Ids.GetCourseScoreCalculation:
                     JObject score = frame(connection, Ids.CourseScoreCalculation);
                     score.Merge(state.CourseScoreCalculation);

@@ -56,6 +56,10 @@ namespace ServerStandIn
                         Console.WriteLine("support request: " + string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value)));
                         answer = "ok";
                         break;
+                    case "/admin-module/savePuzzle":
+                        state.SaveSystemPuzzle(parameters);
+                        answer = ""; // the app reads an empty answer as success
+                        break;
                     default:
                         status = 404;
                         answer = "not found";

@@ -284,7 +284,12 @@ namespace UnityEngine
             foreach (FieldInfo f in Fields(from.GetType()).Where(Serialized))
             {
                 object v = f.GetValue(from);
-                if (v is Events.UnityEventBase) continue;
+                if (v is Events.UnityEventBase e)
+                {
+                    if (f.GetValue(to) is Events.UnityEventBase copy)
+                        foreach ((Object target, string method) in e.Persistent) copy.Persistent.Add(((Object)Remap(target, null, map), method));
+                    continue;
+                }
                 f.SetValue(to, Remap(v, f.FieldType, map));
             }
         }

@@ -99,9 +99,12 @@ namespace UnityEngine
                 if (f.GetValue(c) is Object existing && existing) continue;
                 PrefabFact fact = FactFor(c.GetType(), f.Name);
                 if (fact?.Shared == true && typeof(Component).IsAssignableFrom(f.FieldType)) continue;
-                object value = fact?.Value ?? Make(f.FieldType, f.Name, c.gameObject, chain, fact);
+                object value = fact?.Path != null ? Engine.FindChildByPath(c.gameObject, fact.Path)?.GetComponent(f.FieldType)
+                    : fact?.Value ?? Make(f.FieldType, f.Name, c.gameObject, chain, fact);
                 if (value != null) f.SetValue(c, value);
                 if (fact != null) Apply(fact, value);
+                if (fact?.Calls != null && value is Component held)
+                    (Engine.Fields(held.GetType()).Where(Engine.Serialized).Select(e => e.GetValue(held)).OfType<Events.UnityEventBase>().FirstOrDefault())?.Persistent.Add((c, fact.Calls));
             }
         }
 
@@ -122,6 +125,12 @@ namespace UnityEngine
                 if (go == null) continue;
                 if (fact.Hidden) go.SetActive(false);
                 if (fact.Position.HasValue) go.transform.localPosition = fact.Position.Value;
+                if (fact.Label != null)
+                {
+                    GameObject label = new GameObject("label");
+                    label.transform.SetParent(go.transform, false);
+                    label.AddComponent<UI.Text>().text = fact.Label;
+                }
                 if (fact.Text != null)
                 {
                     if (go.GetComponent<UI.Text>() is UI.Text text) text.text = fact.Text;
@@ -205,11 +214,17 @@ namespace UnityEngine
         public bool Hidden;
         /// <summary>The label's text as the prefab stores it.</summary>
         public string Text;
+        /// <summary>The object holds a child Text label with this text (a button's caption).</summary>
+        public string Label;
         /// <summary>Where the object sits in its parent.</summary>
         public Vector3? Position;
         /// <summary>A plain field's stored value.</summary>
         public object Value;
         /// <summary>The field points at the prefab's one object of its type, not an object of its own.</summary>
         public bool Shared;
+        /// <summary>The field points at the object at this path under the owner, built for an earlier field (e.g. "scrollRect/m_Content").</summary>
+        public string Path;
+        /// <summary>The event of the field's component (its first) calls this public method of the owner, as the prefab file wires it.</summary>
+        public string Calls;
     }
 }

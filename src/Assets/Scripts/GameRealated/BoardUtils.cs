@@ -269,6 +269,7 @@ public class BoardUtils
         foreach (SinglePawn pawn in pawnsList)
         {
             pawn.remove();
+            pawn.PuzzlePawn = false;
         }
     }
 
