@@ -29,12 +29,14 @@ public static class PrefabTable
         // Row prototypes of the puzzle lists and the share list (PuzzleScrollPanel.cs:42, PuzzleParticipantsSelectionPopup.cs:39)
         Fact<PuzzleScrollPanel>("puzzleLinkPrefabReference", new PrefabFact { Carries = typeof(PuzzleLinkPrefab) });
         Fact<PuzzleParticipantsSelectionPopup>("itemPrototype", new PrefabFact { Carries = typeof(GroupSelectionRow) });
-        // Template rows that the code fills and copies (PuzzleParticipantsPopup.SetDataCoroutine, ScoreCalculationDetailsPopup.setMoveSuggestion, BoardViewScroller.ClearAll)
+        // Template rows that the code fills and copies (PuzzleParticipantsPopup.SetDataCoroutine, ScoreCalculationDetailsPopup.setMoveSuggestion, BoardViewScroller.ClearAll,
+        // PuzzleRatingDetailsPopup.setPuzzleScoreDetailsPanel)
         Fact<PuzzleParticipantsPopup>("puzzleParticipantList", new PrefabFact { Elements = 1 });
         Fact<PuzzleParticipantsPopup>("courseParticipantList", new PrefabFact { Elements = 1 });
         Fact<ScoreCalculationDetailsPopup>("wrongAttempts", new PrefabFact { Elements = 1 });
         Fact<ScoreCalculationDetailsPopup>("submittedVariations", new PrefabFact { Elements = 1 });
         Fact<BoardViewScroller>("boardList", new PrefabFact { Elements = 1 });
+        Fact<PuzzleRatingDetailsPopup>("puzzleScoreList", new PrefabFact { Elements = 1 });
         // The submit button's caption (PuzzleSolver.SetAsPuzzleUploader/SetAsPuzzleSolver set it)
         Fact<PuzzleSolver>("submitButton", new PrefabFact { Label = "Submit" });
         // The scroll view moves itemsContainer and tells SnapScroller.OnValueChange, which hands on the choice
