@@ -100,9 +100,12 @@ namespace UnityEngine
                 if (f.GetValue(c) is Object existing && existing) continue;
                 PrefabFact fact = inner != null && inner.TryGetValue(f.Name, out PrefabFact given) ? given : FactFor(c.GetType(), f.Name);
                 if (fact?.Shared == true && typeof(Component).IsAssignableFrom(f.FieldType)) continue;
-                object value = fact?.Value ?? Make(f.FieldType, f.Name, c.gameObject, chain, fact);
+                object value = fact?.Path != null ? Engine.FindChildByPath(c.gameObject, fact.Path)?.GetComponent(f.FieldType)
+                    : fact?.Value ?? Make(f.FieldType, f.Name, c.gameObject, chain, fact);
                 if (value != null) f.SetValue(c, value);
                 if (fact != null) Apply(fact, value);
+                if (fact?.Calls != null && value is Component held)
+                    (Engine.Fields(held.GetType()).Where(Engine.Serialized).Select(e => e.GetValue(held)).OfType<Events.UnityEventBase>().FirstOrDefault())?.Persistent.Add((c, fact.Calls));
             }
             foreach (FieldInfo f in fields)
                 if (FactFor(c.GetType(), f.Name)?.Holds is string[] holds && f.GetValue(c) is IList list)
@@ -246,5 +249,9 @@ namespace UnityEngine
         public string Under;
         /// <summary>Another component the field's object carries beside its own (e.g. an Outline on a label).</summary>
         public Type With;
+        /// <summary>The field points at the object at this path under the owner, built for an earlier field (e.g. "scrollRect/m_Content").</summary>
+        public string Path;
+        /// <summary>The event of the field's component (its first) calls this public method of the owner, as the prefab file wires it.</summary>
+        public string Calls;
     }
 }
