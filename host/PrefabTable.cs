@@ -28,6 +28,9 @@ public static class PrefabTable
         // Puzzles
 
         // Courses, the library
+        // createView fills the one template row of each list, and clones folderList[0] / fileList[0] for more (CourseListPopup.cs:387, :406)
+        Fact<CourseListPopup>("folderList", new PrefabFact { Elements = 1 });
+        Fact<CourseListPopup>("fileList", new PrefabFact { Elements = 1 });
 
         // Courses, answering
 
