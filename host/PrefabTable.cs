@@ -31,6 +31,8 @@ public static class PrefabTable
         // createView fills the one template row of each list, and clones folderList[0] / fileList[0] for more (CourseListPopup.cs:387, :406)
         Fact<CourseListPopup>("folderList", new PrefabFact { Elements = 1 });
         Fact<CourseListPopup>("fileList", new PrefabFact { Elements = 1 });
+        // PGNListPopup's rows: WarsScrollPanel.Initialize(pgnLinkPrefabReference) copies it per game or question (WarsScrollPanel.cs:139)
+        Fact<WarsScrollPanel>("pgnLinkPrefabReference", new PrefabFact { Carries = typeof(PGNLinkPrefab) });
 
         // Courses, answering
 
