@@ -765,7 +765,7 @@ public class
                     rawMovesData = "";
                 }
 
-                if (IsPuzzle || QuestionType == CourseQuestionType.MoveSingleSide || QuestionType == CourseQuestionType.Game)
+                if (IsPuzzle || QuestionType == CourseQuestionType.MoveSingleSide || QuestionType == CourseQuestionType.Game || QuestionType == CourseQuestionType.None)
                 {
                     GenerateMoveFenList(initialVisitState);
                     if (!createdFromCourseQuestion)
