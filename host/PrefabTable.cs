@@ -33,6 +33,8 @@ public static class PrefabTable
         Fact<CourseListPopup>("fileList", new PrefabFact { Elements = 1 });
         // PGNListPopup's rows: WarsScrollPanel.Initialize(pgnLinkPrefabReference) copies it per game or question (WarsScrollPanel.cs:139)
         Fact<WarsScrollPanel>("pgnLinkPrefabReference", new PrefabFact { Carries = typeof(PGNLinkPrefab) });
+        // Awake clones qTypeView beside itself, one per question type; SetSelected reads every sibling as a QuestionTypeView (CourseQuestionTypePopup.cs:100)
+        Fact<CourseQuestionTypePopup>("qTypeView", new PrefabFact { Holder = "qTypeList" });
 
         // Courses, answering
 

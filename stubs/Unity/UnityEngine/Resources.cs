@@ -175,7 +175,7 @@ namespace UnityEngine
                 Type concrete = fact?.Carries ?? Concrete(type);
                 if (concrete == null || chain.Contains(concrete)) return null;
                 GameObject child = new GameObject(fieldName);
-                child.transform.SetParent(owner.transform, false);
+                child.transform.SetParent(fact?.Holder != null ? Make(typeof(GameObject), fact.Holder, owner, chain) is GameObject holder ? holder.transform : null : owner.transform, false);
                 if (typeof(Transform).IsAssignableFrom(concrete)) return child.transform;
                 Component c = child.AddComponent(concrete);
                 chain.Add(concrete);
@@ -211,5 +211,7 @@ namespace UnityEngine
         public object Value;
         /// <summary>The field points at the prefab's one object of its type, not an object of its own.</summary>
         public bool Shared;
+        /// <summary>The field's object sits alone in a child object of this name (a list whose rows are the holder's children).</summary>
+        public string Holder;
     }
 }
