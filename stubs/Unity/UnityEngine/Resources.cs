@@ -201,7 +201,7 @@ namespace UnityEngine
                 Type concrete = fact?.Carries ?? Concrete(type);
                 if (concrete == null || chain.Contains(concrete)) return null;
                 GameObject child = new GameObject(fieldName);
-                child.transform.SetParent(owner.transform, false);
+                child.transform.SetParent(fact?.Holder != null ? Make(typeof(GameObject), fact.Holder, owner, chain) is GameObject holder ? holder.transform : null : owner.transform, false);
                 if (typeof(Transform).IsAssignableFrom(concrete)) return child.transform;
                 Component c = child.AddComponent(concrete);
                 chain.Add(concrete);
@@ -249,6 +249,8 @@ namespace UnityEngine
         public string Under;
         /// <summary>Another component the field's object carries beside its own (e.g. an Outline on a label).</summary>
         public Type With;
+        /// <summary>The field's object sits alone in a child object of this name (a list whose rows are the holder's children).</summary>
+        public string Holder;
         /// <summary>The field points at the object at this path under the owner, built for an earlier field (e.g. "scrollRect/m_Content").</summary>
         public string Path;
         /// <summary>The event of the field's component (its first) calls this public method of the owner, as the prefab file wires it.</summary>
