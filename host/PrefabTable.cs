@@ -134,6 +134,14 @@ public static class PrefabTable
         // Courses, answering
 
         // Online coaching
+        // CoachingListPopup: the Running and Completed tabs slide between two panels, each with one template row that createCoachingList fills and copies;
+        // a tab's mark shows once it is picked (SelectedRunningSession); the search field calls OnSearchInput
+        Fact<CoachingListPopup>("courseListPanels", new PrefabFact { Elements = 2 });
+        Fact<CoachingListPopup>("runningCoachingItemList", new PrefabFact { Elements = 1, Under = "courseListPanels[0]" });
+        Fact<CoachingListPopup>("completedCoachingItemList", new PrefabFact { Elements = 1, Under = "courseListPanels[1]" });
+        Fact<CoachingListPopup>("runningSessionSelectedImage", new PrefabFact { Hidden = true });
+        Fact<CoachingListPopup>("completedSessionSelectedImage", new PrefabFact { Hidden = true });
+        Fact<CoachingListPopup>("searchInputField", new PrefabFact { Calls = "OnSearchInput" });
 
         // Media
     }

@@ -115,7 +115,9 @@ namespace UnityEngine
             {
                 PrefabFact fact = FactFor(c.GetType(), f.Name);
                 if (fact?.Under == null) continue;
-                Transform holder = f.DeclaringType.GetField(fact.Under, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(c) switch { GameObject g => g.transform, Component k => k.transform, _ => null };
+                string[] under = fact.Under.Split('[', ']'); // "field" or "listField[index]"
+                object held = f.DeclaringType.GetField(under[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(c);
+                Transform holder = (under.Length > 1 && held is IList heldList ? heldList[int.Parse(under[1])] : held) switch { GameObject g => g.transform, Component k => k.transform, _ => null };
                 object value = f.GetValue(c);
                 foreach (Object o in value is IEnumerable list ? list.OfType<Object>() : new[] { value as Object })
                     (o is GameObject g ? g.transform : (o as Component)?.transform)?.SetParent(holder, false);
@@ -245,7 +247,7 @@ namespace UnityEngine
         public Dictionary<string, PrefabFact> Inner;
         /// <summary>The label is the text of an InputField on its object, where a person types.</summary>
         public bool Input;
-        /// <summary>The object sits under the object of this other field of the component (a template row in its holder).</summary>
+        /// <summary>The object sits under the object of this other field of the component (a template row in its holder), or of its list's element ("list[1]").</summary>
         public string Under;
         /// <summary>Another component the field's object carries beside its own (e.g. an Outline on a label).</summary>
         public Type With;
