@@ -142,6 +142,8 @@ public static class PrefabTable
         Fact<CoachingListPopup>("runningSessionSelectedImage", new PrefabFact { Hidden = true });
         Fact<CoachingListPopup>("completedSessionSelectedImage", new PrefabFact { Hidden = true });
         Fact<CoachingListPopup>("searchInputField", new PrefabFact { Calls = "OnSearchInput" });
+        // The save button's caption sits on it, hidden with it for a student's view (CreateCoachingPopup.fillData)
+        Fact<CreateCoachingPopup>("saveButtonText", new PrefabFact { Under = "saveButton" });
 
         // Media
     }
