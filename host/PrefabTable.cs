@@ -16,6 +16,17 @@ public static class PrefabTable
         // Chat
 
         // Wars
+        Fact<TeamSelectionPanel>("itemPrototype", new PrefabFact { Carries = typeof(GroupSelectionRow) });
+        Fact<WarsScrollPanel>("gameLinkPrefabReference", new PrefabFact { Carries = typeof(GameLinkPrefab) });
+        Fact<WarsScrollPanel>("pgnLinkPrefabReference", new PrefabFact { Carries = typeof(PGNLinkPrefab) });
+        // OpponentsSearchPopup.SetData shows one or four players a team
+        Fact<OpponentsSearchPopup>("teamAList", new PrefabFact { Elements = 4 });
+        Fact<OpponentsSearchPopup>("teamBList", new PrefabFact { Elements = 4 });
+        // The tab marks start hidden: each tab method opens its tab only while its mark is hidden
+        foreach (string mark in new[] { "myWarsSelectedImage", "warRequestSelectedImage", "watchWarSelectedImage", "completedWarSelectedImage" })
+            Fact<WarZonePopup>(mark, new PrefabFact { Hidden = true });
+        foreach (string mark in new[] { "teamGroupSelectedImage", "challengeAcademySelectedImage", "fightInAGroupSelectedImage", "fightAFriendSelectedImage", "fightACoachSelectedImage", "fightAComputerSelectedImage" })
+            Fact<OpponentsSelectionPanel>(mark, new PrefabFact { Hidden = true });
 
         // Play: the game table, the board editor, the PGN list
 

@@ -111,7 +111,7 @@ namespace ServerStandIn
             message["groupId"] = group.groupId;
             message["institutionId"] = group.institutionId;
             message["groupName"] = group.groupName;
-            message["isSingleUser"] = false;
+            message["isSingleUser"] = group.isSingleUser;
             message["membersList"] = new JArray(group.members.Select(state.FindAccount).Where(a => a != null).Select(PlayerChat));
             message["adminList"] = new JArray(group.admins);
             message["groupImage"] = group.groupImage;
@@ -129,7 +129,7 @@ namespace ServerStandIn
             message["replyPlayerName"] = "";
             message["replyText"] = "";
             message["replyChatId"] = 0;
-            message["gameLink"] = null;
+            message["gameLink"] = state.GameLinkOf(chat);
             message["image"] = "";
             message["voice"] = "";
             message["message"] = chat.message;

@@ -33,7 +33,7 @@ namespace ServerStandIn
         public List<int> ratings = new List<int>();
     }
 
-    public class Group
+    public partial class Group
     {
         public long groupId;
         public int institutionId;
