@@ -150,3 +150,91 @@ namespace Game.Tests
         }
     }
 }
+
+namespace Game.Tests
+{
+    using System.Collections.Generic;
+    using System.Reflection;
+    using CommonLib;
+    using Messages;
+    using UnityEngine;
+
+    [Collection("app")]
+    public class WarsRulesTests
+    {
+        static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+        }
+
+        [Fact]
+        public void TheOpponentsRowMakesTheGameTypeGroupsAndComputerLevelOfItsChoice()
+        {
+            OpponentsSelectionRow row = Resources.BuildPrefab(typeof(OpponentsSelectionRow)).GetComponent<OpponentsSelectionRow>();
+            NewGameCreationRequest creation = new NewGameCreationRequest { gameTemplate = new GameTemplate() };
+            BroadCastNewGameRequest broadcast = new BroadCastNewGameRequest();
+            row.SetData(creation, broadcast, null);
+            // (my team, opponent group or -level, single opponent) -> game type, computer level, groups
+            var cases = new (long myTeam, long opponent, bool single, MessageDataConstants.GameType type, int level, long[] groups)[]
+            {
+                (0, -3, false, MessageDataConstants.GameType.OneVsOne, 3, new long[0]),
+                (71, -3, false, MessageDataConstants.GameType.OneVsOne, 3, new long[0]),
+                (0, 71, true, MessageDataConstants.GameType.OneVsOne, 0, new long[] { 71 }),
+                (0, 71, false, MessageDataConstants.GameType.OneVsTeam, 0, new long[] { 71 }),
+                (71, 70, false, MessageDataConstants.GameType.TeamVsTeam, 0, new long[] { 71, 70 }),
+                (71, 0, true, MessageDataConstants.GameType.TeamVsOne, 0, new long[] { 71 }),
+            };
+            foreach (var c in cases)
+            {
+                Set(row, "myTeamGroupID", c.myTeam);
+                Set(row, "opponentID", c.opponent);
+                Set(row, "isSingleOpponent", c.single);
+                row.ShowingView();
+                Assert.Equal((int)c.type, creation.gameTemplate.gameType);
+                Assert.Equal(c.level, row.ComputerLevel);
+                Assert.Equal(c.groups, broadcast.groupIds);
+            }
+        }
+
+        [Fact]
+        public void EachWarsTabShowsTheLinksOfItsStatusAndTheSearchFiltersThem()
+        {
+            PlayerInfo.Instance.playerId = 1002;
+            BaseGameLink Link(int status, long player, bool rated) => new BaseGameLink
+            {
+                linkStatus = status, isRated = rated, teamAPlayers = new List<BasePlayer> { new BasePlayer { playerId = player, name = "P" } },
+                teamBPlayers = new List<BasePlayer>(), gameTemplate = new BaseGameTemplate { gameSubVariation = 5, duration = 86400000 }
+            };
+            MethodInfo canShow = typeof(WarsScrollPanel).GetMethod("canShowLink", BindingFlags.Instance | BindingFlags.NonPublic);
+            WarsScrollPanel panel = Resources.BuildPrefab(typeof(WarsScrollPanel)).GetComponent<WarsScrollPanel>();
+            // status, mine -> shown in My Wars, War Requests, others' wars, completed
+            var cases = new (int status, bool mine, bool[] shown)[]
+            {
+                (1, false, new[] { false, true, false, false }),
+                (2, true, new[] { false, true, false, false }),
+                (3, true, new[] { true, true, false, false }),
+                (3, false, new[] { false, true, true, false }),
+                (5, true, new[] { false, false, false, true }),
+                (6, true, new[] { false, false, false, false }),
+            };
+            MessageDataConstants.WarsListType[] tabs = { MessageDataConstants.WarsListType.MyRunningWars, MessageDataConstants.WarsListType.WarRequests,
+                MessageDataConstants.WarsListType.OtherRunningWars, MessageDataConstants.WarsListType.MyWarsHistory };
+            foreach (var c in cases)
+                for (int t = 0; t < tabs.Length; t++)
+                {
+                    panel.SetPanelType(tabs[t]);
+                    Assert.Equal(c.shown[t], (bool)canShow.Invoke(panel, new object[] { Link(c.status, c.mine ? 1002 : 1001, true) }));
+                }
+
+            panel.SetPanelType(MessageDataConstants.WarsListType.WarRequests);
+            panel.SetWarsList(new List<BaseGameLink> { Link(1, 1001, true), Link(1, 1001, false) }, "");
+            List<BaseGameLink> filtered = (List<BaseGameLink>)typeof(WarsScrollPanel).GetField("filterWarList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+            panel.OnSearchInput("non-rated");
+            Assert.Single(filtered);
+            panel.OnSearchInput("daily");
+            Assert.Equal(2, filtered.Count);
+            panel.OnSearchInput("blitz");
+            Assert.Empty(filtered);
+        }
+    }
+}
