@@ -29,6 +29,9 @@ public static class PrefabTable
             Fact<OpponentsSelectionPanel>(mark, new PrefabFact { Hidden = true });
 
         // Play: the game table, the board editor, the PGN list
+        // The game end popups show each player of a team (four at most) with the rating change
+        Fact<BaseGameEndPopup>("winnerProfileList", new PrefabFact { Elements = 4, Carries = typeof(PlayerViewNonGame) });
+        Fact<DrawPopup>("opponentProfileList", new PrefabFact { Elements = 4, Carries = typeof(PlayerViewNonGame) });
 
         // Tournaments, setup
 
