@@ -55,8 +55,22 @@ public static class PrefabTable
         Fact<CreateGroupPopup>("destroyOnClose", new PrefabFact { Value = true });
 
         // Wars
+        Fact<TeamSelectionPanel>("itemPrototype", new PrefabFact { Carries = typeof(GroupSelectionRow) });
+        Fact<WarsScrollPanel>("gameLinkPrefabReference", new PrefabFact { Carries = typeof(GameLinkPrefab) });
+        Fact<WarsScrollPanel>("pgnLinkPrefabReference", new PrefabFact { Carries = typeof(PGNLinkPrefab) });
+        // OpponentsSearchPopup.SetData shows one or four players a team
+        Fact<OpponentsSearchPopup>("teamAList", new PrefabFact { Elements = 4 });
+        Fact<OpponentsSearchPopup>("teamBList", new PrefabFact { Elements = 4 });
+        // The tab marks start hidden: each tab method opens its tab only while its mark is hidden
+        foreach (string mark in new[] { "myWarsSelectedImage", "warRequestSelectedImage", "watchWarSelectedImage", "completedWarSelectedImage" })
+            Fact<WarZonePopup>(mark, new PrefabFact { Hidden = true });
+        foreach (string mark in new[] { "teamGroupSelectedImage", "challengeAcademySelectedImage", "fightInAGroupSelectedImage", "fightAFriendSelectedImage", "fightACoachSelectedImage", "fightAComputerSelectedImage" })
+            Fact<OpponentsSelectionPanel>(mark, new PrefabFact { Hidden = true });
 
         // Play: the game table, the board editor, the PGN list
+        // The game end popups show each player of a team (four at most) with the rating change
+        Fact<BaseGameEndPopup>("winnerProfileList", new PrefabFact { Elements = 4, Carries = typeof(PlayerViewNonGame) });
+        Fact<DrawPopup>("opponentProfileList", new PrefabFact { Elements = 4, Carries = typeof(PlayerViewNonGame) });
 
         // Tournaments, setup
         // TournamentListPopup: three tab panels, each tab with its My Academy and Global lists (Awake, SetData, selectTopButton index them)
