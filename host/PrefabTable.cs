@@ -158,6 +158,8 @@ public static class PrefabTable
         Fact<CoachingListPopup>("searchInputField", new PrefabFact { Calls = "OnSearchInput" });
         // The save button's caption sits on it, hidden with it for a student's view (CreateCoachingPopup.fillData)
         Fact<CreateCoachingPopup>("saveButtonText", new PrefabFact { Under = "saveButton" });
+        // A student's raised-hand mark starts off: continueRaiseHand flips it and sends its state
+        Fact<CoachingPanel>("raiseHandSelected", new PrefabFact { Hidden = true });
 
         // Media
     }

@@ -403,10 +403,10 @@ namespace ServerStandIn
 
             sendAppUpgrade(connection, request);
 
-            // The stand-in runs no games, coaching sessions or arbiter calls: nothing to rejoin
+            // The stand-in rejoins no games or arbiter calls; a coaching session the player was at, it does
             JObject currentGame = frame(connection, Ids.CurrentGameInfo);
             currentGame["boardId"] = 0;
-            currentGame["coachingID"] = 0;
+            currentGame["coachingID"] = state.RunningCoachingOf(account.playerId);
             currentGame["callID"] = 0;
             connection.Send(currentGame);
 
