@@ -160,6 +160,14 @@ public static class PrefabTable
         Fact<CreateCoachingPopup>("saveButtonText", new PrefabFact { Under = "saveButton" });
         // A student's raised-hand mark starts off: continueRaiseHand flips it and sends its state
         Fact<CoachingPanel>("raiseHandSelected", new PrefabFact { Hidden = true });
+        // Template rows that the code fills and copies ([0]): the task buttons (TaskQuestionListView.setHistoryViewList), the students' live answers
+        // (LiveTaskSolutionsPanel) and each one's moves (StudentLiveTaskPanel)
+        Fact<TaskQuestionListView>("questionButtonList", new PrefabFact { Elements = 1 });
+        Fact<LiveTaskSolutionsPanel>("studentPanelList", new PrefabFact { Elements = 1 });
+        Fact<StudentLiveTaskPanel>("movesList", new PrefabFact { Elements = 1 });
+        // A task button's small board: ViewUtils.PrepareBoard sizes and copies the first pawn and mark
+        Fact<TaskQuestionButton>("pawnList", new PrefabFact { Elements = 1 });
+        Fact<TaskQuestionButton>("markSquareList", new PrefabFact { Elements = 1 });
 
         // Media
     }

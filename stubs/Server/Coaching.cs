@@ -109,7 +109,7 @@ namespace ServerStandIn
         }
     }
 
-    // A task of a session: the question (CoachingTaskMessage), each assignee's work (OnlineCoachingPlayer), its discussion once ended
+    // A task of a session: the question (CoachingTaskMessage), each assignee's work (OnlineCoachingPlayer), its discussion once ended (the seed's as they are)
     public class CoachingTask
     {
         public JObject task;
@@ -122,7 +122,11 @@ namespace ServerStandIn
 
         public List<string[]> Answers
         {
-            get { return (task["answerList"] as JArray ?? new JArray()).Select(a => ((string)a["moveNames"] ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToList(); }
+            get
+            {
+                return (task["answerList"] as JArray ?? new JArray()).Where(a => ((int?)a["invalidMoveNo"] ?? 0) == 0) // a choice marked wrong is no answer
+                    .Select(a => ((string)a["moveNames"] ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToList();
+            }
         }
     }
 
@@ -145,10 +149,6 @@ namespace ServerStandIn
                         CoachingSession session = seed.ToObject<CoachingSession>();
                         session.scheduledTime = now.AddMinutes((int)seed["startInMinutes"]);
                         session.timeDuration = (long)seed["durationMinutes"] * 60000;
-                        foreach (JObject task in seed["tasks"] ?? new JArray())
-                        {
-                            session.tasks.Add(new CoachingTask { task = (JObject)task["task"], ended = true, chatList = task["chatList"]?.ToObject<List<JObject>>() ?? new List<JObject>() });
-                        }
                         if ((bool?)seed["completed"] ?? false)
                         {
                             session.endTime = session.scheduledTime.AddMilliseconds(session.timeDuration);
