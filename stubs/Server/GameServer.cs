@@ -21,6 +21,7 @@ namespace ServerStandIn
         public string SessionId = "";
         public string DeviceId = "";
         public int AppNo = 1;
+        public int InstitutionId; // the academy it logged into
 
         public Connection(TcpClient client, int number)
         {
@@ -256,11 +257,6 @@ namespace ServerStandIn
                         .OrderBy(c => c.sentTime).Select(c => Messages.SingleChat(state, c)));
                     connection.Send(chats);
                     break;
-                case Ids.PuzzleListRequest:
-                    JObject puzzles = frame(connection, Ids.PuzzleListResponse);
-                    puzzles["puzzleList"] = new JArray(); // the stand-in holds no puzzles
-                    connection.Send(puzzles);
-                    break;
                 case Ids.GetCourseScoreCalculation:
                     JObject score = frame(connection, Ids.CourseScoreCalculation);
                     score.Merge(state.CourseScoreCalculation);
@@ -370,6 +366,7 @@ namespace ServerStandIn
             connection.DeviceId = (string)request["deviceDetails"]?["deviceId"] ?? "";
 
             JObject institution = state.CurrentInstitution(account, (int?)request["loginInstitutionID"] ?? 0);
+            connection.InstitutionId = institution == null ? 0 : (int)institution["institutionId"];
             JObject login = frame(connection, Ids.LoginResponse);
             login["status"] = (int)LoginStatus.Success;
             login["name"] = account.name;
