@@ -123,6 +123,13 @@ public static class PrefabTable
         Fact<PuzzlePopup>("puzzleRequestsSelectedImage", new PrefabFact { Hidden = true });
 
         // Courses, the library
+        // createView fills the one template row of each list, and clones folderList[0] / fileList[0] for more (CourseListPopup.cs:387, :406)
+        Fact<CourseListPopup>("folderList", new PrefabFact { Elements = 1 });
+        Fact<CourseListPopup>("fileList", new PrefabFact { Elements = 1 });
+        // PGNListPopup's rows: WarsScrollPanel.Initialize(pgnLinkPrefabReference) copies it per game or question (WarsScrollPanel.cs:139)
+        Fact<WarsScrollPanel>("pgnLinkPrefabReference", new PrefabFact { Carries = typeof(PGNLinkPrefab) });
+        // Awake clones qTypeView beside itself, one per question type; SetSelected reads every sibling as a QuestionTypeView (CourseQuestionTypePopup.cs:100)
+        Fact<CourseQuestionTypePopup>("qTypeView", new PrefabFact { Holder = "qTypeList" });
 
         // Courses, answering
 
