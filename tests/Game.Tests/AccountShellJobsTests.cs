@@ -118,7 +118,8 @@ namespace Game.Tests
                     "type " + EditFields + "DOByear 2025", "type " + EditFields + "DOBmonth Mar", "type " + EditFields + "DOBday 05",
                     "call " + Edit + " OnSaveClick", "wait 0.5", "show", CloseInformation, "type " + EditFields + "DOByear 2010",
                     "call " + Edit + " OnSaveClick", "wait 0.5", "show", CloseInformation, "toggle " + EditFields + "maleButton",
-                    "call " + Edit + " OnSaveClick", "wait 0.5", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 2",
+                    "type " + EditFields + "mobile1 9000000002", "call " + Edit + " OnSaveClick", "wait 0.5", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 2", "show",
+                    CloseInformation, "type " + EditFields + "mobile1", "call " + Edit + " OnSaveClick", "wait 2",
                     OpenMenu, "call " + Menu + " OnProfileClick", "wait 2", "call PopupLayer/layer2/ProfileViewPopUp OnImageClick", "wait 1",
                     "call " + Edit + " OnDeleteAccountClick", "wait 0.5", "call PopupLayer/layer2/AccountDeleteConfirmationPopup OnDeleteAccountClick", "wait 0.5",
                     "type " + endFields + "passwordInput wrong1", "type " + endFields + "deleteInput Permanently Delete", "call " + end + " OnDeleteAccountClick", "wait 0.3", "show",
@@ -127,10 +128,11 @@ namespace Game.Tests
                 Assert.Contains("\"Date of Birth cannot be left empty\"", screens[1]);
                 Assert.Contains("\"Please enter a valid Date of Birth\"", screens[2]);
                 Assert.Contains("\"Please select the gender\"", screens[3]);
-                Assert.Contains("Toast/messageText  \"Incorrect Password\"", screens[4]);
-                Assert.Contains("Toast/messageText  \"Please check the spelling of\\n\"Permanently Delete\".\"", screens[5]);
-                Assert.Contains("\"Your Account has been Deleted Successfully.", screens[6]);
-                Assert.Contains("\nLoginController\n", screens[6]);
+                Assert.Contains("\"Mobile Number already exists\"", screens[4]); // riya's
+                Assert.Contains("Toast/messageText  \"Incorrect Password\"", screens[5]);
+                Assert.Contains("Toast/messageText  \"Please check the spelling of\\n\"Permanently Delete\".\"", screens[6]);
+                Assert.Contains("\"Your Account has been Deleted Successfully.", screens[7]);
+                Assert.Contains("\nLoginController\n", screens[7]);
 
                 string again = LastScreen(programs.Run(programs.Device(), Then(LogIn("solo@player.test", "secret12"), "show")));
                 Assert.Contains("\"Email Address does not exist\"", again);
