@@ -132,13 +132,13 @@ namespace UnityEngine
             PointerEventData data = new PointerEventData(EventSystem.current);
             Input.mousePosition = Middle(go);
             Input.Press(0);
-            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+            GameObject pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
             Engine.Frame();
             Input.Release();
-            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
-            GameObject clicked = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+            pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler) ?? pressed;
+            pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler) ?? pressed;
             Engine.Frame();
-            if (clicked == null) throw new ArgumentException(go.name + " takes no click");
+            if (pressed == null) throw new ArgumentException(go.name + " takes no click");
         }
 
         /// <summary>`drag FROM TO [right]`: presses at FROM's middle, moves over the frames to TO's middle and releases there.</summary>
