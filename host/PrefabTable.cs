@@ -3,6 +3,7 @@
 // Only facts that a job of src/ needs, each traceable to the code that reads it; never what the code computes.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 public static class PrefabTable
 {
@@ -10,6 +11,13 @@ public static class PrefabTable
 
     public static void Declare()
     {
+        // The board: its squares and pieces take a press, a drag and a release through the EventTrigger their prefabs wire
+        // (Square.MouseDown/MouseDrag/MouseUp/PointerClick, SinglePawn.MouseDown/MouseDrag/MouseUp read the mouse buttons and position)
+        Fact<Square>("", new PrefabFact { Triggers = new Dictionary<EventTriggerType, string> {
+            [EventTriggerType.PointerDown] = "MouseDown", [EventTriggerType.Drag] = "MouseDrag", [EventTriggerType.PointerUp] = "MouseUp", [EventTriggerType.PointerClick] = "PointerClick" } });
+        Fact<SinglePawn>("", new PrefabFact { Triggers = new Dictionary<EventTriggerType, string> {
+            [EventTriggerType.PointerDown] = "MouseDown", [EventTriggerType.Drag] = "MouseDrag", [EventTriggerType.PointerUp] = "MouseUp" } });
+
         // Account and app shell
         // ProfileViewPopUp.Awake and SetData copy their first row
         Fact<ProfileViewPopUp>("tournamentGamesList", new PrefabFact { Elements = 1 });

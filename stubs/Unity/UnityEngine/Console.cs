@@ -58,7 +58,7 @@ namespace UnityEngine
                     case "wait": return float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture);
                     case "quit": Application.Quit(); return 0f;
                     case "click": Click(Target(words)); break;
-                    case "drag": Drag(words.Length > 2 ? (words[1] + " " + words[2]).Split(' ') : words); break;
+                    case "drag": Drag(line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)); break;
                     case "type": Type(Target(words), words.Length > 2 ? words[2] : ""); break;
                     case "toggle": Toggle(Target(words)); break;
                     case "select": Select(Target(words), int.Parse(words[2])); break;

@@ -318,7 +318,9 @@ namespace UnityEngine
                 foreach (FieldInfo f in Fields(t).Where(Serialized))
                 {
                     object fv = f.GetValue(v);
-                    if (!(fv is Events.UnityEventBase)) f.SetValue(copy, Remap(fv, f.FieldType, map, depth + 1));
+                    if (!(fv is Events.UnityEventBase e)) f.SetValue(copy, Remap(fv, f.FieldType, map, depth + 1));
+                    else if (f.GetValue(copy) is Events.UnityEventBase copied)
+                        foreach ((Object target, string method) in e.Persistent) copied.Persistent.Add(((Object)Remap(target, null, map), method));
                 }
                 return copy;
             }

@@ -86,6 +86,7 @@ namespace UnityEngine
             {
                 Component c = prefab.AddComponent(component);
                 Fill(c, new HashSet<Type> { component });
+                if (FactFor(component, "") is PrefabFact own) Apply(own, c);
                 if (!was) Share(prefab);
                 return c;
             }
@@ -138,6 +139,16 @@ namespace UnityEngine
                 GameObject go = o is GameObject g ? g : (o as Component)?.gameObject;
                 if (go == null) continue;
                 if (fact.Hidden) go.SetActive(false);
+                if (fact.Triggers != null && o is Component owner)
+                {
+                    EventSystems.EventTrigger trigger = go.GetComponent<EventSystems.EventTrigger>() ?? go.AddComponent<EventSystems.EventTrigger>();
+                    foreach (KeyValuePair<EventSystems.EventTriggerType, string> wired in fact.Triggers)
+                    {
+                        EventSystems.EventTrigger.Entry entry = new EventSystems.EventTrigger.Entry { eventID = wired.Key };
+                        entry.callback.Persistent.Add((owner, wired.Value));
+                        trigger.triggers.Add(entry);
+                    }
+                }
                 if (fact.With != null && go.GetComponent(fact.With) == null) go.AddComponent(fact.With);
                 if (fact.Position.HasValue) go.transform.localPosition = fact.Position.Value;
                 if (fact.On && go.GetComponent<UI.Toggle>() is UI.Toggle toggle) toggle.SetIsOnWithoutNotify(true);
@@ -227,6 +238,8 @@ namespace UnityEngine
         public Type Carries;
         /// <summary>How many built elements a serialized list or array holds.</summary>
         public int Elements;
+        /// <summary>The object's EventTrigger calls these public methods of the component (field name "" stands for the prefab's own component).</summary>
+        public Dictionary<EventSystems.EventTriggerType, string> Triggers;
         /// <summary>The object starts inactive.</summary>
         public bool Hidden;
         /// <summary>The label's text as the prefab stores it (a child label's on an object that is no label itself).</summary>
