@@ -37,6 +37,9 @@ public static class PrefabTable
         Fact<AcademyDetailsPopup>("panelList", new PrefabFact { Holds = new[] { "infoPanel", "membersList", "coachesList", "batchesList" } });
         foreach (string selected in new[] { "infoSelectedImage", "membersSelectedImage", "coachesSelectedImage", "batchesSelectedImage" })
             Fact<AcademyDetailsPopup>(selected, new PrefabFact { Hidden = true });
+        // ProgressViewPopup's chart tabs: a mark shows once a tab is picked
+        foreach (string selected in new[] { "timeSpentSelectedImage", "ratingProgressSelectedImage", "playCountSelectedImage" })
+            Fact<ProgressViewPopup>(selected, new PrefabFact { Hidden = true });
         Fact<LeaderboardPopup>("itemPrototype", new PrefabFact { Carries = typeof(LeaderBoardPrototype) });
         // SetSeasonEndResponse fills the list view with no Initialize: the list view's own prototype is the row
         Fact<LeaderboardPopup>("dynamicScrollView", new PrefabFact { Inner = new Dictionary<string, PrefabFact> { ["itemPrototype"] = new PrefabFact { Carries = typeof(LeaderBoardPrototype) } } });
