@@ -37,6 +37,8 @@ public static class PrefabTable
         Fact<AcademyDetailsPopup>("panelList", new PrefabFact { Holds = new[] { "infoPanel", "membersList", "coachesList", "batchesList" } });
         foreach (string selected in new[] { "infoSelectedImage", "membersSelectedImage", "coachesSelectedImage", "batchesSelectedImage" })
             Fact<AcademyDetailsPopup>(selected, new PrefabFact { Hidden = true });
+        // MarksCardPopup takes each card's picture at the card's size
+        Fact<MarksCardPopup>("fullMarksCard", new PrefabFact { Size = new Vector2(1000, 1400) });
         // ProgressViewPopup's chart tabs: a mark shows once a tab is picked
         foreach (string selected in new[] { "timeSpentSelectedImage", "ratingProgressSelectedImage", "playCountSelectedImage" })
             Fact<ProgressViewPopup>(selected, new PrefabFact { Hidden = true });

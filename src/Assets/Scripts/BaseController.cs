@@ -1590,6 +1590,12 @@ public class BaseController : MonoBehaviour
         addProgress.showPopup();
     }
 
+    public void OnMarksCardPopup()
+    {
+        MarksCardPopup marksCard = PrefabHandler.Instance.getSingleTonPrefabs<MarksCardPopup>(PopupLayer.Instance.Layer2, true);
+        marksCard.showPopup();
+    }
+
     public void OnInitialTournamentSetup(InitialTournamentSetup initialTournament)
     {
         CreateTournamentPopup createTournament = PrefabHandler.Instance.getSingleTonPrefabs<CreateTournamentPopup>(PopupLayer.Instance.Layer2, true);

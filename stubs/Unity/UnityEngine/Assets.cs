@@ -53,7 +53,49 @@ namespace UnityEngine
                     if (sx < rt.width && sy < rt.height && dx < width && dy < height) to[dy * width + dx] = from[sy * rt.width + sx];
                 }
         }
-        public byte[] EncodeToPNG() { return encoded; }
+        /// <summary>The loaded bytes, or the pixels (blank where nothing drew them) as an RGB PNG.</summary>
+        public byte[] EncodeToPNG()
+        {
+            if (encoded.Length > 0) return encoded;
+            Color[] all = GetPixels();
+            System.IO.MemoryStream raw = new System.IO.MemoryStream();
+            using (System.IO.Compression.ZLibStream z = new System.IO.Compression.ZLibStream(raw, System.IO.Compression.CompressionLevel.Fastest, true))
+                for (int y = height - 1; y >= 0; y--)
+                {
+                    z.WriteByte(0);
+                    for (int x = 0; x < width; x++)
+                        foreach (float c in new[] { all[y * width + x].r, all[y * width + x].g, all[y * width + x].b }) z.WriteByte((byte)Mathf.Clamp(c * 255f, 0f, 255f));
+                }
+            System.IO.MemoryStream png = new System.IO.MemoryStream();
+            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+            byte[] header = new byte[13];
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(header, width);
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), height);
+            header[8] = 8; header[9] = 2; // 8 bits a channel, RGB
+            WriteChunk(png, "IHDR", header);
+            WriteChunk(png, "IDAT", raw.ToArray());
+            WriteChunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void WriteChunk(System.IO.Stream png, string type, byte[] data)
+        {
+            byte[] typed = new byte[4 + data.Length];
+            System.Text.Encoding.ASCII.GetBytes(type).CopyTo(typed, 0);
+            data.CopyTo(typed, 4);
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in typed)
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320 & (uint)-(int)(crc & 1));
+            }
+            byte[] number = new byte[4];
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(number, data.Length);
+            png.Write(number);
+            png.Write(typed);
+            System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(number, ~crc);
+            png.Write(number);
+        }
     }
 
     public static class ImageConversion

@@ -120,13 +120,14 @@ namespace UnityEngine
         /// <summary>The prefab's state that no code sets: hidden objects, default texts, positions.</summary>
         static void Apply(PrefabFact fact, object value)
         {
-            IEnumerable<Object> objects = value is IEnumerable list && !(value is string) ? list.OfType<Object>() : new[] { value as Object };
+            IEnumerable<Object> objects = value is IEnumerable list && !(value is string) && !(value is Transform) ? list.OfType<Object>() : new[] { value as Object };
             foreach (Object o in objects.Where(x => x != null))
             {
                 GameObject go = o is GameObject g ? g : (o as Component)?.gameObject;
                 if (go == null) continue;
                 if (fact.Hidden) go.SetActive(false);
                 if (fact.Position.HasValue) go.transform.localPosition = fact.Position.Value;
+                if (fact.Size.HasValue) ((RectTransform)go.transform).sizeDelta = fact.Size.Value;
                 if (fact.On && go.GetComponent<UI.Toggle>() is UI.Toggle toggle) toggle.SetIsOnWithoutNotify(true);
                 if (fact.Text != null)
                 {
@@ -216,6 +217,8 @@ namespace UnityEngine
         public Vector3? Position;
         /// <summary>The toggle starts on.</summary>
         public bool On;
+        /// <summary>The object's size (its RectTransform's sizeDelta).</summary>
+        public Vector2? Size;
         /// <summary>A plain field's stored value.</summary>
         public object Value;
         /// <summary>The field points at the prefab's one object of its type, not an object of its own.</summary>
