@@ -16,11 +16,11 @@ namespace Game.Tests
         readonly List<string> dataPaths = new List<string>();
         public readonly string Settings;
 
-        public Programs()
+        public Programs(string seedFile = null)
         {
             int port = AppFixture.FreePort(), httpPort = AppFixture.FreePort();
             Settings = "server=127.0.0.1&port=" + port + "&http=127.0.0.1:" + httpPort;
-            server = Start("ServerStandIn.dll", port + " " + httpPort);
+            server = Start("ServerStandIn.dll", port + " " + httpPort + (seedFile == null ? "" : " \"" + seedFile + "\""));
             server.OutputDataReceived += (s, e) => { lock (serverConsole) serverConsole.AppendLine(e.Data); };
             server.BeginOutputReadLine();
             Until(() => ServerConsole.Contains("game server on"));
