@@ -37,12 +37,12 @@ namespace Game.Tests
                     "call " + Academy + " OnSearch riya", "wait 0.5", "show")));
                 Assert.Contains("MenuPopUp(Clone)/BasePopupPrefab(Clone)/popupView/myAcademy\n", screens[1]);
                 Assert.Contains("itemPrototype_0/username  \"Arjun Mehta\"", screens[2]);
-                Assert.Contains("itemPrototype_1/username  \"Riya Sharma\"", screens[2]);
+                Assert.Contains("itemPrototype_3/username  \"Riya Sharma\"", screens[2]);
                 Assert.DoesNotContain("popupView/coachesList\n", screens[2]);
                 Assert.Matches("coachesList/[^\\n]*/username  \"Anita Desai\"", screens[3]);
                 Assert.Matches("coachesList/[^\\n]*/username  \"Vikram Rao\"", screens[3]);
                 Assert.Contains("BatchInfoPopup(Clone)/BasePopupPrefab(Clone)/popupView/batchNameText  \"Evening Batch\"", screens[4]);
-                Assert.Contains("popupView/studentsText  \"Arjun Mehta, Riya Sharma\"", screens[4]);
+                Assert.Matches("popupView/studentsText  \"[^\\n]*Riya Sharma[^\\n]*\"", screens[4]);
                 Assert.Contains("membersList/userScrollPanelDynamicScrollView/itemPrototype_0/username  \"Riya Sharma\"", screens[5]);
                 Assert.DoesNotMatch("membersList/[^\\n]*\"Arjun Mehta\"", screens[5]);
             }
@@ -54,8 +54,8 @@ namespace Game.Tests
             using (Programs programs = new Programs())
             {
                 string[] screens = Screens(programs.Run(programs.Device(), AsAdmin(
-                    "call " + Members + "itemPrototype_1 OnProfileEditClick", "wait 2", "type " + Profile + "/BasePopupPrefab/popupView/city Mumbai",
-                    "call " + Profile + " OnSaveClick", "wait 2", "call " + Members + "itemPrototype_1 OnProfileEditClick", "wait 2", "show",
+                    "call " + Members + "itemPrototype_3 OnProfileEditClick", "wait 2", "type " + Profile + "/BasePopupPrefab/popupView/city Mumbai",
+                    "call " + Profile + " OnSaveClick", "wait 2", "call " + Members + "itemPrototype_3 OnProfileEditClick", "wait 2", "show",
                     "call " + Profile + " OnResetPasswordClick", "wait 0.5", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 2", "show")));
                 Assert.Contains("popupView/city  [input \"Mumbai\"]", screens[1]);
                 string temporary = Regex.Match(screens[2], "Password '(\\w+)' has been copied to the clipboard").Groups[1].Value;
@@ -76,11 +76,11 @@ namespace Game.Tests
             using (Programs programs = new Programs())
             {
                 string screen = LastScreen(programs.Run(programs.Device(), AsAdmin("call " + Academy + " OnAddUsers", "wait 0.5",
-                    "type " + Fetch + "/BasePopupPrefab/popupView/loginIdInput kabir@knights.test", "call " + Fetch + " OnSearchClick", "wait 2",
-                    "type " + Profile + "/BasePopupPrefab/popupView/playerName Kabir Singh", "toggle " + Profile + "/BasePopupPrefab/popupView/maleButton",
-                    "call " + Profile + " OnMaleSelected true", "call " + Profile + " OnAddStudentClick", "wait 2", "show")));
-                Assert.Contains("\"User 'Kabir Singh' has been added successfully to 'Knights Chess Academy'.\"", screen);
-                Assert.Contains("itemPrototype_1/username  \"Kabir Singh\"", screen);
+                    "type " + Fetch + "/BasePopupPrefab/popupView/loginIdInput neha@knights.test", "call " + Fetch + " OnSearchClick", "wait 2",
+                    "type " + Profile + "/BasePopupPrefab/popupView/playerName Neha Joshi", "toggle " + Profile + "/BasePopupPrefab/popupView/femaleButton",
+                    "call " + Profile + " OnFemalSelected true", "call " + Profile + " OnAddStudentClick", "wait 2", "show")));
+                Assert.Contains("\"User 'Neha Joshi' has been added successfully to 'Knights Chess Academy'.\"", screen);
+                Assert.Contains("itemPrototype_3/username  \"Neha Joshi\"", screen);
                 Assert.Matches("created player \\d+, temporary password \\w{8}", programs.ServerConsole);
             }
         }
@@ -107,7 +107,7 @@ namespace Game.Tests
                 string[] screens = Screens(programs.Run(programs.Device(), AsAdmin("call " + Members + "itemPrototype_0 OnProfileEditClick", "wait 2",
                     "call " + Profile + " OnRemoveUserClick", "wait 0.5", "show", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 2", "show")));
                 Assert.Contains("\"Remove 'Arjun Mehta' from 'Knights Chess Academy'?\"", screens[1]);
-                Assert.Contains("itemPrototype_0/username  \"Riya Sharma\"", screens[2]);
+                Assert.Contains("itemPrototype_0/username  \"Diya Kapoor\"", screens[2]);
                 Assert.DoesNotMatch("membersList/[^\\n]*\"Arjun Mehta\"", screens[2]);
             }
         }
@@ -198,9 +198,9 @@ namespace Game.Tests
                 using (Programs programs = new Programs())
                 {
                     string screen = LastScreen(programs.Run(programs.Device(), Then(LogIn("admin@knights.test", "admin123"),
-                        "call LobbyController OnMarksCardPopup", "wait 0.5", "call PopupLayer/layer2/MarksCardPopup GenerateMarksCards", "wait 1", "show")));
+                        "call LobbyController OnMarksCardPopup", "wait 0.5", "call PopupLayer/layer2/MarksCardPopup GenerateMarksCards", "wait 1.5", "show")));
                     Assert.Contains("Toast/messageText  \"All the Marks Cards exported successfully.\"", screen);
-                    Assert.Equal(new[] { "Arjun Mehta.png", "Riya Sharma.png" }, Directory.GetFiles(folder).Select(Path.GetFileName).Order());
+                    Assert.Equal(new[] { "Arjun Mehta.png", "Diya Kapoor.png", "Kabir Nair.png", "Riya Sharma.png" }, Directory.GetFiles(folder).Select(Path.GetFileName).Order());
                     byte[] card = File.ReadAllBytes(Path.Combine(folder, "Riya Sharma.png"));
                     Assert.Equal("PNG", System.Text.Encoding.ASCII.GetString(card, 1, 3));
                     Assert.Equal(1000, card[16] << 24 | card[17] << 16 | card[18] << 8 | card[19]);

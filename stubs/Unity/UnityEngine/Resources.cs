@@ -100,14 +100,26 @@ namespace UnityEngine
                 if (f.GetValue(c) is Object existing && existing) continue;
                 PrefabFact fact = inner != null && inner.TryGetValue(f.Name, out PrefabFact given) ? given : FactFor(c.GetType(), f.Name);
                 if (fact?.Shared == true && typeof(Component).IsAssignableFrom(f.FieldType)) continue;
-                object value = fact?.Value ?? Make(f.FieldType, f.Name, c.gameObject, chain, fact);
+                object value = fact?.Path != null ? Engine.FindChildByPath(c.gameObject, fact.Path)?.GetComponent(f.FieldType)
+                    : fact?.Value ?? Make(f.FieldType, f.Name, c.gameObject, chain, fact);
                 if (value != null) f.SetValue(c, value);
                 if (fact != null) Apply(fact, value);
+                if (fact?.Calls != null && value is Component held)
+                    (Engine.Fields(held.GetType()).Where(Engine.Serialized).Select(e => e.GetValue(held)).OfType<Events.UnityEventBase>().FirstOrDefault())?.Persistent.Add((c, fact.Calls));
             }
             foreach (FieldInfo f in fields)
                 if (FactFor(c.GetType(), f.Name)?.Holds is string[] holds && f.GetValue(c) is IList list)
                     foreach (string name in holds)
                         list.Add(fields.First(x => x.Name == name).GetValue(c) is Component held ? held.transform : null);
+            foreach (FieldInfo f in fields)
+            {
+                PrefabFact fact = FactFor(c.GetType(), f.Name);
+                if (fact?.Under == null) continue;
+                Transform holder = f.DeclaringType.GetField(fact.Under, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(c) switch { GameObject g => g.transform, Component k => k.transform, _ => null };
+                object value = f.GetValue(c);
+                foreach (Object o in value is IEnumerable list ? list.OfType<Object>() : new[] { value as Object })
+                    (o is GameObject g ? g.transform : (o as Component)?.transform)?.SetParent(holder, false);
+            }
         }
 
         static PrefabFact FactFor(Type owner, string field)
@@ -126,9 +138,16 @@ namespace UnityEngine
                 GameObject go = o is GameObject g ? g : (o as Component)?.gameObject;
                 if (go == null) continue;
                 if (fact.Hidden) go.SetActive(false);
+                if (fact.With != null && go.GetComponent(fact.With) == null) go.AddComponent(fact.With);
                 if (fact.Position.HasValue) go.transform.localPosition = fact.Position.Value;
                 if (fact.Size.HasValue) ((RectTransform)go.transform).sizeDelta = fact.Size.Value;
                 if (fact.On && go.GetComponent<UI.Toggle>() is UI.Toggle toggle) toggle.SetIsOnWithoutNotify(true);
+                if (fact.Input && go.GetComponent<UI.Text>() is UI.Text shown)
+                {
+                    Component input = go.AddComponent(typeof(UI.InputField));
+                    typeof(UI.InputField).GetField("m_TextComponent", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(input, shown);
+                    Fill(input, new HashSet<Type> { typeof(UI.InputField) });
+                }
                 if (fact.Text != null)
                 {
                     if (go.GetComponent<UI.Text>() is UI.Text text) text.text = fact.Text;
@@ -183,7 +202,7 @@ namespace UnityEngine
                 Type concrete = fact?.Carries ?? Concrete(type);
                 if (concrete == null || chain.Contains(concrete)) return null;
                 GameObject child = new GameObject(fieldName);
-                child.transform.SetParent(owner.transform, false);
+                child.transform.SetParent(fact?.Holder != null ? Make(typeof(GameObject), fact.Holder, owner, chain) is GameObject holder ? holder.transform : null : owner.transform, false);
                 if (typeof(Transform).IsAssignableFrom(concrete)) return child.transform;
                 Component c = child.AddComponent(concrete);
                 chain.Add(concrete);
@@ -227,5 +246,17 @@ namespace UnityEngine
         public string[] Holds;
         /// <summary>Facts for the fields of the component this field builds, by field name (e.g. the row prototype of a list view in it).</summary>
         public Dictionary<string, PrefabFact> Inner;
+        /// <summary>The label is the text of an InputField on its object, where a person types.</summary>
+        public bool Input;
+        /// <summary>The object sits under the object of this other field of the component (a template row in its holder).</summary>
+        public string Under;
+        /// <summary>Another component the field's object carries beside its own (e.g. an Outline on a label).</summary>
+        public Type With;
+        /// <summary>The field's object sits alone in a child object of this name (a list whose rows are the holder's children).</summary>
+        public string Holder;
+        /// <summary>The field points at the object at this path under the owner, built for an earlier field (e.g. "scrollRect/m_Content").</summary>
+        public string Path;
+        /// <summary>The event of the field's component (its first) calls this public method of the owner, as the prefab file wires it.</summary>
+        public string Calls;
     }
 }
