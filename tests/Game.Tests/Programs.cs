@@ -66,7 +66,13 @@ namespace Game.Tests
 
         public Process Launch(string device, params string[] commands)
         {
-            Process app = Start("ChessAcademy.dll", "\"" + Settings + "\"", device);
+            return LaunchWith(Settings, device, commands);
+        }
+
+        /// <summary>Starts the app from a launch URL whose query adds to the settings.</summary>
+        public Process LaunchWith(string settings, string device, params string[] commands)
+        {
+            Process app = Start("ChessAcademy.dll", "\"" + settings + "\"", device);
             app.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
             app.StandardInput.Close();
             return app;
