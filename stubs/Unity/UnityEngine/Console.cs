@@ -58,7 +58,7 @@ namespace UnityEngine
                     case "wait": return float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture);
                     case "quit": Application.Quit(); return 0f;
                     case "click": Click(Target(words)); break;
-                    case "drag": Drag(words.Length > 2 ? (words[1] + " " + words[2]).Split(' ') : words); break;
+                    case "drag": Drag(line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)); break;
                     case "type": Type(Target(words), words.Length > 2 ? words[2] : ""); break;
                     case "toggle": Toggle(Target(words)); break;
                     case "select": Select(Target(words), int.Parse(words[2])); break;
@@ -132,13 +132,13 @@ namespace UnityEngine
             PointerEventData data = new PointerEventData(EventSystem.current);
             Input.mousePosition = Middle(go);
             Input.Press(0);
-            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+            GameObject pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
             Engine.Frame();
             Input.Release();
-            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
-            GameObject clicked = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+            pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler) ?? pressed;
+            pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler) ?? pressed;
             Engine.Frame();
-            if (clicked == null) throw new ArgumentException(go.name + " takes no click");
+            if (pressed == null) throw new ArgumentException(go.name + " takes no click");
         }
 
         /// <summary>`drag FROM TO [right]`: presses at FROM's middle, moves over the frames to TO's middle and releases there.</summary>
