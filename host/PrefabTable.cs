@@ -57,6 +57,17 @@ public static class PrefabTable
         Fact<LeaderboardPopup>("groupButton", new PrefabFact { Text = "" });
         Fact<LeaderboardPopup>("durationButton", new PrefabFact { Text = "" });
         Fact<LeaderboardPopup>("formatButton", new PrefabFact { Text = "" });
+        // StudentWarPopup: its two tabs slide between the practice and tournament panels; it opens on practice games, whose mark shows
+        // (both panels wake as the popup opens, so each has its dates when the first student's lists are asked); the other tab's mark shows once picked
+        Fact<StudentWarPopup>("warListPanels", new PrefabFact { Holds = new[] { "practiceGames", "tournamentGames" } });
+        Fact<StudentWarPopup>("tournamentGamesSelectedImage", new PrefabFact { Hidden = true });
+        Fact<StudentTournamentGames>("studentTournamentList", new PrefabFact { Elements = 1 });
+        Fact<StudentTournamentGames>("tournamentPairingList", new PrefabFact { Elements = 1 });
+        Fact<StudentTournamentGames>("tournamentPairingTransformList", new PrefabFact { Holds = new[] { "tournamentPairingList[0]" } });
+        Fact<StudentTournamentGames>("categoryButtonList", new PrefabFact { Elements = 1 });
+        // A changed date asks again through the popup that holds both panels (StudentPracticeGames.OnClickFrom)
+        Fact<StudentPracticeGames>("studentWarPopup", new PrefabFact { Shared = true });
+        Fact<StudentTournamentGames>("studentWarPopup", new PrefabFact { Shared = true });
 
         // Chat
         // SingleChatListWindow copies these templates per message (addMyChatView, addOpponentsChatView, addGroupInfoView)

@@ -1,4 +1,4 @@
-// Stand-in for the chess academy game server: an academy's members (list, profiles, add, remove, password reset), the leaderboard and homework statistics
+// Stand-in for the chess academy game server: an academy's members (list, profiles, add, remove, password reset), the leaderboard, homework statistics and a student's review (finished wars and tournaments)
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,6 +27,14 @@ namespace ServerStandIn
         public const int HomeworkStatisticsResponse = 1100065;
         public const int ResetPasswordRequest = 1100084;
         public const int ResetPasswordResponse = 1100085;
+        public const int PracticeGameRequest = 1500020;
+        public const int PracticeGameResponse = 1500021;
+        public const int TournamentRoundPairing = 1600030;
+        public const int TmtPlayerRoundsRequest = 1600036;
+        public const int TmtPlayerRoundsResponse = 1600037;
+        public const int TournamentItemInfo = 1600038;
+        public const int PlayersTournamentListRequest = 1600039;
+        public const int PlayersTournamentListResponse = 1600040;
     }
 
     public partial class Account
@@ -282,6 +290,69 @@ namespace ServerStandIn
             JObject response = frame(connection, Ids.HomeworkStatisticsResponse);
             response["dataList"] = ranges;
             response["daysDiffType"] = 0;
+            connection.Send(response);
+        }
+
+        // A student under review: the requester, or a player of one of its academies
+        private Account reviewed(Account account, JObject message)
+        {
+            Account player = state.FindAccount((long?)message["selectedPlayerID"] ?? 0);
+            return player != null && (player == account || state.ShareInstitution(player, account)) ? player : null;
+        }
+
+        // The student's wars that ended on the days asked (the app sends its own clock's dates)
+        [Handles(Ids.PracticeGameRequest)]
+        private void onPracticeGame(Connection connection, Account account, JObject message)
+        {
+            Account player = reviewed(account, message);
+            DateTime from = State.FromJavaDate((string)message["startDate"]).Date, to = State.FromJavaDate((string)message["endDate"]).Date;
+            JObject response = frame(connection, Ids.PracticeGameResponse);
+            response["practiceGameList"] = new JArray(state.Wars.Where(w => player != null && w.linkStatus == LinkStatus.Completed
+                && (w.teamA.Contains(player.playerId) || w.teamB.Contains(player.playerId))
+                && DateTimeOffset.FromUnixTimeMilliseconds(w.completedTime).LocalDateTime.Date >= from
+                && DateTimeOffset.FromUnixTimeMilliseconds(w.completedTime).LocalDateTime.Date <= to)
+                .OrderByDescending(w => w.completedTime).Select(w => Messages.GameLink(state, w)));
+            connection.Send(response);
+        }
+
+        // The completed tournaments the student played that ran during the months asked
+        [Handles(Ids.PlayersTournamentListRequest)]
+        private void onPlayersTournamentList(Connection connection, Account account, JObject message)
+        {
+            Account player = reviewed(account, message);
+            DateTime now = State.IndiaNow;
+            DateTime from = new DateTime((int?)message["fromYear"] ?? now.Year, (int?)message["fromMonth"] ?? now.Month, 1);
+            DateTime to = new DateTime((int?)message["toYear"] ?? now.Year, (int?)message["toMonth"] ?? now.Month, 1).AddMonths(1);
+            JObject response = frame(connection, Ids.PlayersTournamentListResponse);
+            response["itemList"] = new JArray(state.Tournaments.Where(t => player != null && t.completed && joined(t, player.playerId)
+                && startOf(t) < to && State.FromJavaDate((string)t.setup["endDate"]) >= from).Select(t =>
+            {
+                JObject item = Messages.Nested(Ids.TournamentItemInfo, -1);
+                item["tournamentItem"] = tournamentItem(t, player);
+                item["tournamentInfo"] = tournamentInfo(t);
+                return item;
+            }));
+            connection.Send(response);
+        }
+
+        // The student's games of a tournament, round by round, in each category it played
+        [Handles(Ids.TmtPlayerRoundsRequest)]
+        private void onTmtPlayerRounds(Connection connection, Account account, JObject message)
+        {
+            Account player = reviewed(account, message);
+            Tournament t = state.FindTournament((long?)message["tID"] ?? 0);
+            List<int> categories = player == null || t == null ? new List<int>() : t.players.Where(p => p.Value.Contains(player.playerId)).Select(p => p.Key).ToList();
+            JObject response = frame(connection, Ids.TmtPlayerRoundsResponse);
+            response["selectedPlayerList"] = new JArray(categories.Select(c => tournamentPlayer(t, c, player.playerId)));
+            response["gameList"] = new JArray(categories.SelectMany(c => (t.rounds.TryGetValue(c, out List<List<Pairing>> rounds) ? rounds : new List<List<Pairing>>())
+                .SelectMany((games, i) => games.Where(g => g.white == player.playerId || g.black == player.playerId).Select(g =>
+                {
+                    JObject pairing = Messages.Nested(Ids.TournamentRoundPairing, -1);
+                    pairing["round"] = i + 1;
+                    pairing["pairingItem"] = pairingItem(t, c, g);
+                    return pairing;
+                }))));
+            response["teamList"] = new JArray();
             connection.Send(response);
         }
     }

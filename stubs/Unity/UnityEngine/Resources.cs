@@ -110,8 +110,8 @@ namespace UnityEngine
             }
             foreach (FieldInfo f in fields)
                 if (FactFor(c.GetType(), f.Name)?.Holds is string[] holds && f.GetValue(c) is IList list)
-                    foreach (string name in holds)
-                        list.Add(fields.First(x => x.Name == name).GetValue(c) is Component held ? held.transform : null);
+                    foreach (string[] name in holds.Select(h => h.Split('[', ']'))) // "field" or "listField[index]"
+                        list.Add((fields.First(x => x.Name == name[0]).GetValue(c) is var held && name.Length > 1 && held is IList heldList ? heldList[int.Parse(name[1])] : held) is Component k ? k.transform : null);
             foreach (FieldInfo f in fields)
             {
                 PrefabFact fact = FactFor(c.GetType(), f.Name);
@@ -257,7 +257,7 @@ namespace UnityEngine
         public object Value;
         /// <summary>The field points at the prefab's one object of its type, not an object of its own.</summary>
         public bool Shared;
-        /// <summary>A list of Transforms holding the objects of these other fields of the component (e.g. a popup's tab panels).</summary>
+        /// <summary>A list of Transforms holding the objects of these other fields of the component (e.g. a popup's tab panels), or of a list's element ("list[0]").</summary>
         public string[] Holds;
         /// <summary>Facts for the fields of the component this field builds, by field name (e.g. the row prototype of a list view in it).</summary>
         public Dictionary<string, PrefabFact> Inner;

@@ -26,7 +26,7 @@ public class StudentPracticeGames : MonoBehaviour {
     }
     public void OnPracticeGameResponse(PracticeGameResponse practiceGameResponse) {
         string dateRangeText = " between " + practiceFromDateText.text + " and " + practiceToDateText.text;
-        completedGamesList.SetWarsList(practiceGameResponse.practiceGameList, dateRangeText, "");
+        completedGamesList.SetWarsList(practiceGameResponse.practiceGameList, "", dateRangeText);
     }
     public void SendPracticeGameRequest() {
         PracticeGameRequest practiceGameRequest = new PracticeGameRequest();
