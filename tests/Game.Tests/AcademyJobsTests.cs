@@ -212,5 +212,68 @@ namespace Game.Tests
                 Directory.Delete(folder, true);
             }
         }
+
+        const string Review = "PopupLayer/layer2/StudentWarPopup";
+        const string ReviewView = Review + "/BasePopupPrefab/popupView";
+        const string Dates = "PopupLayer/layer2/DateSelectionPanel";
+
+        // The coach joins the running coaching session and opens the student review from its upload menu
+        static string[] CoachReviews(params string[] more)
+        {
+            return Then(Then(LogIn("coach@knights.test", "coach123"), "call LobbyController/layer2/Player_buttons OnCoachingClick", "wait 2",
+                "call PopupLayer/layer2/CoachingListPopup/BasePopupPrefab/popupView/courseListPanels/runningCoachingItemList(Clone) OnClick", "wait 5",
+                "call GameTableController/layer2/Board/coachingPanel OnUploadClick", "wait 0.5",
+                "call PopupLayer/layer2/UploadGamesMenuPopup OnStudentWarsClick", "wait 2"), more);
+        }
+
+        [Fact]
+        public void ACoachReviewsAStudentsFinishedWarsAndTournamentsInACoachingSession()
+        {
+            using (Programs programs = new Programs())
+            {
+                // Riya loses a war against the computer by resigning
+                string panel = "PopupLayer/layer2/OpponentsSelectionPopup/BasePopupPrefab/popupView/panelHolder/OpponentsSelectionPanel";
+                programs.Run(programs.Device(), Then(LogIn("riya@knights.test", "student1"), "call LobbyController/layer2/Player_buttons OnCreateWarClick", "wait 2",
+                    "call " + panel + " FightAComputerClicked", "wait 1",
+                    "call " + panel + "/panelHolder/TeamSelectionPanel[2]/teamSelectionPanelDynamicScroll/itemPrototype_2 OnRowClick true", "wait 1",
+                    "call PopupLayer/layer2/CreateWarPopUp OnPlayButtonClicked", "wait 3",
+                    "call GameTableController OnGameEndClick false", "wait 0.5", "call PopupLayer/layer1/ConfirmationPopup OnYesClick", "wait 2"));
+                string[] screens = Screens(programs.Run(programs.Device(), CoachReviews("show",
+                    "call " + ReviewView + "/studentList/playersList(Clone)[1] OnSelect", "wait 1", "show",
+                    "call " + Review + " SelectedTournamentGames false", "wait 1", "show")));
+                Assert.Contains("studentList/playersList(Clone)[1]/nameText  \"Riya Sharma\"", screens[1]);
+                Assert.Contains("completedGamesList/emptyMessage  \"The selected user has not played any war between ", screens[1]);
+                string row = "completedGamesList/dynamicScrollPanel/gameLinkPrefabReference_0/";
+                Assert.Contains(row + "resultText  \"0 - 1\"", screens[2]);
+                Assert.Contains(row + "profilesHolder/PlayerViewNonGame(Clone)/playerName  \"Riya Sharma\"", screens[2]);
+                Assert.Contains("studentTournamentList/tournamentName  \"Knights Rapid Cup\"", screens[3]);
+                Assert.Contains("categoryButtonList/buttonNameText  \"<b>Open</b>\\nPoints : <b>2 / 2</b>\"", screens[3]);
+                Assert.Contains("pairingLinkSample(Clone)[1]/roundNumberText  \"Round : 2\"", screens[3]);
+                Assert.Contains("pairingLinkSample(Clone)[1]/rightProfilesHolder/PlayerViewNonGame(Clone)/playerName  \"Kabir Nair\"", screens[3]);
+                Assert.Contains("<- 1600036", programs.ServerConsole);
+            }
+        }
+
+        [Fact]
+        public void TheStudentReviewRefusesALaterDate()
+        {
+            DateTime tomorrow = DateTime.Today.AddDays(1), earlier = DateTime.Today.AddDays(-20);
+            string date = Dates + "/BasePopupPrefab/popupView/";
+            using (Programs programs = new Programs())
+            {
+                string[] screens = Screens(programs.Run(programs.Device(), CoachReviews(
+                    "call " + ReviewView + "/practiceGames OnClickTo", "wait 0.5", "type " + date + "day1Input " + tomorrow.Day,
+                    "type " + date + "month1Input " + tomorrow.ToString("MMM"), "type " + date + "year1Input " + tomorrow.Year,
+                    "call " + Dates + " OnSelectClick", "wait 0.5", "show", "call PopupLayer/layer2/InformationPopup OnButtonClick", "wait 0.5",
+                    "call " + ReviewView + "/practiceGames OnClickFrom", "wait 0.5", "type " + date + "day1Input " + earlier.Day,
+                    "type " + date + "month1Input " + earlier.ToString("MMM"), "type " + date + "year1Input " + earlier.Year,
+                    "call " + Dates + " OnSelectClick", "wait 1", "show")));
+                Assert.Contains("InformationPopup(Clone)/BasePopupPrefab(Clone)/popupView/messageText  \"You cannot set later date\"", screens[1]);
+                string today = DateTime.Today.ToString("dd MMM, yyyy");
+                Assert.Contains("practiceToDateText  \"" + today + "\"", screens[1]);
+                // An earlier date is taken and the lists are asked again for it
+                Assert.Contains("emptyMessage  \"The selected user has not played any war between " + earlier.ToString("dd MMM, yyyy") + " and " + today + ".\"", screens[2]);
+            }
+        }
     }
 }
