@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+using static Game.Tests.Programs;
+
+namespace Game.Tests
+{
+    public class PlayJobsTests
+    {
+        const string Board = "GameTableController/layer2/Board/";
+        const string Menu = "call GameTableController/layer1/GameBottomBar/gameMenuButton OnMenuClick";
+        const string Selection = "PopupLayer/layer2/OpponentsSelectionPopup";
+        const string Panel = Selection + "/BasePopupPrefab/popupView/panelHolder/OpponentsSelectionPanel";
+        const string Join = "call PopupLayer/layer2/WarZonePopup/BasePopupPrefab/popupView/warsListHolder/WarsScrollPanel[1]/dynamicScrollPanel/gameLinkPrefabReference_0/rightPlayerPanel OnJoinClick";
+
+        /// <summary>Taps the piece that started on one square (pieces keep their index: the FEN order, a8 first) and then a square (a1 = 0, h8 = 63).</summary>
+        static string[] Move(int piece, int square)
+        {
+            return new[] { "call " + Board + "pawnsLayer/SinglePawn[" + piece + "] ProcessMouseDown", "wait 0.3", "call " + Board + "squaresHolder/Square[" + square + "] ProcessPointerClick" };
+        }
+
+        static string[] Steps(params object[] steps)
+        {
+            return steps.SelectMany(s => s is string[] many ? many : new[] { (string)s }).ToArray();
+        }
+
+        static string[] Screens(string output) { return Regex.Split(output, "--- screen ---"); }
+
+        /// <summary>Riya (white) challenges the coach (black), who joins at 13 s; from then on each script's time runs about equal.</summary>
+        static (string coach, string riya) Game(Programs programs, string[] coach, string[] riya)
+        {
+            Process coachApp = programs.Launch(programs.Device(), Steps(LogIn("coach@knights.test", "coach123"), "wait 13", Join, "wait 3", coach));
+            Until(() => programs.ServerConsole.Contains("-> 1100011"));
+            string riyaOutput = programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
+                "call LobbyController/layer2/Player_buttons OnCreateWarClick", "wait 2", "call " + Panel + " FightACoachClicked", "wait 1",
+                "call " + Selection + " OnSearch Vikram", "wait 0.5", "call " + Panel + "/panelHolder/TeamSelectionPanel[1]/teamSelectionPanelDynamicScroll/itemPrototype_0 OnRowClick true",
+                "wait 1", "call PopupLayer/layer2/CreateWarPopUp OnPlayButtonClicked", "wait 8", riya));
+            return (Finish(coachApp), riyaOutput);
+        }
+
+        [Fact]
+        public void FoolsMateIsPlayedOnBothBoardsAndEndsTheGameWithTheRatingChange()
+        {
+            using (Programs programs = new Programs())
+            {
+                var (coach, riya) = Game(programs,
+                    Steps("wait 1", "show", Move(20, 28), "wait 0.5", "show", "wait 1", Move(12, 36), "wait 6", Move(3, 31), "wait 3", "show"),
+                    Steps(Move(21, 21), "wait 0.3", "show", "wait 5.4", Move(22, 30), "wait 9", "show"));
+                string[] coachScreens = Screens(coach), riyaScreens = Screens(riya);
+                // Riya's move is on both boards; the coach cannot move her pieces
+                Assert.Contains("notationItem(Clone)/description  \"1. f3\"", riyaScreens[1]);
+                Assert.Contains("notationItem(Clone)/description  \"1. f3\"", coachScreens[1]);
+                Assert.DoesNotContain("Square(Clone)[28]/highlight", coachScreens[2]);
+                Assert.DoesNotContain("notationItem(Clone)[1]", coachScreens[2]);
+                Assert.Contains("countDownText  \"24 hours\"", coachScreens[1]);
+                Assert.Contains("winTypeText  \"Won by Checkmate\"", coachScreens[3]);
+                Assert.Contains("winnerProfileList/ratingChangeText  \"(1850 + 10)\"", coachScreens[3]);
+                Assert.Contains("winTypeText  \"Lost by Checkmate\"", riyaScreens[2]);
+                Assert.Contains("winnerProfileList/ratingChangeText  \"(1210 - 10)\"", riyaScreens[2]);
+            }
+        }
+
+        [Fact]
+        public void ADrawOfferIsDeclinedAndTheGameEndsByResignation()
+        {
+            using (Programs programs = new Programs())
+            {
+                var (coach, riya) = Game(programs,
+                    Steps("wait 1", Menu, "wait 0.5", "call PopupLayer/layer1/GameMenuPopup OnOfferDraw", "wait 0.5", "show",
+                        "call PopupLayer/layer1/InformationPopup OnButtonClick", "wait 3", "show", "call PopupLayer/layer2/ConfirmationPopup OnNoClick", "wait 8", "show"),
+                    Steps("wait 2", Menu, "wait 0.5", "call PopupLayer/layer1/GameMenuPopup OnOfferDraw", "wait 0.5", "call PopupLayer/layer1/ConfirmationPopup OnYesClick",
+                        "wait 5", "show", "call PopupLayer/layer2/InformationPopup OnButtonClick", "wait 0.5",
+                        Menu, "wait 0.5", "call PopupLayer/layer1/GameMenuPopup OnOfferDraw", "wait 0.5", "show", "call PopupLayer/layer1/InformationPopup OnButtonClick",
+                        "wait 0.5", Menu, "wait 0.5", "call PopupLayer/layer1/GameMenuPopup OnResign", "wait 0.5", "call PopupLayer/layer1/ConfirmationPopup OnYesClick", "wait 3", "show"));
+                string[] coachScreens = Screens(coach), riyaScreens = Screens(riya);
+                Assert.Contains("\"Not Your Turn\"", coachScreens[1]);
+                Assert.Contains("\"Your opponent is offering a Draw.\\nWould you like to accept it?\"", coachScreens[2]);
+                Assert.Contains("\"Your opponent rejected the draw offer.\"", riyaScreens[1]);
+                Assert.Contains("\"Limit Reached\"", riyaScreens[2]);
+                Assert.Contains("winTypeText  \"Lost by Resignation\"", riyaScreens[3]);
+                Assert.Contains("winTypeText  \"Won by Resignation\"", coachScreens[3]);
+            }
+        }
+    }
+}
