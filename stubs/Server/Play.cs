@@ -28,6 +28,7 @@ namespace ServerStandIn
         public const int WatchWar = 1400022;
         public const int UnwatchWar = 1400023;
         public const int TimeSync = 1400025;
+        public const int SendAvailabilityType = 1100037;
     }
 
     // A game on a board: two teams, the moves so far, the clocks, and who watches
@@ -394,19 +395,34 @@ namespace ServerStandIn
             long boardId = (long?)message["boardId"] ?? 0;
             Board board = state.Boards.FirstOrDefault(b => b.boardId == boardId && b.Players.Concat(b.watchers).Contains(account.playerId));
             string text = (string)message["chatMessage"] ?? "";
-            if (board == null || text.Trim().Length == 0)
+            if (board != null && text.Trim().Length > 0)
             {
-                return;
+                addGameChat(board, account, 1, text, message["teamId"] ?? 0, message["replyChatId"] ?? 0);
             }
+        }
+
+        // Away (on vacation for a number of seconds) or back: a line of that type on each running game of the player
+        [Handles(Ids.SendAvailabilityType)]
+        private void onSendAvailabilityType(Connection connection, Account account, JObject message)
+        {
+            bool back = ((int?)message["availabilityType"] ?? 1) == 1;
+            foreach (Board board in state.Boards.Where(b => !b.ended && b.Players.Contains(account.playerId)).ToList())
+            {
+                addGameChat(board, account, back ? 7 : 8, back ? "I am back" : "On vacation for " + ((long?)message["duration"] ?? 0) / 86400 + " days", 0, 0);
+            }
+        }
+
+        private void addGameChat(Board board, Account account, int chatType, string text, JToken teamId, JToken replyChatId)
+        {
             JObject chat = Messages.Nested(Ids.GameChat, -1);
             chat["boardId"] = board.boardId;
             chat["chatId"] = board.chats.Count + 1;
-            chat["teamId"] = message["teamId"] ?? 0;
-            chat["chatType"] = 1;
+            chat["teamId"] = teamId;
+            chat["chatType"] = chatType;
             chat["chatOwner"] = Messages.PlayerGame(account, board.boardId);
             chat["chatMessage"] = text;
             chat["votedPlayers"] = new JArray();
-            chat["replyChatId"] = message["replyChatId"] ?? 0;
+            chat["replyChatId"] = replyChatId;
             chat["sentTime"] = State.Now;
             board.chats.Add(chat);
             sendToBoard(board, c =>

@@ -83,5 +83,46 @@ namespace Game.Tests
                 Assert.Contains("winTypeText  \"Won by Resignation\"", coachScreens[3]);
             }
         }
+    
+
+        [Fact]
+        public void AChatLineReachesTheOpponentAndAWatcherSeesTheMovesLiveThenLeavesForTheWarZone()
+        {
+            using (Programs programs = new Programs())
+            {
+                const string chat = "PopupLayer/layer2/GameChattingPanel";
+                const string input = "type " + chat + "/BasePopupPrefab/popupView/chatInput ";
+                Process coachApp = programs.Launch(programs.Device(), Steps(LogIn("coach@knights.test", "coach123"), "wait 13", Join, "wait 6", "show",
+                    "call GameTableController/layer1/GameBottomBar OnChatClick", "wait 0.5", "show", Move(12, 36), "wait 6", "show"));
+                Process meenaApp = programs.Launch(programs.Device(), Steps(LogIn("arbiter@knights.test", "arbiter1"), "wait 17",
+                    "call LobbyController/layer2/Player_buttons OnWarZoneClick", "wait 0.5", "call PopupLayer/layer2/WarZonePopup SelectedWatchWar", "wait 1", "show",
+                    "call PopupLayer/layer2/WarZonePopup/BasePopupPrefab/popupView/warsListHolder/WarsScrollPanel[2]/dynamicScrollPanel/gameLinkPrefabReference_0 OnWatchClick",
+                    "wait 2", "show", "wait 3", Menu, "wait 0.5", "show", "call GameTableController OnBackButtonClicked", "wait 0.5", "call PopupLayer/layer1/MenuPopUp OnLogoutClick", "wait 3", "show"));
+                Until(() => Regex.Matches(programs.ServerConsole, "-> 1100011").Count == 2);
+                string riya = programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
+                    "call LobbyController/layer2/Player_buttons OnCreateWarClick", "wait 2",
+                    "call " + Panel + "/panelHolder/TeamOpponentSelectionPanel/teamSelectionPanel/teamSelectionPanelDynamicScroll/itemPrototype_1 OnRowClick true", "wait 1",
+                    "call PopupLayer/layer2/CreateWarPopUp OnPlayButtonClicked", "wait 8", Move(21, 21), "wait 0.5",
+                    "call GameTableController/layer1/GameBottomBar OnChatClick", "wait 0.5", input + "  ", "call " + chat + " OnSendChatClick",
+                    input + "Good luck!", "call " + chat + " OnSendChatClick", "wait 1", "show"));
+                string[] coachScreens = Screens(Finish(coachApp)), meenaScreens = Screens(Finish(meenaApp));
+                Assert.Single(Regex.Matches(programs.ServerConsole, "<- 1400012"));
+                Assert.Contains("myChatView(Clone)/messageText  \"Good luck!\"", riya);
+                Assert.Contains("GameBottomBar(Clone)/chatNotifText  \"1\"", coachScreens[1]);
+                Assert.Contains("opponentsChatView(Clone)/messageText  \"Good luck!\"", coachScreens[2]);
+
+                Assert.Contains("WarsScrollPanel(Clone)[2]/dynamicScrollPanel/gameLinkPrefabReference_0", meenaScreens[1]);
+                Assert.Contains("notationItem(Clone)/description  \"1. f3\"", meenaScreens[2]);
+                Assert.DoesNotContain("GameBottomBar(Clone)/chatButton", meenaScreens[2]);
+                Assert.Contains("notationItem(Clone)[1]/description  \"1... e5\"", meenaScreens[3]);
+                Assert.Contains("GameMenuPopup(Clone)", meenaScreens[3]);
+                Assert.DoesNotContain("offerDraw", meenaScreens[3]);
+                Assert.DoesNotContain("/resign", meenaScreens[3]);
+                Assert.Contains("notationItem(Clone)[1]/description  \"1... e5\"", coachScreens[3]);
+                Assert.Contains("PopupLayer/layer2/WarZonePopup(Clone)", meenaScreens[4]);
+                Assert.Contains("\nLobbyController\n", meenaScreens[4]);
+                Assert.Contains("<- 1400023", programs.ServerConsole);
+            }
+        }
     }
 }
