@@ -32,6 +32,9 @@ public static class PrefabTable
         // The game end popups show each player of a team (four at most) with the rating change
         Fact<BaseGameEndPopup>("winnerProfileList", new PrefabFact { Elements = 4, Carries = typeof(PlayerViewNonGame) });
         Fact<DrawPopup>("opponentProfileList", new PrefabFact { Elements = 4, Carries = typeof(PlayerViewNonGame) });
+        // The board editor: the submit button's label (PuzzleSolver sets it), the en passant row that the popup copies for each square
+        Fact<PuzzleSolver>("submitButton", new PrefabFact { Text = "Submit" });
+        Fact<EnPassantOptionsPopup>("enPassantList", new PrefabFact { Elements = 1 });
 
         // Tournaments, setup
 

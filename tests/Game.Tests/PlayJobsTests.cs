@@ -124,5 +124,34 @@ namespace Game.Tests
                 Assert.Contains("<- 1400023", programs.ServerConsole);
             }
         }
+    
+
+        [Fact]
+        public void TheBoardEditorChecksThePuzzleAndOffersOnlyTheCastlingAndEnPassantThatThePiecesAllow()
+        {
+            using (Programs programs = new Programs())
+            {
+                const string editor = "call GameTableController/layer2/Board ";
+                const string solve = "call GameTableController/layer2/PuzzleCreator OnSolveClick";
+                const string okay = "call PopupLayer/layer1/InformationPopup OnButtonClick";
+                string[] screens = Screens(programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
+                    "call LobbyController/layer2/Player_buttons OnPuzzleClick", "wait 1", "call PopupLayer/layer2/PuzzlePopup OnCreatePuzzleClick", "wait 3",
+                    "call PopupLayer/layer2/UploadGamesMenuPopup OnEmptyBoardClick", "wait 0.5", solve, "wait 0.5", "show", okay, "wait 0.3",
+                    editor + "OnCastlingClick", "wait 0.5", "show", "call PopupLayer/layer2/CastlingOptionsPopup hidePopup", "wait 0.3",
+                    editor + "OnFullBoardClick true", "wait 0.5", solve, "wait 0.5", "show", okay, "wait 0.3",
+                    editor + "OnCastlingClick", "wait 0.5", "show", "call PopupLayer/layer2/CastlingOptionsPopup hidePopup", "wait 0.3",
+                    editor + "OnEnPassantClick", "wait 0.5", "show")));
+                Assert.Contains("headerText  \"Improper Puzzle\"", screens[1]);
+                Assert.Contains("\"Please create a puzzle to continue.\"", screens[1]);
+                foreach (string greyed in new[] { "whiteKingGreyout", "whiteQueenGreyout", "blackKingGreyout", "blackQueenGreyout" })
+                {
+                    Assert.Contains("popupView/" + greyed, screens[2]);
+                    Assert.DoesNotContain("popupView/" + greyed, screens[4]);
+                }
+                Assert.Contains("\"The Puzzle should not be the Initial Board Setup. Please create a proper puzzle to continue.\"", screens[3]);
+                Assert.Contains("enPassantList/rowText  \"No En Passant\"", screens[5]);
+                Assert.DoesNotContain("enPassantList[1]", screens[5]);
+            }
+        }
     }
 }

@@ -126,6 +126,7 @@ namespace UnityEngine
                 {
                     if (go.GetComponent<UI.Text>() is UI.Text text) text.text = fact.Text;
                     else if (go.GetComponent<TMPro.TMP_Text>() is TMPro.TMP_Text tmp) tmp.text = fact.Text;
+                    else ((UI.Text)Make(typeof(UI.Text), "Text", go, new HashSet<Type>())).text = fact.Text; // a button's label: a child Text of its own
                 }
             }
         }

@@ -994,6 +994,7 @@ public class Board : MonoBehaviour
                         var pawn = pawnsList[pawnCount++];
                         pawn.gameObject.SetActive(true);
                         pawn.PawnName = rowChar;
+                        pawn.PuzzlePawn = false;
                         pawn.MySquare = SquaresList[row * GameConstants.TOTAL_COLUMNS + column];
                     }
                     else
