@@ -94,7 +94,7 @@ namespace Game.Tests
                 const string input = "type " + chat + "/BasePopupPrefab/popupView/chatInput ";
                 Process coachApp = programs.Launch(programs.Device(), Steps(LogIn("coach@knights.test", "coach123"), "wait 13", Join, "wait 6", "show",
                     "call GameTableController/layer1/GameBottomBar OnChatClick", "wait 0.5", "show", Move(12, 36), "wait 6", "show"));
-                Process meenaApp = programs.Launch(programs.Device(), Steps(LogIn("arbiter@knights.test", "arbiter1"), "wait 17",
+                Process meenaApp = programs.Launch(programs.Device(), Steps(LogIn("kabir@knights.test", "student1"), "wait 17",
                     "call LobbyController/layer2/Player_buttons OnWarZoneClick", "wait 0.5", "call PopupLayer/layer2/WarZonePopup SelectedWatchWar", "wait 1", "show",
                     "call PopupLayer/layer2/WarZonePopup/BasePopupPrefab/popupView/warsListHolder/WarsScrollPanel[2]/dynamicScrollPanel/gameLinkPrefabReference_0 OnWatchClick",
                     "wait 2", "show", "wait 3", Menu, "wait 0.5", "show", "call GameTableController OnBackButtonClicked", "wait 0.5", "call PopupLayer/layer1/MenuPopUp OnLogoutClick", "wait 3", "show"));

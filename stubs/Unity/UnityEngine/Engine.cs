@@ -284,7 +284,12 @@ namespace UnityEngine
             foreach (FieldInfo f in Fields(from.GetType()).Where(Serialized))
             {
                 object v = f.GetValue(from);
-                if (v is Events.UnityEventBase) continue;
+                if (v is Events.UnityEventBase e)
+                {
+                    if (f.GetValue(to) is Events.UnityEventBase copy)
+                        foreach ((Object target, string method) in e.Persistent) copy.Persistent.Add(((Object)Remap(target, null, map), method));
+                    continue;
+                }
                 f.SetValue(to, Remap(v, f.FieldType, map));
             }
         }
@@ -313,7 +318,9 @@ namespace UnityEngine
                 foreach (FieldInfo f in Fields(t).Where(Serialized))
                 {
                     object fv = f.GetValue(v);
-                    if (!(fv is Events.UnityEventBase)) f.SetValue(copy, Remap(fv, f.FieldType, map, depth + 1));
+                    if (!(fv is Events.UnityEventBase e)) f.SetValue(copy, Remap(fv, f.FieldType, map, depth + 1));
+                    else if (f.GetValue(copy) is Events.UnityEventBase copied)
+                        foreach ((Object target, string method) in e.Persistent) copied.Persistent.Add(((Object)Remap(target, null, map), method));
                 }
                 return copy;
             }
