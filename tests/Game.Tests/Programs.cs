@@ -15,6 +15,8 @@ namespace Game.Tests
         readonly StringBuilder serverConsole = new StringBuilder();
         readonly List<string> dataPaths = new List<string>();
         public readonly string Settings;
+        /// <summary>More of the launch URL's query for the apps started next (e.g. a link's "&amp;linkType=9&amp;ChatGroupID=71").</summary>
+        public string Link = "";
 
         public Programs()
         {
@@ -66,7 +68,7 @@ namespace Game.Tests
 
         public Process Launch(string device, params string[] commands)
         {
-            Process app = Start("ChessAcademy.dll", "\"" + Settings + "\"", device);
+            Process app = Start("ChessAcademy.dll", "\"" + Settings + Link + "\"", device);
             app.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
             app.StandardInput.Close();
             return app;
