@@ -150,5 +150,50 @@ namespace Game.Tests
                 Assert.Contains("opponentsChatView(Clone)/messageText  \"Welcome to the Evening Batch! Classes are at 6 pm.\"", screen);
             }
         }
+
+        [Fact]
+        public void ADissolvedGroupLeavesEveryMembersList()
+        {
+            using (Programs programs = new Programs())
+            {
+                string riya = LastScreen(Receiving(programs, Riya("call LobbyController/layer2/LobbyBottomButtons OnChatClick", "wait 16", "show"),
+                    Coach(Then(OpenFirstGroup, "call ChatController/layer2/ChatHeaderSingleChat OnGroupInfoClicked", "wait 1",
+                        "call ChatController/layer2/ChatGroupInfoView OnDissolveGroupClick", "wait 1", "show", Yes, "wait 2", "show")), out string coach));
+                string[] coachScreens = Regex.Split(coach, "--- screen ---");
+                Assert.Contains("\"Dissolve 'Evening Batch'?\"", coachScreens[1]);
+                Assert.DoesNotContain("Evening Batch", coachScreens[2]);
+                Assert.DoesNotContain("Evening Batch", riya);
+                Assert.Contains("rowPrototype_0/groupNameText  \"Knights Chess Academy\"", riya);
+            }
+        }
+
+        [Fact]
+        public void AnEmptyChatAndAShortGroupNameAreRefusedAndOnlyAnAdminMayPromoteOrRemoveMembers()
+        {
+            using (Programs programs = new Programs())
+            {
+                const string form = CreateGroup + "/BasePopupPrefab/popupView/";
+                Process riya = programs.Launch(programs.Device(), Riya(Then(Then(Then(OpenFirstGroup, "call " + ChatWindow + " OnSendChatButtonClick", "wait 1"), MemberMenu(0)),
+                    Then(new[] { "show", "call ChatController/layer2/ChatHeaderGroupInfo OnBackButtonClicked", "call ChatController/layer2/ChatHeaderSingleChat OnBackButtonClicked",
+                        "wait 1", "call " + Groups + "rowPrototype_1 OnRowClick", "wait 1" }, Then(MemberMenu(3), "show")))));
+                string[] coach = Regex.Split(programs.Run(programs.Device(), Coach(Then(OpenFirstGroup, Then(MemberMenu(2), "show",
+                    "call ChatController/layer2/ChatHeaderGroupInfo OnBackButtonClicked",
+                    "call ChatController/layer2/ChatHeaderSingleChat OnBackButtonClicked", "wait 1", "call ChatController/layer2/ChatHeaderGroups OnMenuButtonClicked", "wait 1",
+                    "call PopupLayer/layer1/ChatMenuPopup OnNewGroup", "wait 1", "type " + form + "groupName Kids", "call " + CreateGroup + " OnCreateClick", "wait 1", "show")))),
+                    "--- screen ---");
+                string[] screens = Regex.Split(Finish(riya), "--- screen ---");
+                Assert.DoesNotContain("<- 1200002", programs.ServerConsole);
+                Assert.Contains(MenuView + "userName  \"Vikram Rao\"", screens[1]);
+                Assert.Contains(MenuView + "messageUser", screens[1]);
+                Assert.DoesNotContain(MenuView + "adminHandler\n", screens[1]);
+                Assert.DoesNotContain(MenuView + "removeUser", screens[1]);
+                Assert.Contains(MenuView + "userName  \"Riya Sharma\"", screens[2]);
+                Assert.DoesNotContain(MenuView + "exitGroup", screens[2]);
+                Assert.Contains(MenuView + "adminHandler\n", coach[1]);
+                Assert.Contains(MenuView + "removeUser", coach[1]);
+                Assert.Contains("headerText  \"Invalid Group Name\"", coach[2]);
+                Assert.DoesNotContain("<- 1200018", programs.ServerConsole);
+            }
+        }
     }
 }
