@@ -1,6 +1,7 @@
 // What the prefab files hold that the blank-prefab builder can't read off the types, keyed by component type and field name:
 // the component a row prototype carries, template lists, the state no code sets, and fields that point at one shared object.
 // Only facts that a job of src/ needs, each traceable to the code that reads it; never what the code computes.
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class PrefabTable
@@ -10,8 +11,39 @@ public static class PrefabTable
     public static void Declare()
     {
         // Account and app shell
+        // ProfileViewPopUp.Awake and SetData copy their first row
+        Fact<ProfileViewPopUp>("tournamentGamesList", new PrefabFact { Elements = 1 });
+        Fact<ProfileViewPopUp>("categoryButtonList", new PrefabFact { Elements = 1 });
+        // PlayerProfilePopup compares the stored gender with these labels and sends them
+        Fact<PlayerProfilePopup>("maleText", new PrefabFact { Text = "Male" });
+        Fact<PlayerProfilePopup>("femaleText", new PrefabFact { Text = "Female" });
+        // SetData shows the stored gender through OnMaleSelected/OnFemalSelected, which act only on a toggle that is on: both start on
+        Fact<PlayerProfilePopup>("maleButton", new PrefabFact { On = true });
+        Fact<PlayerProfilePopup>("femaleButton", new PrefabFact { On = true });
+        // OnOffSwitch reads its state off the sign of the knob's x: it starts off, to the left
+        Fact<OnOffSwitch>("onoffhider", new PrefabFact { Position = new Vector3(-20, 0, 0) });
+        // RatingPopup: the rating is the count of the chosen row's stars
+        Fact<RatingPopup>("excellentStars", new PrefabFact { Elements = 5 });
+        Fact<RatingPopup>("veryGoodStars", new PrefabFact { Elements = 4 });
+        Fact<RatingPopup>("goodStars", new PrefabFact { Elements = 3 });
+        Fact<RatingPopup>("okayStars", new PrefabFact { Elements = 2 });
+        Fact<RatingPopup>("notBadStars", new PrefabFact { Elements = 1 });
 
         // Academy
+        Fact<UsersScrollPanel>("itemPrototype", new PrefabFact { Carries = typeof(UserLinkPrefab) });
+        // BatchesScrollList.Initialize gives its list view no prototype: the list view's own is the row
+        Fact<BatchesScrollList>("dynamicScrolLView", new PrefabFact { Inner = new Dictionary<string, PrefabFact> { ["itemPrototype"] = new PrefabFact { Carries = typeof(GroupSelectionRow) } } });
+        // AcademyDetailsPopup's tabs slide among its four panels; a tab's mark shows once it is picked
+        Fact<AcademyDetailsPopup>("panelList", new PrefabFact { Holds = new[] { "infoPanel", "membersList", "coachesList", "batchesList" } });
+        foreach (string selected in new[] { "infoSelectedImage", "membersSelectedImage", "coachesSelectedImage", "batchesSelectedImage" })
+            Fact<AcademyDetailsPopup>(selected, new PrefabFact { Hidden = true });
+        Fact<LeaderboardPopup>("itemPrototype", new PrefabFact { Carries = typeof(LeaderBoardPrototype) });
+        // SetSeasonEndResponse fills the list view with no Initialize: the list view's own prototype is the row
+        Fact<LeaderboardPopup>("dynamicScrollView", new PrefabFact { Inner = new Dictionary<string, PrefabFact> { ["itemPrototype"] = new PrefabFact { Carries = typeof(LeaderBoardPrototype) } } });
+        // rearrangeLeaderboard writes the three buttons' labels
+        Fact<LeaderboardPopup>("groupButton", new PrefabFact { Text = "" });
+        Fact<LeaderboardPopup>("durationButton", new PrefabFact { Text = "" });
+        Fact<LeaderboardPopup>("formatButton", new PrefabFact { Text = "" });
 
         // Chat
         // SingleChatListWindow copies these templates per message (addMyChatView, addOpponentsChatView, addGroupInfoView)
@@ -27,14 +59,77 @@ public static class PrefabTable
         // Play: the game table, the board editor, the PGN list
 
         // Tournaments, setup
+        // TournamentListPopup: three tab panels, each tab with its My Academy and Global lists (Awake, SetData, selectTopButton index them)
+        Fact<TournamentListPopup>("mainPanelList", new PrefabFact { Elements = 3 });
+        foreach (string tab in new[] { "running", "upcoming", "completed" })
+        {
+            Resources.Facts[(typeof(TournamentListPopup), tab + "TournamentList")] = new PrefabFact { Elements = 2 };
+            Resources.Facts[(typeof(TournamentListPopup), tab + "TournamentTransformList")] = new PrefabFact { Elements = 2 };
+            Resources.Facts[(typeof(TournamentListPopup), tab + "SelectedImage")] = new PrefabFact { Hidden = true };
+        }
+        Fact<TournamentItemListView>("tournamentListItems", new PrefabFact { Carries = typeof(TournamentItemView) });
+        // The lobby: the pairing's first TeamPairing alone in its holder (TournamentPairing.Awake takes its siblings),
+        // each TeamPairing's sample among PairingLinks only (TeamPairing.Awake), the row prototypes of its lists
+        Fact<TournamentPairing>("teamPairingList", new PrefabFact { Elements = 1, Under = "normalScrollContent" });
+        Fact<TournamentPairing>("referencePairingLink", new PrefabFact { Carries = typeof(PairingLink) });
+        Fact<TeamPairing>("pairingLinkSample", new PrefabFact { Under = "listHolder" });
+        Fact<TournamentLeaderboard>("referenceRank", new PrefabFact { Carries = typeof(RankRow) });
+        Fact<TournamentLeaderboard>("referenceTeam", new PrefabFact { Carries = typeof(TeamLeaderboard) });
+        Fact<TournamentPrizeInfoView>("itemPrototype", new PrefabFact { Carries = typeof(PrizeCategoryView) });
+        foreach (string tab in new[] { "leaderboard", "pairing", "prizes" })
+            Resources.Facts[(typeof(TournamentBottomBar), tab + "SelectedImage")] = new PrefabFact { Hidden = true };
+        // RankRow colours its three labels' Outline and Shadow (an Outline is a Shadow)
+        foreach (string label in new[] { "rankText", "nameText", "ratingText" })
+            Resources.Facts[(typeof(RankRow), label)] = new PrefabFact { With = typeof(UnityEngine.UI.Outline) };
+        // Adding participants: a batch list per category, a group view per batch, a row per student
+        Fact<TournamentAddParticipantsPopup>("selectionViewList", new PrefabFact { Elements = 1 });
+        Fact<StudentsGroupSelectionListView>("viewPrototype", new PrefabFact { Carries = typeof(CoachingSelectedGroupView) });
+        Fact<StudentsGroupSelectionListView>("addingStudentsList", new PrefabFact { Elements = 1 });
+        Fact<CoachingSelectedGroupView>("playersList", new PrefabFact { Elements = 1 });
+        // Creating and editing: one template row in each list that the popups copy (list[0])
+        Fact<ArbiterListEditPanel>("arbiterViewList", new PrefabFact { Elements = 1 });
+        Fact<HorizontalButtonScroller>("buttonList", new PrefabFact { Elements = 1 });
+        Fact<TournamentPairingTypePopup>("categoryPanelList", new PrefabFact { Elements = 1 });
+        Fact<CategoryRoundTimingPanel>("roundTimingList", new PrefabFact { Elements = 1 });
+        Fact<AddTournamentPrizesPopup>("prizePanelList", new PrefabFact { Elements = 1 });
+        Fact<CreatePrizePanel>("prizeRowList", new PrefabFact { Elements = 1 });
+        Fact<SinglePlayerExcludePopup>("roundButtonList", new PrefabFact { Elements = 1 });
+        foreach (string list in new[] { "maleAgeCategoryButtonList", "femaleAgeCategoryButtonList", "ratingCategoryButtonList", "generalCategoryButtonList" })
+            Resources.Facts[(typeof(TournamentCategoriesDisplayPopup), list)] = new PrefabFact { Elements = 1 };
 
         // Tournaments, running
 
         // Arbiter calls
 
         // Puzzles
+        // Row prototypes of the puzzle lists and the share list (PuzzleScrollPanel.cs:42, PuzzleParticipantsSelectionPopup.cs:39)
+        Fact<PuzzleScrollPanel>("puzzleLinkPrefabReference", new PrefabFact { Carries = typeof(PuzzleLinkPrefab) });
+        Fact<PuzzleParticipantsSelectionPopup>("itemPrototype", new PrefabFact { Carries = typeof(GroupSelectionRow) });
+        // Template rows that the code fills and copies (PuzzleParticipantsPopup.SetDataCoroutine, ScoreCalculationDetailsPopup.setMoveSuggestion, BoardViewScroller.ClearAll,
+        // PuzzleRatingDetailsPopup.setPuzzleScoreDetailsPanel)
+        Fact<PuzzleParticipantsPopup>("puzzleParticipantList", new PrefabFact { Elements = 1 });
+        Fact<PuzzleParticipantsPopup>("courseParticipantList", new PrefabFact { Elements = 1 });
+        Fact<ScoreCalculationDetailsPopup>("wrongAttempts", new PrefabFact { Elements = 1 });
+        Fact<ScoreCalculationDetailsPopup>("submittedVariations", new PrefabFact { Elements = 1 });
+        Fact<BoardViewScroller>("boardList", new PrefabFact { Elements = 1 });
+        Fact<PuzzleRatingDetailsPopup>("puzzleScoreList", new PrefabFact { Elements = 1 });
+        // The submit button's caption (PuzzleSolver.SetAsPuzzleUploader/SetAsPuzzleSolver set it)
+        Fact<PuzzleSolver>("submitButton", new PrefabFact { Text = "Submit" });
+        // The scroll view moves itemsContainer and tells SnapScroller.OnValueChange, which hands on the choice
+        Fact<SnapScroller>("itemsContainer", new PrefabFact { Path = "scrollRect/m_Content" });
+        Fact<SnapScroller>("scrollRect", new PrefabFact { Calls = "OnValueChange" });
+        // One tab shows selected at a time: the selection images start hidden (PuzzlePopup.SelectedMyPuzzles)
+        Fact<PuzzlePopup>("myPuzzlesSelectedImage", new PrefabFact { Hidden = true });
+        Fact<PuzzlePopup>("puzzleRequestsSelectedImage", new PrefabFact { Hidden = true });
 
         // Courses, the library
+        // createView fills the one template row of each list, and clones folderList[0] / fileList[0] for more (CourseListPopup.cs:387, :406)
+        Fact<CourseListPopup>("folderList", new PrefabFact { Elements = 1 });
+        Fact<CourseListPopup>("fileList", new PrefabFact { Elements = 1 });
+        // PGNListPopup's rows: WarsScrollPanel.Initialize(pgnLinkPrefabReference) copies it per game or question (WarsScrollPanel.cs:139)
+        Fact<WarsScrollPanel>("pgnLinkPrefabReference", new PrefabFact { Carries = typeof(PGNLinkPrefab) });
+        // Awake clones qTypeView beside itself, one per question type; SetSelected reads every sibling as a QuestionTypeView (CourseQuestionTypePopup.cs:100)
+        Fact<CourseQuestionTypePopup>("qTypeView", new PrefabFact { Holder = "qTypeList" });
 
         // Courses, answering
 
