@@ -24,6 +24,7 @@ namespace Game.Tests
 
         static string[] Send(string text) { return new[] { "type " + ChatWindow + "/chatInput " + text, "call " + ChatWindow + " OnSendChatButtonClick", "wait 1" }; }
 
+        // Members show admins first, then by name: in "Evening Batch" Anita Desai, Vikram Rao, Arjun Mehta, Diya Kapoor, Kabir Nair, Riya Sharma
         static string[] MemberMenu(int row) { return new[] { "call ChatController/layer2/ChatHeaderSingleChat OnGroupInfoClicked", "wait 1", "call " + Members + "memberRowPrototype_" + row + " OnRowClick true", "wait 1" }; }
 
         // Starts a first program that waits as the player whom the second one's job reaches, and gives its output once both are done
@@ -59,7 +60,7 @@ namespace Game.Tests
                 string screen = LastScreen(Receiving(programs, Riya(Then(OpenFirstGroup, "wait 14", "show")),
                     Coach(Then(Then(OpenFirstGroup, Send("See you at six")), "show")), out string coach));
                 Assert.Matches("myChatView\\(Clone\\)\\[1\\]/senderNameText  \"You\"\\n.*messageText  \"See you at six\"", coach);
-                Assert.Contains("ChatHeaderSingleChat(Clone)/groupMembersText  \"Vikram Rao, Arjun Mehta, You\"", screen);
+                Assert.Contains("ChatHeaderSingleChat(Clone)/groupNameText  \"Evening Batch\"", screen);
                 Assert.Contains("opponentsChatView(Clone)/messageText  \"Welcome to the Evening Batch! Classes are at 6 pm.\"", screen);
                 Assert.Matches("opponentsChatView\\(Clone\\)\\[1\\]/senderNameText  \"Vikram Rao\"\\n.*\\n.*messageText  \"See you at six\"", screen);
             }
@@ -88,7 +89,7 @@ namespace Game.Tests
             {
                 string output = Receiving(programs, Riya("call LobbyController/layer2/LobbyBottomButtons OnChatClick", "wait 20", "show",
                     "call " + Groups + "rowPrototype_0 OnRowClick", "wait 1", "show"),
-                    Coach(Then(Then(Then(OpenFirstGroup, MemberMenu(2)), Then(new[] { "call " + UserMenu + " OnMessageUser", "wait 3" }, Send("Please stay after class"))), "show")), out string coach);
+                    Coach(Then(Then(Then(OpenFirstGroup, MemberMenu(5)), Then(new[] { "call " + UserMenu + " OnMessageUser", "wait 3" }, Send("Please stay after class"))), "show")), out string coach);
                 string riya = LastScreen(output);
                 Assert.Contains("rowPrototype_0/latestChatText  \"Vikram Rao: Please stay after class\"", Regex.Split(output, "--- screen ---")[1]);
                 Assert.Contains("ChatHeaderSingleChat(Clone)/groupNameText  \"Riya Sharma\"", LastScreen(coach));
@@ -107,12 +108,12 @@ namespace Game.Tests
                 string riya = LastScreen(Receiving(programs, Riya("call LobbyController/layer2/LobbyBottomButtons OnChatClick", "wait 20", "show"),
                     Coach("call LobbyController/layer2/LobbyBottomButtons OnChatClick", "wait 2", "call ChatController/layer2/ChatHeaderGroups OnMenuButtonClicked", "wait 1",
                         "call PopupLayer/layer1/ChatMenuPopup OnNewGroup", "wait 1", "type " + form + "groupName Weekend Squad", "toggle " + form + "academyButton",
-                        "call " + CreateGroup + " OnCreateClick", "wait 3", "show", "call " + add + "rowPrototype_2 OnRowClick true",
+                        "call " + CreateGroup + " OnCreateClick", "wait 3", "show", "call PopupLayer/layer2/AddParticipantsPopup OnSearchInput riya", "wait 0.5", "call " + add + "rowPrototype_0 OnRowClick true",
                         "call PopupLayer/layer2/AddParticipantsPopup OnAddClick", "wait 2", "show"), out string coach));
                 string[] screens = Regex.Split(coach, "--- screen ---");
                 Assert.Contains("ChatHeaderSingleChat(Clone)/groupNameText  \"Weekend Squad\"", screens[1]);
                 Assert.Contains("groupInfoMessageView(Clone)/messageText  \"Vikram Rao created the group 'Weekend Squad'\"", screens[1]);
-                Assert.Contains("AddParticipantsPopup(Clone)/BasePopupPrefab(Clone)/popupView/dynamicScrollView/rowPrototype_2/groupName  \"Riya Sharma\"", screens[1]);
+                Assert.Matches("AddParticipantsPopup\\(Clone\\)/BasePopupPrefab\\(Clone\\)/popupView/dynamicScrollView/rowPrototype_\\d/groupName  \"Riya Sharma\"", screens[1]);
                 Assert.Contains("groupMembersText  \"Riya Sharma, You\"", screens[2]);
                 Assert.Contains("rowPrototype_0/groupNameText  \"Weekend Squad\"", riya);
                 Assert.Contains("rowPrototype_0/latestChatText  \"Vikram Rao added Riya Sharma\"", riya);
@@ -125,10 +126,10 @@ namespace Game.Tests
             using (Programs programs = new Programs())
             {
                 string riya = Receiving(programs, Riya("call LobbyController/layer2/LobbyBottomButtons OnChatClick", "wait 2", "show", "wait 16", "show"),
-                    Coach(Then(Then(OpenFirstGroup, MemberMenu(2)), "call " + UserMenu + " OnRemoveUser", "wait 1", "show", Yes, "wait 2", "show")), out string coach);
+                    Coach(Then(Then(OpenFirstGroup, MemberMenu(5)), "call " + UserMenu + " OnRemoveUser", "wait 1", "show", Yes, "wait 2", "show")), out string coach);
                 string[] coachScreens = Regex.Split(coach, "--- screen ---");
                 Assert.Contains("\"Remove 'Riya Sharma' from 'Evening Batch'?\"", coachScreens[1]);
-                Assert.Contains("membersCountText  \"2 Participants\"", coachScreens[2]);
+                Assert.Contains("membersCountText  \"5 Participants\"", coachScreens[2]);
                 Assert.DoesNotContain("groupName  \"Riya Sharma\"", coachScreens[2]);
                 string[] screens = Regex.Split(riya, "--- screen ---");
                 Assert.Contains("groupNameText  \"Evening Batch\"", screens[1]);
@@ -173,10 +174,10 @@ namespace Game.Tests
             using (Programs programs = new Programs())
             {
                 const string form = CreateGroup + "/BasePopupPrefab/popupView/";
-                Process riya = programs.Launch(programs.Device(), Riya(Then(Then(Then(OpenFirstGroup, "call " + ChatWindow + " OnSendChatButtonClick", "wait 1"), MemberMenu(0)),
+                Process riya = programs.Launch(programs.Device(), Riya(Then(Then(Then(OpenFirstGroup, "call " + ChatWindow + " OnSendChatButtonClick", "wait 1"), MemberMenu(1)),
                     Then(new[] { "show", "call ChatController/layer2/ChatHeaderGroupInfo OnBackButtonClicked", "call ChatController/layer2/ChatHeaderSingleChat OnBackButtonClicked",
-                        "wait 1", "call " + Groups + "rowPrototype_1 OnRowClick", "wait 1" }, Then(MemberMenu(3), "show")))));
-                string[] coach = Regex.Split(programs.Run(programs.Device(), Coach(Then(OpenFirstGroup, Then(MemberMenu(2), "show",
+                        "wait 1", "call " + Groups + "rowPrototype_1 OnRowClick", "wait 1" }, Then(MemberMenu(6), "show")))));
+                string[] coach = Regex.Split(programs.Run(programs.Device(), Coach(Then(OpenFirstGroup, Then(MemberMenu(5), "show",
                     "call ChatController/layer2/ChatHeaderGroupInfo OnBackButtonClicked",
                     "call ChatController/layer2/ChatHeaderSingleChat OnBackButtonClicked", "wait 1", "call ChatController/layer2/ChatHeaderGroups OnMenuButtonClicked", "wait 1",
                     "call PopupLayer/layer1/ChatMenuPopup OnNewGroup", "wait 1", "type " + form + "groupName Kids", "call " + CreateGroup + " OnCreateClick", "wait 1", "show")))),
