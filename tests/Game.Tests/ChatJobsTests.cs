@@ -19,12 +19,14 @@ namespace Game.Tests
 
         static string[] Riya(params string[] more) { return Then(LogIn("riya@knights.test", "student1"), more); }
 
+        static string[] Diya(params string[] more) { return Then(LogIn("diya@knights.test", "student1"), more); }
+
         // The Lobby's chat button, then the first group of the list (the one with the latest chat: "Evening Batch" in the seed)
         static readonly string[] OpenFirstGroup = { "call LobbyController/layer2/LobbyBottomButtons OnChatClick", "wait 2", "call " + Groups + "rowPrototype_0 OnRowClick", "wait 1" };
 
         static string[] Send(string text) { return new[] { "type " + ChatWindow + "/chatInput " + text, "call " + ChatWindow + " OnSendChatButtonClick", "wait 1" }; }
 
-        // Members show admins first, then by name: in "Evening Batch" Anita Desai, Vikram Rao, Arjun Mehta, Diya Kapoor, Kabir Nair, Riya Sharma
+        // Members show admins first, then by name: Anita Desai, Vikram Rao, Arjun Mehta, Diya Kapoor, ... in both seed groups
         static string[] MemberMenu(int row) { return new[] { "call ChatController/layer2/ChatHeaderSingleChat OnGroupInfoClicked", "wait 1", "call " + Members + "memberRowPrototype_" + row + " OnRowClick true", "wait 1" }; }
 
         // Starts a first program that waits as the player whom the second one's job reaches, and gives its output once both are done
@@ -87,14 +89,14 @@ namespace Game.Tests
         {
             using (Programs programs = new Programs())
             {
-                string output = Receiving(programs, Riya("call LobbyController/layer2/LobbyBottomButtons OnChatClick", "wait 20", "show",
+                string output = Receiving(programs, Diya("call LobbyController/layer2/LobbyBottomButtons OnChatClick", "wait 20", "show",
                     "call " + Groups + "rowPrototype_0 OnRowClick", "wait 1", "show"),
-                    Coach(Then(Then(Then(OpenFirstGroup, MemberMenu(5)), Then(new[] { "call " + UserMenu + " OnMessageUser", "wait 3" }, Send("Please stay after class"))), "show")), out string coach);
-                string riya = LastScreen(output);
+                    Coach(Then(Then(Then(OpenFirstGroup, MemberMenu(3)), Then(new[] { "call " + UserMenu + " OnMessageUser", "wait 3" }, Send("Please stay after class"))), "show")), out string coach);
+                string diya = LastScreen(output);
                 Assert.Contains("rowPrototype_0/latestChatText  \"Vikram Rao: Please stay after class\"", Regex.Split(output, "--- screen ---")[1]);
-                Assert.Contains("ChatHeaderSingleChat(Clone)/groupNameText  \"Riya Sharma\"", LastScreen(coach));
-                Assert.Contains("ChatHeaderSingleChat(Clone)/groupNameText  \"Vikram Rao\"", riya);
-                Assert.Contains("opponentsChatView(Clone)/messageText  \"Please stay after class\"", riya);
+                Assert.Contains("ChatHeaderSingleChat(Clone)/groupNameText  \"Diya Kapoor\"", LastScreen(coach));
+                Assert.Contains("ChatHeaderSingleChat(Clone)/groupNameText  \"Vikram Rao\"", diya);
+                Assert.Contains("opponentsChatView(Clone)/messageText  \"Please stay after class\"", diya);
             }
         }
 
@@ -125,13 +127,13 @@ namespace Game.Tests
         {
             using (Programs programs = new Programs())
             {
-                string riya = Receiving(programs, Riya("call LobbyController/layer2/LobbyBottomButtons OnChatClick", "wait 2", "show", "wait 16", "show"),
-                    Coach(Then(Then(OpenFirstGroup, MemberMenu(5)), "call " + UserMenu + " OnRemoveUser", "wait 1", "show", Yes, "wait 2", "show")), out string coach);
+                string diya = Receiving(programs, Diya("call LobbyController/layer2/LobbyBottomButtons OnChatClick", "wait 2", "show", "wait 16", "show"),
+                    Coach(Then(Then(OpenFirstGroup, MemberMenu(3)), "call " + UserMenu + " OnRemoveUser", "wait 1", "show", Yes, "wait 2", "show")), out string coach);
                 string[] coachScreens = Regex.Split(coach, "--- screen ---");
-                Assert.Contains("\"Remove 'Riya Sharma' from 'Evening Batch'?\"", coachScreens[1]);
+                Assert.Contains("\"Remove 'Diya Kapoor' from 'Evening Batch'?\"", coachScreens[1]);
                 Assert.Contains("membersCountText  \"5 Participants\"", coachScreens[2]);
-                Assert.DoesNotContain("groupName  \"Riya Sharma\"", coachScreens[2]);
-                string[] screens = Regex.Split(riya, "--- screen ---");
+                Assert.DoesNotContain("groupName  \"Diya Kapoor\"", coachScreens[2]);
+                string[] screens = Regex.Split(diya, "--- screen ---");
                 Assert.Contains("groupNameText  \"Evening Batch\"", screens[1]);
                 Assert.DoesNotContain("Evening Batch", screens[2]);
                 Assert.Contains("groupNameText  \"Knights Chess Academy\"", screens[2]);
@@ -174,21 +176,21 @@ namespace Game.Tests
             using (Programs programs = new Programs())
             {
                 const string form = CreateGroup + "/BasePopupPrefab/popupView/";
-                Process riya = programs.Launch(programs.Device(), Riya(Then(Then(Then(OpenFirstGroup, "call " + ChatWindow + " OnSendChatButtonClick", "wait 1"), MemberMenu(1)),
+                Process diya = programs.Launch(programs.Device(), Diya(Then(Then(Then(OpenFirstGroup, "call " + ChatWindow + " OnSendChatButtonClick", "wait 1"), MemberMenu(1)),
                     Then(new[] { "show", "call ChatController/layer2/ChatHeaderGroupInfo OnBackButtonClicked", "call ChatController/layer2/ChatHeaderSingleChat OnBackButtonClicked",
-                        "wait 1", "call " + Groups + "rowPrototype_1 OnRowClick", "wait 1" }, Then(MemberMenu(6), "show")))));
-                string[] coach = Regex.Split(programs.Run(programs.Device(), Coach(Then(OpenFirstGroup, Then(MemberMenu(5), "show",
+                        "wait 1", "call " + Groups + "rowPrototype_1 OnRowClick", "wait 1" }, Then(MemberMenu(3), "show")))));
+                string[] coach = Regex.Split(programs.Run(programs.Device(), Coach(Then(OpenFirstGroup, Then(MemberMenu(3), "show",
                     "call ChatController/layer2/ChatHeaderGroupInfo OnBackButtonClicked",
                     "call ChatController/layer2/ChatHeaderSingleChat OnBackButtonClicked", "wait 1", "call ChatController/layer2/ChatHeaderGroups OnMenuButtonClicked", "wait 1",
                     "call PopupLayer/layer1/ChatMenuPopup OnNewGroup", "wait 1", "type " + form + "groupName Kids", "call " + CreateGroup + " OnCreateClick", "wait 1", "show")))),
                     "--- screen ---");
-                string[] screens = Regex.Split(Finish(riya), "--- screen ---");
+                string[] screens = Regex.Split(Finish(diya), "--- screen ---");
                 Assert.DoesNotContain("<- 1200002", programs.ServerConsole);
                 Assert.Contains(MenuView + "userName  \"Vikram Rao\"", screens[1]);
                 Assert.Contains(MenuView + "messageUser", screens[1]);
                 Assert.DoesNotContain(MenuView + "adminHandler\n", screens[1]);
                 Assert.DoesNotContain(MenuView + "removeUser", screens[1]);
-                Assert.Contains(MenuView + "userName  \"Riya Sharma\"", screens[2]);
+                Assert.Contains(MenuView + "userName  \"Diya Kapoor\"", screens[2]);
                 Assert.DoesNotContain(MenuView + "exitGroup", screens[2]);
                 Assert.Contains(MenuView + "adminHandler\n", coach[1]);
                 Assert.Contains(MenuView + "removeUser", coach[1]);
