@@ -147,8 +147,7 @@ namespace Game.Tests
             {
                 string device = programs.Device();
                 programs.Run(device, LogIn("riya@knights.test", "student1"));
-                programs.Link = "&linkType=9&ChatGroupID=71";
-                string screen = LastScreen(programs.Run(device, "wait 5", "show"));
+                string screen = LastScreen(Finish(programs.LaunchWith(programs.Settings + "&linkType=9&ChatGroupID=71", device, "wait 5", "show")));
                 Assert.Contains("ChatHeaderSingleChat(Clone)/groupNameText  \"Evening Batch\"", screen);
                 Assert.Contains("opponentsChatView(Clone)/messageText  \"Welcome to the Evening Batch! Classes are at 6 pm.\"", screen);
             }
