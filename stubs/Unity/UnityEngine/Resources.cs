@@ -86,6 +86,7 @@ namespace UnityEngine
             {
                 Component c = prefab.AddComponent(component);
                 Fill(c, new HashSet<Type> { component });
+                if (FactFor(component, "") is PrefabFact own) Apply(own, c);
                 if (!was) Share(prefab);
                 return c;
             }
@@ -132,14 +133,25 @@ namespace UnityEngine
         /// <summary>The prefab's state that no code sets: hidden objects, default texts, positions.</summary>
         static void Apply(PrefabFact fact, object value)
         {
-            IEnumerable<Object> objects = value is IEnumerable list && !(value is string) ? list.OfType<Object>() : new[] { value as Object };
+            IEnumerable<Object> objects = value is IEnumerable list && !(value is string) && !(value is Transform) ? list.OfType<Object>() : new[] { value as Object };
             foreach (Object o in objects.Where(x => x != null))
             {
                 GameObject go = o is GameObject g ? g : (o as Component)?.gameObject;
                 if (go == null) continue;
                 if (fact.Hidden) go.SetActive(false);
+                if (fact.Triggers != null && o is Component owner)
+                {
+                    EventSystems.EventTrigger trigger = go.GetComponent<EventSystems.EventTrigger>() ?? go.AddComponent<EventSystems.EventTrigger>();
+                    foreach (KeyValuePair<EventSystems.EventTriggerType, string> wired in fact.Triggers)
+                    {
+                        EventSystems.EventTrigger.Entry entry = new EventSystems.EventTrigger.Entry { eventID = wired.Key };
+                        entry.callback.Persistent.Add((owner, wired.Value));
+                        trigger.triggers.Add(entry);
+                    }
+                }
                 if (fact.With != null && go.GetComponent(fact.With) == null) go.AddComponent(fact.With);
                 if (fact.Position.HasValue) go.transform.localPosition = fact.Position.Value;
+                if (fact.Size.HasValue) ((RectTransform)go.transform).sizeDelta = fact.Size.Value;
                 if (fact.On && go.GetComponent<UI.Toggle>() is UI.Toggle toggle) toggle.SetIsOnWithoutNotify(true);
                 if (fact.Input && go.GetComponent<UI.Text>() is UI.Text shown)
                 {
@@ -227,6 +239,8 @@ namespace UnityEngine
         public Type Carries;
         /// <summary>How many built elements a serialized list or array holds.</summary>
         public int Elements;
+        /// <summary>The object's EventTrigger calls these public methods of the component (field name "" stands for the prefab's own component).</summary>
+        public Dictionary<EventSystems.EventTriggerType, string> Triggers;
         /// <summary>The object starts inactive.</summary>
         public bool Hidden;
         /// <summary>The label's text as the prefab stores it (a child label's on an object that is no label itself).</summary>
@@ -235,6 +249,8 @@ namespace UnityEngine
         public Vector3? Position;
         /// <summary>The toggle starts on.</summary>
         public bool On;
+        /// <summary>The object's size (its RectTransform's sizeDelta).</summary>
+        public Vector2? Size;
         /// <summary>A plain field's stored value.</summary>
         public object Value;
         /// <summary>The field points at the prefab's one object of its type, not an object of its own.</summary>
