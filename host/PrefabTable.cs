@@ -184,6 +184,9 @@ public static class PrefabTable
         // A task button's small board: ViewUtils.PrepareBoard sizes and copies the first pawn and mark
         Fact<TaskQuestionButton>("pawnList", new PrefabFact { Elements = 1 });
         Fact<TaskQuestionButton>("markSquareList", new PrefabFact { Elements = 1 });
+        // The board's arrows: one hidden template that setArrowToDraw / DrawArrows take and copy; they lie on the board, where a student sees them
+        // without the drawing panel (Board.EnableMarkSquaresButton hides it)
+        Fact<ArrowDrawPanel>("arrowList", new PrefabFact { Elements = 1, Hidden = true, Under = ".." });
 
         // Media
     }

@@ -455,7 +455,8 @@ namespace ServerStandIn
                     break;
                 case Ids.DeleteArrow:
                     List<string> squares = message["squareNameList"]?.ToObject<List<string>>() ?? new List<string>();
-                    board["arrowsList"] = new JArray(((JArray)board["arrowsList"]).Where(a => squares.Count > 0 && !(a["squareNames"]?.ToObject<List<string>>() ?? new List<string>()).SequenceEqual(squares)));
+                    // the arrows named by their squares ("e2e4"), or all of them
+                    board["arrowsList"] = new JArray(((JArray)board["arrowsList"]).Where(a => squares.Count > 0 && !squares.Contains((string)a["squareNames"])));
                     break;
                 case Ids.FlipBoard:
                     board["isWhiteAtTheBottom"] = message["whiteAtTheBottom"];

@@ -191,5 +191,26 @@ namespace Game.Tests
                 Assert.Contains("completedCoachingItemList/title  \"Tactics Review\"", student);
             }
         }
+    
+        [Fact]
+        public void TheControllingCoachsArrowsShowOnTheStudentsBoard()
+        {
+            const string Board = "GameTableController/layer2/Board";
+            using (Programs programs = new Programs())
+            {
+                string[] outputs = together(programs,
+                    Then(coachingList("coach@knights.test", "coach123"), Running, "wait 3", "call " + Board + " ShowDeleteArrowsHighlightsPopup", "wait 0.5", "show",
+                        "call " + Board + "/arrowDrawPanel OnGreenClick true", "drag " + Board + "/squaresHolder/Square[12] " + Board + "/squaresHolder/Square[28] right",
+                        "wait 1", "call " + Board + " ShowDeleteArrowsHighlightsPopup", "wait 1", "show", "wait 6",
+                        "call PopupLayer/layer2/DeleteArrowPopup OnDeleteGreenArrows", "wait 5"),
+                    Then(coachingList("riya@knights.test", "student1"), Running, "wait 6", "show", "wait 10", "show"));
+                string[] coach = Regex.Split(outputs[0], "--- screen ---"), student = Regex.Split(outputs[1], "--- screen ---");
+                Assert.Contains("\"There are no Arrows or Highlights to Delete\"", coach[1]);
+                Assert.Contains("PopupLayer/layer2/DeleteArrowPopup(Clone)", coach[2]);
+                Assert.Contains("Board(Clone)/arrowList/arrowHead", coach[2]);
+                Assert.Contains("Board(Clone)/arrowList/arrowHead", student[1]);
+                Assert.DoesNotContain("arrowList", student[2]);
+            }
+        }
     }
 }

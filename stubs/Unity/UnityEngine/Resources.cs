@@ -118,7 +118,8 @@ namespace UnityEngine
                 if (fact?.Under == null) continue;
                 string[] under = fact.Under.Split('[', ']'); // "field" or "listField[index]"
                 object held = f.DeclaringType.GetField(under[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(c);
-                Transform holder = (under.Length > 1 && held is IList heldList ? heldList[int.Parse(under[1])] : held) switch { GameObject g => g.transform, Component k => k.transform, _ => null };
+                Transform holder = fact.Under == ".." ? c.transform.parent // beside the component's own object, on its owner
+                    : (under.Length > 1 && held is IList heldList ? heldList[int.Parse(under[1])] : held) switch { GameObject g => g.transform, Component k => k.transform, _ => null };
                 object value = f.GetValue(c);
                 foreach (Object o in value is IEnumerable list ? list.OfType<Object>() : new[] { value as Object })
                     (o is GameObject g ? g.transform : (o as Component)?.transform)?.SetParent(holder, false);
@@ -263,7 +264,7 @@ namespace UnityEngine
         public Dictionary<string, PrefabFact> Inner;
         /// <summary>The label is the text of an InputField on its object, where a person types.</summary>
         public bool Input;
-        /// <summary>The object sits under the object of this other field of the component (a template row in its holder), or of its list's element ("list[1]").</summary>
+        /// <summary>The object sits under the object of this other field of the component (a template row in its holder), or of its list's element ("list[1]"), or ".." the component's owner.</summary>
         public string Under;
         /// <summary>Another component the field's object carries beside its own (e.g. an Outline on a label).</summary>
         public Type With;
