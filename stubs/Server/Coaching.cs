@@ -531,10 +531,10 @@ namespace ServerStandIn
                     setFlag(session.raisedHandList, coach ? (long?)message["raisedHandUser"] ?? 0 : account.playerId, (bool?)message["raiseStatus"] ?? false);
                     break;
                 case Ids.CoachMute:
-                    setFlag(session.mutedCoaches, account.playerId, (bool?)message["mute"] ?? false);
+                    setFlag(session.mutedCoaches, (long?)message["coachID"] ?? 0, (bool?)message["mute"] ?? false);
                     break;
                 case Ids.CoachVideoOff:
-                    setFlag(session.videoOffCoaches, account.playerId, (bool?)message["isVideoOff"] ?? false);
+                    setFlag(session.videoOffCoaches, (long?)message["coachID"] ?? 0, (bool?)message["isVideoOff"] ?? false);
                     break;
                 case Ids.TaskDiscussionVariation:
                     session.tasks.FirstOrDefault(t => t.TaskID == ((int?)message["taskID"] ?? 0))?.variationList.Add((JObject)message["variation"]);

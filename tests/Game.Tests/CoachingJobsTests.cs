@@ -212,5 +212,26 @@ namespace Game.Tests
                 Assert.DoesNotContain("arrowList", student[2]);
             }
         }
+    
+        [Fact]
+        public void ACoachsMuteVideoAndUnmuteShowOnTheStudentsSide()
+        {
+            const string MembersPanel = "GameTableController/layer1/TeamGameChat/membersPanel";
+            using (Programs programs = new Programs())
+            {
+                string[] outputs = together(programs,
+                    Then(coachingList("coach@knights.test", "coach123"), Running, "wait 5", "call " + MembersPanel + " ToggleMute",
+                        "call " + MembersPanel + " ToggleVideoOff", "call " + MembersPanel + "/dummyCoachView(Clone)[1] OnVoiceMuteClick",
+                        "call " + MembersPanel + "/dummyMemberView(Clone) UnmuteUser true false", "wait 4"),
+                    Then(coachingList("riya@knights.test", "student1"), Running, "wait 1", "show", "wait 8", "show"));
+                string[] student = Regex.Split(outputs[1], "--- screen ---");
+                Assert.DoesNotContain("membersPanel/muteIcon", student[1]);
+                Assert.DoesNotContain("membersPanel/videoOffIcon", student[1]);
+                Assert.Contains("TeamGameChat(Clone)/membersPanel/muteIcon", student[2]);
+                Assert.Contains("TeamGameChat(Clone)/membersPanel/videoOffIcon", student[2]);
+                Assert.Contains("dummyCoachView(Clone)[1]/muteIcon", student[2]);
+                Assert.Contains("membersHighlightPanel/dummyMemberView(Clone)/playerName  \"Arjun Mehta\"", student[2]);
+            }
+        }
     }
 }
