@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Messages;
+using Xunit;
+using static Game.Tests.Programs;
+
+namespace Game.Tests
+{
+    public class CourseJobsTests
+    {
+        const string List = "PopupLayer/layer2/CourseListPopup";
+        const string Rows = List + "/BasePopupPrefab/popupView/";
+        const string Questions = "PopupLayer/layer2/PGNListPopup";
+        const string Question = Questions + "/BasePopupPrefab/popupView/warsListHolder/WarsScrollPanel/dynamicScrollPanel/pgnLinkPrefabReference_";
+        const string Input = "PopupLayer/layer2/InputPopup";
+        const string Settings = "PopupLayer/layer2/CourseFolderSettingsPanel/BasePopupPrefab/popupView/settingsPanel";
+        const string CloseInformation = "call PopupLayer/layer2/InformationPopup OnButtonClick\nwait 0.5";
+
+        /// <summary>The coach's commands after opening the course database; each part a command or a list of them.</summary>
+        static string[] Coach(params object[] parts)
+        {
+            return Then(LogIn("coach@knights.test", "coach123"), new[] { "call LobbyController/layer2/Player_buttons OnCourseClick", "wait 1" }
+                .Concat(parts.SelectMany(p => p as string[] ?? new[] { (string)p })).ToArray());
+        }
+
+        static string[] NewFolder(string name)
+        {
+            return new[] { "call " + List + " OnNewFolderClick", "wait 0.3", "type " + Input + "/BasePopupPrefab/popupView/input " + name, "call " + Input + " OnButtonClick", "wait 0.5" };
+        }
+
+        static string[] Screens(string output) { return Regex.Split(output, "--- screen ---"); }
+
+        [Fact]
+        public void BrowsingTheDatabaseShowsFoldersFilesAndAFilesQuestions()
+        {
+            using (Programs programs = new Programs())
+            {
+                string[] screens = Screens(programs.Run(programs.Device(), Coach("show",
+                    "call " + Rows + "folderList ClickedOnMe", "call " + Rows + "folderList ClickedOnMe", "wait 0.3", "show",
+                    "call " + List + " OnBackClick", "wait 0.3", "show",
+                    "call " + Rows + "folderList ClickedOnMe", "call " + Rows + "fileList ClickedOnMe", "wait 1", "show")));
+                Assert.Contains("headerText  \"My Database\"", screens[1]);
+                Assert.Contains("folderList/nameText  \"Knights Courses\"", screens[1]);
+                Assert.Contains("folderList/questionCountText  \"Total : 8\"", screens[1]);
+                Assert.Contains("pathList  \"/<link=\"0\"> Knights Courses </link>/ Beginners\"", screens[2]);
+                Assert.Contains("fileList/nameText  \"First Steps\"", screens[2]);
+                Assert.Contains("headerText  \"Knights Courses\"", screens[3]);
+                Assert.Contains("courseQuestionText  \"<b>Question - 1 :</b> The centre\\n\\n<b>Hint :</b> Read it twice\"", screens[4]);
+                Assert.Contains("Reference_0/eventName  \"Theory\"", screens[4]);
+                Assert.Contains("Reference_0/eventDate  \"Easy Difficulty\"", screens[4]);
+                Assert.Contains("Reference_0/assignedText  \"<b>Assigned to :</b>  Evening Batch\"", screens[4]);
+                Assert.Contains("Reference_3/eventName  \"Multiple Choice\"", screens[4]);
+                Assert.Contains("rangeText  \"1-8 of 8\"", screens[4]);
+            }
+        }
+
+        [Fact]
+        public void AddingAFolderNeedsANewNameAndKeepsTheFolder()
+        {
+            using (Programs programs = new Programs())
+            {
+                string[] screens = Screens(programs.Run(programs.Device(), Coach(
+                    "call " + List + " OnPlusButtonClick", "wait 0.5", "call PopupLayer/layer2/NewFileMenuPopup OnNewFolderButton", "wait 0.3",
+                    "call " + Input + " OnButtonClick", "wait 0.2", "show",
+                    "type " + Input + "/BasePopupPrefab/popupView/input knights courses", "call " + Input + " OnButtonClick", "wait 0.5", "show", CloseInformation,
+                    "type " + Input + "/BasePopupPrefab/popupView/input Endgames", "call " + Input + " OnButtonClick", "wait 1", "show")));
+                Assert.Contains("Toast/messageText  \"Enter the New Folder Name\"", screens[1]);
+                Assert.Contains("headerText  \"Name Exists\"", screens[2]);
+                Assert.Contains("\"'Knights Courses' already exists. Please enter a different name.\"", screens[2]);
+                Assert.Contains("folderList/nameText  \"Endgames\"", screens[3]);
+                Assert.Contains("folderList(Clone)/nameText  \"Knights Courses\"", screens[3]);
+
+                string again = LastScreen(programs.Run(programs.Device(), Coach("show")));
+                Assert.Contains("folderList/nameText  \"Endgames\"", again);
+            }
+        }
+
+        [Fact]
+        public void RenamingMovingAndDeletingFoldersKeepTheirContents()
+        {
+            using (Programs programs = new Programs())
+            {
+                // Root rows by name: Endgames, Knights Courses, Tactics; Tactics holds Forks
+                string[] screens = Screens(programs.Run(programs.Device(), Coach(NewFolder("Endgames"), NewFolder("Tactics"),
+                    "call " + Rows + "folderList(Clone)[1] ClickedOnMe", "wait 0.3", NewFolder("Forks"), "call " + List + " OnBackClick", "wait 0.3",
+                    "call " + Rows + "folderList OnSettingsClick", "wait 0.3",
+                    "type " + Settings + "/courseName Rook Endgames", "call " + Settings + " OnEditEnd", "wait 0.5",
+                    "call PopupLayer/layer2/CourseFolderSettingsPanel hidePopup", "wait 0.3", "show",
+                    "call " + Rows + "folderList(Clone)[1] OnSettingsClick", "wait 0.3", "call " + Settings + " OnMoveClick", "wait 0.5", "show",
+                    "call PopupLayer/layer2/MoveCourseListNodePopup/BasePopupPrefab/popupView/folderList(Clone) ClickedOnMe", "wait 0.3",
+                    "call PopupLayer/layer2/MoveCourseListNodePopup OnSaveHereClick", "wait 1", "show",
+                    "call " + Rows + "folderList ClickedOnMe", "wait 0.3", "show")));
+                Assert.Contains("folderList/nameText  \"Rook Endgames\"", screens[1]);
+                Assert.Contains("MoveCourseListNodePopup(Clone)/BasePopupPrefab(Clone)/popupView/folderList(Clone)/nameText  \"Rook Endgames\"", screens[2]);
+                Assert.DoesNotContain("MoveCourseListNodePopup(Clone)/BasePopupPrefab(Clone)/popupView/folderList(Clone)[1]", screens[2]);
+                Assert.Contains("pathList  \"/ Rook Endgames\"", screens[3]);
+                Assert.Contains("folderList/nameText  \"Tactics\"", screens[3]);
+                Assert.Contains("pathList  \"/<link=\"1\"> Rook Endgames </link>/ Tactics\"", screens[4]);
+                Assert.Contains("folderList/nameText  \"Forks\"", screens[4]);
+
+                // The server re-pathed Forks with its folder; a folder of the same name is in the way of moving a new Forks there; delete asks first
+                screens = Screens(programs.Run(programs.Device(), Coach("call " + Rows + "folderList(Clone) ClickedOnMe", "call " + Rows + "folderList ClickedOnMe", "wait 0.3", "show",
+                    "call " + List + " OnBackClick", "call " + List + " OnBackClick", "wait 0.3", NewFolder("Forks"), "call " + Rows + "folderList OnSettingsClick", "wait 0.3", "call " + Settings + " OnMoveClick", "wait 0.5",
+                    "call PopupLayer/layer2/MoveCourseListNodePopup/BasePopupPrefab/popupView/folderList(Clone) ClickedOnMe",
+                    "call PopupLayer/layer2/MoveCourseListNodePopup/BasePopupPrefab/popupView/folderList ClickedOnMe", "wait 0.3",
+                    "call PopupLayer/layer2/MoveCourseListNodePopup OnSaveHereClick", "wait 0.5", "show", CloseInformation,
+                    "call PopupLayer/layer2/MoveCourseListNodePopup hidePopup", "call PopupLayer/layer2/CourseFolderSettingsPanel hidePopup", "wait 0.5",
+                    "call " + Rows + "folderList(Clone)[1] OnSettingsClick", "wait 0.3", "call " + Settings + " OnDeleteClick", "wait 0.3", "show",
+                    "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 1", "show")));
+                Assert.Contains("folderList/nameText  \"Forks\"", screens[1]);
+                Assert.Contains("\"'Forks' already exists. Please enter a different name.\"", screens[2]);
+                Assert.Contains("headerText  \"Are you sure\"", screens[3]);
+                Assert.DoesNotContain("Rook Endgames", screens[4]);
+                Assert.Contains("folderList(Clone)/nameText  \"Knights Courses\"", screens[4]);
+            }
+        }
+    }
+}
