@@ -117,5 +117,48 @@ namespace Game.Tests
                 Assert.Contains("folderList(Clone)/nameText  \"Knights Courses\"", screens[4]);
             }
         }
+
+        const string TwoGames = "[Event \"Club Championship\"]\n[White \"Rao, Vikram\"]\n[Black \"Sharma, Riya\"]\n[Result \"1-0\"]\n\n"
+            + "1. e4 e5 2. Nf3 Nc6 3. Bc4 Bc5 4. c3 Nf6 5. d4 exd4 6. cxd4 Bb4+ 7. Nc3 Nxe4 8. O-O Bxc3 9. d5 Bf6 10. Re1 Ne7 1-0\n\n"
+            + "[Event \"Club Championship\"]\n[White \"Mehta, Arjun\"]\n[Black \"Rao, Vikram\"]\n[Result \"0-1\"]\n\n"
+            + "1. d4 d5 2. c4 e6 3. Nc3 Nf6 4. Bg5 Be7 5. e3 O-O 6. Nf3 h6 7. Bh4 b6 8. cxd5 Nxd5 0-1\n";
+
+        [Fact]
+        public void LoadingAPgnGivesAQuestionPerGameThatSaveInANewFile()
+        {
+            string pgn = Path.Combine(Path.GetTempPath(), "club-" + Guid.NewGuid().ToString("N") + ".pgn");
+            File.WriteAllText(pgn, TwoGames);
+            Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", pgn); // the file dialog's stand-in answers with it
+            try
+            {
+                using (Programs programs = new Programs())
+                {
+                    string[] screens = Screens(programs.Run(programs.Device(), Coach("call " + List + " OnUploadPGNClick", "wait 2", "show",
+                        "call " + Questions + " OnSelectAllClick", "call " + Questions + " OnSaveClick", "wait 0.5", "show", CloseInformation,
+                        "call " + Questions + " OnSelectAllClick", "call " + Questions + " OnSaveClick", "wait 0.5",
+                        "call " + Rows + "folderList ClickedOnMe", "call " + Rows + "folderList ClickedOnMe", "wait 0.3", "call " + List + " OnSaveHereClick", "wait 0.3",
+                        "type " + Input + "/BasePopupPrefab/popupView/input Club Games", "call " + Input + " OnButtonClick", "wait 2", "show", CloseInformation,
+                        "call " + Rows + "fileList ClickedOnMe", "wait 1", "call " + Questions + " OnSelectAllClick", "call " + Questions + " OnShareClick", "wait 0.3", "show", CloseInformation,
+                        "call " + Question + "1 OnPGNSelect", "call " + Questions + " OnDeleteClick", "wait 0.3", "show",
+                        "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 1", "show")));
+                    Assert.Contains("Reference_0/courseQuestionText  \"<b>Question - 0 :</b> " + Path.GetFileNameWithoutExtension(pgn) + " : Rao, Vikram vs Sharma, Riya\"", screens[1]);
+                    Assert.Contains("Reference_1/eventName  \"Game\"", screens[1]);
+                    Assert.Contains("rangeText  \"1-2 of 2\"", screens[1]);
+                    Assert.Contains("headerText  \"No Games Selected\"", screens[2]);
+                    Assert.Contains("messageText  \"Data Saved Successfully.\"", screens[3]);
+                    Assert.Contains("fileList/nameText  \"Club Games\"", screens[3]);
+                    Assert.Contains("fileList/questionCountText  \"Total : 2\"", screens[3]);
+                    Assert.Contains("messageText  \"Select at least one question to Assign.\"", screens[4]);
+                    Assert.Contains("headerText  \"Delete Questions?\"", screens[5]);
+                    Assert.Contains("rangeText  \"1-1 of 1\"", screens[6]);
+                    Assert.Contains("Reference_0/courseQuestionText  \"<b>Question - 1 :</b> " + Path.GetFileNameWithoutExtension(pgn) + " : Rao, Vikram vs Sharma, Riya", screens[6]);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", null);
+                File.Delete(pgn);
+            }
+        }
     }
 }
