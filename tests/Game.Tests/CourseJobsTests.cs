@@ -161,4 +161,40 @@ namespace Game.Tests
             }
         }
     }
+
+    [Collection("app")]
+    public class CourseRulesTests
+    {
+        const string Chars = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz#$";
+
+        [Fact]
+        public void ANewNodeTakesAFreePathCharacterUntilAllSixtyFourAreUsed()
+        {
+            int userType = CommonLib.PlayerInfo.Instance.userType;
+            CommonLib.PlayerInfo.Instance.userType = 2;
+            try
+            {
+                foreach (int count in new[] { 63, 64 })
+                {
+                    MyDBStructureResponse structure = new MyDBStructureResponse
+                    {
+                        fileList = Chars.Take(count).Select((c, i) => new FileStructureNode { nodeName = "Folder " + i, path = c.ToString(), fileType = 0, editable = true }).ToList()
+                    };
+                    SocketMessageParser.Instance.messageReceiver(structure.toJSON());
+                    AppFixture.Frames(3);
+                    PrefabHandler.Instance.getSingleTonPrefabs<CourseListPopup>().OnNewFolderClick();
+                    AppFixture.Frames(3);
+                    string screen = AppFixture.Screen();
+                    if (count == 63) Assert.Contains("headerText  \"New Folder\"", screen);
+                    else Assert.Contains("headerText  \"Limit Reached\"", screen);
+                    (count == 63 ? PrefabHandler.Instance.getSingleTonPrefabs<InputPopup>() : PrefabHandler.Instance.getSingleTonPrefabs<InformationPopup>()).hidePopup();
+                    AppFixture.Frames(30);
+                }
+            }
+            finally
+            {
+                CommonLib.PlayerInfo.Instance.userType = userType;
+            }
+        }
+    }
 }
