@@ -52,6 +52,10 @@ public static class PrefabTable
         Fact<WarsScrollPanel>("pgnLinkPrefabReference", new PrefabFact { Carries = typeof(PGNLinkPrefab) });
         // Awake clones qTypeView beside itself, one per question type; SetSelected reads every sibling as a QuestionTypeView (CourseQuestionTypePopup.cs:100)
         Fact<CourseQuestionTypePopup>("qTypeView", new PrefabFact { Holder = "qTypeList" });
+        // The first option of a multiple choice question; Awake sets it up and onAddClick copies it (MultipleChoiceQuestionWindow.cs:18)
+        Fact<MultipleChoiceQuestionWindow>("answerInput", new PrefabFact { Elements = 1 });
+        // The notation answers: AddAnswerList fills the first and copies it for more (NotationAnswerHolder.cs:89)
+        Fact<NotationAnswerHolder>("notationAnswerList", new PrefabFact { Elements = 1 });
 
         // Courses, answering
 
