@@ -160,6 +160,64 @@ namespace Game.Tests
                 File.Delete(pgn);
             }
         }
+        const string Window = "GameTableController/layer2/CourseQuestionCreationWindow";
+        const string Board = "GameTableController/layer2/Board";
+        const string Types = "PopupLayer/layer2/CourseQuestionTypePopup";
+
+        /// <summary>Picks the question type at row (the ABFeatures order), gives a title, tries to save as it is, then fills and saves into First Steps.</summary>
+        static string[] Create(int row, string title, params string[] fill) { return Create(row, title, false, fill); }
+
+        static string[] Create(int row, string title, bool browse, params string[] fill)
+        {
+            string type = Types + "/BasePopupPrefab/popupView/qTypeList/qTypeView" + (row == 0 ? "" : row == 1 ? "(Clone)" : "(Clone)[" + (row - 1) + "]");
+            List<string> commands = new List<string> { "call " + type + " OnSelect", "call " + Types + " OnClickSave", "wait 0.5", "type " + Board + "/puzzleDescriptionInput " + title,
+                "call " + Window + " OnSaveClicked", "wait 0.3", "show", CloseInformation };
+            commands.AddRange(fill.Select(f => f.Replace("$W", Window + "/listHolder/")));
+            commands.AddRange(new[] { "call " + Window + " OnSaveClicked", "wait 0.5" });
+            if (browse) commands.AddRange(new[] { "call " + Rows + "folderList ClickedOnMe", "call " + Rows + "folderList ClickedOnMe" });
+            commands.AddRange(new[] { "call " + Rows + "fileList ClickedOnMe", "wait 0.5", "show", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 0.5" });
+            return commands.ToArray();
+        }
+
+        [Fact]
+        public void CreatingAQuestionOfEachTypeChecksItsAnswerAndSavesItInAFile()
+        {
+            using (Programs programs = new Programs())
+            {
+                string square = Board + "/squaresHolder/Square(Clone)"; // a8 first, h1 last
+                string output = programs.Run(programs.Device(), Coach("call " + List + " OnPlusButtonClick", "wait 0.5",
+                    "call PopupLayer/layer2/NewFileMenuPopup OnNewCourseButton", "wait 3", "call " + Types + " OnClickSave", "wait 0.5",
+                    "call " + Window + " OnSaveClicked", "wait 0.3", "show", CloseInformation,
+                    Create(0, "The centre again", true, "type $WTheoryQuestionWindow/theoryField Pieces in the centre reach more squares."),
+                    Create(1, "A video", "type $WVideoQuestionWindow/urlInput https://www.youtube.com/watch?v=21L45Qo6EIY", "call $WVideoQuestionWindow OnFetchVideoClick true"),
+                    Create(2, "Is the queen a major piece?", "call $WYesNoQuestionWindow OnYesClick"),
+                    Create(3, "Pick the rook", "type $WMultipleChoiceQuestionWindow/answerInput/optionInput Rook", "call $WMultipleChoiceQuestionWindow/answerInput OnAddButtonClick",
+                        "type $WMultipleChoiceQuestionWindow/answerInput(Clone)/optionInput Knight", "call " + Window + " OnSaveClicked", "wait 0.3", "show", CloseInformation,
+                        "call $WMultipleChoiceQuestionWindow/answerInput OnSelectButtonClick"),
+                    Create(4, "Name the kings' squares", "call $WWriteBoardNotationWindow OnAddAnswerClick false", "call " + square + "[60] ProcessPointerClick", "call " + square + "[4] ProcessPointerClick"),
+                    Create(5, "Mark the centre", "call " + Board + "/markSquaresButton OnButtonClick", "call " + square + "[27] ProcessPointerClick", "call " + square + "[36] ProcessPointerClick"),
+                    Create(11, "Learn the Italian", "call $WGameQuestionWindow OnStartGameClick true", "call $WGameQuestionWindow OnLearnClick",
+                        "call " + Board + " makeMovePawnRequest e2e4 false false true", "wait 1", "call " + Board + " makeMovePawnRequest e7e5 false false true", "wait 1")));
+                string[] screens = Screens(output);
+                Assert.Contains("messageText  \"Please enter the Question Title.\"", screens[1]);
+                string[] errors = { "Please write the subject theory.", "Please enter a Video URL.", "Please select an Answer.", "Please input an option for 'Option 1 - '.",
+                    "Please select the right answer.", "Please Add Notation Answers", "Please select the answer squares.", "Please add a Game to save the question." };
+                string[] successes = screens.Skip(2).Where(x => x.Contains("headerText  \"Success\"")).ToArray();
+                string[] failures = screens.Skip(2).Where(x => x.Contains("headerText  \"Error\"")).ToArray();
+                Assert.Equal(errors, failures.Select(x => Regex.Match(x, "popupView/messageText  \"(.*)\"").Groups[1].Value).ToArray());
+                Assert.Equal(7, successes.Length);
+                Assert.All(successes, x => Assert.Contains("customYesText  \"Add Another Question\"", x));
+
+                // The questions follow the seed's eight in the file; the first opens for editing and saves in place
+                screens = Screens(programs.Run(programs.Device(), Coach("call " + Rows + "folderList ClickedOnMe", "call " + Rows + "folderList ClickedOnMe",
+                    "call " + Rows + "fileList ClickedOnMe", "wait 1", "show", "call " + Question + "8 OnCompletedGameClick", "wait 3",
+                    "type " + Window + "/listHolder/TheoryQuestionWindow/theoryField The centre: e4, d4, e5, d5.", "call " + Window + " OnSaveClicked", "wait 1", "show")));
+                Assert.Contains("rangeText  \"1-15 of 15\"", screens[1]);
+                Assert.Contains("Reference_8/courseQuestionText  \"<b>Question - 9 :</b> The centre again\"", screens[1]);
+                Assert.Contains("Reference_14/eventName  \"Game\"", screens[1]);
+                Assert.Contains("messageText  \"Question Updated Successfully.\"", screens[2]);
+            }
+        }
     }
 
     [Collection("app")]
