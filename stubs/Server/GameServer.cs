@@ -21,6 +21,7 @@ namespace ServerStandIn
         public string SessionId = "";
         public string DeviceId = "";
         public int AppNo = 1;
+        public int InstitutionId; // the academy it logged into
 
         public Connection(TcpClient client, int number)
         {
@@ -365,6 +366,7 @@ namespace ServerStandIn
             connection.DeviceId = (string)request["deviceDetails"]?["deviceId"] ?? "";
 
             JObject institution = state.CurrentInstitution(account, (int?)request["loginInstitutionID"] ?? 0);
+            connection.InstitutionId = institution == null ? 0 : (int)institution["institutionId"];
             JObject login = frame(connection, Ids.LoginResponse);
             login["status"] = (int)LoginStatus.Success;
             login["name"] = account.name;
@@ -398,6 +400,8 @@ namespace ServerStandIn
             online["onlineUserList"] = new JArray(connections.Where(c => c.Account != null && c.Account != account && state.ShareInstitution(c.Account, account))
                 .Select(c => c.Account.playerId).Distinct());
             connection.Send(online);
+
+            sendAppUpgrade(connection, request);
 
             // The stand-in runs no games, coaching sessions or arbiter calls: nothing to rejoin
             JObject currentGame = frame(connection, Ids.CurrentGameInfo);
@@ -451,8 +455,8 @@ namespace ServerStandIn
             response["selectedPlayerId"] = selectedPlayerId;
             response["myProfile"] = Messages.MyProfile(selected, selected == account, formats);
             response["myStorePackage"] = Messages.FreePackage(selected);
-            response["academyStatistics"] = new JArray(formats.Select((f, i) => Messages.FormatStatistics(i + 1, selected.ratings.ElementAtOrDefault(i))));
-            response["globalStatistics"] = new JArray(formats.Select((f, i) => Messages.FormatStatistics(i + 1, selected.ratings.ElementAtOrDefault(i))));
+            response["academyStatistics"] = new JArray(formats.Select((f, i) => Messages.FormatStatistics(i + 1, selected.ratings.ElementAtOrDefault(i), selected.Record(i))));
+            response["globalStatistics"] = new JArray(formats.Select((f, i) => Messages.FormatStatistics(i + 1, selected.ratings.ElementAtOrDefault(i), selected.Record(i))));
             response["allTimeRatingList"] = new JArray(selected.ratings);
             response["currentSeasonRatingList"] = new JArray(selected.ratings);
             connection.Send(response);

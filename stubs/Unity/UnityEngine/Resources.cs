@@ -92,12 +92,13 @@ namespace UnityEngine
             finally { Engine.BuildingAsset = was; }
         }
 
-        static void Fill(Component c, HashSet<Type> chain)
+        static void Fill(Component c, HashSet<Type> chain, Dictionary<string, PrefabFact> inner = null)
         {
-            foreach (FieldInfo f in Engine.Fields(c.GetType()).Where(Engine.Serialized).ToList())
+            List<FieldInfo> fields = Engine.Fields(c.GetType()).Where(Engine.Serialized).ToList();
+            foreach (FieldInfo f in fields)
             {
                 if (f.GetValue(c) is Object existing && existing) continue;
-                PrefabFact fact = FactFor(c.GetType(), f.Name);
+                PrefabFact fact = inner != null && inner.TryGetValue(f.Name, out PrefabFact given) ? given : FactFor(c.GetType(), f.Name);
                 if (fact?.Shared == true && typeof(Component).IsAssignableFrom(f.FieldType)) continue;
                 object value = fact?.Path != null ? Engine.FindChildByPath(c.gameObject, fact.Path)?.GetComponent(f.FieldType)
                     : fact?.Value ?? Make(f.FieldType, f.Name, c.gameObject, chain, fact);
@@ -105,6 +106,19 @@ namespace UnityEngine
                 if (fact != null) Apply(fact, value);
                 if (fact?.Calls != null && value is Component held)
                     (Engine.Fields(held.GetType()).Where(Engine.Serialized).Select(e => e.GetValue(held)).OfType<Events.UnityEventBase>().FirstOrDefault())?.Persistent.Add((c, fact.Calls));
+            }
+            foreach (FieldInfo f in fields)
+                if (FactFor(c.GetType(), f.Name)?.Holds is string[] holds && f.GetValue(c) is IList list)
+                    foreach (string name in holds)
+                        list.Add(fields.First(x => x.Name == name).GetValue(c) is Component held ? held.transform : null);
+            foreach (FieldInfo f in fields)
+            {
+                PrefabFact fact = FactFor(c.GetType(), f.Name);
+                if (fact?.Under == null) continue;
+                Transform holder = f.DeclaringType.GetField(fact.Under, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(c) switch { GameObject g => g.transform, Component k => k.transform, _ => null };
+                object value = f.GetValue(c);
+                foreach (Object o in value is IEnumerable list ? list.OfType<Object>() : new[] { value as Object })
+                    (o is GameObject g ? g.transform : (o as Component)?.transform)?.SetParent(holder, false);
             }
         }
 
@@ -124,17 +138,20 @@ namespace UnityEngine
                 GameObject go = o is GameObject g ? g : (o as Component)?.gameObject;
                 if (go == null) continue;
                 if (fact.Hidden) go.SetActive(false);
+                if (fact.With != null && go.GetComponent(fact.With) == null) go.AddComponent(fact.With);
                 if (fact.Position.HasValue) go.transform.localPosition = fact.Position.Value;
-                if (fact.Label != null)
+                if (fact.On && go.GetComponent<UI.Toggle>() is UI.Toggle toggle) toggle.SetIsOnWithoutNotify(true);
+                if (fact.Input && go.GetComponent<UI.Text>() is UI.Text shown)
                 {
-                    GameObject label = new GameObject("label");
-                    label.transform.SetParent(go.transform, false);
-                    label.AddComponent<UI.Text>().text = fact.Label;
+                    Component input = go.AddComponent(typeof(UI.InputField));
+                    typeof(UI.InputField).GetField("m_TextComponent", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(input, shown);
+                    Fill(input, new HashSet<Type> { typeof(UI.InputField) });
                 }
                 if (fact.Text != null)
                 {
                     if (go.GetComponent<UI.Text>() is UI.Text text) text.text = fact.Text;
                     else if (go.GetComponent<TMPro.TMP_Text>() is TMPro.TMP_Text tmp) tmp.text = fact.Text;
+                    else ((UI.Text)Make(typeof(UI.Text), "label", go, new HashSet<Type>())).text = fact.Text; // a button's label, in a child
                 }
             }
         }
@@ -188,7 +205,7 @@ namespace UnityEngine
                 if (typeof(Transform).IsAssignableFrom(concrete)) return child.transform;
                 Component c = child.AddComponent(concrete);
                 chain.Add(concrete);
-                Fill(c, chain);
+                Fill(c, chain, fact?.Inner);
                 chain.Remove(concrete);
                 return c;
             }
@@ -212,16 +229,26 @@ namespace UnityEngine
         public int Elements;
         /// <summary>The object starts inactive.</summary>
         public bool Hidden;
-        /// <summary>The label's text as the prefab stores it.</summary>
+        /// <summary>The label's text as the prefab stores it (a child label's on an object that is no label itself).</summary>
         public string Text;
-        /// <summary>The object holds a child Text label with this text (a button's caption).</summary>
-        public string Label;
         /// <summary>Where the object sits in its parent.</summary>
         public Vector3? Position;
+        /// <summary>The toggle starts on.</summary>
+        public bool On;
         /// <summary>A plain field's stored value.</summary>
         public object Value;
         /// <summary>The field points at the prefab's one object of its type, not an object of its own.</summary>
         public bool Shared;
+        /// <summary>A list of Transforms holding the objects of these other fields of the component (e.g. a popup's tab panels).</summary>
+        public string[] Holds;
+        /// <summary>Facts for the fields of the component this field builds, by field name (e.g. the row prototype of a list view in it).</summary>
+        public Dictionary<string, PrefabFact> Inner;
+        /// <summary>The label is the text of an InputField on its object, where a person types.</summary>
+        public bool Input;
+        /// <summary>The object sits under the object of this other field of the component (a template row in its holder).</summary>
+        public string Under;
+        /// <summary>Another component the field's object carries beside its own (e.g. an Outline on a label).</summary>
+        public Type With;
         /// <summary>The field's object sits alone in a child object of this name (a list whose rows are the holder's children).</summary>
         public string Holder;
         /// <summary>The field points at the object at this path under the owner, built for an earlier field (e.g. "scrollRect/m_Content").</summary>
