@@ -160,6 +160,30 @@ namespace Game.Tests
                 File.Delete(pgn);
             }
         }
+        [Fact]
+        public void AssigningAFolderOrSelectedQuestionsToABatchAndBack()
+        {
+            using (Programs programs = new Programs())
+            {
+                string batch = "PopupLayer/layer2/CourseAssignPopup/BasePopupPrefab/popupView/batchesList/dynamicScrolLView/itemPrototype_1";
+                string[] screens = Screens(programs.Run(programs.Device(), Coach("call " + Rows + "folderList ClickedOnMe", "wait 0.3",
+                    "call " + Rows + "folderList OnSettingsClick", "wait 0.5", "show",
+                    "call " + batch + " OnRowClick true", "wait 0.5", "show", "call " + batch + " OnRowClick true", "wait 0.5", "show",
+                    "call PopupLayer/layer2/CourseAssignPopup hidePopup", "wait 0.5", "call " + Rows + "folderList ClickedOnMe", "call " + Rows + "fileList ClickedOnMe", "wait 1", "show",
+                    "call " + Question + "1 OnPGNSelect", "call " + Question + "2 OnPGNSelect", "call " + Question + "3 OnPGNSelect", "call " + Question + "4 OnPGNSelect",
+                    "call " + Question + "5 OnPGNSelect", "call " + Question + "6 OnPGNSelect", "call " + Question + "7 OnPGNSelect",
+                    "call " + Questions + " OnShareClick", "wait 0.5", "call " + batch + " OnRowClick true", "wait 1", "show")));
+                Assert.Contains("settingsPanel/courseName  [input \"Beginners\"]", screens[1]);
+                Assert.Contains("itemPrototype_1/groupName  \"Evening Batch\"", screens[1]);
+                Assert.Contains("Toast/messageText  \"Assigned Successfully\"", screens[2]);
+                Assert.Contains("Toast/messageText  \"Unassigned from the batch\"", screens[3]);
+                Assert.Contains("Reference_0/assignedText  \"<b>Assigned to :</b>\"", screens[4]);
+                Assert.Contains("selectedQuestionsText  \"<b>Selected Questions :</b>\\n1: The centre\"", screens[5]);
+                Assert.Contains("Reference_0/assignedText  \"<b>Assigned to :</b>  Evening Batch\"", screens[5]);
+                Assert.Contains("Reference_1/assignedText  \"<b>Assigned to :</b>\"", screens[5]);
+            }
+        }
+
         const string Window = "GameTableController/layer2/CourseQuestionCreationWindow";
         const string Board = "GameTableController/layer2/Board";
         const string Types = "PopupLayer/layer2/CourseQuestionTypePopup";
