@@ -136,6 +136,8 @@ public static class PrefabTable
         Fact<NotationAnswerHolder>("notationAnswerList", new PrefabFact { Elements = 1 });
 
         // Courses, answering
+        // HomeWorkPopup.SetData gives its list view this row (HomeWorkPopup.cs:19)
+        Fact<HomeWorkPopup>("itemProtoype", new PrefabFact { Carries = typeof(StudentQuestionRow) });
 
         // Online coaching
 

@@ -30,6 +30,31 @@ namespace ServerStandIn
         public const int UnassignCourseQuestionResponse = 1700048;
         public const int DeleteQuestionsRequest = 1700057;
         public const int DeleteQuestionsResponse = 1700058;
+        public const int StudentCourseQuestionListRequest = 1700022;
+        public const int StudentCourseQuestionListResponse = 1700023;
+        public const int CourseQuestionListItem = 1700024;
+        public const int SolveCourseQuestionRequest = 1700025;
+        public const int SolveCourseQuestionResponse = 1700026;
+        public const int CourseQuestion = 1700030;
+        public const int PlayerCourse = 1700031;
+        public const int SubmitCourseAnswerRequest = 1700032;
+        public const int SubmitCourseAnswerResponse = 1700033;
+        public const int TryingCourseAnswerRequest = 1700034;
+        public const int TryingCourseAnswerResponse = 1700042;
+        public const int HasUnsolvedQuestionsRequest = 1700056;
+    }
+
+    // A student's work on one course question: the app's PlayerPuzzleStatus 1 not picked, 2 picked, 3 submitted
+    public class CourseWork
+    {
+        public long playerId;
+        public long qID;
+        public int status = 1;
+        public DateTime picked;
+        public long timeTaken;
+        public List<JObject> submitted = new List<JObject>();
+        public List<JObject> wrongAttempts = new List<JObject>();
+        public int myScore;
     }
 
     // A folder or file of the course database: paths are one character per level; "0..." is the academy's course folder, shared by its coaches
@@ -50,6 +75,10 @@ namespace ServerStandIn
         private long lastCourseId;
         // The questions of an AppendCourseQuestionRequest series, kept until its last message
         public Dictionary<long, List<JObject>> PendingQuestions = new Dictionary<long, List<JObject>>();
+        public List<CourseWork> CourseWorks = new List<CourseWork>();
+        // When each question was first assigned to a batch (the seed's: when the server started)
+        public Dictionary<long, DateTime> CoursePublished = new Dictionary<long, DateTime>();
+        public readonly DateTime Started = DateTime.UtcNow;
 
         public List<CourseNode> CourseNodes
         {
@@ -86,6 +115,23 @@ namespace ServerStandIn
         {
             return CourseNodesOf(account).FirstOrDefault(n => n.fileType == 1 && n.fileID == fileID);
         }
+
+        // The questions of a file that a student's batches were given
+        public List<JObject> AssignedQuestions(Account student, CourseNode file)
+        {
+            List<long> batches = Groups.Where(g => g.members.Contains(student.playerId)).Select(g => g.groupId).ToList();
+            return file.questions.Where(q => q["sharedGroups"].Any(g => batches.Contains((long)g))).OrderBy(q => (int)q["indexValue"]).ToList();
+        }
+
+        public CourseWork WorkOf(Account student, long qID)
+        {
+            CourseWork work = CourseWorks.FirstOrDefault(w => w.playerId == student.playerId && w.qID == qID);
+            if (work == null)
+            {
+                CourseWorks.Add(work = new CourseWork { playerId = student.playerId, qID = qID });
+            }
+            return work;
+        }
     }
 
     public static partial class Messages
@@ -117,11 +163,207 @@ namespace ServerStandIn
         [Handles(Ids.MyDBStructureRequest)]
         private void onMyDBStructure(Connection connection, Account account, JObject request)
         {
-            List<CourseNode> nodes = state.CourseNodesOf(account).ToList();
+            connection.Send(myDBStructure(connection, account));
+        }
+
+        // A coach's whole database; a student's: the academy's course folder, counting the questions of the student's batches
+        private JObject myDBStructure(Connection connection, Account account)
+        {
+            List<CourseNode> nodes = state.CourseNodesOf(account).Where(n => account.userType > 1 || n.path.StartsWith("0")).ToList();
             JObject response = frame(connection, Ids.MyDBStructureResponse);
-            response["fileList"] = new JArray(nodes.Select(n => Messages.FileStructureNode(n, nodes)));
+            response["fileList"] = new JArray(nodes.Select(n => account.userType > 1 ? Messages.FileStructureNode(n, nodes) : studentNode(account, n, nodes)));
             response["isLiveUpdate"] = false;
+            return response;
+        }
+
+        private JObject studentNode(Account student, CourseNode node, List<CourseNode> nodes)
+        {
+            JObject message = Messages.FileStructureNode(node, nodes);
+            List<JObject> assigned = nodes.Where(n => n.fileType == 1 && n.path.StartsWith(node.path)).SelectMany(n => state.AssignedQuestions(student, n)).ToList();
+            message["editable"] = false;
+            message["totalQuestions"] = assigned.Count;
+            message["questionsAssigned"] = assigned.Count;
+            message["questionsSolved"] = assigned.Count(q => state.WorkOf(student, (long)q["qID"]).status == 3);
+            return message;
+        }
+
+        // A student with questions still to solve gets the course list at once
+        [Handles(Ids.HasUnsolvedQuestionsRequest)]
+        private void onHasUnsolvedQuestions(Connection connection, Account account, JObject request)
+        {
+            bool unsolved = state.CourseNodesOf(account).Where(n => n.fileType == 1 && n.path.StartsWith("0"))
+                .SelectMany(n => state.AssignedQuestions(account, n)).Any(q => state.WorkOf(account, (long)q["qID"]).status != 3);
+            if (unsolved)
+            {
+                connection.Send(myDBStructure(connection, account));
+            }
+        }
+
+        [Handles(Ids.StudentCourseQuestionListRequest)]
+        private void onStudentCourseQuestionList(Connection connection, Account account, JObject request)
+        {
+            CourseNode file = state.FindCourseFile(account, (long?)request["fileID"] ?? 0);
+            if (file == null || !file.path.StartsWith("0"))
+            {
+                Console.WriteLine("#" + connection.Number + " no course file " + request["fileID"]);
+                return;
+            }
+            JObject response = frame(connection, Ids.StudentCourseQuestionListResponse);
+            response["file"] = studentNode(account, file, state.CourseNodesOf(account).ToList());
+            response["questionList"] = new JArray(state.AssignedQuestions(account, file).Select(q => questionItem(account, q)));
             connection.Send(response);
+        }
+
+        private JObject questionItem(Account student, JObject question)
+        {
+            long qID = (long)question["qID"];
+            List<CourseWork> works = state.CourseWorks.Where(w => w.qID == qID).ToList();
+            JObject item = Messages.Nested(Ids.CourseQuestionListItem, -1);
+            item["qID"] = qID;
+            item["fileID"] = question["fileID"];
+            item["indexValue"] = question["indexValue"];
+            item["totalScore"] = works.Sum(w => w.myScore);
+            item["isLocked"] = false;
+            item["totalParticipants"] = state.Groups.Where(g => question["sharedGroups"].Any(b => (long)b == g.groupId)).SelectMany(g => g.members).Distinct().Count();
+            item["solvingParticipants"] = works.Count(w => w.status > 1);
+            item["mySolution"] = playerCourse(student, state.WorkOf(student, qID), qID);
+            item["type"] = question["type"];
+            return item;
+        }
+
+        private JObject playerCourse(Account student, CourseWork work, long qID)
+        {
+            JObject player = Messages.BasePlayerOf(Messages.Nested(Ids.PlayerCourse, student.playerId), student);
+            DateTime published = state.CoursePublished.TryGetValue(qID, out DateTime at) ? at : state.Started;
+            player["timeTaken"] = work.status == 2 ? (long)(DateTime.UtcNow - work.picked).TotalMilliseconds : work.timeTaken;
+            player["status"] = work.status;
+            player["myScore"] = work.myScore;
+            player["wrongAttempts"] = new JArray(work.wrongAttempts);
+            player["submittedVariations"] = new JArray(work.submitted);
+            // how long ago the question was assigned, or was picked after its assignment
+            player["publishTime"] = (long)((work.status == 1 ? DateTime.UtcNow : work.picked) - published).TotalMilliseconds;
+            return player;
+        }
+
+        // Picking a question starts its clock; theory and video have nothing to submit and count as done
+        [Handles(Ids.SolveCourseQuestionRequest)]
+        private void onSolveCourseQuestion(Connection connection, Account account, JObject request)
+        {
+            long qID = (long?)request["qID"] ?? 0;
+            CourseNode file = state.CourseNodesOf(account).FirstOrDefault(n => n.path.StartsWith("0") && n.questions.Any(q => (long)q["qID"] == qID));
+            JObject question = file == null ? null : state.AssignedQuestions(account, file).FirstOrDefault(q => (long)q["qID"] == qID);
+            if (question == null)
+            {
+                Console.WriteLine("#" + connection.Number + " no course question " + qID + " for player " + account.playerId);
+                return;
+            }
+            CourseWork work = state.WorkOf(account, qID);
+            if (work.status == 1)
+            {
+                work.status = 2;
+                work.picked = DateTime.UtcNow;
+            }
+            if (work.status == 2 && (int)question["type"] <= 1)
+            {
+                work.status = 3;
+            }
+            JObject response = frame(connection, Ids.SolveCourseQuestionResponse);
+            response["question"] = courseQuestion(account, question);
+            connection.Send(response);
+        }
+
+        private JObject courseQuestion(Account account, JObject question)
+        {
+            JObject message = Messages.Nested(Ids.CourseQuestion, -1);
+            foreach (string field in new[] { "title", "hint", "type", "difficulty", "rotateBoard", "fen", "puzzleResult", "pgn", "idealTimeToSolve", "positionScore", "arrowList", "answerList", "courseSelectedSquare" })
+            {
+                message[field] = question[field]?.DeepClone();
+            }
+            message["questionItem"] = questionItem(account, question);
+            message["sharedBatches"] = question["sharedGroups"].DeepClone();
+            return message;
+        }
+
+        // An answer being tried: right when it is one of the question's answers
+        [Handles(Ids.TryingCourseAnswerRequest)]
+        private void onTryingCourseAnswer(Connection connection, Account account, JObject request)
+        {
+            long qID = (long?)request["qID"] ?? 0;
+            JObject question = state.CourseNodesOf(account).SelectMany(n => n.questions).FirstOrDefault(q => (long)q["qID"] == qID);
+            JObject trying = (JObject)request["tryingAnswer"];
+            if (question == null || trying == null)
+            {
+                return;
+            }
+            List<JObject> answers = ((JArray)question["answerList"] ?? new JArray()).Cast<JObject>().Where(a => ((int?)a["invalidMoveNo"] ?? 0) == 0).ToList();
+            JObject right = answers.FirstOrDefault(a => sameAnswer(a, trying));
+            CourseWork work = state.WorkOf(account, qID);
+            if (right == null && work.status != 3)
+            {
+                work.wrongAttempts.Add(trying);
+            }
+            JObject response = frame(connection, Ids.TryingCourseAnswerResponse);
+            response["qID"] = qID;
+            response["isValid"] = right != null;
+            // the next move of the line the answer follows
+            string[] tried = ((string)trying["moveNames"] ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            string[] line = ((string)answers.FirstOrDefault(a => ((string)a["moveNames"] ?? "").StartsWith((string)trying["moveNames"] ?? ""))?["moveNames"] ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            response["bestMove"] = line.Length > tried.Length ? line[tried.Length] : "";
+            connection.Send(response);
+        }
+
+        // Answers compare word by word, in any order (marked squares, notations), and case aside
+        private static bool sameAnswer(JObject answer, JObject given)
+        {
+            Func<JToken, string> words = t => string.Join(" ", ((string)t ?? "").ToLowerInvariant().Split(' ', StringSplitOptions.RemoveEmptyEntries).OrderBy(w => w));
+            return words(answer["moveNames"]) == words(given["moveNames"]) && words(answer["moveNotations"]) == words(given["moveNotations"]);
+        }
+
+        [Handles(Ids.SubmitCourseAnswerRequest)]
+        private void onSubmitCourseAnswer(Connection connection, Account account, JObject request)
+        {
+            long qID = (long?)request["qID"] ?? 0;
+            long fileID = (long?)request["fileID"] ?? 0;
+            int submitType = (int?)request["submitType"] ?? 2;
+            CourseNode file = state.FindCourseFile(account, fileID);
+            JObject question = file == null ? null : state.AssignedQuestions(account, file).FirstOrDefault(q => (long)q["qID"] == qID);
+            JObject response = frame(connection, Ids.SubmitCourseAnswerResponse);
+            response["qID"] = qID;
+            response["fileID"] = fileID;
+            response["submitType"] = submitType;
+            response["success"] = question != null;
+            response["nextQID"] = 0;
+            if (question != null)
+            {
+                CourseWork work = state.WorkOf(account, qID);
+                work.submitted = ((JArray)request["answer"] ?? new JArray()).Cast<JObject>().ToList();
+                if (submitType == 2 && work.status != 3)
+                {
+                    work.status = 3;
+                    work.timeTaken = (long)(DateTime.UtcNow - work.picked).TotalMilliseconds;
+                    work.myScore = courseScore(question, work);
+                }
+                response["nextQID"] = state.AssignedQuestions(account, file).Select(q => (long)q["qID"]).FirstOrDefault(id => id != qID && state.WorkOf(account, id).status != 3);
+            }
+            connection.Send(response);
+        }
+
+        // The score, as CourseScoreCalculation tells the app: answers and wrong tries by the question's difficulty, a time bonus, and a bonus for picking it early
+        private int courseScore(JObject question, CourseWork work)
+        {
+            JObject calculation = state.CourseScoreCalculation;
+            JToken byType = calculation["scoreCalculationList"].FirstOrDefault(c => (int)c["questionType"] == (int)question["type"]) ?? calculation["scoreCalculationList"].First();
+            JToken rating = byType["scoreCalculation"].FirstOrDefault(r => (int)r["difficultyLevel"] == ((int?)question["difficulty"] ?? 1)) ?? byType["scoreCalculation"].First();
+            int score = Math.Max(1, work.submitted.Count) * (int)rating["correctVariation"] + work.wrongAttempts.Count * (int)rating["wrontAttempt"];
+            List<long> times = rating["timeList"].ToObject<List<long>>();
+            List<int> bonuses = rating["timeBonusList"].ToObject<List<int>>();
+            score += times.Select((t, i) => work.timeTaken <= t ? bonuses[i] : 0).FirstOrDefault(b => b > 0);
+            DateTime published = state.CoursePublished.TryGetValue(work.qID, out DateTime at) ? at : state.Started;
+            long pickedAfter = (long)(work.picked - published).TotalMilliseconds;
+            List<long> pickTimes = calculation["pickTimeList"].ToObject<List<long>>();
+            List<int> pickBonuses = calculation["pickTimeBonusList"].ToObject<List<int>>();
+            score += pickTimes.Select((t, i) => pickedAfter <= t ? pickBonuses[i] : 0).FirstOrDefault(b => b > 0);
+            return score;
         }
 
         [Handles(Ids.AddNewNodeRequest)]
@@ -306,6 +548,10 @@ namespace ServerStandIn
                     if (assign && existing == null)
                     {
                         groups.Add(groupId);
+                        if (!state.CoursePublished.ContainsKey((long)question["qID"]))
+                        {
+                            state.CoursePublished[(long)question["qID"]] = DateTime.UtcNow;
+                        }
                     }
                     else if (!assign && existing != null)
                     {
