@@ -277,8 +277,12 @@ namespace ServerStandIn
             JObject message = Messages.Nested(Ids.CourseQuestion, -1);
             foreach (string field in new[] { "title", "hint", "type", "difficulty", "rotateBoard", "fen", "puzzleResult", "pgn", "idealTimeToSolve", "positionScore", "arrowList", "answerList", "courseSelectedSquare" })
             {
-                message[field] = question[field]?.DeepClone();
+                if (question[field] != null)
+                {
+                    message[field] = question[field].DeepClone();
+                }
             }
+            message["arrowList"] = message["arrowList"] ?? new JArray();
             message["questionItem"] = questionItem(account, question);
             message["sharedBatches"] = question["sharedGroups"].DeepClone();
             return message;

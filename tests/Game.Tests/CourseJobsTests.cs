@@ -44,7 +44,7 @@ namespace Game.Tests
                     "call " + Rows + "folderList ClickedOnMe", "call " + Rows + "fileList ClickedOnMe", "wait 1", "show")));
                 Assert.Contains("headerText  \"My Database\"", screens[1]);
                 Assert.Contains("folderList/nameText  \"Knights Courses\"", screens[1]);
-                Assert.Contains("folderList/questionCountText  \"Total : 8\"", screens[1]);
+                Assert.Contains("folderList/questionCountText  \"Total : 9\"", screens[1]);
                 Assert.Contains("pathList  \"/<link=\"0\"> Knights Courses </link>/ Beginners\"", screens[2]);
                 Assert.Contains("fileList/nameText  \"First Steps\"", screens[2]);
                 Assert.Contains("headerText  \"Knights Courses\"", screens[3]);
