@@ -138,6 +138,9 @@ public static class PrefabTable
         // Courses, answering
         // HomeWorkPopup.SetData gives its list view this row (HomeWorkPopup.cs:19)
         Fact<HomeWorkPopup>("itemProtoype", new PrefabFact { Carries = typeof(StudentQuestionRow) });
+        // Template rows that the answer windows fill and copy (MultipleChoiceAnswerWindow.Awake, NotationButtonHolder.SetNotationList)
+        Fact<MultipleChoiceAnswerWindow>("answerInput", new PrefabFact { Elements = 1 });
+        Fact<NotationButtonHolder>("buttonList", new PrefabFact { Elements = 1 });
 
         // Online coaching
 
