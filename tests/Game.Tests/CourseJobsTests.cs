@@ -184,6 +184,46 @@ namespace Game.Tests
             }
         }
 
+        const string Homework = "PopupLayer/layer2/HomeWorkPopup/BasePopupPrefab/popupView/dynamicScrollView/itemProtoype_";
+        const string Answer = "GameTableController/layer2/CourseAnswerWindow/windowHolder/";
+
+        [Fact]
+        public void AStudentGetsTheHomeworkListAndAnswersQuestions()
+        {
+            using (Programs programs = new Programs())
+            {
+                string[] screens = Screens(programs.Run(programs.Device(), Then(LogIn("riya@knights.test", "student1"), "show",
+                    "call " + Rows + "folderList ClickedOnMe", "wait 0.3", "show", "call " + Rows + "fileList ClickedOnMe", "wait 1", "show",
+                    "call " + Homework + "2 OnSolveClick", "wait 3", "show", "call " + Answer + "YesNoAnswerWindow OnSubmitClick", "wait 0.3", "show", CloseInformation,
+                    "call " + Answer + "YesNoAnswerWindow OnOptionSelect True", "wait 0.3", "call " + Answer + "YesNoAnswerWindow OnSubmitClick", "wait 0.3", "show", CloseInformation,
+                    "call " + Answer + "YesNoAnswerWindow OnOptionSelect False", "wait 0.3", "call " + Answer + "YesNoAnswerWindow OnSubmitClick", "wait 1", "show",
+                    "call PopupLayer/layer2/ConfirmationPopup OnNoClick", "wait 3", "call " + Homework + "3 OnSolveClick", "wait 3",
+                    "call " + Answer + "MultipleChoiceAnswerWindow/answerInput(Clone) OnSelectButtonClick", "call " + Answer + "MultipleChoiceAnswerWindow OnSubmitClick", "wait 1",
+                    "call PopupLayer/layer2/ConfirmationPopup OnNoClick", "wait 3", "show",
+                    "call " + Homework + "7 OnSolveClick", "wait 3", "type " + Answer + "RelativeValueAnswerWindow/whiteValue 38", "call " + Answer + "RelativeValueAnswerWindow OnSubmitClick", "wait 0.3", "show", CloseInformation,
+                    "type " + Answer + "RelativeValueAnswerWindow/blackValue 39", "call " + Answer + "RelativeValueAnswerWindow OnAnswerInput", "call " + Answer + "RelativeValueAnswerWindow OnSubmitClick", "wait 0.3", "show")));
+                Assert.Contains("headerText  \"My Course\"", screens[1]);
+                Assert.Contains("folderList/questionCountText  \"0 / 8\"", screens[1]);
+                Assert.Contains("fileList(Clone)/nameText  \"Openings\"", screens[2]);
+                Assert.Contains("fileList(Clone)/lockIcon", screens[2]);
+                Assert.Contains("itemProtoype_0/solveButtonText  \"Read\"", screens[3]);
+                Assert.Contains("itemProtoype_1/solveButtonText  \"Play\"", screens[3]);
+                Assert.Contains("itemProtoype_2/questionNumber  \"Q3:\"", screens[3]);
+                Assert.Contains("itemProtoype_2/scoreHeader  \"Assigned\"", screens[3]);
+                Assert.Contains("puzzleQuestionText  \"3: Can the king castle through check?\"", screens[4]);
+                Assert.Contains("messageText  \"Please select an Answer.\"", screens[5]);
+                Assert.Contains("messageText  \"You have given a wrong answer.\\n\\nTry Again!!\"", screens[6]);
+                Assert.Contains("messageText  \"Your answer has been submitted.\"", screens[7]);
+                Assert.Contains("customYesText  \"Solve Next\"", screens[7]);
+                // Back in the list: the two answered carry their score (a wrong try costs 2, as the score calculation says)
+                Assert.Contains("itemProtoype_2/scoreValue  \"16\"", screens[8]);
+                Assert.Contains("itemProtoype_3/scoreValue  \"18\"", screens[8]);
+                Assert.Contains("itemProtoype_3/rightMark", screens[8]);
+                Assert.Contains("messageText  \"Please enter Black's Value.\"", screens[9]);
+                Assert.Contains("messageText  \"Invalid White's Value.\\n\\nTry Again!!\"", screens[10]);
+            }
+        }
+
         const string Window = "GameTableController/layer2/CourseQuestionCreationWindow";
         const string Board = "GameTableController/layer2/Board";
         const string Types = "PopupLayer/layer2/CourseQuestionTypePopup";
