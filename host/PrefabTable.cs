@@ -149,6 +149,10 @@ public static class PrefabTable
         // Template rows that the answer windows fill and copy (MultipleChoiceAnswerWindow.Awake, NotationButtonHolder.SetNotationList)
         Fact<MultipleChoiceAnswerWindow>("answerInput", new PrefabFact { Elements = 1 });
         Fact<NotationButtonHolder>("buttonList", new PrefabFact { Elements = 1 });
+        // The dashboard's student rows, question columns and answer cells: it fills the first of each and copies it for more
+        Fact<CourseDashboardPopup>("studentsListView", new PrefabFact { Elements = 1 });
+        Fact<CourseDashboardPopup>("questionsListView", new PrefabFact { Elements = 1 });
+        Fact<CourseDashboardPopup>("answerListView", new PrefabFact { Elements = 1 });
 
         // Online coaching
 

@@ -42,6 +42,14 @@ namespace ServerStandIn
         public const int TryingCourseAnswerRequest = 1700034;
         public const int TryingCourseAnswerResponse = 1700042;
         public const int HasUnsolvedQuestionsRequest = 1700056;
+        public const int SubmittedCourseAnswer = 1700027;
+        public const int DashboardQuestion = 1700049;
+        public const int DashboardPlayerCourse = 1700050;
+        public const int DashboardFileNode = 1700051;
+        public const int FileDashboardRequest = 1700052;
+        public const int FileDashboardResponse = 1700053;
+        public const int FolderDashboardRequest = 1700054;
+        public const int FolderDashboardResponse = 1700055;
     }
 
     // A student's work on one course question: the app's PlayerPuzzleStatus 1 not picked, 2 picked, 3 submitted
@@ -584,6 +592,83 @@ namespace ServerStandIn
             }
             long fileID = (long?)request["fileID"] ?? 0;
             return nodes.Where(n => n.fileType == 1 && n.fileID == fileID).SelectMany(n => n.questions).ToList();
+        }
+
+        // The students of a batch, and the questions of some files the batch was given
+        private List<Account> batchStudents(long batchID)
+        {
+            Group batch = state.Groups.FirstOrDefault(g => g.groupId == batchID);
+            return batch == null ? new List<Account>() : batch.members.Select(state.FindAccount).Where(a => a != null && a.userType == 1).ToList();
+        }
+
+        private static List<JObject> batchQuestions(IEnumerable<CourseNode> files, long batchID)
+        {
+            return files.Where(n => n.fileType == 1).SelectMany(n => n.questions).Where(q => q["sharedGroups"].Any(g => (long)g == batchID)).ToList();
+        }
+
+        // A coach's view of a folder for a batch: per node in it, each student's solved questions and score
+        [Handles(Ids.FolderDashboardRequest)]
+        private void onFolderDashboard(Connection connection, Account account, JObject request)
+        {
+            long batchID = (long?)request["batchID"] ?? 0;
+            string folderPath = (string)request["folderPath"] ?? "";
+            List<CourseNode> nodes = state.CourseNodesOf(account).ToList();
+            JObject response = frame(connection, Ids.FolderDashboardResponse);
+            response["batchID"] = batchID;
+            response["fileList"] = new JArray(nodes.Where(n => n.path.Length == folderPath.Length + 1 && n.path.StartsWith(folderPath)).Select(node =>
+            {
+                List<JObject> questions = batchQuestions(nodes.Where(n => n.path.StartsWith(node.path)), batchID);
+                JObject fileNode = Messages.Nested(Ids.DashboardFileNode, -1);
+                fileNode["fileID"] = node.fileID;
+                fileNode["path"] = node.path;
+                fileNode["questionsAssigned"] = questions.Count;
+                fileNode["studentsList"] = new JArray(batchStudents(batchID).Select(student =>
+                {
+                    List<CourseWork> works = questions.Select(q => state.WorkOf(student, (long)q["qID"])).ToList();
+                    JObject player = Messages.BasePlayerOf(Messages.Nested(Ids.DashboardPlayerCourse, student.playerId), student);
+                    player["timeTaken"] = works.Where(w => w.status == 3).Sum(w => w.timeTaken);
+                    player["status"] = works.Count > 0 && works.All(w => w.status == 3) ? 3 : works.Any(w => w.status > 1) ? 2 : 1;
+                    player["myScore"] = works.Sum(w => w.myScore);
+                    player["questionsSolved"] = works.Count(w => w.status == 3);
+                    return player;
+                }));
+                return fileNode;
+            }));
+            connection.Send(response);
+        }
+
+        // A coach's view of a file for a batch: per question its answers and each student's work
+        [Handles(Ids.FileDashboardRequest)]
+        private void onFileDashboard(Connection connection, Account account, JObject request)
+        {
+            long batchID = (long?)request["batchID"] ?? 0;
+            CourseNode file = state.FindCourseFile(account, (long?)request["fileID"] ?? 0);
+            JObject response = frame(connection, Ids.FileDashboardResponse);
+            response["batchID"] = batchID;
+            response["questionList"] = new JArray(file == null ? new JObject[0] : batchQuestions(new[] { file }, batchID).OrderBy(q => (int)q["indexValue"]).Select(question =>
+            {
+                List<Account> students = batchStudents(batchID);
+                JObject dashboard = Messages.Nested(Ids.DashboardQuestion, -1);
+                dashboard["question"] = courseQuestion(account, question);
+                dashboard["submittedAnswers"] = submittedAnswers(students, (long)question["qID"]);
+                dashboard["participants"] = new JArray(students.Select(s => playerCourse(s, state.WorkOf(s, (long)question["qID"]), (long)question["qID"])));
+                return dashboard;
+            }));
+            connection.Send(response);
+        }
+
+        // Each different answer given to a question, with who gave it
+        private JArray submittedAnswers(List<Account> students, long qID)
+        {
+            JArray answers = new JArray();
+            foreach (var given in students.Select(s => state.WorkOf(s, qID)).Where(w => w.status == 3 && w.submitted.Count > 0).GroupBy(w => w.submitted[0].ToString(Newtonsoft.Json.Formatting.None)))
+            {
+                JObject answer = Messages.Nested(Ids.SubmittedCourseAnswer, -1);
+                answer["answer"] = given.First().submitted[0].DeepClone();
+                answer["submittedPlayers"] = new JArray(given.Select(w => w.playerId));
+                answers.Add(answer);
+            }
+            return answers;
         }
     }
 }
