@@ -153,6 +153,12 @@ public static class PrefabTable
         Fact<CourseDashboardPopup>("studentsListView", new PrefabFact { Elements = 1 });
         Fact<CourseDashboardPopup>("questionsListView", new PrefabFact { Elements = 1 });
         Fact<CourseDashboardPopup>("answerListView", new PrefabFact { Elements = 1 });
+        // A question column's small board: ViewUtils.PrepareBoard sizes and copies the first pawn and mark (ViewUtils.cs:458)
+        Fact<DashboardQuestionView>("questionPawnList", new PrefabFact { Elements = 1 });
+        Fact<DashboardQuestionView>("questionMarkSquareList", new PrefabFact { Elements = 1 });
+        Fact<DashboardQuestionView>("givenAnswers", new PrefabFact { Elements = 1 }); // setMoveSuggestion copies the first (DashboardQuestionView.cs:138)
+        Fact<DashboardAnswerView>("wrongAttempts", new PrefabFact { Elements = 1 });
+        Fact<DashboardAnswerView>("submittedVariations", new PrefabFact { Elements = 1 });
 
         // Online coaching
 

@@ -369,12 +369,13 @@ namespace ServerStandIn
             int score = Math.Max(1, work.submitted.Count) * (int)rating["correctVariation"] + work.wrongAttempts.Count * (int)rating["wrontAttempt"];
             List<long> times = rating["timeList"].ToObject<List<long>>();
             List<int> bonuses = rating["timeBonusList"].ToObject<List<int>>();
-            score += times.Select((t, i) => work.timeTaken <= t ? bonuses[i] : 0).FirstOrDefault(b => b > 0);
+            // the last limit of each list stands for "later": no bonus, as the app reads it back
+            score += times.Take(times.Count - 1).Select((t, i) => work.timeTaken <= t ? bonuses[i] : 0).FirstOrDefault(b => b > 0);
             DateTime published = state.CoursePublished.TryGetValue(work.qID, out DateTime at) ? at : state.Started;
             long pickedAfter = (long)(work.picked - published).TotalMilliseconds;
             List<long> pickTimes = calculation["pickTimeList"].ToObject<List<long>>();
             List<int> pickBonuses = calculation["pickTimeBonusList"].ToObject<List<int>>();
-            score += pickTimes.Select((t, i) => pickedAfter <= t ? pickBonuses[i] : 0).FirstOrDefault(b => b > 0);
+            score += pickTimes.Take(pickTimes.Count - 1).Select((t, i) => pickedAfter <= t ? pickBonuses[i] : 0).FirstOrDefault(b => b > 0);
             return score;
         }
 

@@ -215,9 +215,9 @@ namespace Game.Tests
                 Assert.Contains("messageText  \"You have given a wrong answer.\\n\\nTry Again!!\"", screens[6]);
                 Assert.Contains("messageText  \"Your answer has been submitted.\"", screens[7]);
                 Assert.Contains("customYesText  \"Solve Next\"", screens[7]);
-                // Back in the list: the two answered carry their score (a wrong try costs 2, as the score calculation says)
-                Assert.Contains("itemProtoype_2/scoreValue  \"16\"", screens[8]);
-                Assert.Contains("itemProtoype_3/scoreValue  \"18\"", screens[8]);
+                // Back in the list: the two answered carry their score: 10 an answer, -2 a wrong try, +5 for picking within a minute
+                Assert.Contains("itemProtoype_2/scoreValue  \"13\"", screens[8]);
+                Assert.Contains("itemProtoype_3/scoreValue  \"15\"", screens[8]);
                 Assert.Contains("itemProtoype_3/rightMark", screens[8]);
                 Assert.Contains("messageText  \"Please enter Black's Value.\"", screens[9]);
                 Assert.Contains("messageText  \"Invalid White's Value.\\n\\nTry Again!!\"", screens[10]);
