@@ -224,6 +224,31 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void TheBatchDashboardShowsEachStudentsProgressInAFolderAndAFile()
+        {
+            using (Programs programs = new Programs())
+            {
+                programs.Run(programs.Device(), Then(LogIn("riya@knights.test", "student1"), "call " + Rows + "folderList ClickedOnMe", "wait 0.3",
+                    "call " + Rows + "fileList ClickedOnMe", "wait 1", "call " + Homework + "2 OnSolveClick", "wait 3",
+                    "call " + Answer + "YesNoAnswerWindow OnOptionSelect False", "wait 0.3", "call " + Answer + "YesNoAnswerWindow OnSubmitClick", "wait 1"));
+                string dashboard = "PopupLayer/layer2/CourseDashboardPopup/BasePopupPrefab/popupView/";
+                string[] screens = Screens(programs.Run(programs.Device(), Coach("call " + Rows + "folderList ClickedOnMe", "wait 0.3",
+                    "call " + List + " OnProgressClick", "wait 1", "show", "call " + dashboard + "folderList ClickedOnMe", "wait 1",
+                    "call " + dashboard + "fileList ClickedOnMe", "wait 1.5", "show")));
+                Assert.Contains("batchText  \"Batch : Evening Batch\"", screens[1]);
+                Assert.Contains("studentsListView/studentName  \"Riya Sharma\"", screens[1]);
+                Assert.Contains("studentsListView/scoreText  \"Score : 15\"", screens[1]);
+                Assert.Contains("studentsListView/percentCoveredText  \"12%\"", screens[1]);
+                Assert.Contains("studentsListView(Clone)/scoreText  \"Score : 0\"", screens[1]);
+                Assert.Contains("headerText  \"First Steps\"", screens[2]);
+                Assert.Contains("questionsListView/questionText  \"The centre\"", screens[2]);
+                Assert.Contains("givenAnswers/fullText  \"N\\n\"", screens[2]);
+                Assert.Contains("pickTimeText  \"PT : ", screens[2]);
+                Assert.Contains("totalScoreText  \"Total Score\\n15\"", screens[2]);
+            }
+        }
+
         const string Window = "GameTableController/layer2/CourseQuestionCreationWindow";
         const string Board = "GameTableController/layer2/Board";
         const string Types = "PopupLayer/layer2/CourseQuestionTypePopup";
