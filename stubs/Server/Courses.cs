@@ -50,6 +50,11 @@ namespace ServerStandIn
         public const int FileDashboardResponse = 1700053;
         public const int FolderDashboardRequest = 1700054;
         public const int FolderDashboardResponse = 1700055;
+        public const int DiscussCourseQuestionRequest = 1700028;
+        public const int DiscussCourseQuestionResponse = 1700029;
+        public const int CourseChat = 1700038;
+        public const int SendCourseChat = 1700040;
+        public const int SendCourseChatVariation = 1700041;
     }
 
     // A student's work on one course question: the app's PlayerPuzzleStatus 1 not picked, 2 picked, 3 submitted
@@ -87,6 +92,9 @@ namespace ServerStandIn
         // When each question was first assigned to a batch (the seed's: when the server started)
         public Dictionary<long, DateTime> CoursePublished = new Dictionary<long, DateTime>();
         public readonly DateTime Started = DateTime.UtcNow;
+        // The discussion chats of each question, and the question each connection is discussing
+        public List<JObject> CourseChats = new List<JObject>();
+        public Dictionary<Connection, long> Discussing = new Dictionary<Connection, long>();
 
         public List<CourseNode> CourseNodes
         {
@@ -670,6 +678,64 @@ namespace ServerStandIn
                 answers.Add(answer);
             }
             return answers;
+        }
+
+        // A question opened for discussion: its answers, the students of its batches, the questions before and after it, and its chat
+        [Handles(Ids.DiscussCourseQuestionRequest)]
+        private void onDiscussCourseQuestion(Connection connection, Account account, JObject request)
+        {
+            long qID = (long?)request["qID"] ?? 0;
+            CourseNode file = state.CourseNodesOf(account).FirstOrDefault(n => n.path.StartsWith("0") && n.questions.Any(q => (long)q["qID"] == qID));
+            if (file == null)
+            {
+                Console.WriteLine("#" + connection.Number + " no course question " + qID);
+                return;
+            }
+            JObject question = file.questions.First(q => (long)q["qID"] == qID);
+            List<JObject> list = account.userType > 1 ? file.questions.OrderBy(q => (int)q["indexValue"]).ToList() : state.AssignedQuestions(account, file);
+            int index = list.IndexOf(question);
+            JObject previous = index > 0 ? list[index - 1] : null;
+            JObject next = index >= 0 && index < list.Count - 1 ? list[index + 1] : null;
+            List<Account> students = question["sharedGroups"].SelectMany(g => batchStudents((long)g)).Distinct().ToList();
+            state.Discussing[connection] = qID;
+            JObject response = frame(connection, Ids.DiscussCourseQuestionResponse);
+            response["question"] = courseQuestion(account, question);
+            response["submittedAnswers"] = submittedAnswers(students, qID);
+            response["participants"] = new JArray(students.Select(s => playerCourse(s, state.WorkOf(s, qID), qID)));
+            response["prevQuesID"] = (long?)previous?["qID"] ?? 0;
+            response["prevQuesSolved"] = previous != null && (account.userType > 1 || state.WorkOf(account, (long)previous["qID"]).status == 3);
+            response["nextQuesID"] = (long?)next?["qID"] ?? 0;
+            response["nextQuesSolved"] = next != null && (account.userType > 1 || state.WorkOf(account, (long)next["qID"]).status == 3);
+            response["fileID"] = file.fileID;
+            response["chatList"] = new JArray(state.CourseChats.Where(c => (long)c["sourceID"] == qID));
+            connection.Send(response);
+        }
+
+        // A chat line or a suggested line of moves on a question, to everyone discussing it
+        [Handles(Ids.SendCourseChat)]
+        [Handles(Ids.SendCourseChatVariation)]
+        private void onSendCourseChat(Connection connection, Account account, JObject request)
+        {
+            long qID = (long?)request["qID"] ?? 0;
+            bool isVariation = (int)request["messageId"] == Ids.SendCourseChatVariation;
+            JObject reply = state.CourseChats.FirstOrDefault(c => (long)c["chatId"] == ((long?)request["replyChatId"] ?? 0));
+            JObject chat = Messages.Nested(Ids.CourseChat, -1);
+            chat["sourceID"] = qID;
+            chat["chatId"] = state.CourseChats.Count + 1;
+            chat["chatType"] = isVariation ? 3 : 2;
+            chat["chatMessage"] = (string)request["chatMessage"] ?? "";
+            chat["replyPlayerName"] = (string)reply?["chatOwner"]?["name"] ?? "";
+            chat["replyText"] = (string)reply?["chatMessage"] ?? "";
+            chat["replyChatId"] = (long?)request["replyChatId"] ?? 0;
+            chat["chatOwner"] = playerCourse(account, state.WorkOf(account, qID), qID);
+            chat["variation"] = isVariation ? request["variation"] : null;
+            state.CourseChats.Add(chat);
+            foreach (Connection other in state.Discussing.Where(d => d.Value == qID && connections.Contains(d.Key)).Select(d => d.Key).ToList())
+            {
+                JObject copy = (JObject)chat.DeepClone();
+                copy["playerId"] = other.Account?.playerId ?? -1;
+                other.Send(copy);
+            }
         }
     }
 }
