@@ -249,6 +249,34 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void DiscussingASolvedQuestionShowsItsAnswersScoresAndAChatThatOthersSeeAtOnce()
+        {
+            using (Programs programs = new Programs())
+            {
+                const string chat = "GameTableController/layer1/TeamGameChat/";
+                // The coach opens the question's discussion from the file and waits there
+                System.Diagnostics.Process coach = programs.Launch(programs.Device(), Coach("call " + Rows + "folderList ClickedOnMe", "call " + Rows + "folderList ClickedOnMe",
+                    "call " + Rows + "fileList ClickedOnMe", "wait 1", "call " + Question + "2 OnStatisticsClick", "wait 25", "show"));
+                string[] screens = Screens(programs.Run(programs.Device(), Then(LogIn("riya@knights.test", "student1"), "call " + Rows + "folderList ClickedOnMe", "wait 0.3",
+                    "call " + Rows + "fileList ClickedOnMe", "wait 1", "call " + Homework + "2 OnSolveClick", "wait 3",
+                    "call " + Answer + "YesNoAnswerWindow OnOptionSelect False", "wait 0.3", "call " + Answer + "YesNoAnswerWindow OnSubmitClick", "wait 1",
+                    "call PopupLayer/layer2/ConfirmationPopup OnNoClick", "wait 3", "call " + Homework + "2 OnDiscussClick", "wait 3", "show",
+                    "type " + chat + "textEnter/chatInput Castling through check is illegal.", "call " + chat + "textEnter OnSendClick", "wait 1", "show",
+                    "call GameTableController/layer1/ParticipantsButton OnClick", "wait 1", "show")));
+                string coachScreen = LastScreen(Finish(coach));
+                Assert.Contains("puzzleQuestionText  \"3: Can the king castle through check?\"", screens[1]);
+                Assert.Contains("questionBatch/batchText  \"Batch : Evening Batch\"", screens[1]);
+                Assert.Contains("moveSuggestion/fullText  \"N\\n\"", screens[1]);
+                Assert.Contains("puzzleSolveStatus  \"Score = 15\\n", screens[1]);
+                Assert.Contains("chatText/message  \"Castling through check is illegal.\"", screens[2]);
+                Assert.Contains("courseParticipantList/playerName  \"Riya Sharma\"", screens[3]);
+                Assert.Contains("courseParticipantList/pickTimeScore  \"5\"", screens[3]);
+                Assert.Contains("chatText/senderName  \"Riya Sharma\"", coachScreen);
+                Assert.Contains("chatText/message  \"Castling through check is illegal.\"", coachScreen);
+            }
+        }
+
         const string Window = "GameTableController/layer2/CourseQuestionCreationWindow";
         const string Board = "GameTableController/layer2/Board";
         const string Types = "PopupLayer/layer2/CourseQuestionTypePopup";
