@@ -159,6 +159,12 @@ public static class PrefabTable
         Fact<DashboardQuestionView>("givenAnswers", new PrefabFact { Elements = 1 }); // setMoveSuggestion copies the first (DashboardQuestionView.cs:138)
         Fact<DashboardAnswerView>("wrongAttempts", new PrefabFact { Elements = 1 });
         Fact<DashboardAnswerView>("submittedVariations", new PrefabFact { Elements = 1 });
+        // The homework popup's two tabs slide between the panels of its two item views (AddProgressPopup.SelectedOtherHomework)
+        Fact<AddProgressPopup>("panelList", new PrefabFact { Holds = new[] { "otherHomeworkItemView", "chessEraHomeworkItemView" } });
+        Fact<AddProgressPopup>("chessEraHomeworkItemView", new PrefabFact { Inner = new Dictionary<string, PrefabFact> { ["isChessEraItem"] = new PrefabFact { Value = true } } });
+        // HomeworkItemView.enableInputField shows or hides each field's background image (HomeworkItemView.cs:82)
+        foreach (string field in new[] { "description", "ratingProgress", "playCount" })
+            Fact<HomeworkItemView>(field, new PrefabFact { Inner = new Dictionary<string, PrefabFact> { ["m_TargetGraphic"] = new PrefabFact { Carries = typeof(UnityEngine.UI.Image) } } });
 
         // Online coaching
 

@@ -55,6 +55,10 @@ namespace ServerStandIn
         public const int CourseChat = 1700038;
         public const int SendCourseChat = 1700040;
         public const int SendCourseChatVariation = 1700041;
+        public const int UpdateMyHomeworkData = 1100060;
+        public const int UpdateMyHomeworkDataResponse = 1100061;
+        public const int GetMyHomeworkDetails = 1100062;
+        public const int MyHomeworkDetailsResponse = 1100063;
     }
 
     // A student's work on one course question: the app's PlayerPuzzleStatus 1 not picked, 2 picked, 3 submitted
@@ -95,6 +99,8 @@ namespace ServerStandIn
         // The discussion chats of each question, and the question each connection is discussing
         public List<JObject> CourseChats = new List<JObject>();
         public Dictionary<Connection, long> Discussing = new Dictionary<Connection, long>();
+        // Each player's offline homework of a day, as they entered it (the app's own items are the academy's Homework entries)
+        public Dictionary<(long, DateTime), JArray> OfflineHomework = new Dictionary<(long, DateTime), JArray>();
 
         public List<CourseNode> CourseNodes
         {
@@ -736,6 +742,53 @@ namespace ServerStandIn
                 copy["playerId"] = other.Account?.playerId ?? -1;
                 other.Send(copy);
             }
+        }
+
+        // A day's homework: the offline items the player entered and the app's own, an item of each kind ABFeatures lists
+        [Handles(Ids.GetMyHomeworkDetails)]
+        private void onGetMyHomeworkDetails(Connection connection, Account account, JObject request)
+        {
+            DateTime day = DateTime.TryParse(((string)request["date"] ?? "").Split(' ')[0], out DateTime asked) ? asked.Date : DateTime.Today;
+            JObject response = frame(connection, Ids.MyHomeworkDetailsResponse);
+            response["offlineItemList"] = state.OfflineHomework.TryGetValue((account.playerId, day), out JArray offline) ? offline.DeepClone() : homeworkItems(account, _ => null);
+            response["appItemList"] = homeworkItems(account, type => state.Homework.FirstOrDefault(e => e.playerId == account.playerId && e.date == day && e.type == type));
+            response["date"] = day.ToString("yyyy-MM-dd") + " 00:00:00.0";
+            response["dateDiff"] = (int)(DateTime.Today - day).TotalDays;
+            connection.Send(response);
+        }
+
+        private JArray homeworkItems(Account account, Func<int, HomeworkEntry> entryOf)
+        {
+            return new JArray(state.ABFeatures["homeworkItemList"].Select(item =>
+            {
+                HomeworkEntry entry = entryOf((int)item["type"]) ?? new HomeworkEntry { type = (int)item["type"] };
+                JObject statistics = Messages.Nested(Ids.HomeworkStatisticsItem, account.playerId);
+                statistics["type"] = entry.type;
+                statistics["remarks"] = entry.remarks;
+                statistics["timeSpent"] = entry.timeSpent;
+                statistics["count"] = entry.count;
+                statistics["rating"] = entry.rating;
+                return statistics;
+            }));
+        }
+
+        [Handles(Ids.UpdateMyHomeworkData)]
+        private void onUpdateMyHomeworkData(Connection connection, Account account, JObject request)
+        {
+            bool valid = DateTime.TryParse(((string)request["date"] ?? "").Split(' ')[0], out DateTime day);
+            if (valid)
+            {
+                state.OfflineHomework[(account.playerId, day.Date)] = (JArray)request["offlineItemList"] ?? new JArray();
+                foreach (JObject item in ((JArray)request["appItemList"] ?? new JArray()).Cast<JObject>())
+                {
+                    state.Homework.RemoveAll(e => e.playerId == account.playerId && e.date == day.Date && e.type == (int)item["type"]);
+                    state.Homework.Add(new HomeworkEntry { playerId = account.playerId, date = day.Date, type = (int)item["type"], remarks = (string)item["remarks"] ?? "",
+                        timeSpent = (long?)item["timeSpent"] ?? 0, count = (int?)item["count"] ?? 0, rating = (int?)item["rating"] ?? 0 });
+                }
+            }
+            JObject response = frame(connection, Ids.UpdateMyHomeworkDataResponse);
+            response["status"] = valid ? 0 : 1;
+            connection.Send(response);
         }
     }
 }

@@ -207,7 +207,7 @@ namespace UnityEngine
                 }
                 return type == typeof(GameObject) ? (object)child : child.transform;
             }
-            if (typeof(Component).IsAssignableFrom(type))
+            if (typeof(Component).IsAssignableFrom(type) || (type == typeof(Object) && fact?.Carries != null)) // an optional reference typed Object, where the prefab sets one
             {
                 Type concrete = fact?.Carries ?? Concrete(type);
                 if (concrete == null || chain.Contains(concrete)) return null;
