@@ -277,6 +277,33 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void TimeSpentOnOfflineHomeworkIsCheckedAndKept()
+        {
+            using (Programs programs = new Programs())
+            {
+                const string popup = "PopupLayer/layer2/AddProgressPopup";
+                const string items = popup + "/BasePopupPrefab/popupView/";
+                const string time = "PopupLayer/layer2/TimeSelectionPopup";
+                Func<string, string, string, string, string[]> setTime = (item, popupPath, hours, minutes) => new[] { "call " + items + item + " OnOfflineTimeSpentClick", "wait 0.5",
+                    "call " + popupPath + "/BasePopupPrefab/popupView/hourSelectionParent/SnapScroller SelectValue " + hours,
+                    "call " + popupPath + "/BasePopupPrefab/popupView/minsSelectionParent/SnapScroller SelectValue " + minutes, "wait 1", "call " + popupPath + " OnOkayClick", "wait 0.5" };
+                string[] screens = Screens(programs.Run(programs.Device(), Then(LogIn("riya@knights.test", "student1"), Then(new[] { "call " + List + " hidePopup", "wait 0.5",
+                    "call LobbyController OnAddProgressPopup", "wait 1.5", "show", "call " + popup + " OnUpdateMyDataClick", "wait 0.5", "show", CloseInformation },
+                    Then(setTime("otherHomeworkItemView", time, "23", "30"), Then(setTime("otherHomeworkItemView(Clone)", time + "[1]", "01", "00"),
+                    Then(new[] { "call " + popup + " OnUpdateMyDataClick", "wait 0.5", "show", CloseInformation }, Then(setTime("otherHomeworkItemView", time + "[2]", "01", "30"),
+                    "call " + popup + " OnUpdateMyDataClick", "wait 1", "show", CloseInformation, "call LobbyController OnAddProgressPopup", "wait 1.5", "show"))))))));
+                Assert.Contains("otherHomeworkItemView/itemName  \"Puzzles\"", screens[1]);
+                Assert.Contains("otherHomeworkItemView(Clone)[1]/itemName  \"Course\"", screens[1]);
+                Assert.Contains("messageText  \"There are no changes to update.\"", screens[2]);
+                Assert.Contains("otherHomeworkItemView/timeSpent  \"23h 30m\"", screens[3]);
+                Assert.Contains("messageText  \"Working for more than 24hrs a day is humanly not possible.\\nPlease enter the time spent properly.\"", screens[3]);
+                Assert.Contains("messageText  \"Your homework has been updated successfully.\"", screens[4]);
+                Assert.Contains("otherHomeworkItemView/timeSpent  \"01h 30m\"", screens[5]);
+                Assert.Contains("otherHomeworkItemView(Clone)/timeSpent  \"01h 00m\"", screens[5]);
+            }
+        }
+
         const string Window = "GameTableController/layer2/CourseQuestionCreationWindow";
         const string Board = "GameTableController/layer2/Board";
         const string Types = "PopupLayer/layer2/CourseQuestionTypePopup";
