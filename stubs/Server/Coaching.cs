@@ -730,7 +730,7 @@ namespace ServerStandIn
                     JObject work = Messages.Nested(Ids.OnlineCoachingPlayer, playerId);
                     work["name"] = assignee.name;
                     work["coachingID"] = session.coachingID;
-                    work["status"] = 0;
+                    work["status"] = 1; // the app's TaskSolutionStatus: 1 assigned, 2 solving, 3 solved
                     work["timeTaken"] = 0;
                     work["myScore"] = 0;
                     work["wrongAttempts"] = new JArray();
@@ -765,7 +765,7 @@ namespace ServerStandIn
             {
                 return;
             }
-            work["status"] = 1;
+            work["status"] = 2;
             work["receivedTime"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
             message["pickedPlayer"] = account.playerId;
             sendTo(session.present.Where(session.IsCoach), message);
@@ -806,7 +806,7 @@ namespace ServerStandIn
             {
                 return;
             }
-            work["status"] = 2;
+            work["status"] = 3;
             work["submittedVariations"] = message["answer"] ?? new JArray();
             work["timeTaken"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - ((long?)work["receivedTime"] ?? DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
             JObject response = frame(connection, Ids.SubmitTaskAnswerResponse);
