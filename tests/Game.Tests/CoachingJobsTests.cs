@@ -233,5 +233,44 @@ namespace Game.Tests
                 Assert.Contains("membersHighlightPanel/dummyMemberView(Clone)/playerName  \"Arjun Mehta\"", student[2]);
             }
         }
+    
+        [Fact]
+        public void ACoachAssignsATaskThatAStudentAnswersAndTheCoachEnds()
+        {
+            const string TaskWindow = "GameTableController/layer1/TeamGameChat/taskPanel/taskQuestionWindow";
+            const string Editor = TaskWindow + "/questionHolder/CourseQuestionCreationWindow";
+            const string Types = "PopupLayer/layer2/CourseQuestionTypePopup";
+            const string Answer = TaskWindow + "/panelHolder/CourseAnswerWindow/windowHolder/YesNoAnswerWindow";
+            const string Title = "type GameTableController/layer2/Board/puzzleDescriptionInput ";
+            using (Programs programs = new Programs())
+            {
+                string[] outputs = together(programs,
+                    Then(coachingList("coach@knights.test", "coach123"), Running, "wait 6", "call " + Panel + " OnAssignClick", "wait 1",
+                        "call " + Editor + " OnQuestionTypeClick true", "wait 1", "show",
+                        "call " + Types + "/BasePopupPrefab/popupView/qTypeList/qTypeView(Clone)[1] OnSelect", "call " + Types + " OnClickSave", "wait 0.5",
+                        Title, "call " + Editor + " OnAssignClick", "wait 0.5", "show", CloseInformation,
+                        Title + "Is the queen a major piece?", "call " + Editor + "/listHolder/YesNoQuestionWindow OnYesClick", "call " + Editor + " OnAssignClick", "wait 1",
+                        "call PopupLayer/layer2/CourseAssignPopup OnSelectAllClick", "call PopupLayer/layer2/CourseAssignPopup OnAssignClick", "wait 14",
+                        "call " + TaskWindow + " OnTaskEditButtonClick", "wait 1", "call PopupLayer/layer2/PGNListPopup OnEndTaskClick", "wait 0.5", "show", CloseInformation,
+                        "call PopupLayer/layer2/PGNListPopup/BasePopupPrefab/popupView/warsListHolder/WarsScrollPanel/dynamicScrollPanel/pgnLinkPrefabReference_0 OnPGNSelect",
+                        "call PopupLayer/layer2/PGNListPopup OnEndTaskClick", "wait 3", "show"),
+                    Then(coachingList("riya@knights.test", "student1"), Running, "wait 12", "show",
+                        "call " + TaskWindow + "/questionListView/questionButtonList OnQuestionSelect", "wait 1", "call " + Answer + " OnOptionSelect False", "wait 0.5", "call " + Answer + " OnSubmitClick", "wait 1", "show", CloseInformation,
+                        "call " + Answer + " OnOptionSelect True", "wait 0.5", "call " + Answer + " OnSubmitClick", "wait 14", "show"));
+                string[] coach = Regex.Split(outputs[0], "--- screen ---"), student = Regex.Split(outputs[1], "--- screen ---");
+                // The editor offers no Theory or Video in a coaching session
+                Assert.Contains("qTypeView(Clone)[1]/description  \"Yes / No\"", coach[1]);
+                Assert.DoesNotContain("description  \"Theory\"", coach[1]);
+                Assert.DoesNotContain("description  \"Video\"", coach[1]);
+                Assert.Contains("\"Please enter the Question Title.\"", coach[2]);
+                Assert.Contains("questionTitle  \"1: Is the queen a major piece?\"", student[1]);
+                Assert.Contains("timerText/countDownText  \"00:10:00\"", student[1]);
+                Assert.Contains("\"You have given a wrong answer.\\n\\nTry Again!!\"", student[2]);
+                Assert.Contains("\"Select at least one question to End.\"", coach[3]);
+                Assert.Contains("taskQuestionWindow/questionListView/questionButtonList/scoreText  \"Solved : ", coach[4]);
+                // The ended task's discussion at the student's table
+                Assert.Contains("taskQuestionWindow/panelHolder/CompletedTaskPanel(Clone)/chatBox(Clone)", student[3]);
+            }
+        }
     }
 }
