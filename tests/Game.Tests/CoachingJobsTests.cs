@@ -1,4 +1,9 @@
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using Newtonsoft.Json.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
@@ -270,6 +275,87 @@ namespace Game.Tests
                 Assert.Contains("taskQuestionWindow/questionListView/questionButtonList/scoreText  \"Solved : ", coach[4]);
                 // The ended task's discussion at the student's table
                 Assert.Contains("taskQuestionWindow/panelHolder/CompletedTaskPanel(Clone)/chatBox(Clone)", student[3]);
+            }
+        }
+    
+        /// <summary>A logged-in player speaking the wire format to the server stand-in, where its own screen is not the job.</summary>
+        sealed class Player : System.IDisposable
+        {
+            readonly TcpClient client;
+            readonly StreamWriter writer;
+            readonly List<JObject> received = new List<JObject>();
+
+            public Player(Programs programs, string email, string password)
+            {
+                int port = int.Parse(Regex.Match(programs.Settings, "port=(\\d+)").Groups[1].Value);
+                client = new TcpClient("127.0.0.1", port);
+                writer = new StreamWriter(client.GetStream()) { AutoFlush = true };
+                StreamReader reader = new StreamReader(client.GetStream());
+                new Thread(() => { try { string line; while ((line = reader.ReadLine()) != null) lock (received) received.Add(JObject.Parse(line)); } catch (System.Exception e) when (e is IOException || e is System.ObjectDisposedException) { } }) { IsBackground = true }.Start();
+                Send(new JObject { ["messageId"] = 1100001, ["email"] = email, ["mobile"] = "", ["password"] = ServerStandIn.State.MD5Hash(password), ["isLogin"] = true });
+                Wait(1100011);
+            }
+
+            public void Send(JObject message) { writer.Write(message.ToString(Newtonsoft.Json.Formatting.None) + "\n"); }
+
+            /// <summary>The messages of this id so far, after waiting a little for one.</summary>
+            public List<JObject> Wait(int messageId, int count = 1)
+            {
+                Programs.Until(() => Got(messageId).Count >= count);
+                return Got(messageId);
+            }
+
+            public List<JObject> Got(int messageId) { lock (received) return received.Where(m => (int?)m["messageId"] == messageId).ToList(); }
+
+            public void Dispose() { client.Dispose(); }
+        }
+
+        static JObject task(string title) { return new JObject { ["title"] = title, ["type"] = 2, ["fen"] = "8/8/8/8/8/8/8/8 w - - 0 1", ["assignedUsers"] = new JArray(1002), ["answerList"] = new JArray(new JObject { ["moveNames"] = "Y" }) }; }
+
+        [Fact]
+        public void SessionsKeepTheirStatusRangeAndTaskNumbersAndRelayOnlyTheControllingCoachWithinTheSession()
+        {
+            using (Programs programs = new Programs())
+            using (Player coach = new Player(programs, "coach@knights.test", "coach123"))
+            using (Player riya = new Player(programs, "riya@knights.test", "student1"))
+            using (Player kabir = new Player(programs, "kabir@knights.test", "student1"))
+            {
+                // Status from the times; the dates bound only the completed ones
+                coach.Send(new JObject { ["messageId"] = 1800002, ["startDate"] = "2000-01-01 00:00:00.0", ["endDate"] = "2099-01-01 00:00:00.0" });
+                coach.Send(new JObject { ["messageId"] = 1800002, ["startDate"] = "2000-01-01 00:00:00.0", ["endDate"] = "2000-01-02 00:00:00.0" });
+                List<JObject> lists = coach.Wait(1800003, 2);
+                Assert.Equal(new[] { 1, 0, 2 }, lists[0]["itemList"].Select(i => (int)i["status"]));
+                Assert.Equal(new[] { 901L, 902L }, lists[1]["itemList"].Select(i => (long)i["coachingID"]));
+
+                // Only members join; a student's board change is not relayed, the controlling coach's is, to the table only
+                coach.Send(new JObject { ["messageId"] = 1800052, ["coachingID"] = 901 });
+                riya.Send(new JObject { ["messageId"] = 1800052, ["coachingID"] = 901 });
+                kabir.Send(new JObject { ["messageId"] = 1800052, ["coachingID"] = 901 });
+                riya.Wait(1800013);
+                riya.Send(new JObject { ["messageId"] = 1800014, ["coachingID"] = 901, ["fen"] = "8/8/8/8/8/8/8/K6k w - - 0 1" });
+                coach.Send(new JObject { ["messageId"] = 1800014, ["coachingID"] = 901, ["fen"] = "8/8/8/8/8/8/8/k6K w - - 0 1" });
+                Assert.Equal("8/8/8/8/8/8/8/k6K w - - 0 1", (string)riya.Wait(1800014).Single()["fen"]);
+                Assert.Empty(coach.Got(1800014));
+                Assert.Empty(kabir.Got(1800013));
+                Assert.Empty(kabir.Got(1800014));
+
+                // Tasks are numbered after the session's last, to the coaches and assignees; an ended one comes back as its discussion
+                coach.Send(new JObject { ["messageId"] = 1800031, ["coachingID"] = 901, ["taskList"] = new JArray(task("One"), task("Two")) });
+                coach.Send(new JObject { ["messageId"] = 1800032, ["coachingID"] = 901, ["taskList"] = new JArray(task("Three")) });
+                List<JObject> tasks = riya.Wait(1800031).Concat(riya.Wait(1800032)).ToList();
+                Assert.Equal(new[] { 1, 2, 3 }, tasks.SelectMany(t => t["taskList"]).Select(t => (int)t["taskID"]));
+                riya.Send(new JObject { ["messageId"] = 1800039, ["coachingID"] = 901, ["taskID"] = 2 });
+                riya.Send(new JObject { ["messageId"] = 1800034, ["coachingID"] = 901, ["taskID"] = 2, ["tryingAnswer"] = new JObject { ["moveNames"] = "N" } });
+                riya.Send(new JObject { ["messageId"] = 1800036, ["coachingID"] = 901, ["taskID"] = 2, ["answer"] = new JArray(new JObject { ["moveNames"] = "Y" }) });
+                Assert.False((bool)riya.Wait(1800035).Single()["isValid"]);
+                riya.Wait(1800038);
+                coach.Send(new JObject { ["messageId"] = 1800040, ["coachingID"] = 901, ["taskIDList"] = new JArray(2), ["endType"] = 3 });
+                JObject discussion = (JObject)riya.Wait(1800041).Single()["taskList"].Single();
+                Assert.Equal(2, (int)discussion["task"]["taskID"]);
+                Assert.Equal(3, (int)discussion["participants"].Single()["status"]);
+                Assert.Equal("N", (string)discussion["participants"].Single()["wrongAttempts"].Single()["moveNames"]);
+                Assert.Equal(new[] { 1002L }, discussion["submittedAnswers"].Single()["submittedPlayers"].Select(p => (long)p));
+                Assert.Single(coach.Wait(1800041));
             }
         }
     }
