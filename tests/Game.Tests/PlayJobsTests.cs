@@ -54,7 +54,7 @@ namespace Game.Tests
                 Assert.Contains("notationItem(Clone)/description  \"1. f3\"", coachScreens[1]);
                 Assert.DoesNotContain("Square(Clone)[28]/highlight", coachScreens[2]);
                 Assert.DoesNotContain("notationItem(Clone)[1]", coachScreens[2]);
-                Assert.Contains("countDownText  \"24 hours\"", coachScreens[1]);
+                Assert.Matches("Timer\\(Clone\\)/timerText/countDownText  \"00:0[0-5]:\\d\\d\"", coachScreens[1]);
                 Assert.Contains("winTypeText  \"Won by Checkmate\"", coachScreens[3]);
                 Assert.Contains("winnerProfileList/ratingChangeText  \"(1850 + 10)\"", coachScreens[3]);
                 Assert.Contains("winTypeText  \"Lost by Checkmate\"", riyaScreens[2]);
@@ -69,7 +69,7 @@ namespace Game.Tests
             {
                 var (coach, riya) = Game(programs,
                     Steps("wait 1", Menu, "wait 0.5", "call PopupLayer/layer1/GameMenuPopup OnOfferDraw", "wait 0.5", "show",
-                        "call PopupLayer/layer1/InformationPopup OnButtonClick", "wait 3", "show", "call PopupLayer/layer2/ConfirmationPopup OnNoClick", "wait 8", "show"),
+                        "call PopupLayer/layer1/InformationPopup OnButtonClick", "wait 3", "show", "call PopupLayer/layer2/ConfirmationPopup OnNoClick", "wait 10", "show"),
                     Steps("wait 2", Menu, "wait 0.5", "call PopupLayer/layer1/GameMenuPopup OnOfferDraw", "wait 0.5", "call PopupLayer/layer1/ConfirmationPopup OnYesClick",
                         "wait 5", "show", "call PopupLayer/layer2/InformationPopup OnButtonClick", "wait 0.5",
                         Menu, "wait 0.5", "call PopupLayer/layer1/GameMenuPopup OnOfferDraw", "wait 0.5", "show", "call PopupLayer/layer1/InformationPopup OnButtonClick",

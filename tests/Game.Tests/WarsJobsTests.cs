@@ -47,9 +47,10 @@ namespace Game.Tests
             {
                 var (coach, riya) = TwoPlayers(programs,
                     new[] { "wait 13", "show", "call " + RequestRow + "/rightPlayerPanel OnJoinClick", "wait 3", "show" },
-                    Then(VsCoach(), "show", "call " + CreateWar + " OnPlayButtonClicked", "wait 2", "show", "wait 6", "show"));
+                    Then(VsCoach(), "call " + CreateWar + "/BasePopupPrefab/popupView/createWarListHolder/WarTimeSelectionPrefab/scrollParent/TimeSelectionPanel/liveChessScrollParent/SnapScroller/scrollItem(Clone)[2] OnItemSelect",
+                        "wait 1.5", "show", "call " + CreateWar + " OnPlayButtonClicked", "wait 2", "show", "wait 6", "show"));
                 string[] riyaScreens = Screens(riya), coachScreens = Screens(coach);
-                Assert.Contains("headerText  \"CREATE\\nOne vs One Standard Variation\\nof Time 1 Day\"", riyaScreens[1]);
+                Assert.Contains("headerText  \"CREATE\\nOne vs One Standard Variation\\nof Time 3 mins\"", riyaScreens[1]);
                 Assert.Contains("OpponentsSearchPopup(Clone)/BasePopupPrefab(Clone)/popupView/teamAList/playerName  \"Riya Sharma\"", riyaScreens[2]);
                 Assert.DoesNotContain("CreateWarPopUp", riyaScreens[2]);
                 Assert.Contains("gameLinkPrefabReference_0/profilesHolder/PlayerViewNonGame(Clone)/playerName  \"Riya Sharma\"", coachScreens[1]);
@@ -100,7 +101,7 @@ namespace Game.Tests
                         "show", "call " + CreateWar + " OnPlayButtonClicked", "wait 12", "show"));
                 string[] coachScreens = Screens(coach);
                 Assert.Contains("myTeamText  \"Evening Batch\"", Screens(riya)[1]);
-                Assert.Contains("headerText  \"CREATE\\nTeam vs One Standard Variation\\nof Time 1 Day\"", Screens(riya)[1]);
+                Assert.Contains("headerText  \"CREATE\\nTeam vs One Standard Variation\\nof Time 5 mins | 2 sec\"", Screens(riya)[1]);
                 Assert.Contains("OpponentsSearchPopup(Clone)/BasePopupPrefab(Clone)/popupView/withdrawButton", coachScreens[1]);
                 Assert.Contains("teamBList/playerName  \"Vikram Rao\"", coachScreens[1]);
                 Assert.Contains("\"Do you want to withdraw from this war?\"", coachScreens[2]);
@@ -121,7 +122,7 @@ namespace Game.Tests
                     "show", "call " + CreateWar + " OnPlayButtonClicked", "wait 3", "show",
                     "call GameTableController OnGameEndClick false", "wait 0.5", "call PopupLayer/layer1/ConfirmationPopup OnYesClick", "wait 3",
                     "call PopupLayer/layer2/LosePopup OnToLobbyClick", "wait 3", "call LobbyController/layer2/Player_buttons OnWarZoneClick", "wait 1",
-                    "call " + WarZone + " SelectedCompletedWar", "wait 1", "show", "call " + WarZone + " OnSearchInput blitz", "wait 0.5", "show",
+                    "call " + WarZone + " SelectedCompletedWar", "wait 1", "show", "call " + WarZone + " OnSearchInput rapid", "wait 0.5", "show",
                     "call " + WarZone + " OnSearchInput computer", "wait 0.5",
                     "call " + Lists + "WarsScrollPanel[3]/dynamicScrollPanel/gameLinkPrefabReference_0 OnCompletedGameClick", "wait 3", "show"));
                 string[] screens = Screens(output);
