@@ -153,5 +153,25 @@ namespace Game.Tests
                 Assert.DoesNotContain("enPassantList[1]", screens[5]);
             }
         }
+    
+
+        [Fact]
+        public void APawnReachingTheLastRankIsPromotedToTheKnightChosenInThePopup()
+        {
+            using (Programs programs = new Programs())
+            {
+                const string computer = Panel + "/panelHolder/TeamSelectionPanel[2]/teamSelectionPanelDynamicScroll/itemPrototype_2 OnRowClick true";
+                // The h-pawn walks up and takes on g7 while the computer, playing its first legal move, pushes its a-pawn
+                string[] screens = Screens(programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
+                    "call LobbyController/layer2/Player_buttons OnCreateWarClick", "wait 2", "call " + Panel + " FightAComputerClicked", "wait 1", "call " + computer, "wait 1",
+                    "call PopupLayer/layer2/CreateWarPopUp OnPlayButtonClicked", "wait 3",
+                    Move(23, 31), "wait 1.5", Move(23, 39), "wait 1.5", Move(23, 47), "wait 1.5", Move(23, 54), "wait 1.5", Move(23, 63), "wait 0.5", "show",
+                    "call PopupLayer/layer1/PawnPromotionPopup OnKnightClick", "wait 2", "show")));
+                Assert.Contains("PopupLayer/layer1/PawnPromotionPopup(Clone)", screens[1]);
+                Assert.Contains("notationItem(Clone)[6]/description  \"4. hxg7\"", screens[1]);
+                Assert.Contains("notationItem(Clone)[8]/description  \"5. gxh8=N\"", screens[2]);
+                Assert.Contains("<- 1400006", programs.ServerConsole);
+            }
+        }
     }
 }
