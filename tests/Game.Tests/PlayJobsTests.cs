@@ -45,9 +45,14 @@ namespace Game.Tests
         {
             using (Programs programs = new Programs())
             {
+                string folder = programs.Device();
+                System.IO.Directory.CreateDirectory(folder);
+                System.Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", folder); // the folder the export dialog answers with
                 var (coach, riya) = Game(programs,
                     Steps("wait 1", "show", Move(20, 28), "wait 0.5", "show", "wait 1", Move(12, 36), "wait 6", Move(3, 31), "wait 3", "show"),
-                    Steps(Move(21, 21), "wait 0.3", "show", "wait 5.4", Move(22, 30), "wait 9", "show"));
+                    Steps(Move(21, 21), "wait 0.3", "show", "wait 5.4", Move(22, 30), "wait 9", "show", "call PopupLayer/layer2/LosePopup hidePopup", "wait 1",
+                        "call GameTableController/layer1/TeamGameChat/pgnHolder OnExportClick", "wait 0.5", "show"));
+                System.Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", null);
                 string[] coachScreens = Screens(coach), riyaScreens = Screens(riya);
                 // Riya's move is on both boards; the coach cannot move her pieces
                 Assert.Contains("notationItem(Clone)/description  \"1. f3\"", riyaScreens[1]);
@@ -59,6 +64,12 @@ namespace Game.Tests
                 Assert.Contains("winnerProfileList/ratingChangeText  \"(1850 + 10)\"", coachScreens[3]);
                 Assert.Contains("winTypeText  \"Lost by Checkmate\"", riyaScreens[2]);
                 Assert.Contains("winnerProfileList/ratingChangeText  \"(1210 - 10)\"", riyaScreens[2]);
+                // The game's PGN, exported from the analysis view
+                Assert.Contains("Toast/messageText  \"PGN file exported successfully.\"", riyaScreens[3]);
+                string pgn = System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "Riya Sharma vs Vikram Rao.pgn"));
+                Assert.Contains("[Result \"0-1\"]", pgn);
+                Assert.Contains("[ResultReason \"Checkmate\"]", pgn);
+                Assert.Contains("Qh4#", pgn);
             }
         }
 
