@@ -403,9 +403,9 @@ namespace ServerStandIn
 
             sendAppUpgrade(connection, request);
 
-            // The stand-in runs no games, coaching sessions or arbiter calls: nothing to rejoin
+            // A running game of the player to rejoin; the stand-in runs no coaching sessions or arbiter calls
             JObject currentGame = frame(connection, Ids.CurrentGameInfo);
-            currentGame["boardId"] = 0;
+            currentGame["boardId"] = state.Boards.FirstOrDefault(b => !b.ended && b.Players.Contains(account.playerId))?.boardId ?? 0; // a running game (Play.cs)
             currentGame["coachingID"] = 0;
             currentGame["callID"] = 0;
             connection.Send(currentGame);

@@ -515,7 +515,7 @@ namespace ServerStandIn
 }
 
 // The square names of the app's GameConstants, which its ChessMoveUtils reads
-public static class GameConstants
+internal static class GameConstants
 {
     public static readonly string[] ROW_NAMES = { "1", "2", "3", "4", "5", "6", "7", "8" };
     public static readonly string[] COLUMN_NAMES = { "a", "b", "c", "d", "e", "f", "g", "h" };

@@ -186,3 +186,43 @@ namespace Game.Tests
         }
     }
 }
+
+namespace Game.Tests
+{
+    public class ChessRulesTests
+    {
+        static List<string> Legal(string fen) { return ChessMoveUtils.GetLegalMoves(fen); }
+
+        [Fact]
+        public void CastlingEnPassantPromotionAndCheckFollowTheRules()
+        {
+            // Castling needs the right, empty squares and no attacked square on the king's way
+            Assert.Contains("e1g1", Legal("r3k2r/8/8/8/8/8/8/R3K2R w KQkq - 0 1"));
+            Assert.Contains("e1c1", Legal("r3k2r/8/8/8/8/8/8/R3K2R w KQkq - 0 1"));
+            Assert.DoesNotContain("e1g1", Legal("r3k2r/8/8/8/8/8/8/R3K2R w Qkq - 0 1"));
+            Assert.DoesNotContain("e1g1", Legal("r3k2r/8/8/8/8/8/5r2/R3K2R w KQkq - 0 1"));
+            Assert.DoesNotContain("e1g1", Legal("r3k2r/8/8/8/8/8/8/R3KB1R w KQkq - 0 1"));
+            // En passant only right after the two-square step, and it is recorded by the move
+            Assert.Contains("e5d6", Legal("4k3/8/8/3pP3/8/8/8/4K3 w - d6 0 1"));
+            Assert.DoesNotContain("e5d6", Legal("4k3/8/8/3pP3/8/8/8/4K3 w - - 0 1"));
+            Assert.Equal("d6", ChessMoveUtils.ApplyMove(ChessMoveUtils.ParseFEN("4k3/3p4/8/4P3/8/8/8/4K3 b - - 0 1"), "d7d5", false, false).enPassant);
+            // A pawn on the last rank becomes the piece named, a plain name gives the queen
+            Assert.Contains("e7e8n", Legal("8/4P3/8/8/8/8/k7/4K3 w - - 0 1"));
+            Assert.Equal("e7e8q", ChessMoveUtils.FindMoveName(ChessMoveUtils.ParseFEN("8/4P3/8/8/8/8/k7/4K3 w - - 0 1"), "e7e8"));
+            // A pinned piece may not leave its line; a king in check must get out of it
+            Assert.DoesNotContain("e2d3", Legal("4r1k1/8/8/8/8/8/4B3/4K3 w - - 0 1"));
+            Assert.All(Legal("4r1k1/8/8/8/8/8/8/4K3 w - - 0 1"), m => Assert.NotEqual("e1e2", m));
+        }
+
+        [Fact]
+        public void NoLegalMoveIsMateInCheckAndStalemateOtherwise()
+        {
+            ChessMoveUtils.Position mate = ChessMoveUtils.ParseFEN(ChessMoveUtils.GetFenList(null, "f2f3 e7e5 g2g4 d8h4", false)[3]);
+            Assert.Empty(ChessMoveUtils.GetLegalMoves(mate));
+            Assert.True(ChessMoveUtils.IsInCheck(mate, mate.whiteToMove));
+            ChessMoveUtils.Position stalemate = ChessMoveUtils.ParseFEN("7k/5Q2/6K1/8/8/8/8/8 b - - 0 1");
+            Assert.Empty(ChessMoveUtils.GetLegalMoves(stalemate));
+            Assert.False(ChessMoveUtils.IsInCheck(stalemate, false));
+        }
+    }
+}
