@@ -184,6 +184,25 @@ namespace Game.Tests
                 Assert.Contains("<- 1400006", programs.ServerConsole);
             }
         }
+
+        [Fact]
+        public void APgnFileIsListedFromTheUploadMenu()
+        {
+            using (Programs programs = new Programs())
+            {
+                string file = System.IO.Path.Combine(programs.Device() + "-pgn", "game.pgn");
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
+                System.IO.File.WriteAllText(file, "[Event \"Practice\"]\n[White \"Riya Sharma\"]\n[Black \"Vikram Rao\"]\n[Result \"0-1\"]\n\n1. f3 e5 2. g4 Qh4# 0-1\n");
+                System.Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", file); // the file the open dialog answers with
+                string screen = LastScreen(programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
+                    "call LobbyController/layer2/Player_buttons OnPuzzleClick", "wait 1", "call PopupLayer/layer2/PuzzlePopup OnCreatePuzzleClick", "wait 3",
+                    "call PopupLayer/layer2/UploadGamesMenuPopup OnUploadPGNClick", "wait 2", "show")));
+                System.Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", null);
+                System.IO.Directory.Delete(System.IO.Path.GetDirectoryName(file), true);
+                Assert.Contains("PGNListPopup(Clone)/BasePopupPrefab(Clone)/popupView/rangeText  \"1-1 of 1\"", screen);
+                Assert.Contains("pgnLinkPrefabReference_0/profilesHolder/PlayerViewNonGame(Clone)/playerName  \"Riya Sharma\"", screen);
+            }
+        }
     }
 }
 
