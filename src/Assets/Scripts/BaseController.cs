@@ -154,7 +154,7 @@ public class BaseController : MonoBehaviour
                 }
             }
         }
-        else if (PrefabHandler.Instance.HasInstantiatedPrefab<CreateGroupPopup>())
+        else if (PrefabHandler.Instance.HasInstantiatedPrefab<CreateGroupPopup>() && !(this is ChatController))
         {
             PrefabHandler.Instance.getSingleTonPrefabs<CreateGroupPopup>().hidePopup();
 
@@ -1502,8 +1502,8 @@ public class BaseController : MonoBehaviour
     public void OnLeaderboardResponse(LeaderboardResponse leaderboard)
     {
         LeaderboardPopup leaderboardPopup = PrefabHandler.Instance.getSingleTonPrefabs<LeaderboardPopup>(PopupLayer.Instance.Layer2, true);
-        leaderboardPopup.SetLeaderboardResponse(leaderboard);
         leaderboardPopup.showPopup();
+        leaderboardPopup.SetLeaderboardResponse(leaderboard);
     }
 
 
