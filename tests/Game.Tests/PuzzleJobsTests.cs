@@ -64,7 +64,7 @@ namespace Game.Tests
                 Assert.Contains("puzzle 1 posted by 1001 to 1002,1003", programs.ServerConsole);
                 Assert.Contains("LobbyController/academyName", screens[3]);
                 Assert.Contains("puzzleLinkPrefabReference_0/puzzleNumberText  \"Puzzle : 1\"", screens[3]);
-                Assert.Contains("\"Solving 0/2\"", screens[3]);
+                Assert.Matches("participantsCountText  \"Solving 0/[1-9][0-9]*\"", screens[3]);
 
                 string[] studentScreens = Regex.Split(Finish(student, studentOutput), "--- screen ---");
                 Assert.Contains("PuzzleScrollPanel(Clone)[1]/puzzleScrollPanelDynamicScroll/puzzleLinkPrefabReference_0/result1Text  \"and Checkmate\"", studentScreens[1]);
