@@ -14,6 +14,8 @@ namespace Game.Tests
         const string Solver = "GameTableController/layer2/PuzzleSolver";
         const string Variation = Solver + "/variationParent/PuzzleVariationPanel";
         const string Share = "PopupLayer/layer2/PuzzleParticipantsSelectionPopup";
+        const string CloseError = "call PopupLayer/layer1/InformationPopup OnButtonClick\nwait 0.5";
+        const string OpenMenu = "call GameTableController/layer1/TopRightMenuButton OnClick\nwait 1";
         const string BackRankMate = "6k1/5ppp/8/8/8/8/5PPP/R5K1 w - - 0 1";
 
         const string OpenPuzzles = "call LobbyController/layer2/Player_buttons OnPuzzleClick\nwait 1";
@@ -82,13 +84,17 @@ namespace Game.Tests
             {
                 string output = programs.Run(programs.Device(), Then(LogIn("coach@knights.test", "coach123"), OpenPuzzles,
                     "call PopupLayer/layer2/PuzzlePopup OnCreatePuzzleClick", "wait 3",
-                    "call PopupLayer/layer2/UploadGamesMenuPopup hidePopup", "wait 1",
-                    "call GameTableController/layer2/PuzzleCreator OnSolveClick", "wait 1", "show",
-                    "call PopupLayer/layer1/InformationPopup OnButtonClick", "wait 0.5",
-                    "call GameTableController/layer1/TopRightMenuButton OnClick", "wait 1",
+                    "call PopupLayer/layer2/UploadGamesMenuPopup OnFullBoardClick", "wait 1",
+                    "call GameTableController/layer2/PuzzleCreator OnSolveClick", "wait 1", "show", CloseError, OpenMenu,
+                    "call PopupLayer/layer2/UploadGamesMenuPopup OnEmptyBoardClick", "wait 1",
+                    "call GameTableController/layer2/PuzzleCreator OnSolveClick", "wait 1", "show", CloseError, OpenMenu,
                     "call PopupLayer/layer2/UploadGamesMenuPopup OnUploadFENClick", "wait 1",
                     "call PopupLayer/layer2/FenUploadPopup OnUpdateClick", "wait 1", "show",
                     "call PopupLayer/layer2/InformationPopup OnButtonClick", "wait 0.5",
+                    "type PopupLayer/layer2/FenUploadPopup/BasePopupPrefab/popupView/inputField 4k3/8/8/8/8/8/8/4RK2 w - - 0 1",
+                    "call PopupLayer/layer2/FenUploadPopup OnUpdateClick", "wait 1",
+                    "call GameTableController/layer2/PuzzleCreator OnSolveClick", "wait 1", "show", CloseError, OpenMenu,
+                    "call PopupLayer/layer2/UploadGamesMenuPopup OnUploadFENClick", "wait 1",
                     "type PopupLayer/layer2/FenUploadPopup/BasePopupPrefab/popupView/inputField " + BackRankMate,
                     "call PopupLayer/layer2/FenUploadPopup OnUpdateClick", "wait 1",
                     "call GameTableController/layer2/PuzzleCreator OnSolveClick", "wait 2",
@@ -101,9 +107,12 @@ namespace Game.Tests
                     "call " + Solver + " OnSystemPuzzleClick", "wait 2", "show"));
                 string[] screens = Regex.Split(output, "--- screen ---");
                 Assert.Contains("headerText  \"Improper Puzzle\"", screens[1]);
-                Assert.Contains("\"Please enter a valid FEN.\"", screens[2]);
-                Assert.Contains("\"A solution should end with a Checkmate\\nPlease either DELETE V-1 or CORRECT it.\"", screens[3]);
-                Assert.Contains("\"Puzzle uploaded successfully.\\nYou can upload another puzzle.\"", screens[4]);
+                Assert.Contains("\"The Puzzle should not be the Initial Board Setup. Please create a proper puzzle to continue.\"", screens[1]);
+                Assert.Contains("\"Please create a puzzle to continue.\"", screens[2]);
+                Assert.Contains("\"Please enter a valid FEN.\"", screens[3]);
+                Assert.Contains("\"Black King is already under attack\"", screens[4]);
+                Assert.Contains("\"A solution should end with a Checkmate\\nPlease either DELETE V-1 or CORRECT it.\"", screens[5]);
+                Assert.Contains("\"Puzzle uploaded successfully.\\nYou can upload another puzzle.\"", screens[6]);
                 Assert.Contains("system puzzle 1 saved: " + "6k1/5ppp/8/8/8/8/5PPP/R5K1 w", programs.ServerConsole);
             }
         }
@@ -141,7 +150,9 @@ namespace Game.Tests
                 Assert.Contains("\\n1 * 20 = 20\\n\\n1\\n-4\\n1 * -4 = -4\\n", screens[5]);
                 Assert.Contains("totalScore  \"20 - 4 + 8 = 24\"", screens[5]);
                 Assert.Contains("wrongAttempts/whiteMoves  \"1. Rb1\\n\"", screens[5]);
-                Assert.Contains("PuzzleRatingDetailsPopup", screens[6]);
+                Assert.Contains("puzzleScoreList/detailsHeader  \"Medium Difficulty\"", screens[6]);
+                Assert.Contains("puzzleScoreList/timeDetails  \"< 1 min =\\n< 2 mins =\\nUnsolved =\"", screens[6]);
+                Assert.Contains("puzzleScoreList/timeValues  \"+ 8\\n+ 5\\n+ 2\"", screens[6]);
                 Assert.Contains("puzzleParticipantList/playerName  \"Riya Sharma\"", screens[7]);
                 Assert.Contains("puzzleParticipantList(Clone)/notSolvedText  \"Not Picked Yet\"", screens[7]);
                 Assert.Contains("\"Vikram Rao has ended this discussion.\\nThank you for your participation.\"", screens[8]);
