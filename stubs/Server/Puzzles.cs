@@ -184,6 +184,10 @@ namespace ServerStandIn
             {
                 work.status = PuzzleStatus.Solving;
                 work.started = DateTime.UtcNow;
+                // The player's list moves the puzzle to My Puzzles, to Continue
+                JObject link = puzzleLink(posted, account.playerId);
+                link["sessionId"] = connection.SessionId;
+                connection.Send(link);
             }
             JObject response = frame(connection, Ids.SolvePuzzleResponse);
             response["puzzleId"] = posted.puzzleId;

@@ -126,7 +126,9 @@ namespace Game.Tests
                 Process student = programs.Launch(programs.Device(), Then(LogIn("riya@knights.test", "student1"),
                     "call " + Popup + "/puzzleListHolder/PuzzleScrollPanel[1]/puzzleScrollPanelDynamicScroll/puzzleLinkPrefabReference_0 OnButtonClick", "wait 3",
                     move("a1b1")[0], "wait 1", "show", "call " + Variation + " OnDeleteClick", "wait 0.5",
-                    move("a1a8")[0], "wait 1", "show", "call " + Solver + " OnSubmitClick", "wait 1", "show",
+                    move("a1a8")[0], "wait 1", "show", "call " + Variation + " OnSaveClick", "wait 0.5",
+                    "call GameTableController OnBackButtonClicked", "wait 3", "show", "call " + Row + " OnButtonClick", "wait 3",
+                    "call " + Solver + " OnSubmitClick", "wait 1", "show",
                         "call PopupLayer/layer2/InformationPopup OnButtonClick", "wait 3", "show",
                         "call " + Board + " OnPuzzleSolveStatusClick", "wait 1", "show",
                         "call PopupLayer/layer2/ScoreCalculationDetailsPopup OnMoreClick", "wait 1", "show",
@@ -143,19 +145,21 @@ namespace Game.Tests
                 Assert.Contains("puzzleQuestionText  \"Q 1: White to Play and Checkmate with Medium Difficulty.\"", screens[1]);
                 Assert.Contains("PuzzleVariationPanel(Clone)/invalidAnswer", screens[1]);
                 Assert.Contains("PuzzleVariationPanel(Clone)/validAnswer", screens[2]);
-                Assert.Contains("\"Your solutions submitted successfully.\\nCheck other answers and discuss over it.\"", screens[3]);
-                Assert.Contains("chatBox/moveSuggestion/whiteMoves  \"1. Ra8#\\n\"", screens[4]);
-                Assert.Contains("puzzleSolveStatus  \"Score = 24\\nTime Taken = ", screens[4]);
+                // Saved, back in the list, the puzzle waits under My Puzzles to Continue
+                Assert.Contains("PuzzleScrollPanel(Clone)/puzzleScrollPanelDynamicScroll/puzzleLinkPrefabReference_0/solveButtonText  \"Continue\"", screens[3]);
+                Assert.Contains("\"Your solutions submitted successfully.\\nCheck other answers and discuss over it.\"", screens[4]);
+                Assert.Contains("chatBox/moveSuggestion/whiteMoves  \"1. Ra8#\\n\"", screens[5]);
+                Assert.Contains("puzzleSolveStatus  \"Score = 24\\nTime Taken = ", screens[5]);
                 // 1 line of the Medium rating (20), 1 wrong try (-4), and the time bonus within a minute (8)
-                Assert.Contains("\\n1 * 20 = 20\\n\\n1\\n-4\\n1 * -4 = -4\\n", screens[5]);
-                Assert.Contains("totalScore  \"20 - 4 + 8 = 24\"", screens[5]);
-                Assert.Contains("wrongAttempts/whiteMoves  \"1. Rb1\\n\"", screens[5]);
-                Assert.Contains("puzzleScoreList/detailsHeader  \"Medium Difficulty\"", screens[6]);
-                Assert.Contains("puzzleScoreList/timeDetails  \"< 1 min =\\n< 2 mins =\\nUnsolved =\"", screens[6]);
-                Assert.Contains("puzzleScoreList/timeValues  \"+ 8\\n+ 5\\n+ 2\"", screens[6]);
-                Assert.Contains("puzzleParticipantList/playerName  \"Riya Sharma\"", screens[7]);
-                Assert.Contains("puzzleParticipantList(Clone)/notSolvedText  \"Not Picked Yet\"", screens[7]);
-                Assert.Contains("\"Vikram Rao has ended this discussion.\\nThank you for your participation.\"", screens[8]);
+                Assert.Contains("\\n1 * 20 = 20\\n\\n1\\n-4\\n1 * -4 = -4\\n", screens[6]);
+                Assert.Contains("totalScore  \"20 - 4 + 8 = 24\"", screens[6]);
+                Assert.Contains("wrongAttempts/whiteMoves  \"1. Rb1\\n\"", screens[6]);
+                Assert.Contains("puzzleScoreList/detailsHeader  \"Medium Difficulty\"", screens[7]);
+                Assert.Contains("puzzleScoreList/timeDetails  \"< 1 min =\\n< 2 mins =\\nUnsolved =\"", screens[7]);
+                Assert.Contains("puzzleScoreList/timeValues  \"+ 8\\n+ 5\\n+ 2\"", screens[7]);
+                Assert.Contains("puzzleParticipantList/playerName  \"Riya Sharma\"", screens[8]);
+                Assert.Contains("puzzleParticipantList(Clone)/notSolvedText  \"Not Picked Yet\"", screens[8]);
+                Assert.Contains("\"Vikram Rao has ended this discussion.\\nThank you for your participation.\"", screens[9]);
                 Assert.Contains("puzzleSolveStatus  \"Question Owner\"", coach);
                 Assert.Contains("chatText/message  \"Is Ra8 the only mate?\"", coach);
             }
