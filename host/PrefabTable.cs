@@ -167,6 +167,8 @@ public static class PrefabTable
         // The homework popup's two tabs slide between the panels of its two item views (AddProgressPopup.SelectedOtherHomework)
         Fact<AddProgressPopup>("panelList", new PrefabFact { Holds = new[] { "otherHomeworkItemView", "chessEraHomeworkItemView" } });
         Fact<AddProgressPopup>("chessEraHomeworkItemView", new PrefabFact { Inner = new Dictionary<string, PrefabFact> { ["isChessEraItem"] = new PrefabFact { Value = true } } });
+        // The course certificate's holder: CourseCertificatePopup.SetData fills it as a CourseCertificateHolder (CourseCertificatePopup.cs:28)
+        Fact<CourseCertificatePopup>("certificateHolder", new PrefabFact { Carries = typeof(CourseCertificateHolder) });
         // HomeworkItemView.enableInputField shows or hides each field's background image (HomeworkItemView.cs:82)
         foreach (string field in new[] { "description", "ratingProgress", "playCount" })
             Fact<HomeworkItemView>(field, new PrefabFact { Inner = new Dictionary<string, PrefabFact> { ["m_TargetGraphic"] = new PrefabFact { Carries = typeof(UnityEngine.UI.Image) } } });

@@ -304,6 +304,30 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void CourseCertificatesOfABatchAreSavedOnePerStudent()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "certificates-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", folder); // the save dialog's stand-in answers with it
+            try
+            {
+                using (Programs programs = new Programs())
+                {
+                    string screen = LastScreen(programs.Run(programs.Device(), Then(LogIn("coach@knights.test", "coach123"),
+                        "call LobbyController OnCourseCertificatePopup 71", "wait 3", "call PopupLayer/layer2/CourseCertificatePopup DownloadCertificate", "wait 0.5", "show")));
+                    Assert.Contains("Toast/messageText  \"Certificates exported successfully.\"", screen);
+                    Assert.Equal(new[] { "Arjun Mehta", "Diya Kapoor", "Kabir Nair", "Riya Sharma" },
+                        Directory.GetFiles(folder).Select(f => Path.GetFileName(f).Split(" - ")[0]).OrderBy(n => n).ToArray());
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", null);
+                Directory.Delete(folder, true);
+            }
+        }
+
         const string Window = "GameTableController/layer2/CourseQuestionCreationWindow";
         const string Board = "GameTableController/layer2/Board";
         const string Types = "PopupLayer/layer2/CourseQuestionTypePopup";

@@ -1590,6 +1590,13 @@ public class BaseController : MonoBehaviour
         addProgress.showPopup();
     }
 
+    public void OnCourseCertificatePopup(long groupID)
+    {
+        CourseCertificatePopup certificate = PrefabHandler.Instance.getSingleTonPrefabs<CourseCertificatePopup>(PopupLayer.Instance.Layer2, true);
+        certificate.showPopup();
+        certificate.SetData(new List<long> { groupID });
+    }
+
     public void OnMarksCardPopup()
     {
         MarksCardPopup marksCard = PrefabHandler.Instance.getSingleTonPrefabs<MarksCardPopup>(PopupLayer.Instance.Layer2, true);
