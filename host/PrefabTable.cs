@@ -25,7 +25,7 @@ public static class PrefabTable
         foreach (string tab in new[] { "running", "upcoming", "completed" })
         {
             Resources.Facts[(typeof(TournamentListPopup), tab + "TournamentList")] = new PrefabFact { Elements = 2 };
-            Resources.Facts[(typeof(TournamentListPopup), tab + "TournamentTransformList")] = new PrefabFact { Elements = 2 };
+            Resources.Facts[(typeof(TournamentListPopup), tab + "TournamentTransformList")] = new PrefabFact { SameAs = tab + "TournamentList" };
             Resources.Facts[(typeof(TournamentListPopup), tab + "SelectedImage")] = new PrefabFact { Hidden = true };
         }
         Fact<TournamentItemListView>("tournamentListItems", new PrefabFact { Carries = typeof(TournamentItemView) });
@@ -51,11 +51,19 @@ public static class PrefabTable
         Fact<ArbiterListEditPanel>("arbiterViewList", new PrefabFact { Elements = 1 });
         Fact<HorizontalButtonScroller>("buttonList", new PrefabFact { Elements = 1 });
         Fact<TournamentPairingTypePopup>("categoryPanelList", new PrefabFact { Elements = 1 });
+        Fact<TournamentPairingTypePopup>("categoryPanelTransformList", new PrefabFact { SameAs = "categoryPanelList" });
         Fact<CategoryRoundTimingPanel>("roundTimingList", new PrefabFact { Elements = 1 });
         Fact<AddTournamentPrizesPopup>("prizePanelList", new PrefabFact { Elements = 1 });
         Fact<CreatePrizePanel>("prizeRowList", new PrefabFact { Elements = 1 });
         Fact<SinglePlayerExcludePopup>("roundButtonList", new PrefabFact { Elements = 1 });
-        foreach (string list in new[] { "maleAgeCategoryButtonList", "femaleAgeCategoryButtonList", "ratingCategoryButtonList", "generalCategoryButtonList" })
+        // A bottom bar of tabs: a button and a panel per tab (the categories popup and the rules popup have three)
+        Fact<BottomBarButtonsLayout>("buttonList", new PrefabFact { Elements = 3 });
+        Fact<BottomBarButtonsLayout>("panelList", new PrefabFact { Elements = 3 });
+        // The categories popup: the male and female age buttons are children 0 and 1 of each age row (setAgeCategoryButton)
+        Fact<TournamentCategoriesDisplayPopup>("ageCategoryButtonsHolderList", new PrefabFact { Elements = 1 });
+        foreach (string list in new[] { "maleAgeCategoryButtonList", "femaleAgeCategoryButtonList" })
+            Resources.Facts[(typeof(TournamentCategoriesDisplayPopup), list)] = new PrefabFact { Elements = 1, Under = "ageCategoryButtonsHolderList" };
+        foreach (string list in new[] { "ratingCategoryButtonList", "generalCategoryButtonList" })
             Resources.Facts[(typeof(TournamentCategoriesDisplayPopup), list)] = new PrefabFact { Elements = 1 };
 
         // Tournaments, running

@@ -540,7 +540,7 @@ namespace ServerStandIn
             template["computerLevel"] = 0;
             template["gameVariation"] = 1;
             template["gameSubVariation"] = 3;
-            template["initialFen"] = "";
+            template["initialFen"] = "rnbqkbnr/pppppppp/8/8/8/8/PPPPPPPP/RNBQKBNR w KQkq - 0 1";
             template["walkoverTime"] = 300000;
             JObject setup = Messages.Nested(Ids.TournamentSetup, -1);
             setup["tID"] = 0;

@@ -106,8 +106,16 @@ namespace UnityEngine
             foreach (FieldInfo f in Engine.Fields(c.GetType()).Where(Engine.Serialized).ToList())
             {
                 PrefabFact fact = FactFor(c.GetType(), f.Name);
+                if (fact?.SameAs != null && f.GetValue(c) is IList same)
+                {
+                    Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+                    same.Clear();
+                    foreach (Component other in ((IEnumerable)f.DeclaringType.GetField(fact.SameAs, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(c)).OfType<Component>())
+                        same.Add(element == typeof(GameObject) ? other.gameObject : (object)other.gameObject.GetComponent(element));
+                }
                 if (fact?.Under == null) continue;
-                Transform holder = f.DeclaringType.GetField(fact.Under, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(c) switch { GameObject g => g.transform, Component k => k.transform, _ => null };
+                object under = f.DeclaringType.GetField(fact.Under, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(c);
+                Transform holder = (under is IList holders && holders.Count > 0 ? holders[0] : under) switch { GameObject g => g.transform, Component k => k.transform, _ => null };
                 object value = f.GetValue(c);
                 foreach (Object o in value is IEnumerable list ? list.OfType<Object>() : new[] { value as Object })
                     (o is GameObject g ? g.transform : (o as Component)?.transform)?.SetParent(holder, false);
@@ -221,9 +229,11 @@ namespace UnityEngine
         public object Value;
         /// <summary>The field points at the prefab's one object of its type, not an object of its own.</summary>
         public bool Shared;
-        /// <summary>The object sits under the object of this other field of the component (a template row in its holder).</summary>
+        /// <summary>The object sits under the object of this other field of the component, or its first element (a template row in its holder).</summary>
         public string Under;
         /// <summary>Another component the field's object carries beside its own (e.g. an Outline on a label).</summary>
         public Type With;
+        /// <summary>The list holds the objects of this other list field of the component (its transforms, say), not objects of its own.</summary>
+        public string SameAs;
     }
 }
