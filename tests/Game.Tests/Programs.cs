@@ -39,6 +39,7 @@ namespace Game.Tests
                 UseShellExecute = false,
             };
             if (dataPath != null) info.Environment["UNITY_DATA_PATH"] = dataPath;
+            info.Environment["TZ"] = "Asia/Kolkata"; // the app reads server times as India time (Utilities.GetDateTime)
             Process process = Process.Start(info);
             process.ErrorDataReceived += (s, e) => { };
             process.BeginErrorReadLine();

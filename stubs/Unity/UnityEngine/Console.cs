@@ -212,6 +212,8 @@ namespace UnityEngine
         static object Convert(string value, System.Type type)
         {
             if (type.IsEnum) return Enum.Parse(type, value);
+            // An object argument of a wired button (e.g. the label it passes): the object at that path
+            if (typeof(Component).IsAssignableFrom(type)) return Engine.Find(value)?.GetComponent(type);
             return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
