@@ -56,6 +56,7 @@ public static class PrefabTable
         Fact<AddTournamentPrizesPopup>("prizePanelList", new PrefabFact { Elements = 1 });
         Fact<CreatePrizePanel>("prizeRowList", new PrefabFact { Elements = 1 });
         Fact<SinglePlayerExcludePopup>("roundButtonList", new PrefabFact { Elements = 1 });
+        Fact<ExcludePlayerListPanel>("dynamicScroll", new PrefabFact { Rows = typeof(RankRow) });
         // A bottom bar of tabs: a button and a panel per tab (the categories popup and the rules popup have three)
         Fact<BottomBarButtonsLayout>("buttonList", new PrefabFact { Elements = 3 });
         Fact<BottomBarButtonsLayout>("panelList", new PrefabFact { Elements = 3 });

@@ -101,6 +101,12 @@ namespace UnityEngine
                 if (fact?.Shared == true && typeof(Component).IsAssignableFrom(f.FieldType)) continue;
                 object value = fact?.Value ?? Make(f.FieldType, f.Name, c.gameObject, chain, fact);
                 if (value != null) f.SetValue(c, value);
+                if (fact?.Rows != null && value is Component scroll && scroll.GetType().GetField("itemPrototype")?.GetValue(scroll) is Component row && !chain.Contains(fact.Rows))
+                {
+                    chain.Add(fact.Rows);
+                    Fill(row.gameObject.AddComponent(fact.Rows), chain);
+                    chain.Remove(fact.Rows);
+                }
                 if (fact != null) Apply(fact, value);
             }
             foreach (FieldInfo f in Engine.Fields(c.GetType()).Where(Engine.Serialized).ToList())
@@ -235,5 +241,7 @@ namespace UnityEngine
         public Type With;
         /// <summary>The list holds the objects of this other list field of the component (its transforms, say), not objects of its own.</summary>
         public string SameAs;
+        /// <summary>The field is a list view whose row prototype (its itemPrototype) carries this component.</summary>
+        public Type Rows;
     }
 }
