@@ -68,6 +68,8 @@ public static class PrefabTable
             Resources.Facts[(typeof(TournamentCategoriesDisplayPopup), list)] = new PrefabFact { Elements = 1 };
 
         // Tournaments, running
+        // The result popup: a prize list button per winners display (refreshView copies the first)
+        Fact<TournamentResultPopup>("prizeButtonList", new PrefabFact { Elements = 1 });
 
         // Arbiter calls
 
