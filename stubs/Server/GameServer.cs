@@ -21,6 +21,7 @@ namespace ServerStandIn
         public string SessionId = "";
         public string DeviceId = "";
         public int AppNo = 1;
+        public int InstitutionId; // the academy it logged into
 
         public Connection(TcpClient client, int number)
         {
@@ -256,11 +257,6 @@ namespace ServerStandIn
                         .OrderBy(c => c.sentTime).Select(c => Messages.SingleChat(state, c)));
                     connection.Send(chats);
                     break;
-                case Ids.PuzzleListRequest:
-                    JObject puzzles = frame(connection, Ids.PuzzleListResponse);
-                    puzzles["puzzleList"] = new JArray(); // the stand-in holds no puzzles
-                    connection.Send(puzzles);
-                    break;
                 case Ids.GetCourseScoreCalculation:
                     JObject score = frame(connection, Ids.CourseScoreCalculation);
                     score.Merge(state.CourseScoreCalculation);
@@ -370,6 +366,7 @@ namespace ServerStandIn
             connection.DeviceId = (string)request["deviceDetails"]?["deviceId"] ?? "";
 
             JObject institution = state.CurrentInstitution(account, (int?)request["loginInstitutionID"] ?? 0);
+            connection.InstitutionId = institution == null ? 0 : (int)institution["institutionId"];
             JObject login = frame(connection, Ids.LoginResponse);
             login["status"] = (int)LoginStatus.Success;
             login["name"] = account.name;
@@ -403,6 +400,8 @@ namespace ServerStandIn
             online["onlineUserList"] = new JArray(connections.Where(c => c.Account != null && c.Account != account && state.ShareInstitution(c.Account, account))
                 .Select(c => c.Account.playerId).Distinct());
             connection.Send(online);
+
+            sendAppUpgrade(connection, request);
 
             // The stand-in runs no games, coaching sessions or arbiter calls: nothing to rejoin
             JObject currentGame = frame(connection, Ids.CurrentGameInfo);
@@ -456,8 +455,8 @@ namespace ServerStandIn
             response["selectedPlayerId"] = selectedPlayerId;
             response["myProfile"] = Messages.MyProfile(selected, selected == account, formats);
             response["myStorePackage"] = Messages.FreePackage(selected);
-            response["academyStatistics"] = new JArray(formats.Select((f, i) => Messages.FormatStatistics(i + 1, selected.ratings.ElementAtOrDefault(i))));
-            response["globalStatistics"] = new JArray(formats.Select((f, i) => Messages.FormatStatistics(i + 1, selected.ratings.ElementAtOrDefault(i))));
+            response["academyStatistics"] = new JArray(formats.Select((f, i) => Messages.FormatStatistics(i + 1, selected.ratings.ElementAtOrDefault(i), selected.Record(i))));
+            response["globalStatistics"] = new JArray(formats.Select((f, i) => Messages.FormatStatistics(i + 1, selected.ratings.ElementAtOrDefault(i), selected.Record(i))));
             response["allTimeRatingList"] = new JArray(selected.ratings);
             response["currentSeasonRatingList"] = new JArray(selected.ratings);
             connection.Send(response);
