@@ -94,7 +94,7 @@ namespace Game.Tests
                 Assert.Contains("popupView/arbitersList  \"Vikram Rao\"", screens[2]);
                 Assert.Contains(Lobby + "\"Knights Winter Swiss\"", screens[3]);
                 Assert.Contains("yourTableNumberText  \"You are the Chief Arbiter\"", screens[3]);
-                Assert.Contains("headerText  \"Evening Batch (5 Members)\"", screens[3]);
+                Assert.Contains("headerText  \"Evening Batch (6 Members)\"", screens[3]);
             }
         }
 
@@ -206,7 +206,7 @@ namespace Game.Tests
                     "call PopupLayer/layer1/MenuPopUp OnArbiterListClick", "wait 1",
                     "call " + ArbiterRows + "/arbiterViewList OnCheckboxBlockerClicked", "wait 0.3", "show",
                     "call " + ArbiterRows + " OnAddAnotherArbiterClick", "wait 1",
-                    "call PopupLayer/layer2/AddParticipantsPopup/BasePopupPrefab/popupView/dynamicScrollView/rowPrototype_0 OnRowClick false",
+                    "call PopupLayer/layer2/AddParticipantsPopup/BasePopupPrefab/popupView/dynamicScrollView/rowPrototype_1 OnRowClick false",
                     "call PopupLayer/layer2/AddParticipantsPopup OnAddClick", "wait 0.5",
                     "call " + ArbiterRows + "/arbiterViewList(Clone) OnPairingButtonClicked", "call " + Arbiters + " OnSaveButtonClick", "wait 2",
                     Menu[0], Menu[1], "call PopupLayer/layer1/MenuPopUp OnArbiterListClick", "wait 1", "show")));
@@ -227,9 +227,9 @@ namespace Game.Tests
                     "call PopupLayer/layer2/TournamentAddParticipantsPopup/BasePopupPrefab/popupView/selectionViewList/dynamicScrollView/viewPrototype_0 OnClick",
                     "call PopupLayer/layer2/TournamentAddParticipantsPopup OnAddParticipantsClick", "wait 2",
                     "call TournamentLobbyController/layer1/TournamentBottomBar SelectedLeaderboard", "wait 1", "show"))));
-                Assert.Contains("playersJoined  \"5\"", screen);
-                Assert.Contains("leaderboardDynamicScroll/referenceRank_3/nameText  \"Kabir Nair\"", screen);
-                Assert.Contains("leaderboardDynamicScroll/referenceRank_4/nameText  \"Riya Sharma\"", screen);
+                Assert.Contains("playersJoined  \"6\"", screen);
+                Assert.Contains("leaderboardDynamicScroll/referenceRank_4/nameText  \"Kabir Nair\"", screen);
+                Assert.Contains("leaderboardDynamicScroll/referenceRank_5/nameText  \"Riya Sharma\"", screen);
             }
         }
 
