@@ -109,6 +109,10 @@ public static class PrefabTable
         // Tournaments, running
         // The result popup: a prize list button per winners display (refreshView copies the first)
         Fact<TournamentResultPopup>("prizeButtonList", new PrefabFact { Elements = 1 });
+        // The pairing announcement: three tab panels, a player list per tab and a pairing time panel per category (Awake, SetLeaderboardData)
+        Fact<PairingAnnouncementPopup>("mainPanelList", new PrefabFact { Elements = 3 });
+        foreach (string list in new[] { "allPlayerList", "nonPlayedPlayerList", "excludedPlayerList", "pairingTimePanelList" })
+            Resources.Facts[(typeof(PairingAnnouncementPopup), list)] = new PrefabFact { Elements = 1 };
 
         // Arbiter calls
 

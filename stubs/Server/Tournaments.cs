@@ -47,6 +47,25 @@ namespace ServerStandIn
         public const int GetAllTournamenCategoriesRequest = 1600092;
         public const int GetAllTournamentCategoriesResponse = 1600093;
         public const int LoadPlayersAfterTheRoundStart = 1600094;
+        public const int TournamentTeamList = 1600014;
+        public const int TournamentRoundPairing = 1600030;
+        public const int AllMyRoundsRequest = 1600031;
+        public const int AllMyRoundsResponse = 1600032;
+        public const int GetTournamentItem = 1600033;
+        public const int TournamentResultUpdate = 1600034;
+        public const int TournamentItemInfo = 1600038;
+        public const int GetTournamentTeamList = 1600047;
+        public const int RescheduleTableRequest = 1600062;
+        public const int RescheduleTableResponse = 1600063;
+        public const int GetNonPlayedPlayers = 1600066;
+        public const int NonPlayedPlayersResponse = 1600067;
+        public const int ChangeTableResultRequest = 1600068;
+        public const int AnnounceTournamentResults = 1600075;
+        public const int DoPairingRequest = 1600091;
+        public const int AllMyTmtGamesRequest = 1500016;
+        public const int AllMyTmtGamesResponse = 1500017;
+        public const int AllTmtRoundGamesRequest = 1500018;
+        public const int AllTmtRoundGamesResponse = 1500019;
     }
 
     // One game of a round: the players by id, its table and its state (the app's PairingItem)
@@ -677,5 +696,201 @@ namespace ServerStandIn
             response["player"] = tournamentPlayer(t, (int)player["categoryName"]["categoryID"], playerId);
             connection.Send(response);
         }
-    }
+    
+        // ---- Tournaments, running: the stand-in does the plainest working thing (src/ holds no pairing or ranking rule):
+        // a round pairs a category's players in standings order (points, then list order) without those excluded, 1 v 2, 3 v 4, an odd one unpaired
+
+        private Tournament tournamentOf(JObject request)
+        {
+            return state.FindTournament((long?)request["tID"] ?? (long?)request["tournamentId"] ?? 0);
+        }
+
+        private JObject category(Tournament t, int categoryId)
+        {
+            return t.Categories.FirstOrDefault(c => (int)c["categoryID"] == categoryId);
+        }
+
+        // Players of the category who had no game in that round
+        [Handles(Ids.GetNonPlayedPlayers)]
+        private void onNonPlayedPlayers(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (t == null) return;
+            int categoryId = (int?)request["categoryID"] ?? 0, round = (int?)request["roundNo"] ?? 0;
+            List<Pairing> games = t.rounds.TryGetValue(categoryId, out List<List<Pairing>> rounds) && round > 0 && round <= rounds.Count ? rounds[round - 1] : new List<Pairing>();
+            JObject response = frame(connection, Ids.NonPlayedPlayersResponse);
+            response["tID"] = t.tID;
+            response["categoryID"] = categoryId;
+            response["roundNo"] = round;
+            response["playerList"] = new JArray((t.players.TryGetValue(categoryId, out List<long> players) ? players : new List<long>())
+                .Where(p => !games.Any(g => g.white == p || g.black == p)));
+            connection.Send(response);
+        }
+
+        [Handles(Ids.DoPairingRequest)]
+        private void onDoPairing(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (t == null) return;
+            List<int> categoryIds = request["categoryIdList"]?.ToObject<List<int>>() ?? new List<int>();
+            List<int> roundNumbers = request["categoryCurrentRound"]?.ToObject<List<int>>() ?? new List<int>();
+            List<int> minutes = request["timeInMinsList"]?.ToObject<List<int>>() ?? new List<int>();
+            for (int i = 0; i < categoryIds.Count && i < roundNumbers.Count; i++)
+            {
+                JObject c = category(t, categoryIds[i]);
+                int round = roundNumbers[i];
+                if (c == null || round < 1) continue;
+                long time = (long)c["roundsTime"][Math.Min(round, c["roundsTime"].Count()) - 1] + (i < minutes.Count ? minutes[i] : 0) * 60000L;
+                List<long> order = standings(t, categoryIds[i]).Where(p => !(t.excluded.TryGetValue(p, out List<int> ex) && ex.Contains(round))).ToList();
+                List<Pairing> games = new List<Pairing>();
+                for (int k = 0; k + 1 < order.Count; k += 2)
+                {
+                    games.Add(new Pairing { white = order[k], black = order[k + 1], table = k / 2 + 1, boardId = t.tID * 1000 + round * 100 + k / 2 + 1, startTime = time });
+                }
+                if (!t.rounds.ContainsKey(categoryIds[i])) t.rounds[categoryIds[i]] = new List<List<Pairing>>();
+                List<List<Pairing>> rounds = t.rounds[categoryIds[i]];
+                while (rounds.Count < round) rounds.Add(new List<Pairing>());
+                rounds[round - 1] = games;
+                c["currentRound"] = round;
+            }
+            foreach (Connection c in inLobby(t.tID).Union(new[] { connection }))
+            {
+                sendLobby(c, t);
+            }
+        }
+
+        private Pairing findGame(Tournament t, int categoryId, int round, int table)
+        {
+            return t.rounds.TryGetValue(categoryId, out List<List<Pairing>> rounds) && round > 0 && round <= rounds.Count
+                ? rounds[round - 1].FirstOrDefault(g => g.table == table) : null;
+        }
+
+        private JObject roundPairing(Tournament t, int categoryId, int round, Pairing game)
+        {
+            JObject pairing = Messages.Nested(Ids.TournamentRoundPairing, -1);
+            pairing["round"] = round;
+            pairing["pairingItem"] = pairingItem(t, categoryId, game);
+            return pairing;
+        }
+
+        // A player's record: each round's game, with the player's details
+        [Handles(Ids.AllMyRoundsRequest)]
+        private void onAllMyRounds(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            long playerId = (long?)request["selectedPlayerID"] ?? 0;
+            Account player = state.FindAccount(playerId);
+            if (t == null || player == null) return;
+            int categoryId = t.players.FirstOrDefault(p => p.Value.Contains(playerId)).Key;
+            JObject response = frame(connection, Ids.AllMyRoundsResponse);
+            response["dob"] = player.dob;
+            response["description"] = "";
+            response["country"] = player.country;
+            response["state"] = player.state;
+            response["city"] = player.city;
+            response["selectedPlayer"] = tournamentPlayer(t, categoryId, playerId);
+            response["gameList"] = new JArray((t.rounds.TryGetValue(categoryId, out List<List<Pairing>> rounds) ? rounds : new List<List<Pairing>>())
+                .SelectMany((games, r) => games.Where(g => g.white == playerId || g.black == playerId).Select(g => roundPairing(t, categoryId, r + 1, g))));
+            response["temporaryPassword"] = "";
+            connection.Send(response);
+        }
+
+        // An arbiter's result change: each game's new state to the lobby, then the standings
+        [Handles(Ids.ChangeTableResultRequest)]
+        private void onChangeTableResult(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (t == null) return;
+            List<Connection> lobby = inLobby(t.tID).Union(new[] { connection }).ToList();
+            foreach (JObject data in (request["dataList"] ?? new JArray()).Cast<JObject>())
+            {
+                int categoryId = (int?)data["categoryId"] ?? 0, round = (int?)data["roundNo"] ?? 0;
+                Pairing game = findGame(t, categoryId, round, (int?)data["tableNo"] ?? 0);
+                if (game == null) continue;
+                game.gameStatus = (int?)data["gameStatus"] ?? game.gameStatus;
+                foreach (Connection c in lobby)
+                {
+                    JObject update = frame(c, Ids.TournamentResultUpdate);
+                    update["tID"] = t.tID;
+                    update["pairing"] = roundPairing(t, categoryId, round, game);
+                    c.Send(update);
+                }
+            }
+            foreach (Connection c in lobby)
+            {
+                c.Send(leaderboard(c, t));
+            }
+        }
+
+        // An unplayed game moved to another time (the slot is minutes after the round's time)
+        [Handles(Ids.RescheduleTableRequest)]
+        private void onRescheduleTable(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (t == null) return;
+            int categoryId = (int?)request["categoryID"] ?? 0, round = (int?)request["roundNo"] ?? 0;
+            Pairing game = findGame(t, categoryId, round, (int?)request["tableNo"] ?? 0);
+            JObject c = category(t, categoryId);
+            if (game != null && c != null)
+            {
+                game.startTime = (long)c["roundsTime"][round - 1] + ((long?)request["timeSlot"] ?? 0) * 60000L;
+            }
+            JObject response = frame(connection, Ids.RescheduleTableResponse);
+            response["tID"] = t.tID;
+            response["succeess"] = game != null;
+            connection.Send(response);
+            foreach (Connection l in inLobby(t.tID).Union(new[] { connection }))
+            {
+                l.Send(pairingList(l, t));
+            }
+        }
+
+        [Handles(Ids.GetTournamentItem)]
+        private void onGetTournamentItem(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (t == null) return;
+            JObject response = frame(connection, Ids.TournamentItemInfo);
+            response["tournamentItem"] = tournamentItem(t, account);
+            response["tournamentInfo"] = tournamentInfo(t);
+            connection.Send(response);
+        }
+
+        [Handles(Ids.GetTournamentTeamList)]
+        private void onTournamentTeamList(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (t == null) return;
+            JObject response = frame(connection, Ids.TournamentTeamList);
+            response["tID"] = t.tID;
+            response["teamList"] = new JArray();
+            connection.Send(response);
+        }
+
+        // The results: the tournament completes and every lobby gets its winners
+        [Handles(Ids.AnnounceTournamentResults)]
+        private void onAnnounceResults(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (t == null) return;
+            t.completed = true;
+            foreach (Connection c in inLobby(t.tID).Union(new[] { connection }))
+            {
+                c.Send(result(c, t, c.Account));
+            }
+        }
+
+        // Game exports: the stand-in keeps no moves of the seed's games, so it has games to export only from boards played on it
+        [Handles(Ids.AllTmtRoundGamesRequest)]
+        [Handles(Ids.AllMyTmtGamesRequest)]
+        private void onTournamentGames(Connection connection, Account account, JObject request)
+        {
+            bool round = (int)request["messageId"] == Ids.AllTmtRoundGamesRequest;
+            JObject response = frame(connection, round ? Ids.AllTmtRoundGamesResponse : Ids.AllMyTmtGamesResponse);
+            response["tID"] = request["tID"];
+            if (round) response["round"] = request["round"];
+            response[round ? "gamesList" : "myGamesList"] = new JArray();
+            connection.Send(response);
+        }
+}
 }
