@@ -109,6 +109,14 @@ public static class PrefabTable
         // Tournaments, running
         // The result popup: a prize list button per winners display (refreshView copies the first)
         Fact<TournamentResultPopup>("prizeButtonList", new PrefabFact { Elements = 1 });
+        // Changing a player's results: one pairing list whose rows are the result-changing kind of PairingLink, a category button
+        Fact<ChangeTournamentGameResultsPopup>("tournamentGamesList", new PrefabFact { Elements = 1, Inner = new Dictionary<string, PrefabFact> {
+            ["teamPairingList"] = new PrefabFact { Elements = 1, Under = "normalScrollContent", Inner = new Dictionary<string, PrefabFact> {
+                ["changeResultPairingLink"] = new PrefabFact { Value = true },
+                ["pairingLinkSample"] = new PrefabFact { Carries = typeof(PairingLinkForGameResultUpdate) } } } } });
+        Fact<ChangeTournamentGameResultsPopup>("categoryButtonList", new PrefabFact { Elements = 1 });
+        foreach (string mark in new[] { "whiteWin", "draw", "blackWin", "blackForfeit", "bothForfeit", "whiteForfeit" })
+            Resources.Facts[(typeof(PairingLinkForGameResultUpdate), mark + "SelectedBG")] = new PrefabFact { Hidden = true };
         // The pairing announcement: three tab panels, a player list per tab and a pairing time panel per category (Awake, SetLeaderboardData)
         Fact<PairingAnnouncementPopup>("mainPanelList", new PrefabFact { Elements = 3 });
         foreach (string list in new[] { "allPlayerList", "nonPlayedPlayerList", "excludedPlayerList", "pairingTimePanelList" })

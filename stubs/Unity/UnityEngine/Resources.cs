@@ -187,7 +187,7 @@ namespace UnityEngine
                 IList items = type.IsArray ? Array.CreateInstance(element, fact.Elements) : (IList)Activator.CreateInstance(type);
                 for (int i = 0; i < fact.Elements; i++)
                 {
-                    object item = Make(element, fieldName, owner, chain, new PrefabFact { Carries = fact.Carries });
+                    object item = Make(element, fieldName, owner, chain, new PrefabFact { Carries = fact.Carries, Inner = fact.Inner });
                     if (type.IsArray) items[i] = item; else items.Add(item);
                 }
                 return items;
