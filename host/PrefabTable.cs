@@ -109,6 +109,7 @@ public static class PrefabTable
         // Tournaments, running
         // The result popup: a prize list button per winners display (refreshView copies the first)
         Fact<TournamentResultPopup>("prizeButtonList", new PrefabFact { Elements = 1 });
+        Fact<TournamentCategoryWinners>("winnerList", new PrefabFact { Elements = 1 });
         // Changing a player's results: one pairing list whose rows are the result-changing kind of PairingLink, a category button
         Fact<ChangeTournamentGameResultsPopup>("tournamentGamesList", new PrefabFact { Elements = 1, Inner = new Dictionary<string, PrefabFact> {
             ["teamPairingList"] = new PrefabFact { Elements = 1, Under = "normalScrollContent", Inner = new Dictionary<string, PrefabFact> {
