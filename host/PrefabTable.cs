@@ -110,6 +110,10 @@ public static class PrefabTable
         // The result popup: a prize list button per winners display (refreshView copies the first)
         Fact<TournamentResultPopup>("prizeButtonList", new PrefabFact { Elements = 1 });
         Fact<TournamentCategoryWinners>("winnerList", new PrefabFact { Elements = 1 });
+        // Certificates: the popup's holder is the tournament kind (SetData casts it), one certificate panel to copy
+        Fact<BaseCertificatePopup>("certificateHolder", new PrefabFact { Carries = typeof(TournamentCertificateHolder) });
+        Fact<TournamentCertificatePopup>("allCertificateList", new PrefabFact { Elements = 1 });
+        Fact<BaseCertificateHolder>("trophies", new PrefabFact { Elements = 3 }); // gold, silver, bronze (by prize position)
         // Changing a player's results: one pairing list whose rows are the result-changing kind of PairingLink, a category button
         Fact<ChangeTournamentGameResultsPopup>("tournamentGamesList", new PrefabFact { Elements = 1, Inner = new Dictionary<string, PrefabFact> {
             ["teamPairingList"] = new PrefabFact { Elements = 1, Under = "normalScrollContent", Inner = new Dictionary<string, PrefabFact> {
