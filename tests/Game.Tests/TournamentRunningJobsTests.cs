@@ -1,0 +1,189 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+using static Game.Tests.Programs;
+
+namespace Game.Tests
+{
+    public class TournamentRunningJobsTests
+    {
+        const string ListView = "PopupLayer/layer2/TournamentListPopup/BasePopupPrefab/popupView";
+        const string Bar = "TournamentLobbyController/layer1/TournamentBottomBar";
+        const string Pairing = "TournamentLobbyController/layer2/TournamentPairing/dynamicScrollPanel";
+        const string Ranks = "TournamentLobbyController/layer2/TournamentLeaderboard/leaderboardDynamicScroll";
+        const string Announce = "PopupLayer/layer2/PairingAnnouncementPopup";
+        const string Results = "PopupLayer/layer2/ChangeTournamentGameResultsPopup";
+        const string Certificates = "PopupLayer/layer2/TournamentCertificatePopup";
+        static readonly string[] Menu = { "call TournamentLobbyController/layer1/menu_icon OnMenuClick", "wait 0.5" };
+
+        /// <summary>The arbiter opens a tournament of My Academy's running list: 0 the running Swiss, 1 the one in its last round.</summary>
+        static string[] ArbiterInLobby(int row, params string[] more)
+        {
+            return Then(Then(LogIn("arbiter@knights.test", "arbiter1"), "call LobbyController/layer2/Player_buttons OnTournamentClick", "wait 2",
+                "call PopupLayer/layer2/TournamentListPopup SelectedTopLeftButton " + ListView + "/leftButtonText", "call PopupLayer/layer2/TournamentListPopup SelectedRunning", "wait 1",
+                "call " + ListView + "/runningTournamentList/dynamicScrollPanel/tournamentListItems_" + row + " OnTournamentItemClick", "wait 3"), more);
+        }
+
+        static string[] Screens(string output) { return Regex.Split(output, "--- screen ---"); }
+
+        [Fact]
+        public void TheLobbyShowsThePairingsTheStandingsAndThePrizes()
+        {
+            using (Programs programs = new Programs())
+            {
+                string[] screens = Screens(programs.Run(programs.Device(), ArbiterInLobby(1, "show",
+                    "call " + Bar + " SelectedLeaderboard", "wait 1", "show", "call " + Bar + " SelectedPrizes", "wait 1", "show")));
+                Assert.Contains("TournamentInfoView(Clone)/tournamentName  \"Knights Weekend Rapid\"", screens[1]);
+                Assert.Contains("TournamentInfoView(Clone)/roundsInfo  \"2 / 2\"", screens[1]);
+                Assert.Contains("yourTableNumberText  \"You are the Chief Arbiter\"", screens[1]);
+                Assert.Contains("referencePairingLink_1/tableNumberText  \"Board Number : 2\"", screens[1]);
+                Assert.Contains("referenceRank_0/nameText  \"Arjun Mehta\"", screens[2]);
+                Assert.Contains("referenceRank_0/ratingText  \"1\"", screens[2]);
+                Assert.Contains("referenceRank_3/nameText  \"Kabir Nair\"", screens[2]);
+                Assert.Contains("itemPrototype_0/categoryName  \"Main Category\"", screens[3]);
+                Assert.Contains("prizeInfoRow(Clone)/cashPrize  \"₹ 1,000 + \"", screens[3]);
+            }
+        }
+
+        [Fact]
+        public void TheArbiterAnnouncesTheNextRoundAndEveryLobbyShowsIt()
+        {
+            using (Programs programs = new Programs())
+            {
+                // Riya watches her lobby while the arbiter pairs round 2
+                System.Diagnostics.Process riya = programs.Launch(programs.Device(), Then(LogIn("riya@knights.test", "student1"),
+                    "call LobbyController/layer2/Player_buttons OnTournamentClick", "wait 20", "show"));
+                Until(() => Regex.Matches(programs.ServerConsole, "-> 1600007").Count > 0);
+                string[] screens = Screens(programs.Run(programs.Device(), ArbiterInLobby(0, Menu[0], Menu[1],
+                    "call PopupLayer/layer1/MenuPopUp OnPairingClick", "wait 2", "show",
+                    "call " + Announce + " OnStartPairingClick", "wait 3", "show")));
+                Assert.Contains("pairingTimePanelList/doPairingText  \"Do 2nd Round\\nPairing\"", screens[1]);
+                Assert.Contains("allPlayerList/dynamicScroll/itemPrototype_3/nameText  \"Diya Kapoor\"", screens[1]);
+                Assert.Contains("excludedPlayerList/emptyListText  \"No Players are Excluded for the Round : 2\"", screens[1]);
+                Assert.Contains("TournamentInfoView(Clone)/roundsInfo  \"2 / 3\"", screens[2]);
+                Assert.Contains("TournamentInfoView(Clone)/roundsInfo  \"2 / 3\"", LastScreen(Finish(riya)));
+            }
+        }
+
+        [Fact]
+        public void ThePairingChecksAskForPlayersAndATickedCategory()
+        {
+            using (Programs programs = new Programs())
+            {
+                // (the arbiter first: the coach's new tournament would change the arbiter's list)
+                string unticked = LastScreen(programs.Run(programs.Device(), ArbiterInLobby(0, Menu[0], Menu[1],
+                    "call PopupLayer/layer1/MenuPopUp OnPairingClick", "wait 2",
+                    "call " + Announce + "/BasePopupPrefab/popupView/pairingTimePanelList OnDoPairingCheckClick",
+                    "call " + Announce + " OnStartPairingClick", "wait 0.5", "show")));
+                Assert.Contains("Toast/messageText  \"Please select at least 1 category's Do Pairing.\"", unticked);
+                Assert.DoesNotContain("<- 1600091", programs.ServerConsole);
+                const string info = "PopupLayer/layer2/CreateTournamentPopup/BasePopupPrefab/popupView/tournamentInfoPanel";
+                string none = LastScreen(programs.Run(programs.Device(), Then(LogIn("coach@knights.test", "coach123"),
+                    "call LobbyController/layer2/Player_buttons OnTournamentClick", "wait 2", "call PopupLayer/layer2/TournamentListPopup OnClickCreate", "wait 2",
+                    "type " + info + "/tournamentNameInput Knights Winter Swiss", "call " + info + " OnTournamentNameChanged",
+                    "call PopupLayer/layer2/CreateTournamentPopup OnCreateTournamentClick", "wait 1",
+                    "call PopupLayer/layer2/TournamentCreationConfirmationPopup OnConfirmButtonClick", "wait 3",
+                    Menu[0], Menu[1], "call PopupLayer/layer1/MenuPopUp OnPairingClick", "wait 1", "show")));
+                Assert.Contains("headerText  \"Add Players\"", none);
+            }
+        }
+
+        [Fact]
+        public void EarlierRoundsShowTheirResultsAndExportThem()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "chess-export-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", folder);
+            try
+            {
+                using (Programs programs = new Programs())
+                {
+                    string[] screens = Screens(programs.Run(programs.Device(), ArbiterInLobby(1, Menu[0], Menu[1],
+                        "call PopupLayer/layer1/MenuPopUp OnMyWarsClick", "wait 2", "show",
+                        "call PopupLayer/layer2/PairingPopup OnDownloadGamesClick", "wait 0.5", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 1", "show",
+                        "call PopupLayer/layer2/PairingPopup OnExportResultsClick", "wait 0.5", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 1")));
+                    Assert.Contains("popupView/roundText  \"Round - 1\"", screens[1]);
+                    Assert.Contains("referencePairingLink_0/resultText  \"1  -  0\"", screens[1]);
+                    Assert.Contains("Toast/messageText  \"There are no games to export.\"", screens[2]);
+                    string xml = File.ReadAllText(Directory.GetFiles(folder, "*.xml").Single());
+                    Assert.Contains("<Result Round=\"1\" PlayerWhiteSNo=\"1\" PlayerBlackSNo=\"2\" Res=\"1-0\" />", xml);
+                    Assert.Contains("<Result Round=\"1\" PlayerWhiteSNo=\"3\" PlayerBlackSNo=\"4\" Res=\"1/2\" />", xml);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", null);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void APlayersRecordCountsPointsAndAnArbiterChangesAResult()
+        {
+            using (Programs programs = new Programs())
+            {
+                const string row = Results + "/BasePopupPrefab/popupView/tournamentGamesList/normalScrollContent/teamPairingList/listHolder/pairingLinkSample(Clone)";
+                string[] screens = Screens(programs.Run(programs.Device(), ArbiterInLobby(1, "call " + Bar + " SelectedLeaderboard", "wait 1",
+                    "call " + Ranks + "/referenceRank_0 OnViewProfile", "wait 3", "show",
+                    "call PopupLayer/layer2/ProfileViewPopUp OnChangeGameResultsClick", "wait 2", "call " + Results + " OnChangeResultClick", "wait 1",
+                    "call " + Ranks + "/referenceRank_0 OnViewProfile", "wait 3", "call PopupLayer/layer2/ProfileViewPopUp OnChangeGameResultsClick", "wait 2",
+                    "call " + row + " OnResultSelect 0", "call " + Results + " OnChangeResultClick", "wait 0.5", "show",
+                    "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 2", "call " + Bar + " SelectedLeaderboard", "wait 1", "show")));
+                Assert.Contains("categoryButtonList/buttonNameText  \"<b>Open</b>\\nPoints : <b>1 / 2</b>\"", screens[1]);
+                Assert.Contains("headerText  \"Change Results?\"", screens[2]);
+                Assert.Contains("referenceRank_0/nameText  \"Arjun Mehta\"", screens[3]);
+                Assert.Contains("referenceRank_0/ratingText  \"0.5\"", screens[3]);
+                Assert.Single(Regex.Matches(programs.ServerConsole, "<- 1600068"));
+            }
+        }
+
+        [Fact]
+        public void AnArbiterReschedulesAnUnplayedGameOnlyToTheFuture()
+        {
+            using (Programs programs = new Programs())
+            {
+                const string popup = "PopupLayer/layer2/ArbiterBeforeGameTimeChangePopup";
+                string[] screens = Screens(programs.Run(programs.Device(), ArbiterInLobby(0,
+                    "call " + Pairing + "/referencePairingLink_0 OnTimeChangeClick", "wait 1", "call " + popup + " OnScheduleButtonClick", "wait 0.3", "show",
+                    "call " + popup + " OnGameScheduleTimeClick", "wait 0.5",
+                    "type PopupLayer/layer2/DateSelectionPanel/BasePopupPrefab/popupView/year1Input " + (DateTime.Now.Year + 1),
+                    "call PopupLayer/layer2/DateSelectionPanel OnSelectClick", "wait 0.3", "call " + popup + " OnScheduleButtonClick", "wait 0.5",
+                    "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 1", "show")));
+                Assert.Contains("Toast/messageText  \"You cannot schedule a game in the past. Please choose a future date and time.\"", screens[1]);
+                Assert.Contains("Toast/messageText  \"The game has been rescheduled successfully.\"", screens[2]);
+            }
+        }
+
+        [Fact]
+        public void TheLastRoundsResultsShowTheWinnersAndTheirCertificates()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "chess-certificates-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", folder);
+            try
+            {
+                using (Programs programs = new Programs())
+                {
+                    string[] screens = Screens(programs.Run(programs.Device(), ArbiterInLobby(1, Menu[0], Menu[1],
+                        "call PopupLayer/layer1/MenuPopUp OnResultsAnnouceClick", "wait 1", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 3", "show",
+                        "call PopupLayer/layer2/TournamentResultPopup/BasePopupPrefab/popupView/contentHolder/TournamentInfoView OnDownloadCertificateClick", "wait 2",
+                        "call " + Certificates + " OnSelectAll", "call " + Certificates + " DownloadCertificate", "wait 1", "show",
+                        "call " + Certificates + " OnSelectAll", "call " + Certificates + " DownloadCertificate", "wait 2")));
+                    Assert.Contains("firstPrizeWinner/playerName  \"Arjun Mehta\"", screens[1]);
+                    Assert.Contains("secondPrizeWinner/playerName  \"Diya Kapoor\"", screens[1]);
+                    Assert.Contains("allCertificateList/certificateHolder/score  \": 1 / 2\"", screens[2]);
+                    Assert.Contains("Toast/messageText  \"Select at least 1 certificate to Download.\"", screens[2]);
+                    Assert.Equal(new[] { "Arjun Mehta_Knights Weekend Rapid_Main Category.png", "Diya Kapoor_Knights Weekend Rapid_Main Category.png" },
+                        Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", null);
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
