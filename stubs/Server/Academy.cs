@@ -81,7 +81,7 @@ namespace ServerStandIn
             profile["name"] = account.name;
             profile["email"] = account.email;
             profile["mobile1"] = account.mobile;
-            profile["mobile2"] = "";
+            profile["mobile2"] = account.mobile2;
             profile["packageName"] = "Free";
             profile["fbId"] = account.fbId;
             profile["profilePicType"] = account.profilePicType;
