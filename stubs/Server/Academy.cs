@@ -29,10 +29,8 @@ namespace ServerStandIn
         public const int ResetPasswordResponse = 1100085;
         public const int PracticeGameRequest = 1500020;
         public const int PracticeGameResponse = 1500021;
-        public const int TournamentRoundPairing = 1600030;
         public const int TmtPlayerRoundsRequest = 1600036;
         public const int TmtPlayerRoundsResponse = 1600037;
-        public const int TournamentItemInfo = 1600038;
         public const int PlayersTournamentListRequest = 1600039;
         public const int PlayersTournamentListResponse = 1600040;
     }

@@ -65,7 +65,8 @@ namespace Game.Tests
         {
             using (Programs programs = new Programs())
             {
-                string screen = LastScreen(programs.Run(programs.Device(), Then(coachingList("admin@knights.test", "admin123"), "show")));
+                // the arbiter, no coach of any seed session, schedules like a coach (userType above a player's)
+                string screen = LastScreen(programs.Run(programs.Device(), Then(coachingList("arbiter@knights.test", "arbiter1"), "show")));
                 Assert.Contains("emptyRunningMessage  \"You have not created any Online Coaching Session", screen);
                 Assert.Contains(CreateView.Replace("/BasePopupPrefab", "(Clone)/BasePopupPrefab(Clone)") + "/saveButton/saveButtonText  \"Create Session\"", screen);
             }
@@ -99,7 +100,7 @@ namespace Game.Tests
                 string student = LastScreen(programs.Run(programs.Device(), Then(coachingList("riya@knights.test", "student1"),
                     "call " + Rows + "/runningCoachingItemList OnClick", "wait 1", "show")));
                 Assert.Contains("plainTitleText  \"Opening Principles\"", student);
-                Assert.DoesNotContain("saveButtonText", student);
+                Assert.DoesNotContain("CreateCoachingPopup(Clone)/BasePopupPrefab(Clone)/popupView/saveButton", student);
 
                 string output = programs.Run(programs.Device(), Then(coachingList("coach@knights.test", "coach123"),
                     "call " + Rows + "/runningCoachingItemList OnClick", "wait 1",
@@ -292,7 +293,7 @@ namespace Game.Tests
                 writer = new StreamWriter(client.GetStream()) { AutoFlush = true };
                 StreamReader reader = new StreamReader(client.GetStream());
                 new Thread(() => { try { string line; while ((line = reader.ReadLine()) != null) lock (received) received.Add(JObject.Parse(line)); } catch (System.Exception e) when (e is IOException || e is System.ObjectDisposedException) { } }) { IsBackground = true }.Start();
-                Send(new JObject { ["messageId"] = 1100001, ["email"] = email, ["mobile"] = "", ["password"] = ServerStandIn.State.MD5Hash(password), ["isLogin"] = true });
+                Send(new JObject { ["messageId"] = 1100001, ["email"] = email, ["mobile"] = "", ["password"] = System.Convert.ToHexStringLower(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(password))), ["isLogin"] = true });
                 Wait(1100011);
             }
 

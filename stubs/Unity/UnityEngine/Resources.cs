@@ -115,11 +115,18 @@ namespace UnityEngine
             foreach (FieldInfo f in fields)
             {
                 PrefabFact fact = FactFor(c.GetType(), f.Name);
+                if (fact?.SameAs != null && f.GetValue(c) is IList same)
+                {
+                    Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+                    same.Clear();
+                    foreach (Component other in ((IEnumerable)f.DeclaringType.GetField(fact.SameAs, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(c)).OfType<Component>())
+                        same.Add(element == typeof(GameObject) ? other.gameObject : (object)other.gameObject.GetComponent(element));
+                }
                 if (fact?.Under == null) continue;
-                string[] under = fact.Under.Split('[', ']'); // "field" or "listField[index]"
+                string[] under = fact.Under.Split('[', ']'); // "field", "listField[index]", or a list field alone: its first element
                 object held = f.DeclaringType.GetField(under[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(c);
                 Transform holder = fact.Under == ".." ? c.transform.parent // beside the component's own object, on its owner
-                    : (under.Length > 1 && held is IList heldList ? heldList[int.Parse(under[1])] : held) switch { GameObject g => g.transform, Component k => k.transform, _ => null };
+                    : (held is IList heldList && heldList.Count > 0 ? heldList[under.Length > 1 ? int.Parse(under[1]) : 0] : held) switch { GameObject g => g.transform, Component k => k.transform, _ => null };
                 object value = f.GetValue(c);
                 foreach (Object o in value is IEnumerable list ? list.OfType<Object>() : new[] { value as Object })
                     (o is GameObject g ? g.transform : (o as Component)?.transform)?.SetParent(holder, false);
@@ -194,7 +201,7 @@ namespace UnityEngine
                 IList items = type.IsArray ? Array.CreateInstance(element, fact.Elements) : (IList)Activator.CreateInstance(type);
                 for (int i = 0; i < fact.Elements; i++)
                 {
-                    object item = Make(element, fieldName, owner, chain, new PrefabFact { Carries = fact.Carries });
+                    object item = Make(element, fieldName, owner, chain, new PrefabFact { Carries = fact.Carries, Inner = fact.Inner });
                     if (type.IsArray) items[i] = item; else items.Add(item);
                 }
                 return items;
@@ -264,7 +271,7 @@ namespace UnityEngine
         public Dictionary<string, PrefabFact> Inner;
         /// <summary>The label is the text of an InputField on its object, where a person types.</summary>
         public bool Input;
-        /// <summary>The object sits under the object of this other field of the component (a template row in its holder), or of its list's element ("list[1]"), or ".." the component's owner.</summary>
+        /// <summary>The object sits under the object of this other field of the component (a template row in its holder), or of its list's element ("list[1]"; a list alone: its first), or ".." the component's owner.</summary>
         public string Under;
         /// <summary>Another component the field's object carries beside its own (e.g. an Outline on a label).</summary>
         public Type With;
@@ -274,5 +281,7 @@ namespace UnityEngine
         public string Path;
         /// <summary>The event of the field's component (its first) calls this public method of the owner, as the prefab file wires it.</summary>
         public string Calls;
+        /// <summary>The list holds the objects of this other list field of the component (its transforms, say), not objects of its own.</summary>
+        public string SameAs;
     }
 }
