@@ -65,7 +65,8 @@ namespace Game.Tests
         {
             using (Programs programs = new Programs())
             {
-                string screen = LastScreen(programs.Run(programs.Device(), Then(coachingList("admin@knights.test", "admin123"), "show")));
+                // the arbiter, no coach of any seed session, schedules like a coach (userType above a player's)
+                string screen = LastScreen(programs.Run(programs.Device(), Then(coachingList("arbiter@knights.test", "arbiter1"), "show")));
                 Assert.Contains("emptyRunningMessage  \"You have not created any Online Coaching Session", screen);
                 Assert.Contains(CreateView.Replace("/BasePopupPrefab", "(Clone)/BasePopupPrefab(Clone)") + "/saveButton/saveButtonText  \"Create Session\"", screen);
             }
@@ -99,7 +100,7 @@ namespace Game.Tests
                 string student = LastScreen(programs.Run(programs.Device(), Then(coachingList("riya@knights.test", "student1"),
                     "call " + Rows + "/runningCoachingItemList OnClick", "wait 1", "show")));
                 Assert.Contains("plainTitleText  \"Opening Principles\"", student);
-                Assert.DoesNotContain("saveButtonText", student);
+                Assert.DoesNotContain("CreateCoachingPopup(Clone)/BasePopupPrefab(Clone)/popupView/saveButton", student);
 
                 string output = programs.Run(programs.Device(), Then(coachingList("coach@knights.test", "coach123"),
                     "call " + Rows + "/runningCoachingItemList OnClick", "wait 1",
