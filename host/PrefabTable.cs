@@ -94,7 +94,7 @@ public static class PrefabTable
         foreach (string tab in new[] { "running", "upcoming", "completed" })
         {
             Resources.Facts[(typeof(TournamentListPopup), tab + "TournamentList")] = new PrefabFact { Elements = 2 };
-            Resources.Facts[(typeof(TournamentListPopup), tab + "TournamentTransformList")] = new PrefabFact { Elements = 2 };
+            Resources.Facts[(typeof(TournamentListPopup), tab + "TournamentTransformList")] = new PrefabFact { SameAs = tab + "TournamentList" };
             Resources.Facts[(typeof(TournamentListPopup), tab + "SelectedImage")] = new PrefabFact { Hidden = true };
         }
         Fact<TournamentItemListView>("tournamentListItems", new PrefabFact { Carries = typeof(TournamentItemView) });
@@ -120,14 +120,42 @@ public static class PrefabTable
         Fact<ArbiterListEditPanel>("arbiterViewList", new PrefabFact { Elements = 1 });
         Fact<HorizontalButtonScroller>("buttonList", new PrefabFact { Elements = 1 });
         Fact<TournamentPairingTypePopup>("categoryPanelList", new PrefabFact { Elements = 1 });
+        Fact<TournamentPairingTypePopup>("categoryPanelTransformList", new PrefabFact { SameAs = "categoryPanelList" });
         Fact<CategoryRoundTimingPanel>("roundTimingList", new PrefabFact { Elements = 1 });
         Fact<AddTournamentPrizesPopup>("prizePanelList", new PrefabFact { Elements = 1 });
         Fact<CreatePrizePanel>("prizeRowList", new PrefabFact { Elements = 1 });
         Fact<SinglePlayerExcludePopup>("roundButtonList", new PrefabFact { Elements = 1 });
-        foreach (string list in new[] { "maleAgeCategoryButtonList", "femaleAgeCategoryButtonList", "ratingCategoryButtonList", "generalCategoryButtonList" })
+        Fact<ExcludePlayerListPanel>("dynamicScroll", new PrefabFact { Inner = new Dictionary<string, PrefabFact> { ["itemPrototype"] = new PrefabFact { Carries = typeof(RankRow) } } });
+        // A bottom bar of tabs: a button and a panel per tab (the categories popup and the rules popup have three)
+        Fact<BottomBarButtonsLayout>("buttonList", new PrefabFact { Elements = 3 });
+        Fact<BottomBarButtonsLayout>("panelList", new PrefabFact { Elements = 3 });
+        // The categories popup: the male and female age buttons are children 0 and 1 of each age row (setAgeCategoryButton)
+        Fact<TournamentCategoriesDisplayPopup>("ageCategoryButtonsHolderList", new PrefabFact { Elements = 1 });
+        foreach (string list in new[] { "maleAgeCategoryButtonList", "femaleAgeCategoryButtonList" })
+            Resources.Facts[(typeof(TournamentCategoriesDisplayPopup), list)] = new PrefabFact { Elements = 1, Under = "ageCategoryButtonsHolderList" };
+        foreach (string list in new[] { "ratingCategoryButtonList", "generalCategoryButtonList" })
             Resources.Facts[(typeof(TournamentCategoriesDisplayPopup), list)] = new PrefabFact { Elements = 1 };
 
         // Tournaments, running
+        // The result popup: a prize list button per winners display (refreshView copies the first)
+        Fact<TournamentResultPopup>("prizeButtonList", new PrefabFact { Elements = 1 });
+        Fact<TournamentCategoryWinners>("winnerList", new PrefabFact { Elements = 1 });
+        // Certificates: the popup's holder is the tournament kind (SetData casts it), one certificate panel to copy
+        Fact<BaseCertificatePopup>("certificateHolder", new PrefabFact { Carries = typeof(TournamentCertificateHolder) });
+        Fact<TournamentCertificatePopup>("allCertificateList", new PrefabFact { Elements = 1 });
+        Fact<BaseCertificateHolder>("trophies", new PrefabFact { Elements = 3 }); // gold, silver, bronze (by prize position)
+        // Changing a player's results: one pairing list whose rows are the result-changing kind of PairingLink, a category button
+        Fact<ChangeTournamentGameResultsPopup>("tournamentGamesList", new PrefabFact { Elements = 1, Inner = new Dictionary<string, PrefabFact> {
+            ["teamPairingList"] = new PrefabFact { Elements = 1, Under = "normalScrollContent", Inner = new Dictionary<string, PrefabFact> {
+                ["changeResultPairingLink"] = new PrefabFact { Value = true },
+                ["pairingLinkSample"] = new PrefabFact { Carries = typeof(PairingLinkForGameResultUpdate) } } } } });
+        Fact<ChangeTournamentGameResultsPopup>("categoryButtonList", new PrefabFact { Elements = 1 });
+        foreach (string mark in new[] { "whiteWin", "draw", "blackWin", "blackForfeit", "bothForfeit", "whiteForfeit" })
+            Resources.Facts[(typeof(PairingLinkForGameResultUpdate), mark + "SelectedBG")] = new PrefabFact { Hidden = true };
+        // The pairing announcement: three tab panels, a player list per tab and a pairing time panel per category (Awake, SetLeaderboardData)
+        Fact<PairingAnnouncementPopup>("mainPanelList", new PrefabFact { Elements = 3 });
+        foreach (string list in new[] { "allPlayerList", "nonPlayedPlayerList", "excludedPlayerList", "pairingTimePanelList" })
+            Resources.Facts[(typeof(PairingAnnouncementPopup), list)] = new PrefabFact { Elements = 1 };
 
         // Arbiter calls
 
@@ -184,6 +212,8 @@ public static class PrefabTable
         // The homework popup's two tabs slide between the panels of its two item views (AddProgressPopup.SelectedOtherHomework)
         Fact<AddProgressPopup>("panelList", new PrefabFact { Holds = new[] { "otherHomeworkItemView", "chessEraHomeworkItemView" } });
         Fact<AddProgressPopup>("chessEraHomeworkItemView", new PrefabFact { Inner = new Dictionary<string, PrefabFact> { ["isChessEraItem"] = new PrefabFact { Value = true } } });
+        // The course certificate's holder: CourseCertificatePopup.SetData fills it as a CourseCertificateHolder (CourseCertificatePopup.cs:28)
+        Fact<CourseCertificatePopup>("certificateHolder", new PrefabFact { Carries = typeof(CourseCertificateHolder) });
         // HomeworkItemView.enableInputField shows or hides each field's background image (HomeworkItemView.cs:82)
         foreach (string field in new[] { "description", "ratingProgress", "playCount" })
             Fact<HomeworkItemView>(field, new PrefabFact { Inner = new Dictionary<string, PrefabFact> { ["m_TargetGraphic"] = new PrefabFact { Carries = typeof(UnityEngine.UI.Image) } } });

@@ -45,20 +45,31 @@ namespace Game.Tests
         {
             using (Programs programs = new Programs())
             {
+                string folder = programs.Device();
+                System.IO.Directory.CreateDirectory(folder);
+                System.Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", folder); // the folder the export dialog answers with
                 var (coach, riya) = Game(programs,
                     Steps("wait 1", "show", Move(20, 28), "wait 0.5", "show", "wait 1", Move(12, 36), "wait 6", Move(3, 31), "wait 3", "show"),
-                    Steps(Move(21, 21), "wait 0.3", "show", "wait 5.4", Move(22, 30), "wait 9", "show"));
+                    Steps(Move(21, 21), "wait 0.3", "show", "wait 5.4", Move(22, 30), "wait 9", "show", "call PopupLayer/layer2/LosePopup hidePopup", "wait 1",
+                        "call GameTableController/layer1/TeamGameChat/pgnHolder OnExportClick", "wait 0.5", "show"));
+                System.Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", null);
                 string[] coachScreens = Screens(coach), riyaScreens = Screens(riya);
                 // Riya's move is on both boards; the coach cannot move her pieces
                 Assert.Contains("notationItem(Clone)/description  \"1. f3\"", riyaScreens[1]);
                 Assert.Contains("notationItem(Clone)/description  \"1. f3\"", coachScreens[1]);
                 Assert.DoesNotContain("Square(Clone)[28]/highlight", coachScreens[2]);
                 Assert.DoesNotContain("notationItem(Clone)[1]", coachScreens[2]);
-                Assert.Contains("countDownText  \"24 hours\"", coachScreens[1]);
+                Assert.Matches("Timer\\(Clone\\)/timerText/countDownText  \"00:0[0-5]:\\d\\d\"", coachScreens[1]);
                 Assert.Contains("winTypeText  \"Won by Checkmate\"", coachScreens[3]);
                 Assert.Contains("winnerProfileList/ratingChangeText  \"(1850 + 10)\"", coachScreens[3]);
                 Assert.Contains("winTypeText  \"Lost by Checkmate\"", riyaScreens[2]);
                 Assert.Contains("winnerProfileList/ratingChangeText  \"(1210 - 10)\"", riyaScreens[2]);
+                // The game's PGN, exported from the analysis view
+                Assert.Contains("Toast/messageText  \"PGN file exported successfully.\"", riyaScreens[3]);
+                string pgn = System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "Riya Sharma vs Vikram Rao.pgn"));
+                Assert.Contains("[Result \"0-1\"]", pgn);
+                Assert.Contains("[ResultReason \"Checkmate\"]", pgn);
+                Assert.Contains("Qh4#", pgn);
             }
         }
 
@@ -69,7 +80,7 @@ namespace Game.Tests
             {
                 var (coach, riya) = Game(programs,
                     Steps("wait 1", Menu, "wait 0.5", "call PopupLayer/layer1/GameMenuPopup OnOfferDraw", "wait 0.5", "show",
-                        "call PopupLayer/layer1/InformationPopup OnButtonClick", "wait 3", "show", "call PopupLayer/layer2/ConfirmationPopup OnNoClick", "wait 8", "show"),
+                        "call PopupLayer/layer1/InformationPopup OnButtonClick", "wait 3", "show", "call PopupLayer/layer2/ConfirmationPopup OnNoClick", "wait 10", "show"),
                     Steps("wait 2", Menu, "wait 0.5", "call PopupLayer/layer1/GameMenuPopup OnOfferDraw", "wait 0.5", "call PopupLayer/layer1/ConfirmationPopup OnYesClick",
                         "wait 5", "show", "call PopupLayer/layer2/InformationPopup OnButtonClick", "wait 0.5",
                         Menu, "wait 0.5", "call PopupLayer/layer1/GameMenuPopup OnOfferDraw", "wait 0.5", "show", "call PopupLayer/layer1/InformationPopup OnButtonClick",
@@ -152,6 +163,85 @@ namespace Game.Tests
                 Assert.Contains("enPassantList/rowText  \"No En Passant\"", screens[5]);
                 Assert.DoesNotContain("enPassantList[1]", screens[5]);
             }
+        }
+    
+
+        [Fact]
+        public void APawnReachingTheLastRankIsPromotedToTheKnightChosenInThePopup()
+        {
+            using (Programs programs = new Programs())
+            {
+                const string computer = Panel + "/panelHolder/TeamSelectionPanel[2]/teamSelectionPanelDynamicScroll/itemPrototype_2 OnRowClick true";
+                // The h-pawn walks up and takes on g7 while the computer, playing its first legal move, pushes its a-pawn
+                string[] screens = Screens(programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
+                    "call LobbyController/layer2/Player_buttons OnCreateWarClick", "wait 2", "call " + Panel + " FightAComputerClicked", "wait 1", "call " + computer, "wait 1",
+                    "call PopupLayer/layer2/CreateWarPopUp OnPlayButtonClicked", "wait 3",
+                    Move(23, 31), "wait 1.5", Move(23, 39), "wait 1.5", Move(23, 47), "wait 1.5", Move(23, 54), "wait 1.5", Move(23, 63), "wait 0.5", "show",
+                    "call PopupLayer/layer1/PawnPromotionPopup OnKnightClick", "wait 2", "show")));
+                Assert.Contains("PopupLayer/layer1/PawnPromotionPopup(Clone)", screens[1]);
+                Assert.Contains("notationItem(Clone)[6]/description  \"4. hxg7\"", screens[1]);
+                Assert.Contains("notationItem(Clone)[8]/description  \"5. gxh8=N\"", screens[2]);
+                Assert.Contains("<- 1400006", programs.ServerConsole);
+            }
+        }
+
+        [Fact]
+        public void APgnFileIsListedFromTheUploadMenu()
+        {
+            using (Programs programs = new Programs())
+            {
+                string file = System.IO.Path.Combine(programs.Device() + "-pgn", "game.pgn");
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
+                System.IO.File.WriteAllText(file, "[Event \"Practice\"]\n[White \"Riya Sharma\"]\n[Black \"Vikram Rao\"]\n[Result \"0-1\"]\n\n1. f3 e5 2. g4 Qh4# 0-1\n");
+                System.Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", file); // the file the open dialog answers with
+                string screen = LastScreen(programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
+                    "call LobbyController/layer2/Player_buttons OnPuzzleClick", "wait 1", "call PopupLayer/layer2/PuzzlePopup OnCreatePuzzleClick", "wait 3",
+                    "call PopupLayer/layer2/UploadGamesMenuPopup OnUploadPGNClick", "wait 2", "show")));
+                System.Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", null);
+                System.IO.Directory.Delete(System.IO.Path.GetDirectoryName(file), true);
+                Assert.Contains("PGNListPopup(Clone)/BasePopupPrefab(Clone)/popupView/rangeText  \"1-1 of 1\"", screen);
+                Assert.Contains("pgnLinkPrefabReference_0/profilesHolder/PlayerViewNonGame(Clone)/playerName  \"Riya Sharma\"", screen);
+            }
+        }
+    }
+}
+
+namespace Game.Tests
+{
+    public class ChessRulesTests
+    {
+        static List<string> Legal(string fen) { return ChessMoveUtils.GetLegalMoves(fen); }
+
+        [Fact]
+        public void CastlingEnPassantPromotionAndCheckFollowTheRules()
+        {
+            // Castling needs the right, empty squares and no attacked square on the king's way
+            Assert.Contains("e1g1", Legal("r3k2r/8/8/8/8/8/8/R3K2R w KQkq - 0 1"));
+            Assert.Contains("e1c1", Legal("r3k2r/8/8/8/8/8/8/R3K2R w KQkq - 0 1"));
+            Assert.DoesNotContain("e1g1", Legal("r3k2r/8/8/8/8/8/8/R3K2R w Qkq - 0 1"));
+            Assert.DoesNotContain("e1g1", Legal("r3k2r/8/8/8/8/8/5r2/R3K2R w KQkq - 0 1"));
+            Assert.DoesNotContain("e1g1", Legal("r3k2r/8/8/8/8/8/8/R3KB1R w KQkq - 0 1"));
+            // En passant only right after the two-square step, and it is recorded by the move
+            Assert.Contains("e5d6", Legal("4k3/8/8/3pP3/8/8/8/4K3 w - d6 0 1"));
+            Assert.DoesNotContain("e5d6", Legal("4k3/8/8/3pP3/8/8/8/4K3 w - - 0 1"));
+            Assert.Equal("d6", ChessMoveUtils.ApplyMove(ChessMoveUtils.ParseFEN("4k3/3p4/8/4P3/8/8/8/4K3 b - - 0 1"), "d7d5", false, false).enPassant);
+            // A pawn on the last rank becomes the piece named, a plain name gives the queen
+            Assert.Contains("e7e8n", Legal("8/4P3/8/8/8/8/k7/4K3 w - - 0 1"));
+            Assert.Equal("e7e8q", ChessMoveUtils.FindMoveName(ChessMoveUtils.ParseFEN("8/4P3/8/8/8/8/k7/4K3 w - - 0 1"), "e7e8"));
+            // A pinned piece may not leave its line; a king in check must get out of it
+            Assert.DoesNotContain("e2d3", Legal("4r1k1/8/8/8/8/8/4B3/4K3 w - - 0 1"));
+            Assert.All(Legal("4r1k1/8/8/8/8/8/8/4K3 w - - 0 1"), m => Assert.NotEqual("e1e2", m));
+        }
+
+        [Fact]
+        public void NoLegalMoveIsMateInCheckAndStalemateOtherwise()
+        {
+            ChessMoveUtils.Position mate = ChessMoveUtils.ParseFEN(ChessMoveUtils.GetFenList(null, "f2f3 e7e5 g2g4 d8h4", false)[3]);
+            Assert.Empty(ChessMoveUtils.GetLegalMoves(mate));
+            Assert.True(ChessMoveUtils.IsInCheck(mate, mate.whiteToMove));
+            ChessMoveUtils.Position stalemate = ChessMoveUtils.ParseFEN("7k/5Q2/6K1/8/8/8/8/8 b - - 0 1");
+            Assert.Empty(ChessMoveUtils.GetLegalMoves(stalemate));
+            Assert.False(ChessMoveUtils.IsInCheck(stalemate, false));
         }
     }
 }
