@@ -403,10 +403,10 @@ namespace ServerStandIn
 
             sendAppUpgrade(connection, request);
 
-            // A running game of the player to rejoin, or a coaching session the player was at; the stand-in rejoins no arbiter calls
+            // A running game or coaching session of the player to rejoin; the stand-in runs no arbiter calls
             JObject currentGame = frame(connection, Ids.CurrentGameInfo);
             currentGame["boardId"] = state.Boards.FirstOrDefault(b => !b.ended && b.Players.Contains(account.playerId))?.boardId ?? 0; // a running game (Play.cs)
-            currentGame["coachingID"] = state.RunningCoachingOf(account.playerId);
+            currentGame["coachingID"] = state.RunningCoachingOf(account.playerId); // Coaching.cs
             currentGame["callID"] = 0;
             connection.Send(currentGame);
 

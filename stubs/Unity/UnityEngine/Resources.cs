@@ -123,7 +123,7 @@ namespace UnityEngine
                         same.Add(element == typeof(GameObject) ? other.gameObject : (object)other.gameObject.GetComponent(element));
                 }
                 if (fact?.Under == null) continue;
-                string[] under = fact.Under.Split('[', ']'); // "field", "listField[index]", or a list field alone: its first element
+                string[] under = fact.Under.Split('[', ']'); // "field", "listField[index]" (a bare list: its first element), or ".."
                 object held = f.DeclaringType.GetField(under[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(c);
                 Transform holder = fact.Under == ".." ? c.transform.parent // beside the component's own object, on its owner
                     : (held is IList heldList && heldList.Count > 0 ? heldList[under.Length > 1 ? int.Parse(under[1]) : 0] : held) switch { GameObject g => g.transform, Component k => k.transform, _ => null };
@@ -271,7 +271,7 @@ namespace UnityEngine
         public Dictionary<string, PrefabFact> Inner;
         /// <summary>The label is the text of an InputField on its object, where a person types.</summary>
         public bool Input;
-        /// <summary>The object sits under the object of this other field of the component (a template row in its holder), or of its list's element ("list[1]"; a list alone: its first), or ".." the component's owner.</summary>
+        /// <summary>The object sits under the object of this other field of the component, or its first element (a template row in its holder), or its element "list[1]", or ".." the component's owner.</summary>
         public string Under;
         /// <summary>Another component the field's object carries beside its own (e.g. an Outline on a label).</summary>
         public Type With;
