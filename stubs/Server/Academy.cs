@@ -298,7 +298,7 @@ namespace ServerStandIn
             return player != null && (player == account || state.ShareInstitution(player, account)) ? player : null;
         }
 
-        // The student's wars that ended on the days asked (the app sends its own clock's dates)
+        // The student's wars that ended on the days asked (India dates, as the app reads and sends them)
         [Handles(Ids.PracticeGameRequest)]
         private void onPracticeGame(Connection connection, Account account, JObject message)
         {
@@ -307,8 +307,8 @@ namespace ServerStandIn
             JObject response = frame(connection, Ids.PracticeGameResponse);
             response["practiceGameList"] = new JArray(state.Wars.Where(w => player != null && w.linkStatus == LinkStatus.Completed
                 && (w.teamA.Contains(player.playerId) || w.teamB.Contains(player.playerId))
-                && DateTimeOffset.FromUnixTimeMilliseconds(w.completedTime).LocalDateTime.Date >= from
-                && DateTimeOffset.FromUnixTimeMilliseconds(w.completedTime).LocalDateTime.Date <= to)
+                && DateTimeOffset.FromUnixTimeMilliseconds(w.completedTime).UtcDateTime.AddHours(5.5).Date >= from
+                && DateTimeOffset.FromUnixTimeMilliseconds(w.completedTime).UtcDateTime.AddHours(5.5).Date <= to)
                 .OrderByDescending(w => w.completedTime).Select(w => Messages.GameLink(state, w)));
             connection.Send(response);
         }

@@ -257,19 +257,20 @@ namespace Game.Tests
         [Fact]
         public void TheStudentReviewRefusesALaterDate()
         {
-            DateTime tomorrow = DateTime.Today.AddDays(1), earlier = DateTime.Today.AddDays(-20);
+            // The app keeps India time (Programs starts it with TZ=Asia/Kolkata)
+            DateTime india = DateTime.UtcNow.AddHours(5.5).Date, tomorrow = india.AddDays(1), earlier = india.AddDays(-20);
             string date = Dates + "/BasePopupPrefab/popupView/";
             using (Programs programs = new Programs())
             {
                 string[] screens = Screens(programs.Run(programs.Device(), CoachReviews(
                     "call " + ReviewView + "/practiceGames OnClickTo", "wait 0.5", "type " + date + "day1Input " + tomorrow.Day,
                     "type " + date + "month1Input " + tomorrow.ToString("MMM"), "type " + date + "year1Input " + tomorrow.Year,
-                    "call " + Dates + " OnSelectClick", "wait 0.5", "show", "call PopupLayer/layer2/InformationPopup OnButtonClick", "wait 0.5",
+                    "call " + Dates + " OnSelectClick", "wait 1", "show", "call PopupLayer/layer2/InformationPopup OnButtonClick", "wait 0.5",
                     "call " + ReviewView + "/practiceGames OnClickFrom", "wait 0.5", "type " + date + "day1Input " + earlier.Day,
                     "type " + date + "month1Input " + earlier.ToString("MMM"), "type " + date + "year1Input " + earlier.Year,
                     "call " + Dates + " OnSelectClick", "wait 1", "show")));
                 Assert.Contains("InformationPopup(Clone)/BasePopupPrefab(Clone)/popupView/messageText  \"You cannot set later date\"", screens[1]);
-                string today = DateTime.Today.ToString("dd MMM, yyyy");
+                string today = india.ToString("dd MMM, yyyy");
                 Assert.Contains("practiceToDateText  \"" + today + "\"", screens[1]);
                 // An earlier date is taken and the lists are asked again for it
                 Assert.Contains("emptyMessage  \"The selected user has not played any war between " + earlier.ToString("dd MMM, yyyy") + " and " + today + ".\"", screens[2]);
