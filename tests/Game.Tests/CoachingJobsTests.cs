@@ -35,7 +35,7 @@ namespace Game.Tests
         public void TheListShowsRunningAndCompletedSessionsSearchAndDates()
         {
             // The date popup's years reach five back from this year
-            System.DateTime tomorrow = System.DateTime.Today.AddDays(1);
+            System.DateTime tomorrow = System.DateTime.UtcNow.AddHours(5.5).Date.AddDays(1); // the programs run on India time (Programs.Start)
             using (Programs programs = new Programs())
             {
                 string output = programs.Run(programs.Device(), Then(coachingList("riya@knights.test", "student1"), "show",
