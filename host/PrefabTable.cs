@@ -95,8 +95,7 @@ public static class PrefabTable
         // The game end popups show each player of a team (four at most) with the rating change
         Fact<BaseGameEndPopup>("winnerProfileList", new PrefabFact { Elements = 4, Carries = typeof(PlayerViewNonGame) });
         Fact<DrawPopup>("opponentProfileList", new PrefabFact { Elements = 4, Carries = typeof(PlayerViewNonGame) });
-        // The board editor: the submit button's label (PuzzleSolver sets it), the en passant row that the popup copies for each square
-        Fact<PuzzleSolver>("submitButton", new PrefabFact { Text = "Submit" });
+        // The board editor: the en passant row that the popup copies for each square (its submit button's caption is under Puzzles)
         Fact<EnPassantOptionsPopup>("enPassantList", new PrefabFact { Elements = 1 });
 
         // Tournaments, setup
@@ -195,8 +194,7 @@ public static class PrefabTable
         // createView fills the one template row of each list, and clones folderList[0] / fileList[0] for more (CourseListPopup.cs:387, :406)
         Fact<CourseListPopup>("folderList", new PrefabFact { Elements = 1 });
         Fact<CourseListPopup>("fileList", new PrefabFact { Elements = 1 });
-        // PGNListPopup's rows: WarsScrollPanel.Initialize(pgnLinkPrefabReference) copies it per game or question (WarsScrollPanel.cs:139)
-        Fact<WarsScrollPanel>("pgnLinkPrefabReference", new PrefabFact { Carries = typeof(PGNLinkPrefab) });
+        // PGNListPopup's rows: WarsScrollPanel.pgnLinkPrefabReference carries PGNLinkPrefab (under Wars)
         // Awake clones qTypeView beside itself, one per question type; SetSelected reads every sibling as a QuestionTypeView (CourseQuestionTypePopup.cs:100)
         Fact<CourseQuestionTypePopup>("qTypeView", new PrefabFact { Holder = "qTypeList" });
         // The first option of a multiple choice question; Awake sets it up and onAddClick copies it (MultipleChoiceQuestionWindow.cs:18)
