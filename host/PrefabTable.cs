@@ -136,5 +136,14 @@ public static class PrefabTable
         // Online coaching
 
         // Media
+        // CustomVideoPlayer plays, seeks and sets the volume of its youtubePlayer's VideoPlayer (PlayVideo, setPlayPause, the bars' Seek)
+        Fact<CustomVideoPlayer>("videoPlayer", new PrefabFact { Shared = true });
+        Fact<VideoPlayerProgress>("videoPlayer", new PrefabFact { Shared = true });
+        Fact<VolumeBar>("videoPlayer", new PrefabFact { Shared = true });
+        // A press on either bar seeks (Seek returns while SeekingEnabled is off); the thumb is narrower than its bar (Seek divides by their difference)
+        Fact<VideoPlayerProgress>("SeekingEnabled", new PrefabFact { Value = true });
+        Fact<VolumeBar>("SeekingEnabled", new PrefabFact { Value = true });
+        Fact<VideoPlayerProgress>("thumb", new PrefabFact { Size = new Vector2(20, 20) });
+        Fact<VolumeBar>("thumb", new PrefabFact { Size = new Vector2(20, 20) });
     }
 }

@@ -82,6 +82,8 @@ namespace UnityEngine.Video
             position = 0d;
         }
 
+        public float GetDirectAudioVolume(ushort trackIndex) { return trackIndex < volumes.Length ? volumes[trackIndex] : 0f; }
+
         public void SetDirectAudioVolume(ushort trackIndex, float volume) { if (trackIndex < volumes.Length) volumes[trackIndex] = Mathf.Clamp01(volume); }
 
         void Update()

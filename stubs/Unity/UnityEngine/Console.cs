@@ -111,6 +111,7 @@ namespace UnityEngine
                     case Dropdown d: parts.Add("[select " + d.value + "]"); break;
                     case TMPro.TMP_Dropdown d: parts.Add("[select " + d.value + "]"); break;
                     case Button bt: parts.Add(bt.interactable ? "[button]" : "[button, disabled]"); break;
+                    case Video.VideoPlayer v: parts.Add("[video " + (v.isPlaying ? "playing" : v.isPaused ? "paused" : "stopped") + ", volume " + v.GetDirectAudioVolume(0).ToString(System.Globalization.CultureInfo.InvariantCulture) + "]"); break;
                 }
             }
             return string.Join(" ", parts);

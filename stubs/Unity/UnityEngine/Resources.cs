@@ -140,6 +140,7 @@ namespace UnityEngine
                 if (fact.Hidden) go.SetActive(false);
                 if (fact.With != null && go.GetComponent(fact.With) == null) go.AddComponent(fact.With);
                 if (fact.Position.HasValue) go.transform.localPosition = fact.Position.Value;
+                if (fact.Size.HasValue && go.transform is RectTransform sized) sized.sizeDelta = fact.Size.Value;
                 if (fact.On && go.GetComponent<UI.Toggle>() is UI.Toggle toggle) toggle.SetIsOnWithoutNotify(true);
                 if (fact.Input && go.GetComponent<UI.Text>() is UI.Text shown)
                 {
@@ -255,5 +256,7 @@ namespace UnityEngine
         public string Path;
         /// <summary>The event of the field's component (its first) calls this public method of the owner, as the prefab file wires it.</summary>
         public string Calls;
+        /// <summary>The object's rectangle size (sizeDelta) as the prefab stores it.</summary>
+        public Vector2? Size;
     }
 }
