@@ -129,7 +129,7 @@ namespace ServerStandIn
             message["replyPlayerName"] = "";
             message["replyText"] = "";
             message["replyChatId"] = 0;
-            message["gameLink"] = null;
+            message["gameLink"] = state.GameLinkOf(chat);
             message["image"] = "";
             message["voice"] = "";
             message["message"] = chat.message;
