@@ -134,7 +134,7 @@ namespace UnityEngine
         /// <summary>The prefab's state that no code sets: hidden objects, default texts, positions.</summary>
         static void Apply(PrefabFact fact, object value)
         {
-            IEnumerable<Object> objects = value is IEnumerable list && !(value is string) ? list.OfType<Object>() : new[] { value as Object };
+            IEnumerable<Object> objects = value is IEnumerable list && !(value is string) && !(value is Transform) ? list.OfType<Object>() : new[] { value as Object }; // a Transform enumerates its children
             foreach (Object o in objects.Where(x => x != null))
             {
                 GameObject go = o is GameObject g ? g : (o as Component)?.gameObject;
