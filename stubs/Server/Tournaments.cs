@@ -72,6 +72,7 @@ namespace ServerStandIn
         public string registerLink = "";
         public string registerLinkName = "";
         public int resultScoreType;
+        public bool showWishingVideo, isStanyBDay; // the wishing video once round 1 starts, and the thank-you video after it
         // categoryID -> its players (ids in list order) and their excluded rounds
         public Dictionary<int, List<long>> players = new Dictionary<int, List<long>>();
         public Dictionary<long, List<int>> excluded = new Dictionary<long, List<int>>();
@@ -141,7 +142,9 @@ namespace ServerStandIn
                 canRegister = (bool?)seed["canRegister"] ?? false,
                 registerLink = (string)seed["registerLink"] ?? "",
                 registerLinkName = (string)seed["registerLinkName"] ?? "",
-                resultScoreType = (int?)seed["resultScoreType"] ?? 0
+                resultScoreType = (int?)seed["resultScoreType"] ?? 0,
+                showWishingVideo = (bool?)seed["showWishingVideo"] ?? false,
+                isStanyBDay = (bool?)seed["isStanyBDay"] ?? false
             };
             JArray categories = new JArray();
             foreach (JObject c in seed["categories"].Cast<JObject>())
@@ -316,9 +319,9 @@ namespace ServerStandIn
             info["startTime"] = 900;
             info["endTime"] = 2100;
             info["slotDifference"] = 60;
-            info["showWishingVideo"] = false;
+            info["showWishingVideo"] = t.showWishingVideo;
             info["videoEnabled"] = t.setup["videoCallEnabled"];
-            info["isStanyBDay"] = false;
+            info["isStanyBDay"] = t.isStanyBDay;
             info["resultDate"] = t.setup["resultDate"];
             info["organiser"] = organiser;
             info["sponsorers"] = new JArray();
