@@ -114,10 +114,17 @@ namespace UnityEngine
             foreach (FieldInfo f in fields)
             {
                 PrefabFact fact = FactFor(c.GetType(), f.Name);
+                if (fact?.SameAs != null && f.GetValue(c) is IList same)
+                {
+                    Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+                    same.Clear();
+                    foreach (Component other in ((IEnumerable)f.DeclaringType.GetField(fact.SameAs, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(c)).OfType<Component>())
+                        same.Add(element == typeof(GameObject) ? other.gameObject : (object)other.gameObject.GetComponent(element));
+                }
                 if (fact?.Under == null) continue;
-                string[] under = fact.Under.Split('[', ']'); // "field" or "listField[index]"
+                string[] under = fact.Under.Split('[', ']'); // "field" or "listField[index]"; a list without an index: its first element
                 object held = f.DeclaringType.GetField(under[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(c);
-                Transform holder = (under.Length > 1 && held is IList heldList ? heldList[int.Parse(under[1])] : held) switch { GameObject g => g.transform, Component k => k.transform, _ => null };
+                Transform holder = (held is IList heldList && heldList.Count > 0 ? heldList[under.Length > 1 ? int.Parse(under[1]) : 0] : held) switch { GameObject g => g.transform, Component k => k.transform, _ => null };
                 object value = f.GetValue(c);
                 foreach (Object o in value is IEnumerable list ? list.OfType<Object>() : new[] { value as Object })
                     (o is GameObject g ? g.transform : (o as Component)?.transform)?.SetParent(holder, false);
@@ -248,7 +255,7 @@ namespace UnityEngine
         public Dictionary<string, PrefabFact> Inner;
         /// <summary>The label is the text of an InputField on its object, where a person types.</summary>
         public bool Input;
-        /// <summary>The object sits under the object of this other field of the component (a template row in its holder), or of its list's element ("list[1]").</summary>
+        /// <summary>The object sits under the object of this other field of the component (a template row in its holder), or of its list's element ("list[1]"; the first without an index).</summary>
         public string Under;
         /// <summary>Another component the field's object carries beside its own (e.g. an Outline on a label).</summary>
         public Type With;
@@ -260,5 +267,7 @@ namespace UnityEngine
         public string Calls;
         /// <summary>The object's rectangle size (sizeDelta) as the prefab stores it.</summary>
         public Vector2? Size;
+        /// <summary>The list holds the objects of this other list field of the component (its transforms, say), not objects of its own.</summary>
+        public string SameAs;
     }
 }
