@@ -61,6 +61,32 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void TheWishingVideoPlaysOncePerTournamentAndOnTheBirthdayOffersTheThankYouVideo()
+        {
+            string seed = Path.Combine(Path.GetTempPath(), "seed-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(seed, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")).Replace("\"showWishingVideo\": true,", "\"showWishingVideo\": true, \"isStanyBDay\": true,"));
+            const string rules = "PopupLayer/layer2/TournamentRulesPopup", wishing = "PopupLayer/layer2/WishingVideoPopup";
+            try
+            {
+                using (Programs programs = new Programs(seed))
+                {
+                    string device = programs.Device();
+                    string[] open = { "call LobbyController/layer2/Player_buttons OnTournamentClick", "wait 3" };
+                    string[] screens = Screens(programs.Run(device, Then(Then(LogIn("riya@knights.test", "student1"), open),
+                        "call " + rules + " OnAcceptRightMarkClick", "call " + rules + " OnAcceptButtonClick", "wait 1.5", "show",
+                        "call " + wishing + " PlayThankYouVideo", "wait 0.5", "show")));
+                    Assert.Contains("WishingVideoPopup(Clone)/BasePopupPrefab(Clone)/popupView/wishCysafenButton\n", screens[1]);
+                    Assert.DoesNotContain("popupView/customVideo", screens[1]); // the wishing video has ended
+                    Assert.DoesNotContain("WishingVideoPopup", screens[2]);
+                    string again = Programs.LastScreen(programs.Run(device, Then(Then(LogIn("riya@knights.test", "student1"), open), "show")));
+                    Assert.Contains("TournamentLobbyController/", again);
+                    Assert.DoesNotContain("WishingVideoPopup", again);
+                }
+            }
+            finally { File.Delete(seed); }
+        }
+
         /// <summary>The seed with its academy numbered 1, whose members' games at the table are video calls.</summary>
         static string AcademyOneSeed()
         {
