@@ -3,6 +3,7 @@
 // Only facts that a job of src/ needs, each traceable to the code that reads it; never what the code computes.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 public static class PrefabTable
 {
@@ -10,6 +11,13 @@ public static class PrefabTable
 
     public static void Declare()
     {
+        // The board: its squares and pieces take a press, a drag and a release through the EventTrigger their prefabs wire
+        // (Square.MouseDown/MouseDrag/MouseUp/PointerClick, SinglePawn.MouseDown/MouseDrag/MouseUp read the mouse buttons and position)
+        Fact<Square>("", new PrefabFact { Triggers = new Dictionary<EventTriggerType, string> {
+            [EventTriggerType.PointerDown] = "MouseDown", [EventTriggerType.Drag] = "MouseDrag", [EventTriggerType.PointerUp] = "MouseUp", [EventTriggerType.PointerClick] = "PointerClick" } });
+        Fact<SinglePawn>("", new PrefabFact { Triggers = new Dictionary<EventTriggerType, string> {
+            [EventTriggerType.PointerDown] = "MouseDown", [EventTriggerType.Drag] = "MouseDrag", [EventTriggerType.PointerUp] = "MouseUp" } });
+
         // Account and app shell
         // ProfileViewPopUp.Awake and SetData copy their first row
         Fact<ProfileViewPopUp>("tournamentGamesList", new PrefabFact { Elements = 1 });
@@ -71,6 +79,9 @@ public static class PrefabTable
         // The game end popups show each player of a team (four at most) with the rating change
         Fact<BaseGameEndPopup>("winnerProfileList", new PrefabFact { Elements = 4, Carries = typeof(PlayerViewNonGame) });
         Fact<DrawPopup>("opponentProfileList", new PrefabFact { Elements = 4, Carries = typeof(PlayerViewNonGame) });
+        // The board editor: the submit button's label (PuzzleSolver sets it), the en passant row that the popup copies for each square
+        Fact<PuzzleSolver>("submitButton", new PrefabFact { Text = "Submit" });
+        Fact<EnPassantOptionsPopup>("enPassantList", new PrefabFact { Elements = 1 });
 
         // Tournaments, setup
         // TournamentListPopup: three tab panels, each tab with its My Academy and Global lists (Awake, SetData, selectTopButton index them)
@@ -177,6 +188,16 @@ public static class PrefabTable
         Fact<CoachingListPopup>("searchInputField", new PrefabFact { Calls = "OnSearchInput" });
         // The save button's caption sits on it, hidden with it for a student's view (CreateCoachingPopup.fillData)
         Fact<CreateCoachingPopup>("saveButtonText", new PrefabFact { Under = "saveButton" });
+        // A student's raised-hand mark starts off: continueRaiseHand flips it and sends its state
+        Fact<CoachingPanel>("raiseHandSelected", new PrefabFact { Hidden = true });
+        // Template rows that the code fills and copies ([0]): the task buttons (TaskQuestionListView.setHistoryViewList), the students' live answers
+        // (LiveTaskSolutionsPanel) and each one's moves (StudentLiveTaskPanel)
+        Fact<TaskQuestionListView>("questionButtonList", new PrefabFact { Elements = 1 });
+        Fact<LiveTaskSolutionsPanel>("studentPanelList", new PrefabFact { Elements = 1 });
+        Fact<StudentLiveTaskPanel>("movesList", new PrefabFact { Elements = 1 });
+        // A task button's small board: ViewUtils.PrepareBoard sizes and copies the first pawn and mark
+        Fact<TaskQuestionButton>("pawnList", new PrefabFact { Elements = 1 });
+        Fact<TaskQuestionButton>("markSquareList", new PrefabFact { Elements = 1 });
 
         // Media
         // CustomVideoPlayer plays, seeks and sets the volume of its youtubePlayer's VideoPlayer (PlayVideo, setPlayPause, the bars' Seek)
