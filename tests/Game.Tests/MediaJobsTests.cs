@@ -87,6 +87,36 @@ namespace Game.Tests
             finally { File.Delete(seed); }
         }
 
+        [Fact]
+        public void InACoachingSessionTheCoachMutesAndSwitchesOffEveryoneAndHighlightsAStudent()
+        {
+            const string members = "GameTableController/layer1/TeamGameChat(Clone)/membersPanel/";
+            string[] session(string loginId, string password, params string[] more)
+            {
+                return Then(Then(LogIn(loginId, password), "call LobbyController/layer2/Player_buttons OnCoachingClick", "wait 2",
+                    "call PopupLayer/layer2/CoachingListPopup/BasePopupPrefab/popupView/courseListPanels/runningCoachingItemList(Clone) OnClick"), more);
+            }
+            using (Programs programs = new Programs())
+            {
+                var coachApp = programs.Launch(programs.Device(), session("coach@knights.test", "coach123", "wait 8",
+                    "call " + members + " ToggleMute", "call " + members + " ToggleVideoOff", "wait 1",
+                    "call " + members + "dummyMemberView(Clone)[1] UnmuteUser true false", "call " + members + " UpdateAllStudentsVolume 0.5", "wait 1", "show", "wait 6"));
+                System.Threading.Thread.Sleep(3000);
+                string riya = LastScreen(programs.Run(programs.Device(), session("riya@knights.test", "student1", "wait 12", "show")));
+                string coach = LastScreen(Finish(coachApp));
+                Assert.Equal(2, Regex.Matches(programs.ServerConsole, "-> 1100087").Count);
+                foreach (string screen in new[] { coach, riya })
+                {
+                    Assert.Contains(members + "WebRTCVideoCallLayer(Clone)\n", screen);
+                    Assert.Contains(members + "muteIcon\n", screen);
+                    Assert.Contains(members + "videoOffIcon\n", screen);
+                }
+                Assert.Contains(members + "dummyMemberView(Clone)[1]/halfVolumeIcon\n", coach); // riya's view, at half volume and unmuted
+                Assert.DoesNotContain(members + "dummyMemberView(Clone)[1]/muteIcon\n", coach);
+                Assert.Contains(members + "membersHighlightPanel/dummyMemberView(Clone)/playerName  \"Riya Sharma\"", riya);
+            }
+        }
+
         /// <summary>The seed with its academy numbered 1, whose members' games at the table are video calls.</summary>
         static string AcademyOneSeed()
         {
