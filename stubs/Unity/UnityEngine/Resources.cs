@@ -142,7 +142,7 @@ namespace UnityEngine
         /// <summary>The prefab's state that no code sets: hidden objects, default texts, positions.</summary>
         static void Apply(PrefabFact fact, object value)
         {
-            IEnumerable<Object> objects = value is IEnumerable list && !(value is string) && !(value is Transform) ? list.OfType<Object>() : new[] { value as Object }; // a Transform enumerates its children
+            IEnumerable<Object> objects = value is IEnumerable list && !(value is string) && !(value is Transform) ? list.OfType<Object>() : new[] { value as Object };
             foreach (Object o in objects.Where(x => x != null))
             {
                 GameObject go = o is GameObject g ? g : (o as Component)?.gameObject;
@@ -160,7 +160,7 @@ namespace UnityEngine
                 }
                 if (fact.With != null && go.GetComponent(fact.With) == null) go.AddComponent(fact.With);
                 if (fact.Position.HasValue) go.transform.localPosition = fact.Position.Value;
-                if (fact.Size.HasValue && go.transform is RectTransform sized) sized.sizeDelta = fact.Size.Value;
+                if (fact.Size.HasValue) ((RectTransform)go.transform).sizeDelta = fact.Size.Value;
                 if (fact.On && go.GetComponent<UI.Toggle>() is UI.Toggle toggle) toggle.SetIsOnWithoutNotify(true);
                 if (fact.Input && go.GetComponent<UI.Text>() is UI.Text shown)
                 {
@@ -258,6 +258,8 @@ namespace UnityEngine
         public Vector3? Position;
         /// <summary>The toggle starts on.</summary>
         public bool On;
+        /// <summary>The object's size (its RectTransform's sizeDelta).</summary>
+        public Vector2? Size;
         /// <summary>A plain field's stored value.</summary>
         public object Value;
         /// <summary>The field points at the prefab's one object of its type, not an object of its own.</summary>
@@ -278,8 +280,6 @@ namespace UnityEngine
         public string Path;
         /// <summary>The event of the field's component (its first) calls this public method of the owner, as the prefab file wires it.</summary>
         public string Calls;
-        /// <summary>The object's rectangle size (sizeDelta) as the prefab stores it.</summary>
-        public Vector2? Size;
         /// <summary>The list holds the objects of this other list field of the component (its transforms, say), not objects of its own.</summary>
         public string SameAs;
     }
