@@ -181,6 +181,27 @@ public static class PrefabTable
         Fact<NotationAnswerHolder>("notationAnswerList", new PrefabFact { Elements = 1 });
 
         // Courses, answering
+        // HomeWorkPopup.SetData gives its list view this row (HomeWorkPopup.cs:19)
+        Fact<HomeWorkPopup>("itemProtoype", new PrefabFact { Carries = typeof(StudentQuestionRow) });
+        // Template rows that the answer windows fill and copy (MultipleChoiceAnswerWindow.Awake, NotationButtonHolder.SetNotationList)
+        Fact<MultipleChoiceAnswerWindow>("answerInput", new PrefabFact { Elements = 1 });
+        Fact<NotationButtonHolder>("buttonList", new PrefabFact { Elements = 1 });
+        // The dashboard's student rows, question columns and answer cells: it fills the first of each and copies it for more
+        Fact<CourseDashboardPopup>("studentsListView", new PrefabFact { Elements = 1 });
+        Fact<CourseDashboardPopup>("questionsListView", new PrefabFact { Elements = 1 });
+        Fact<CourseDashboardPopup>("answerListView", new PrefabFact { Elements = 1 });
+        // A question column's small board: ViewUtils.PrepareBoard sizes and copies the first pawn and mark (ViewUtils.cs:458)
+        Fact<DashboardQuestionView>("questionPawnList", new PrefabFact { Elements = 1 });
+        Fact<DashboardQuestionView>("questionMarkSquareList", new PrefabFact { Elements = 1 });
+        Fact<DashboardQuestionView>("givenAnswers", new PrefabFact { Elements = 1 }); // setMoveSuggestion copies the first (DashboardQuestionView.cs:138)
+        Fact<DashboardAnswerView>("wrongAttempts", new PrefabFact { Elements = 1 });
+        Fact<DashboardAnswerView>("submittedVariations", new PrefabFact { Elements = 1 });
+        // The homework popup's two tabs slide between the panels of its two item views (AddProgressPopup.SelectedOtherHomework)
+        Fact<AddProgressPopup>("panelList", new PrefabFact { Holds = new[] { "otherHomeworkItemView", "chessEraHomeworkItemView" } });
+        Fact<AddProgressPopup>("chessEraHomeworkItemView", new PrefabFact { Inner = new Dictionary<string, PrefabFact> { ["isChessEraItem"] = new PrefabFact { Value = true } } });
+        // HomeworkItemView.enableInputField shows or hides each field's background image (HomeworkItemView.cs:82)
+        foreach (string field in new[] { "description", "ratingProgress", "playCount" })
+            Fact<HomeworkItemView>(field, new PrefabFact { Inner = new Dictionary<string, PrefabFact> { ["m_TargetGraphic"] = new PrefabFact { Carries = typeof(UnityEngine.UI.Image) } } });
 
         // Online coaching
         // CoachingListPopup: the Running and Completed tabs slide between two panels, each with one template row that createCoachingList fills and copies;
@@ -203,6 +224,9 @@ public static class PrefabTable
         // A task button's small board: ViewUtils.PrepareBoard sizes and copies the first pawn and mark
         Fact<TaskQuestionButton>("pawnList", new PrefabFact { Elements = 1 });
         Fact<TaskQuestionButton>("markSquareList", new PrefabFact { Elements = 1 });
+        // The board's arrows: one hidden template that setArrowToDraw / DrawArrows take and copy; they lie on the board, where a student sees them
+        // without the drawing panel (Board.EnableMarkSquaresButton hides it)
+        Fact<ArrowDrawPanel>("arrowList", new PrefabFact { Elements = 1, Hidden = true, Under = ".." });
 
         // Media
         // CustomVideoPlayer plays, seeks and sets the volume of its youtubePlayer's VideoPlayer (PlayVideo, setPlayPause, the bars' Seek)

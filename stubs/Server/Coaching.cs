@@ -453,7 +453,8 @@ namespace ServerStandIn
                     break;
                 case Ids.DeleteArrow:
                     List<string> squares = message["squareNameList"]?.ToObject<List<string>>() ?? new List<string>();
-                    board["arrowsList"] = new JArray(((JArray)board["arrowsList"]).Where(a => squares.Count > 0 && !(a["squareNames"]?.ToObject<List<string>>() ?? new List<string>()).SequenceEqual(squares)));
+                    // the arrows named by their squares ("e2e4"), or all of them
+                    board["arrowsList"] = new JArray(((JArray)board["arrowsList"]).Where(a => squares.Count > 0 && !squares.Contains((string)a["squareNames"])));
                     break;
                 case Ids.FlipBoard:
                     board["isWhiteAtTheBottom"] = message["whiteAtTheBottom"];
@@ -528,10 +529,10 @@ namespace ServerStandIn
                     setFlag(session.raisedHandList, coach ? (long?)message["raisedHandUser"] ?? 0 : account.playerId, (bool?)message["raiseStatus"] ?? false);
                     break;
                 case Ids.CoachMute:
-                    setFlag(session.mutedCoaches, account.playerId, (bool?)message["mute"] ?? false);
+                    setFlag(session.mutedCoaches, (long?)message["coachID"] ?? 0, (bool?)message["mute"] ?? false);
                     break;
                 case Ids.CoachVideoOff:
-                    setFlag(session.videoOffCoaches, account.playerId, (bool?)message["isVideoOff"] ?? false);
+                    setFlag(session.videoOffCoaches, (long?)message["coachID"] ?? 0, (bool?)message["isVideoOff"] ?? false);
                     break;
                 case Ids.TaskDiscussionVariation:
                     session.tasks.FirstOrDefault(t => t.TaskID == ((int?)message["taskID"] ?? 0))?.variationList.Add((JObject)message["variation"]);
@@ -713,7 +714,7 @@ namespace ServerStandIn
                     JObject work = Messages.Nested(Ids.OnlineCoachingPlayer, playerId);
                     work["name"] = assignee.name;
                     work["coachingID"] = session.coachingID;
-                    work["status"] = 0;
+                    work["status"] = 1; // the app's TaskSolutionStatus: 1 assigned, 2 solving, 3 solved
                     work["timeTaken"] = 0;
                     work["myScore"] = 0;
                     work["wrongAttempts"] = new JArray();
@@ -748,7 +749,7 @@ namespace ServerStandIn
             {
                 return;
             }
-            work["status"] = 1;
+            work["status"] = 2;
             work["receivedTime"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
             message["pickedPlayer"] = account.playerId;
             sendTo(session.present.Where(session.IsCoach), message);
@@ -789,7 +790,7 @@ namespace ServerStandIn
             {
                 return;
             }
-            work["status"] = 2;
+            work["status"] = 3;
             work["submittedVariations"] = message["answer"] ?? new JArray();
             work["timeTaken"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - ((long?)work["receivedTime"] ?? DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
             JObject response = frame(connection, Ids.SubmitTaskAnswerResponse);

@@ -44,7 +44,7 @@ namespace Game.Tests
                     "call " + Rows + "folderList ClickedOnMe", "call " + Rows + "fileList ClickedOnMe", "wait 1", "show")));
                 Assert.Contains("headerText  \"My Database\"", screens[1]);
                 Assert.Contains("folderList/nameText  \"Knights Courses\"", screens[1]);
-                Assert.Contains("folderList/questionCountText  \"Total : 8\"", screens[1]);
+                Assert.Contains("folderList/questionCountText  \"Total : 9\"", screens[1]);
                 Assert.Contains("pathList  \"/<link=\"0\"> Knights Courses </link>/ Beginners\"", screens[2]);
                 Assert.Contains("fileList/nameText  \"First Steps\"", screens[2]);
                 Assert.Contains("headerText  \"Knights Courses\"", screens[3]);
@@ -181,6 +181,126 @@ namespace Game.Tests
                 Assert.Contains("selectedQuestionsText  \"<b>Selected Questions :</b>\\n1: The centre\"", screens[5]);
                 Assert.Contains("Reference_0/assignedText  \"<b>Assigned to :</b>  Evening Batch\"", screens[5]);
                 Assert.Contains("Reference_1/assignedText  \"<b>Assigned to :</b>\"", screens[5]);
+            }
+        }
+
+        const string Homework = "PopupLayer/layer2/HomeWorkPopup/BasePopupPrefab/popupView/dynamicScrollView/itemProtoype_";
+        const string Answer = "GameTableController/layer2/CourseAnswerWindow/windowHolder/";
+
+        [Fact]
+        public void AStudentGetsTheHomeworkListAndAnswersQuestions()
+        {
+            using (Programs programs = new Programs())
+            {
+                string[] screens = Screens(programs.Run(programs.Device(), Then(LogIn("riya@knights.test", "student1"), "show",
+                    "call " + Rows + "folderList ClickedOnMe", "wait 0.3", "show", "call " + Rows + "fileList ClickedOnMe", "wait 1", "show",
+                    "call " + Homework + "2 OnSolveClick", "wait 3", "show", "call " + Answer + "YesNoAnswerWindow OnSubmitClick", "wait 0.3", "show", CloseInformation,
+                    "call " + Answer + "YesNoAnswerWindow OnOptionSelect True", "wait 0.3", "call " + Answer + "YesNoAnswerWindow OnSubmitClick", "wait 0.3", "show", CloseInformation,
+                    "call " + Answer + "YesNoAnswerWindow OnOptionSelect False", "wait 0.3", "call " + Answer + "YesNoAnswerWindow OnSubmitClick", "wait 1", "show",
+                    "call PopupLayer/layer2/ConfirmationPopup OnNoClick", "wait 3", "call " + Homework + "3 OnSolveClick", "wait 3",
+                    "call " + Answer + "MultipleChoiceAnswerWindow/answerInput(Clone) OnSelectButtonClick", "call " + Answer + "MultipleChoiceAnswerWindow OnSubmitClick", "wait 1",
+                    "call PopupLayer/layer2/ConfirmationPopup OnNoClick", "wait 3", "show",
+                    "call " + Homework + "7 OnSolveClick", "wait 3", "type " + Answer + "RelativeValueAnswerWindow/whiteValue 38", "call " + Answer + "RelativeValueAnswerWindow OnSubmitClick", "wait 0.3", "show", CloseInformation,
+                    "type " + Answer + "RelativeValueAnswerWindow/blackValue 39", "call " + Answer + "RelativeValueAnswerWindow OnAnswerInput", "call " + Answer + "RelativeValueAnswerWindow OnSubmitClick", "wait 0.3", "show")));
+                Assert.Contains("headerText  \"My Course\"", screens[1]);
+                Assert.Contains("folderList/questionCountText  \"0 / 8\"", screens[1]);
+                Assert.Contains("fileList(Clone)/nameText  \"Openings\"", screens[2]);
+                Assert.Contains("fileList(Clone)/lockIcon", screens[2]);
+                Assert.Contains("itemProtoype_0/solveButtonText  \"Read\"", screens[3]);
+                Assert.Contains("itemProtoype_1/solveButtonText  \"Play\"", screens[3]);
+                Assert.Contains("itemProtoype_2/questionNumber  \"Q3:\"", screens[3]);
+                Assert.Contains("itemProtoype_2/scoreHeader  \"Assigned\"", screens[3]);
+                Assert.Contains("puzzleQuestionText  \"3: Can the king castle through check?\"", screens[4]);
+                Assert.Contains("messageText  \"Please select an Answer.\"", screens[5]);
+                Assert.Contains("messageText  \"You have given a wrong answer.\\n\\nTry Again!!\"", screens[6]);
+                Assert.Contains("messageText  \"Your answer has been submitted.\"", screens[7]);
+                Assert.Contains("customYesText  \"Solve Next\"", screens[7]);
+                // Back in the list: the two answered carry their score: 10 an answer, -2 a wrong try, +5 for picking within a minute
+                Assert.Contains("itemProtoype_2/scoreValue  \"13\"", screens[8]);
+                Assert.Contains("itemProtoype_3/scoreValue  \"15\"", screens[8]);
+                Assert.Contains("itemProtoype_3/rightMark", screens[8]);
+                Assert.Contains("messageText  \"Please enter Black's Value.\"", screens[9]);
+                Assert.Contains("messageText  \"Invalid White's Value.\\n\\nTry Again!!\"", screens[10]);
+            }
+        }
+
+        [Fact]
+        public void TheBatchDashboardShowsEachStudentsProgressInAFolderAndAFile()
+        {
+            using (Programs programs = new Programs())
+            {
+                programs.Run(programs.Device(), Then(LogIn("riya@knights.test", "student1"), "call " + Rows + "folderList ClickedOnMe", "wait 0.3",
+                    "call " + Rows + "fileList ClickedOnMe", "wait 1", "call " + Homework + "2 OnSolveClick", "wait 3",
+                    "call " + Answer + "YesNoAnswerWindow OnOptionSelect False", "wait 0.3", "call " + Answer + "YesNoAnswerWindow OnSubmitClick", "wait 1"));
+                string dashboard = "PopupLayer/layer2/CourseDashboardPopup/BasePopupPrefab/popupView/";
+                string[] screens = Screens(programs.Run(programs.Device(), Coach("call " + Rows + "folderList ClickedOnMe", "wait 0.3",
+                    "call " + List + " OnProgressClick", "wait 1", "show", "call " + dashboard + "folderList ClickedOnMe", "wait 1",
+                    "call " + dashboard + "fileList ClickedOnMe", "wait 1.5", "show")));
+                Assert.Contains("batchText  \"Batch : Evening Batch\"", screens[1]);
+                Assert.Contains("studentsListView/studentName  \"Riya Sharma\"", screens[1]);
+                Assert.Contains("studentsListView/scoreText  \"Score : 15\"", screens[1]);
+                Assert.Contains("studentsListView/percentCoveredText  \"12%\"", screens[1]);
+                Assert.Contains("studentsListView(Clone)/scoreText  \"Score : 0\"", screens[1]);
+                Assert.Contains("headerText  \"First Steps\"", screens[2]);
+                Assert.Contains("questionsListView/questionText  \"The centre\"", screens[2]);
+                Assert.Contains("givenAnswers/fullText  \"N\\n\"", screens[2]);
+                Assert.Contains("pickTimeText  \"PT : ", screens[2]);
+                Assert.Contains("totalScoreText  \"Total Score\\n15\"", screens[2]);
+            }
+        }
+
+        [Fact]
+        public void DiscussingASolvedQuestionShowsItsAnswersScoresAndAChatThatOthersSeeAtOnce()
+        {
+            using (Programs programs = new Programs())
+            {
+                const string chat = "GameTableController/layer1/TeamGameChat/";
+                // The coach opens the question's discussion from the file and waits there
+                System.Diagnostics.Process coach = programs.Launch(programs.Device(), Coach("call " + Rows + "folderList ClickedOnMe", "call " + Rows + "folderList ClickedOnMe",
+                    "call " + Rows + "fileList ClickedOnMe", "wait 1", "call " + Question + "2 OnStatisticsClick", "wait 25", "show"));
+                string[] screens = Screens(programs.Run(programs.Device(), Then(LogIn("riya@knights.test", "student1"), "call " + Rows + "folderList ClickedOnMe", "wait 0.3",
+                    "call " + Rows + "fileList ClickedOnMe", "wait 1", "call " + Homework + "2 OnSolveClick", "wait 3",
+                    "call " + Answer + "YesNoAnswerWindow OnOptionSelect False", "wait 0.3", "call " + Answer + "YesNoAnswerWindow OnSubmitClick", "wait 1",
+                    "call PopupLayer/layer2/ConfirmationPopup OnNoClick", "wait 3", "call " + Homework + "2 OnDiscussClick", "wait 3", "show",
+                    "type " + chat + "textEnter/chatInput Castling through check is illegal.", "call " + chat + "textEnter OnSendClick", "wait 1", "show",
+                    "call GameTableController/layer1/ParticipantsButton OnClick", "wait 1", "show")));
+                string coachScreen = LastScreen(Finish(coach));
+                Assert.Contains("puzzleQuestionText  \"3: Can the king castle through check?\"", screens[1]);
+                Assert.Contains("questionBatch/batchText  \"Batch : Evening Batch\"", screens[1]);
+                Assert.Contains("moveSuggestion/fullText  \"N\\n\"", screens[1]);
+                Assert.Contains("puzzleSolveStatus  \"Score = 15\\n", screens[1]);
+                Assert.Contains("chatText/message  \"Castling through check is illegal.\"", screens[2]);
+                Assert.Contains("courseParticipantList/playerName  \"Riya Sharma\"", screens[3]);
+                Assert.Contains("courseParticipantList/pickTimeScore  \"5\"", screens[3]);
+                Assert.Contains("chatText/senderName  \"Riya Sharma\"", coachScreen);
+                Assert.Contains("chatText/message  \"Castling through check is illegal.\"", coachScreen);
+            }
+        }
+
+        [Fact]
+        public void TimeSpentOnOfflineHomeworkIsCheckedAndKept()
+        {
+            using (Programs programs = new Programs())
+            {
+                const string popup = "PopupLayer/layer2/AddProgressPopup";
+                const string items = popup + "/BasePopupPrefab/popupView/";
+                const string time = "PopupLayer/layer2/TimeSelectionPopup";
+                Func<string, string, string, string, string[]> setTime = (item, popupPath, hours, minutes) => new[] { "call " + items + item + " OnOfflineTimeSpentClick", "wait 0.5",
+                    "call " + popupPath + "/BasePopupPrefab/popupView/hourSelectionParent/SnapScroller SelectValue " + hours,
+                    "call " + popupPath + "/BasePopupPrefab/popupView/minsSelectionParent/SnapScroller SelectValue " + minutes, "wait 1", "call " + popupPath + " OnOkayClick", "wait 0.5" };
+                string[] screens = Screens(programs.Run(programs.Device(), Then(LogIn("riya@knights.test", "student1"), Then(new[] { "call " + List + " hidePopup", "wait 0.5",
+                    "call LobbyController OnAddProgressPopup", "wait 1.5", "show", "call " + popup + " OnUpdateMyDataClick", "wait 0.5", "show", CloseInformation },
+                    Then(setTime("otherHomeworkItemView", time, "23", "30"), Then(setTime("otherHomeworkItemView(Clone)", time + "[1]", "01", "00"),
+                    Then(new[] { "call " + popup + " OnUpdateMyDataClick", "wait 0.5", "show", CloseInformation }, Then(setTime("otherHomeworkItemView", time + "[2]", "01", "30"),
+                    "call " + popup + " OnUpdateMyDataClick", "wait 1", "show", CloseInformation, "call LobbyController OnAddProgressPopup", "wait 1.5", "show"))))))));
+                Assert.Contains("otherHomeworkItemView/itemName  \"Puzzles\"", screens[1]);
+                Assert.Contains("otherHomeworkItemView(Clone)[1]/itemName  \"Course\"", screens[1]);
+                Assert.Contains("messageText  \"There are no changes to update.\"", screens[2]);
+                Assert.Contains("otherHomeworkItemView/timeSpent  \"23h 30m\"", screens[3]);
+                Assert.Contains("messageText  \"Working for more than 24hrs a day is humanly not possible.\\nPlease enter the time spent properly.\"", screens[3]);
+                Assert.Contains("messageText  \"Your homework has been updated successfully.\"", screens[4]);
+                Assert.Contains("otherHomeworkItemView/timeSpent  \"01h 30m\"", screens[5]);
+                Assert.Contains("otherHomeworkItemView(Clone)/timeSpent  \"01h 00m\"", screens[5]);
             }
         }
 
