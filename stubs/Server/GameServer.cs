@@ -403,9 +403,9 @@ namespace ServerStandIn
 
             sendAppUpgrade(connection, request);
 
-            // The stand-in rejoins no games or arbiter calls; a coaching session the player was at, it does
+            // A running game of the player to rejoin, or a coaching session the player was at; the stand-in rejoins no arbiter calls
             JObject currentGame = frame(connection, Ids.CurrentGameInfo);
-            currentGame["boardId"] = 0;
+            currentGame["boardId"] = state.Boards.FirstOrDefault(b => !b.ended && b.Players.Contains(account.playerId))?.boardId ?? 0; // a running game (Play.cs)
             currentGame["coachingID"] = state.RunningCoachingOf(account.playerId);
             currentGame["callID"] = 0;
             connection.Send(currentGame);
