@@ -1,3 +1,4 @@
+extern alias server;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -292,7 +293,7 @@ namespace Game.Tests
                 writer = new StreamWriter(client.GetStream()) { AutoFlush = true };
                 StreamReader reader = new StreamReader(client.GetStream());
                 new Thread(() => { try { string line; while ((line = reader.ReadLine()) != null) lock (received) received.Add(JObject.Parse(line)); } catch (System.Exception e) when (e is IOException || e is System.ObjectDisposedException) { } }) { IsBackground = true }.Start();
-                Send(new JObject { ["messageId"] = 1100001, ["email"] = email, ["mobile"] = "", ["password"] = ServerStandIn.State.MD5Hash(password), ["isLogin"] = true });
+                Send(new JObject { ["messageId"] = 1100001, ["email"] = email, ["mobile"] = "", ["password"] = server::ServerStandIn.State.MD5Hash(password), ["isLogin"] = true });
                 Wait(1100011);
             }
 
