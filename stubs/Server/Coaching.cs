@@ -68,8 +68,6 @@ namespace ServerStandIn
         public const int OnCoachingReconnection = 1800064;
         public const int CoachingHistoryViewRequest = 1800068;
         public const int CoachingHistoryViewResponse = 1800069;
-        public const int VideoOptionRequest = 1100086;
-        public const int VideoOptionResponse = 1100087;
     }
 
     // A coaching session; its times are the machine's local time, as the app writes and compares them (DateTime.Now)
@@ -687,20 +685,6 @@ namespace ServerStandIn
             JObject response = frame(connection, Ids.TaskHistoryResponse);
             response["coachingID"] = session.coachingID;
             response["taskList"] = new JArray(session.tasks.Where(t => t.ended).Select(t => Messages.TaskDiscussion(session, t)));
-            connection.Send(response);
-        }
-
-        // No video service: the addresses point at this machine, where no signalling server answers
-        [Handles(Ids.VideoOptionRequest)]
-        private void onVideoOption(Connection connection, Account account, JObject message)
-        {
-            JObject response = frame(connection, Ids.VideoOptionResponse);
-            response["videoType"] = 0;
-            response["videoPlace"] = message["videoPlace"] ?? 0;
-            response["signalingServerURL"] = "127.0.0.1";
-            response["turnServerURL"] = "";
-            response["backupStunServerURL"] = "";
-            response["path"] = "";
             connection.Send(response);
         }
 
