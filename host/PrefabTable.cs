@@ -157,6 +157,16 @@ public static class PrefabTable
         foreach (string list in new[] { "allPlayerList", "nonPlayedPlayerList", "excludedPlayerList", "pairingTimePanelList" })
             Resources.Facts[(typeof(PairingAnnouncementPopup), list)] = new PrefabFact { Elements = 1 };
 
+        // Cheat review: the two tab panels (showPopup places them), the rows of its lists, a category row per board and a round button to copy
+        Fact<TournamentCheatDetectionPopup>("mainPanelList", new PrefabFact { Elements = 2 });
+        Fact<SinglePlayerCheatDetectionPopup>("mainPanelList", new PrefabFact { Elements = 2 });
+        Fact<SinglePlayerCheatDetectionPopup>("roundsButtonList", new PrefabFact { Elements = 1, Text = "1" }); // its label in a child (setupRoundButtons)
+        Fact<CheatDetectionScroller>("fullTournamentRowReference", new PrefabFact { Carries = typeof(FullTournamentCheatDetectionDataRow) });
+        Fact<CheatDetectionScroller>("playerRoundReference", new PrefabFact { Carries = typeof(RoundCheatDetectionDataRow) });
+        Fact<CheatDetectionScroller>("playerDetailedReference", new PrefabFact { Carries = typeof(PlayerGameDetailedCheatDataRow) });
+        Fact<CheatDetectionScroller>("remoteAccessRowReference", new PrefabFact { Carries = typeof(CheatDetailedDataRow) });
+        Fact<RoundCheatDetectionDataRow>("cheatCategoryRowList", new PrefabFact { Elements = 1 });
+
         // Arbiter calls
 
         // Puzzles

@@ -1,4 +1,4 @@
-// Stand-in for the chess academy game server: tournaments (list, lobby, setup, arbiters, participants, exclusions), answered from the state
+// Stand-in for the chess academy game server: tournaments (list, lobby, setup, arbiters, participants, exclusions, pairings, results, cheat review), answered from the state
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -66,6 +66,18 @@ namespace ServerStandIn
         public const int AllMyTmtGamesResponse = 1500017;
         public const int AllTmtRoundGamesRequest = 1500018;
         public const int AllTmtRoundGamesResponse = 1500019;
+        public const int AppSwitch = 1400026;
+        public const int TournamentCheatDetection = 1500022;
+        public const int RoundCheatDetection = 1500023;
+        public const int PlayerRoundCheatDetection = 1500024;
+        public const int AppSwitchData = 1500025;
+        public const int PlayerGameCheatDetection = 1500027;
+        public const int FullTournamentCheatRequest = 1500028;
+        public const int FullTournamentCheatResponse = 1500029;
+        public const int TournamentRoundCheatRequest = 1500030;
+        public const int TournamentRoundCheatResponse = 1500031;
+        public const int PlayerGameDetailedCheatRequest = 1500034;
+        public const int PlayerGameDetailedCheatResponse = 1500035;
     }
 
     // One game of a round: the players by id, its table and its state (the app's PairingItem)
@@ -96,6 +108,8 @@ namespace ServerStandIn
         public Dictionary<long, List<int>> excluded = new Dictionary<long, List<int>>();
         // categoryID -> rounds -> games
         public Dictionary<int, List<List<Pairing>>> rounds = new Dictionary<int, List<List<Pairing>>>();
+        // boardId -> the players' app switch reports (AppSwitch messages, each with its playerId)
+        public Dictionary<long, List<JObject>> appSwitches = new Dictionary<long, List<JObject>>();
 
         public IEnumerable<JObject> Categories { get { return setup["tournamentType"]["categoryList"].Cast<JObject>(); } }
     }
@@ -213,6 +227,10 @@ namespace ServerStandIn
                         startTime = EpochMs(start.AddMinutes(gap * (round - 1)))
                     }).ToList();
                 }).ToList();
+            }
+            foreach (JProperty board in ((JObject)(seed["appSwitches"] ?? new JObject())).Properties())
+            {
+                t.appSwitches[long.Parse(board.Name)] = board.Value.Cast<JObject>().ToList();
             }
             return t;
         }
@@ -890,6 +908,119 @@ namespace ServerStandIn
             response["tID"] = request["tID"];
             if (round) response["round"] = request["round"];
             response[round ? "gamesList" : "myGamesList"] = new JArray();
+            connection.Send(response);
+        }
+
+        // Cheat review: the players' app switch reports are kept per board; the review counts the pauses (the app's switches away) per player, round and board
+        [Handles(Ids.AppSwitch)]
+        private void onAppSwitch(Connection connection, Account account, JObject report)
+        {
+            long boardId = (long)report["boardId"];
+            Tournament t = state.Tournaments.FirstOrDefault(x => x.rounds.Values.Any(r => r.Any(g => g.Any(p => p.boardId == boardId))));
+            if (t == null) return;
+            report["playerId"] = account.playerId;
+            if (!t.appSwitches.TryGetValue(boardId, out List<JObject> reports)) t.appSwitches[boardId] = reports = new List<JObject>();
+            reports.Add(report);
+        }
+
+        // The boards a player played in a tournament with their reports: (category id, round, game, reports)
+        private IEnumerable<(int category, int round, Pairing game, List<JObject> reports)> switchedBoards(Tournament t, long playerId)
+        {
+            foreach (KeyValuePair<int, List<List<Pairing>>> category in t.rounds)
+                for (int r = 0; r < category.Value.Count; r++)
+                    foreach (Pairing game in category.Value[r].Where(g => g.white == playerId || g.black == playerId))
+                        if (t.appSwitches.TryGetValue(game.boardId, out List<JObject> all) && all.Any(a => (long)a["playerId"] == playerId))
+                            yield return (category.Key, r + 1, game, all.Where(a => (long)a["playerId"] == playerId).ToList());
+        }
+
+        private IEnumerable<long> switchedPlayers(Tournament t)
+        {
+            return t.players.Values.SelectMany(p => p).Distinct().Where(p => switchedBoards(t, p).Any());
+        }
+
+        private static JArray openedApps(IEnumerable<JObject> reports)
+        {
+            return new JArray(reports.SelectMany(a => a["openedApps"] ?? new JArray()).Select(a => (string)a).Distinct());
+        }
+
+        [Handles(Ids.FullTournamentCheatRequest)]
+        private void onFullTournamentCheat(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (t == null) return;
+            JObject response = frame(connection, Ids.FullTournamentCheatResponse);
+            response["tID"] = t.tID;
+            response["cheatDetectionList"] = new JArray(switchedPlayers(t).Select(p =>
+            {
+                var boards = switchedBoards(t, p).ToList();
+                JObject row = Messages.BasePlayerOf(Messages.Nested(Ids.TournamentCheatDetection, p), state.FindAccount(p));
+                row["noOfSwitch"] = boards.Sum(b => b.reports.Count(a => (bool)a["isPause"]));
+                row["openedApps"] = openedApps(boards.SelectMany(b => b.reports));
+                row["playingCategories"] = new JArray(t.players.Where(c => c.Value.Contains(p)).Select(c => c.Key));
+                return row;
+            }));
+            connection.Send(response);
+        }
+
+        [Handles(Ids.TournamentRoundCheatRequest)]
+        private void onRoundCheat(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (t == null) return;
+            int round = (int)request["roundNo"];
+            JObject response = frame(connection, Ids.TournamentRoundCheatResponse);
+            response["tID"] = t.tID;
+            response["playerList"] = new JArray(switchedPlayers(t).Where(p => switchedBoards(t, p).Any(b => b.round == round)).Select(p =>
+            {
+                JObject row = Messages.BasePlayerOf(Messages.Nested(Ids.PlayerRoundCheatDetection, p), state.FindAccount(p));
+                row["roundNo"] = round;
+                row["isSinglePlayerList"] = false;
+                row["roundCheatDetection"] = new JArray(switchedBoards(t, p).Where(b => b.round == round).Select(b =>
+                {
+                    JObject board = Messages.Nested(Ids.RoundCheatDetection, -1);
+                    board["boardID"] = b.game.boardId;
+                    board["category"] = (string)state.Category(b.category)["categoryName"];
+                    board["tableNo"] = b.game.table;
+                    board["boardNo"] = b.game.table;
+                    board["noOfSwitch"] = b.reports.Count(a => (bool)a["isPause"]);
+                    board["openedApps"] = openedApps(b.reports);
+                    return board;
+                }));
+                return row;
+            }));
+            connection.Send(response);
+        }
+
+        [Handles(Ids.PlayerGameDetailedCheatRequest)]
+        private void onPlayerGameCheat(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (t == null) return;
+            long playerId = (long)request["selectedPlayerID"];
+            int round = (int)request["roundNo"];
+            JObject response = Messages.BasePlayerOf(frame(connection, Ids.PlayerGameDetailedCheatResponse), state.FindAccount(playerId));
+            response["tID"] = t.tID;
+            response["playerCategoryGameList"] = new JArray(switchedBoards(t, playerId).Where(b => b.round == round).Select(b =>
+            {
+                JObject game = Messages.Nested(Ids.PlayerGameCheatDetection, -1);
+                game["boardID"] = b.game.boardId;
+                game["category"] = (string)state.Category(b.category)["categoryName"];
+                game["roundNo"] = b.round;
+                game["tableNo"] = b.game.table;
+                game["boardNo"] = b.game.table;
+                game["amIWhite"] = b.game.white == playerId;
+                game["opponent"] = state.FindAccount(b.game.white == playerId ? b.game.black : b.game.white)?.name ?? "";
+                game["result"] = b.game.gameStatus;
+                game["moveTimeList"] = new JArray();
+                game["appSwitchList"] = new JArray(b.reports.Select(a =>
+                {
+                    JObject data = Messages.Nested(Ids.AppSwitchData, -1);
+                    foreach (string key in new[] { "isPause", "isMyMove", "moveNumber", "myTimeRemaining", "openedApps" }) data[key] = a[key];
+                    return data;
+                }));
+                game["remoteAppList"] = new JArray();
+                return game;
+            }));
             connection.Send(response);
         }
 }

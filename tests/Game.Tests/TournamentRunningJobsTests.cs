@@ -185,5 +185,24 @@ namespace Game.Tests
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void TheCheatReviewListsTheAppSwitchesOfARoundAndOfAPlayer()
+        {
+            const string Cheat = "PopupLayer/layer2/TournamentCheatDetectionPopup";
+            const string View = Cheat + "/BasePopupPrefab/popupView";
+            using (Programs programs = new Programs())
+            {
+                // round 2 opens first (nobody switched apps in it), then round 1, whose board 1 has Kabir's switch to a chess engine (seed)
+                string[] screens = Screens(programs.Run(programs.Device(), ArbiterInLobby(1, Menu[0], Menu[1],
+                    "call PopupLayer/layer1/MenuPopUp OnGoPremiumClick", "wait 1.5", "show",
+                    "call " + View + "/roundButtonList SelectedButton " + View + "/roundButtonList/buttonList", "wait 1",
+                    "call " + View + "/individualRoundScroller/dynamicScrollView/playerRoundReference_0 ClickedOnMe", "wait 1.5", "show")));
+                Assert.Contains("individualRoundScroller/emptyListText  \"No Player has opened any suspicious app in this Round.\"", screens[1]);
+                Assert.Contains("playerRoundReference_0/cheatCategoryRowList/openedApps  \"Chess Engine\"", screens[2]);
+                Assert.Contains("SinglePlayerCheatDetectionPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Kabir Nair\"", screens[2]);
+                Assert.Contains("pauseDataRow/myTimeRemaining  \"01:35\"", screens[2]);
+            }
+        }
     }
 }
