@@ -482,7 +482,7 @@ namespace ServerStandIn
         private void onCompletedGameInfo(Connection connection, Account account, JObject message)
         {
             long boardId = (long?)message["boardId"] ?? 0;
-            Board board = state.Boards.FirstOrDefault(b => b.boardId == boardId && b.ended);
+            Board board = state.Boards.FirstOrDefault(b => b.boardId == boardId && b.ended) ?? playedTournamentBoard(boardId);
             if (board == null)
             {
                 Console.WriteLine("#" + connection.Number + " no completed game on board " + boardId);
@@ -509,6 +509,7 @@ namespace ServerStandIn
             response["initialFen"] = board.initialFen;
             response["chatList"] = new JArray(board.chats).ToString(Newtonsoft.Json.Formatting.None);
             response["computerLevel"] = board.ComputerLevel;
+            tournamentGameInfo(response, boardId);
             connection.Send(response);
         }
     }

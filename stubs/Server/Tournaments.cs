@@ -1023,5 +1023,46 @@ namespace ServerStandIn
             }));
             connection.Send(response);
         }
+
+        // A tournament board and where it stands: (tournament, category id, round, game), or null
+        private (Tournament t, int category, int round, Pairing game)? tournamentBoard(long boardId)
+        {
+            foreach (Tournament t in state.Tournaments)
+                foreach (KeyValuePair<int, List<List<Pairing>>> category in t.rounds)
+                    for (int r = 0; r < category.Value.Count; r++)
+                        foreach (Pairing game in category.Value[r].Where(g => g.boardId == boardId))
+                            return (t, category.Key, r + 1, game);
+            return null;
+        }
+
+        // A tournament game finished with a result but not played on the stand-in (the seed's): its board with no moves, from the start position
+        private Board playedTournamentBoard(long boardId)
+        {
+            var found = tournamentBoard(boardId);
+            if (found == null || found.Value.game.gameStatus == 0) return null;
+            Pairing game = found.Value.game;
+            JObject template = (JObject)found.Value.t.setup["template"];
+            Board board = new Board { boardId = boardId, white = new List<long> { game.white }, black = new List<long> { game.black }, template = template, initialFen = (string)template["initialFen"], ended = true,
+                winnerWhite = game.gameStatus == 2 ? true : game.gameStatus == 3 ? (bool?)false : null, winType = game.winType };
+            foreach (long player in board.Players) board.ratingBefore[player] = state.FindAccount(player).ratings.FirstOrDefault();
+            return board;
+        }
+
+        // The tournament facts of a completed game's info (CompletedGameInfoResponse), when its board is a tournament's
+        private void tournamentGameInfo(JObject response, long boardId)
+        {
+            var found = tournamentBoard(boardId);
+            if (found == null) return;
+            (Tournament t, int categoryId, int round, Pairing game) = found.Value;
+            response["tID"] = t.tID;
+            response["tName"] = t.setup["name"];
+            response["tRoundNo"] = round;
+            response["tTotalRounds"] = category(t, categoryId)["totalRounds"];
+            response["tTableNo"] = game.table;
+            response["tBoardNo"] = game.table;
+            response["tCategoryName"] = state.Category(categoryId)["categoryName"];
+            response["tStartDate"] = t.setup["startDate"];
+            response["selectedTimeSlot"] = (int)((game.startTime - (long)category(t, categoryId)["roundsTime"][round - 1]) / 60000);
+        }
 }
 }

@@ -187,6 +187,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFinishedRowOpensItsGameAtTheTableWithTheTournamentsFacts()
+        {
+            using (Programs programs = new Programs())
+            {
+                string table = LastScreen(programs.Run(programs.Device(), ArbiterInLobby(1, Menu[0], Menu[1],
+                    "call PopupLayer/layer1/MenuPopUp OnMyWarsClick", "wait 2",
+                    "call PopupLayer/layer2/PairingPopup/BasePopupPrefab/popupView/pairingHolder/TournamentPairing/dynamicScrollPanel/referencePairingLink_0 OnCompletedGameClick", "wait 2", "show")));
+                Assert.Contains("TournamentGameInfoView(Clone)/tournamentName  \"Knights Weekend Rapid\"", table);
+                Assert.Contains("TournamentGameInfoView(Clone)/currentRound  \"Round\\n<color=#F9DE77>1</color>\"", table);
+                Assert.Contains("TournamentGameInfoView(Clone)/tableNumber  \"Table No.\\n<color=#F9DE77>1</color>\"", table);
+                Assert.Contains("DrawPopup(Clone)/BasePopupPrefab(Clone)/popupView/winTypeText  \"White Won\"", table);
+            }
+        }
+
+        [Fact]
         public void TheCheatReviewListsTheAppSwitchesOfARoundAndOfAPlayer()
         {
             const string Cheat = "PopupLayer/layer2/TournamentCheatDetectionPopup";
