@@ -57,6 +57,8 @@ namespace ServerStandIn
         public const int GetTournamentTeamList = 1600047;
         public const int RescheduleTableRequest = 1600062;
         public const int RescheduleTableResponse = 1600063;
+        public const int RematchRequest = 1600064;
+        public const int RematchResponse = 1600065;
         public const int GetNonPlayedPlayers = 1600066;
         public const int NonPlayedPlayersResponse = 1600067;
         public const int ChangeTableResultRequest = 1600068;
@@ -1063,6 +1065,31 @@ namespace ServerStandIn
             response["tCategoryName"] = state.Category(categoryId)["categoryName"];
             response["tStartDate"] = t.setup["startDate"];
             response["selectedTimeSlot"] = (int)((game.startTime - (long)category(t, categoryId)["roundsTime"][round - 1]) / 60000);
+        }
+
+        // A finished game played again (the arbiter at its table): unplayed again at the chosen time; the stand-in keeps no moves, so "from the same position" starts it afresh too
+        [Handles(Ids.RematchRequest)]
+        private void onRematch(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (t == null) return;
+            int categoryId = (int?)request["categoryID"] ?? 0, round = (int?)request["roundNo"] ?? 0;
+            Pairing game = findGame(t, categoryId, round, (int?)request["tableNo"] ?? 0);
+            JObject c = category(t, categoryId);
+            if (game != null && c != null)
+            {
+                game.gameStatus = 0;
+                game.startTime = (long)c["roundsTime"][round - 1] + ((long?)request["timeSlot"] ?? 0) * 60000L;
+            }
+            JObject response = frame(connection, Ids.RematchResponse);
+            response["tID"] = t.tID;
+            response["succeess"] = game != null;
+            connection.Send(response);
+            foreach (Connection l in inLobby(t.tID))
+            {
+                l.Send(pairingList(l, t));
+                l.Send(leaderboard(l, t));
+            }
         }
 }
 }

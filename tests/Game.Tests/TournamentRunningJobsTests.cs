@@ -202,6 +202,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnArbiterAtAFinishedGamesTableSchedulesItAgain()
+        {
+            using (Programs programs = new Programs())
+            {
+                string[] screens = Screens(programs.Run(programs.Device(), ArbiterInLobby(1, Menu[0], Menu[1],
+                    "call PopupLayer/layer1/MenuPopUp OnMyWarsClick", "wait 2",
+                    "call PopupLayer/layer2/PairingPopup/BasePopupPrefab/popupView/pairingHolder/TournamentPairing/dynamicScrollPanel/referencePairingLink_0 OnCompletedGameClick", "wait 2",
+                    "call GameTableController OnBackButtonClicked", "wait 0.5", "show", "call PopupLayer/layer1/MenuPopUp OnMyWarsClick", "wait 1", "show",
+                    "call PopupLayer/layer2/ArbiterAfterGameTimeChangePopup OnScheduleButtonClick", "wait 0.5", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 1", "show")));
+                Assert.Contains("MenuPopUp(Clone)/BasePopupPrefab(Clone)/popupView/myWarsText  \"Reschedule the Game\"", screens[1]);
+                Assert.Contains("ArbiterAfterGameTimeChangePopup(Clone)/BasePopupPrefab(Clone)/popupView/whiteCustomTime  \"3 mins\"", screens[2]);
+                Assert.Contains("Toast/messageText  \"The game has been rescheduled successfully.\"", screens[3]);
+                Assert.Contains("TournamentInfoView(Clone)/roundsInfo  \"2 / 2\"", screens[3]);
+            }
+        }
+
+        [Fact]
         public void TheCheatReviewListsTheAppSwitchesOfARoundAndOfAPlayer()
         {
             const string Cheat = "PopupLayer/layer2/TournamentCheatDetectionPopup";
