@@ -167,6 +167,13 @@ public static class PrefabTable
         Fact<CheatDetectionScroller>("remoteAccessRowReference", new PrefabFact { Carries = typeof(CheatDetailedDataRow) });
         Fact<RoundCheatDetectionDataRow>("cheatCategoryRowList", new PrefabFact { Elements = 1 });
 
+        // Time-slot change: a slot and a reason to copy in each popup (setTimeSlotData, setReasonList, SetData)
+        Fact<TimeslotChangeRequestPopup>("leftTimeSlot", new PrefabFact { Elements = 1 });
+        Fact<TimeslotChangeRequestPopup>("rightTimeSlot", new PrefabFact { Elements = 1 });
+        Fact<TimeslotChangeRequestPopup>("predefinedMessageList", new PrefabFact { Elements = 1 });
+        Fact<TimeslotChangeResponsePopup>("timeSlotList", new PrefabFact { Elements = 1 });
+        Fact<RequestedTimeSlotDisplayPopup>("timeSlotList", new PrefabFact { Elements = 1 });
+
         // Arbiter calls
 
         // Puzzles

@@ -58,6 +58,13 @@ namespace ServerStandIn
         public const int RescheduleTableRequest = 1600062;
         public const int RescheduleTableResponse = 1600063;
         public const int RematchRequest = 1600064;
+        public const int AvailableTimeSlotRequest = 1600020;
+        public const int AvailableTimeSlotResponse = 1600021;
+        public const int TimeSlotChangeRequest = 1600022;
+        public const int TimeSlotChangeResponse = 1600023;
+        public const int CancelTimeSlotRequest = 1600028;
+        public const int GetTimeslotChangeRequestReasons = 1600078;
+        public const int TimeslotChangeRequestReasonList = 1600079;
         public const int RematchResponse = 1600065;
         public const int GetNonPlayedPlayers = 1600066;
         public const int NonPlayedPlayersResponse = 1600067;
@@ -92,6 +99,9 @@ namespace ServerStandIn
         public int winType;
         public long boardId;
         public long startTime; // epoch ms
+        public long requestedPlayer; // a player's open time-slot change request: who asked, the slots (minutes after the day's first slot) and why
+        public List<int> requestedSlots = new List<int>();
+        public string requestReason = "";
     }
 
     public class Tournament
@@ -436,10 +446,10 @@ namespace ServerStandIn
             item["teamBPlayers"] = game.black > 0 ? new JArray(tournamentPlayer(t, categoryId, game.black)) : new JArray();
             item["tableNumber"] = game.table;
             item["gameStartsIn"] = game.startTime - State.EpochMs(State.IndiaNow);
-            item["selectedTimeSlot"] = 0;
-            item["requestedPlayer"] = 0;
-            item["requestedTimeSlotList"] = new JArray();
-            item["requestReason"] = "";
+            item["selectedTimeSlot"] = selectedTimeSlot(t, game);
+            item["requestedPlayer"] = game.requestedPlayer;
+            item["requestedTimeSlotList"] = new JArray(game.requestedSlots);
+            item["requestReason"] = game.requestReason;
             item["gameStatus"] = game.gameStatus;
             item["winType"] = game.winType;
             item["categoryID"] = categoryId;
@@ -1089,6 +1099,104 @@ namespace ServerStandIn
             {
                 l.Send(pairingList(l, t));
                 l.Send(leaderboard(l, t));
+            }
+        }
+
+        // Time slots: a game's slot is its minutes after its round's start (as the rows show it: PairingLink adds it to the round's time)
+        private const int FirstSlotHour = 9; // TournamentInfo.startTime
+
+        private long roundStart(Tournament t, Pairing game)
+        {
+            foreach (KeyValuePair<int, List<List<Pairing>>> c in t.rounds)
+            {
+                int round = c.Value.FindIndex(r => r.Contains(game));
+                if (round >= 0) return (long)category(t, c.Key)["roundsTime"][round];
+            }
+            return game.startTime;
+        }
+
+        private int selectedTimeSlot(Tournament t, Pairing game)
+        {
+            return (int)((game.startTime - roundStart(t, game)) / 60000);
+        }
+
+        // The earliest slot a change may ask for: an hour from now (TournamentInfo.timeSlotChangeBefore), as HHMM
+        [Handles(Ids.AvailableTimeSlotRequest)]
+        private void onAvailableTimeSlots(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (t == null) return;
+            DateTime earliest = State.IndiaNow.AddMinutes(60);
+            JObject response = frame(connection, Ids.AvailableTimeSlotResponse);
+            response["tID"] = t.tID;
+            response["startTime"] = earliest.Date > State.IndiaNow.Date ? FirstSlotHour * 100 : Math.Max(FirstSlotHour * 100, earliest.Hour * 100 + earliest.Minute);
+            connection.Send(response);
+        }
+
+        [Handles(Ids.GetTimeslotChangeRequestReasons)]
+        private void onTimeslotChangeReasons(Connection connection, Account account, JObject request)
+        {
+            JObject response = frame(connection, Ids.TimeslotChangeRequestReasonList);
+            response["tID"] = request["tID"];
+            response["reasonList"] = state.Seed["timeslotChangeReasons"].DeepClone();
+            connection.Send(response);
+        }
+
+        // A player asks the opponent for other slots: kept on the game and relayed to the opponent
+        [Handles(Ids.TimeSlotChangeRequest)]
+        private void onTimeSlotChange(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            Pairing game = t == null ? null : findGame(t, (int?)request["categoryID"] ?? 0, (int?)request["currentRound"] ?? 0, (int?)request["tableNumber"] ?? 0);
+            if (game == null || (game.white != account.playerId && game.black != account.playerId)) return;
+            game.requestedPlayer = account.playerId;
+            game.requestedSlots = (request["requestedSlotList"] ?? new JArray()).Select(x => (int)x).ToList();
+            game.requestReason = (string)request["requestReason"] ?? "";
+            foreach (Connection c in connectionsOf(game.white == account.playerId ? game.black : game.white))
+            {
+                JObject relay = (JObject)request.DeepClone();
+                relay["requestedPlayerID"] = account.playerId;
+                c.Send(relay);
+            }
+        }
+
+        // The opponent answers: an accepted slot becomes the game's time; the answer goes back to the one who asked
+        [Handles(Ids.TimeSlotChangeResponse)]
+        private void onTimeSlotChangeAnswer(Connection connection, Account account, JObject response)
+        {
+            Tournament t = tournamentOf(response);
+            Pairing game = t == null ? null : findGame(t, (int?)response["categoryID"] ?? 0, (int?)response["currentRound"] ?? 0, (int?)response["tableNumber"] ?? 0);
+            if (game == null || game.requestedPlayer == 0 || game.requestedPlayer == account.playerId) return;
+            long asker = game.requestedPlayer;
+            if ((bool?)response["accept"] ?? false)
+            {
+                game.startTime = roundStart(t, game) + ((int?)response["selectedSlot"] ?? 0) * 60000L;
+            }
+            game.requestedPlayer = 0;
+            game.requestedSlots = new List<int>();
+            game.requestReason = "";
+            foreach (Connection c in connectionsOf(asker))
+            {
+                c.Send((JObject)response.DeepClone());
+            }
+            foreach (Connection l in inLobby(t.tID))
+            {
+                l.Send(pairingList(l, t));
+            }
+        }
+
+        [Handles(Ids.CancelTimeSlotRequest)]
+        private void onCancelTimeSlot(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            Pairing game = t == null ? null : findGame(t, (int?)request["categoryID"] ?? 0, (int?)request["currentRound"] ?? 0, (int?)request["tableNumber"] ?? 0);
+            if (game == null || game.requestedPlayer != account.playerId) return;
+            game.requestedPlayer = 0;
+            game.requestedSlots = new List<int>();
+            game.requestReason = "";
+            foreach (Connection l in inLobby(t.tID).Union(new[] { connection }))
+            {
+                l.Send(pairingList(l, t));
             }
         }
 }

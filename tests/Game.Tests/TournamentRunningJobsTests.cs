@@ -218,6 +218,42 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>A player of "Knights Monthly Swiss" (Kabir Nair, Diya Kapoor: board 2) opens it from My Academy's running list.</summary>
+        static string[] PlayerInLobby(string loginId, params string[] more)
+        {
+            return Then(Then(LogIn(loginId, "student1"), "call LobbyController/layer2/Player_buttons OnTournamentClick", "wait 2",
+                "call PopupLayer/layer2/TournamentListPopup SelectedRunning", "wait 1",
+                "call " + ListView + "/runningTournamentList/dynamicScrollPanel/tournamentListItems_0 OnTournamentItemClick", "wait 3"), more);
+        }
+
+        [Fact]
+        public void APlayerAsksForAnotherTimeSlotAndTheOpponentAcceptsIt()
+        {
+            const string Request = "PopupLayer/layer2/TimeslotChangeRequestPopup";
+            using (Programs programs = new Programs())
+            {
+                System.Diagnostics.Process diya = programs.Launch(programs.Device(), PlayerInLobby("diya@knights.test", "wait 25", "show",
+                    "call PopupLayer/layer2/TimeslotChangeResponsePopup OnAcceptTimeSlot", "wait 1.5", "show"));
+                Until(() => programs.ServerConsole.Contains("-> 1600017"));
+                string[] screens = Screens(programs.Run(programs.Device(), PlayerInLobby("kabir@knights.test",
+                    "call " + Pairing + "/referencePairingLink_1 OnTimeChangeClick", "wait 1.5", "call " + Request + " OnRequestOpponentClick", "wait 0.5", "show",
+                    "call " + Request + "/BasePopupPrefab/popupView/leftTimeSlot(Clone)[1] OnTimeSlotSelect",
+                    "call " + Request + "/BasePopupPrefab/popupView/predefinedMessageList OnRowClick", "call " + Request + " OnRequestOpponentClick", "wait 0.5", "show",
+                    "wait 14", "show")));
+                string[] asked = Screens(Finish(diya));
+                Assert.Contains("Toast/messageText  \"Please select time slots to request.\"", screens[1]);
+                Assert.Contains("InformationPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Request Success\"", screens[2]);
+                Assert.Contains("TimeslotChangeResponsePopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Time Change Request\"", asked[1]);
+                Assert.Contains("TimeslotChangeResponsePopup(Clone)/BasePopupPrefab(Clone)/popupView/acceptNewTimeSlotText  \"11:00AM\"", asked[1]);
+                Assert.Contains("InformationPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Open - Change Accepted\"", screens[3]);
+                // both rows: the round's start plus the accepted slot (two hours after the first)
+                string row = Regex.Match(screens[2], "referencePairingLink_1/currentTimeSlotText  \"(.*)\"").Groups[1].Value;
+                string moved = DateTime.ParseExact(row, "hh:mmtt", System.Globalization.CultureInfo.InvariantCulture).AddHours(2).ToString("hh:mmtt", System.Globalization.CultureInfo.InvariantCulture);
+                Assert.Contains("referencePairingLink_1/currentTimeSlotText  \"" + moved + "\"", screens[3]);
+                Assert.Contains("referencePairingLink_1/currentTimeSlotText  \"" + moved + "\"", asked[2]);
+            }
+        }
+
         [Fact]
         public void TheCheatReviewListsTheAppSwitchesOfARoundAndOfAPlayer()
         {
