@@ -174,6 +174,11 @@ public static class PrefabTable
         Fact<TimeslotChangeResponsePopup>("timeSlotList", new PrefabFact { Elements = 1 });
         Fact<RequestedTimeSlotDisplayPopup>("timeSlotList", new PrefabFact { Elements = 1 });
 
+        // Watch all: a table selection panel with a category button to copy (getNewPanel, TableSelectionPanel's category buttons)
+        Fact<TournamentWatchAllTableSelectionPopup>("tableSelectionPanelList", new PrefabFact { Elements = 1 });
+        Fact<TableSelectionPanel>("categoryButtonList", new PrefabFact { Elements = 1 });
+        Fact<TournamentWatchAllPlayersPopup>("selectedCategoryTablesList", new PrefabFact { Elements = 1 });
+
         // Arbiter calls
 
         // Puzzles

@@ -255,6 +255,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheArbiterWatchesAllTheChosenTables()
+        {
+            const string Watch = "PopupLayer/layer2/TournamentWatchAllPlayersPopup(Clone)/BasePopupPrefab(Clone)/popupView/";
+            using (Programs programs = new Programs())
+            {
+                string screen = LastScreen(programs.Run(programs.Device(), ArbiterInLobby(0, Menu[0], Menu[1],
+                    "call PopupLayer/layer1/MenuPopUp OnWatchAllClick", "wait 1.5",
+                    "call PopupLayer/layer2/TournamentWatchAllTableSelectionPopup OnLoadClick", "wait 1", "show")));
+                Assert.Contains(Watch + "selectedCategoryTablesList  \"Open : 1-2\"", screen);
+                Assert.Contains(Watch + "scheduledViewList/normalScrollContent/teamPairingList/listHolder/pairingLinkSample(Clone)[1]/tableNumberText  \"Board Number : 2\"", screen);
+                Assert.Contains(Watch + "runningViewList/roundYetToStart  \"No Tables are currently running.\"", screen);
+                Assert.Contains(Watch + "scheduledNotifText  \"2\"", screen);
+            }
+        }
+
+        [Fact]
         public void TheCheatReviewListsTheAppSwitchesOfARoundAndOfAPlayer()
         {
             const string Cheat = "PopupLayer/layer2/TournamentCheatDetectionPopup";
