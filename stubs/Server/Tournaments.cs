@@ -1,4 +1,4 @@
-// Stand-in for the chess academy game server: tournaments (list, lobby, setup, arbiters, participants, exclusions), answered from the state
+// Stand-in for the chess academy game server: tournaments (list, lobby, setup, arbiters, participants, exclusions, pairings, results, cheat review), answered from the state
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -57,6 +57,15 @@ namespace ServerStandIn
         public const int GetTournamentTeamList = 1600047;
         public const int RescheduleTableRequest = 1600062;
         public const int RescheduleTableResponse = 1600063;
+        public const int RematchRequest = 1600064;
+        public const int AvailableTimeSlotRequest = 1600020;
+        public const int AvailableTimeSlotResponse = 1600021;
+        public const int TimeSlotChangeRequest = 1600022;
+        public const int TimeSlotChangeResponse = 1600023;
+        public const int CancelTimeSlotRequest = 1600028;
+        public const int GetTimeslotChangeRequestReasons = 1600078;
+        public const int TimeslotChangeRequestReasonList = 1600079;
+        public const int RematchResponse = 1600065;
         public const int GetNonPlayedPlayers = 1600066;
         public const int NonPlayedPlayersResponse = 1600067;
         public const int ChangeTableResultRequest = 1600068;
@@ -66,6 +75,18 @@ namespace ServerStandIn
         public const int AllMyTmtGamesResponse = 1500017;
         public const int AllTmtRoundGamesRequest = 1500018;
         public const int AllTmtRoundGamesResponse = 1500019;
+        public const int AppSwitch = 1400026;
+        public const int TournamentCheatDetection = 1500022;
+        public const int RoundCheatDetection = 1500023;
+        public const int PlayerRoundCheatDetection = 1500024;
+        public const int AppSwitchData = 1500025;
+        public const int PlayerGameCheatDetection = 1500027;
+        public const int FullTournamentCheatRequest = 1500028;
+        public const int FullTournamentCheatResponse = 1500029;
+        public const int TournamentRoundCheatRequest = 1500030;
+        public const int TournamentRoundCheatResponse = 1500031;
+        public const int PlayerGameDetailedCheatRequest = 1500034;
+        public const int PlayerGameDetailedCheatResponse = 1500035;
     }
 
     // One game of a round: the players by id, its table and its state (the app's PairingItem)
@@ -78,6 +99,9 @@ namespace ServerStandIn
         public int winType;
         public long boardId;
         public long startTime; // epoch ms
+        public long requestedPlayer; // a player's open time-slot change request: who asked, the slots (minutes after the day's first slot) and why
+        public List<int> requestedSlots = new List<int>();
+        public string requestReason = "";
     }
 
     public class Tournament
@@ -97,6 +121,8 @@ namespace ServerStandIn
         public Dictionary<long, List<int>> excluded = new Dictionary<long, List<int>>();
         // categoryID -> rounds -> games
         public Dictionary<int, List<List<Pairing>>> rounds = new Dictionary<int, List<List<Pairing>>>();
+        // boardId -> the players' app switch reports (AppSwitch messages, each with its playerId)
+        public Dictionary<long, List<JObject>> appSwitches = new Dictionary<long, List<JObject>>();
 
         public IEnumerable<JObject> Categories { get { return setup["tournamentType"]["categoryList"].Cast<JObject>(); } }
     }
@@ -216,6 +242,10 @@ namespace ServerStandIn
                         startTime = EpochMs(start.AddMinutes(gap * (round - 1)))
                     }).ToList();
                 }).ToList();
+            }
+            foreach (JProperty board in ((JObject)(seed["appSwitches"] ?? new JObject())).Properties())
+            {
+                t.appSwitches[long.Parse(board.Name)] = board.Value.Cast<JObject>().ToList();
             }
             return t;
         }
@@ -419,10 +449,10 @@ namespace ServerStandIn
             item["teamBPlayers"] = game.black > 0 ? new JArray(tournamentPlayer(t, categoryId, game.black)) : new JArray();
             item["tableNumber"] = game.table;
             item["gameStartsIn"] = game.startTime - State.EpochMs(State.IndiaNow);
-            item["selectedTimeSlot"] = 0;
-            item["requestedPlayer"] = 0;
-            item["requestedTimeSlotList"] = new JArray();
-            item["requestReason"] = "";
+            item["selectedTimeSlot"] = selectedTimeSlot(t, game);
+            item["requestedPlayer"] = game.requestedPlayer;
+            item["requestedTimeSlotList"] = new JArray(game.requestedSlots);
+            item["requestReason"] = game.requestReason;
             item["gameStatus"] = game.gameStatus;
             item["winType"] = game.winType;
             item["categoryID"] = categoryId;
@@ -894,6 +924,283 @@ namespace ServerStandIn
             if (round) response["round"] = request["round"];
             response[round ? "gamesList" : "myGamesList"] = new JArray();
             connection.Send(response);
+        }
+
+        // Cheat review: the players' app switch reports are kept per board; the review counts the pauses (the app's switches away) per player, round and board
+        [Handles(Ids.AppSwitch)]
+        private void onAppSwitch(Connection connection, Account account, JObject report)
+        {
+            long boardId = (long)report["boardId"];
+            Tournament t = state.Tournaments.FirstOrDefault(x => x.rounds.Values.Any(r => r.Any(g => g.Any(p => p.boardId == boardId))));
+            if (t == null) return;
+            report["playerId"] = account.playerId;
+            if (!t.appSwitches.TryGetValue(boardId, out List<JObject> reports)) t.appSwitches[boardId] = reports = new List<JObject>();
+            reports.Add(report);
+        }
+
+        // The boards a player played in a tournament with their reports: (category id, round, game, reports)
+        private IEnumerable<(int category, int round, Pairing game, List<JObject> reports)> switchedBoards(Tournament t, long playerId)
+        {
+            foreach (KeyValuePair<int, List<List<Pairing>>> category in t.rounds)
+                for (int r = 0; r < category.Value.Count; r++)
+                    foreach (Pairing game in category.Value[r].Where(g => g.white == playerId || g.black == playerId))
+                        if (t.appSwitches.TryGetValue(game.boardId, out List<JObject> all) && all.Any(a => (long)a["playerId"] == playerId))
+                            yield return (category.Key, r + 1, game, all.Where(a => (long)a["playerId"] == playerId).ToList());
+        }
+
+        private IEnumerable<long> switchedPlayers(Tournament t)
+        {
+            return t.players.Values.SelectMany(p => p).Distinct().Where(p => switchedBoards(t, p).Any());
+        }
+
+        private static JArray openedApps(IEnumerable<JObject> reports)
+        {
+            return new JArray(reports.SelectMany(a => a["openedApps"] ?? new JArray()).Select(a => (string)a).Distinct());
+        }
+
+        [Handles(Ids.FullTournamentCheatRequest)]
+        private void onFullTournamentCheat(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (t == null) return;
+            JObject response = frame(connection, Ids.FullTournamentCheatResponse);
+            response["tID"] = t.tID;
+            response["cheatDetectionList"] = new JArray(switchedPlayers(t).Select(p =>
+            {
+                var boards = switchedBoards(t, p).ToList();
+                JObject row = Messages.BasePlayerOf(Messages.Nested(Ids.TournamentCheatDetection, p), state.FindAccount(p));
+                row["noOfSwitch"] = boards.Sum(b => b.reports.Count(a => (bool)a["isPause"]));
+                row["openedApps"] = openedApps(boards.SelectMany(b => b.reports));
+                row["playingCategories"] = new JArray(t.players.Where(c => c.Value.Contains(p)).Select(c => c.Key));
+                return row;
+            }));
+            connection.Send(response);
+        }
+
+        [Handles(Ids.TournamentRoundCheatRequest)]
+        private void onRoundCheat(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (t == null) return;
+            int round = (int)request["roundNo"];
+            JObject response = frame(connection, Ids.TournamentRoundCheatResponse);
+            response["tID"] = t.tID;
+            response["playerList"] = new JArray(switchedPlayers(t).Where(p => switchedBoards(t, p).Any(b => b.round == round)).Select(p =>
+            {
+                JObject row = Messages.BasePlayerOf(Messages.Nested(Ids.PlayerRoundCheatDetection, p), state.FindAccount(p));
+                row["roundNo"] = round;
+                row["isSinglePlayerList"] = false;
+                row["roundCheatDetection"] = new JArray(switchedBoards(t, p).Where(b => b.round == round).Select(b =>
+                {
+                    JObject board = Messages.Nested(Ids.RoundCheatDetection, -1);
+                    board["boardID"] = b.game.boardId;
+                    board["category"] = (string)state.Category(b.category)["categoryName"];
+                    board["tableNo"] = b.game.table;
+                    board["boardNo"] = b.game.table;
+                    board["noOfSwitch"] = b.reports.Count(a => (bool)a["isPause"]);
+                    board["openedApps"] = openedApps(b.reports);
+                    return board;
+                }));
+                return row;
+            }));
+            connection.Send(response);
+        }
+
+        [Handles(Ids.PlayerGameDetailedCheatRequest)]
+        private void onPlayerGameCheat(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (t == null) return;
+            long playerId = (long)request["selectedPlayerID"];
+            int round = (int)request["roundNo"];
+            JObject response = Messages.BasePlayerOf(frame(connection, Ids.PlayerGameDetailedCheatResponse), state.FindAccount(playerId));
+            response["tID"] = t.tID;
+            response["playerCategoryGameList"] = new JArray(switchedBoards(t, playerId).Where(b => b.round == round).Select(b =>
+            {
+                JObject game = Messages.Nested(Ids.PlayerGameCheatDetection, -1);
+                game["boardID"] = b.game.boardId;
+                game["category"] = (string)state.Category(b.category)["categoryName"];
+                game["roundNo"] = b.round;
+                game["tableNo"] = b.game.table;
+                game["boardNo"] = b.game.table;
+                game["amIWhite"] = b.game.white == playerId;
+                game["opponent"] = state.FindAccount(b.game.white == playerId ? b.game.black : b.game.white)?.name ?? "";
+                game["result"] = b.game.gameStatus;
+                game["moveTimeList"] = new JArray();
+                game["appSwitchList"] = new JArray(b.reports.Select(a =>
+                {
+                    JObject data = Messages.Nested(Ids.AppSwitchData, -1);
+                    foreach (string key in new[] { "isPause", "isMyMove", "moveNumber", "myTimeRemaining", "openedApps" }) data[key] = a[key];
+                    return data;
+                }));
+                game["remoteAppList"] = new JArray();
+                return game;
+            }));
+            connection.Send(response);
+        }
+
+        // A tournament board and where it stands: (tournament, category id, round, game), or null
+        private (Tournament t, int category, int round, Pairing game)? tournamentBoard(long boardId)
+        {
+            foreach (Tournament t in state.Tournaments)
+                foreach (KeyValuePair<int, List<List<Pairing>>> category in t.rounds)
+                    for (int r = 0; r < category.Value.Count; r++)
+                        foreach (Pairing game in category.Value[r].Where(g => g.boardId == boardId))
+                            return (t, category.Key, r + 1, game);
+            return null;
+        }
+
+        // A tournament game finished with a result but not played on the stand-in (the seed's): its board with no moves, from the start position
+        private Board playedTournamentBoard(long boardId)
+        {
+            var found = tournamentBoard(boardId);
+            if (found == null || found.Value.game.gameStatus == 0) return null;
+            Pairing game = found.Value.game;
+            JObject template = (JObject)found.Value.t.setup["template"];
+            Board board = new Board { boardId = boardId, white = new List<long> { game.white }, black = new List<long> { game.black }, template = template, initialFen = (string)template["initialFen"], ended = true,
+                winnerWhite = game.gameStatus == 2 ? true : game.gameStatus == 3 ? (bool?)false : null, winType = game.winType };
+            foreach (long player in board.Players) board.ratingBefore[player] = state.FindAccount(player).ratings.FirstOrDefault();
+            return board;
+        }
+
+        // The tournament facts of a completed game's info (CompletedGameInfoResponse), when its board is a tournament's
+        private void tournamentGameInfo(JObject response, long boardId)
+        {
+            var found = tournamentBoard(boardId);
+            if (found == null) return;
+            (Tournament t, int categoryId, int round, Pairing game) = found.Value;
+            response["tID"] = t.tID;
+            response["tName"] = t.setup["name"];
+            response["tRoundNo"] = round;
+            response["tTotalRounds"] = category(t, categoryId)["totalRounds"];
+            response["tTableNo"] = game.table;
+            response["tBoardNo"] = game.table;
+            response["tCategoryName"] = state.Category(categoryId)["categoryName"];
+            response["tStartDate"] = t.setup["startDate"];
+            response["selectedTimeSlot"] = (int)((game.startTime - (long)category(t, categoryId)["roundsTime"][round - 1]) / 60000);
+        }
+
+        // A finished game played again (the arbiter at its table): unplayed again at the chosen time; the stand-in keeps no moves, so "from the same position" starts it afresh too
+        [Handles(Ids.RematchRequest)]
+        private void onRematch(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (t == null) return;
+            int categoryId = (int?)request["categoryID"] ?? 0, round = (int?)request["roundNo"] ?? 0;
+            Pairing game = findGame(t, categoryId, round, (int?)request["tableNo"] ?? 0);
+            JObject c = category(t, categoryId);
+            if (game != null && c != null)
+            {
+                game.gameStatus = 0;
+                game.startTime = (long)c["roundsTime"][round - 1] + ((long?)request["timeSlot"] ?? 0) * 60000L;
+            }
+            JObject response = frame(connection, Ids.RematchResponse);
+            response["tID"] = t.tID;
+            response["succeess"] = game != null;
+            connection.Send(response);
+            foreach (Connection l in inLobby(t.tID))
+            {
+                l.Send(pairingList(l, t));
+                l.Send(leaderboard(l, t));
+            }
+        }
+
+        // Time slots: a game's slot is its minutes after its round's start (as the rows show it: PairingLink adds it to the round's time)
+        private const int FirstSlotHour = 9; // TournamentInfo.startTime
+
+        private long roundStart(Tournament t, Pairing game)
+        {
+            foreach (KeyValuePair<int, List<List<Pairing>>> c in t.rounds)
+            {
+                int round = c.Value.FindIndex(r => r.Contains(game));
+                if (round >= 0) return (long)category(t, c.Key)["roundsTime"][round];
+            }
+            return game.startTime;
+        }
+
+        private int selectedTimeSlot(Tournament t, Pairing game)
+        {
+            return (int)((game.startTime - roundStart(t, game)) / 60000);
+        }
+
+        // The earliest slot a change may ask for: an hour from now (TournamentInfo.timeSlotChangeBefore), as HHMM
+        [Handles(Ids.AvailableTimeSlotRequest)]
+        private void onAvailableTimeSlots(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (t == null) return;
+            DateTime earliest = State.IndiaNow.AddMinutes(60);
+            JObject response = frame(connection, Ids.AvailableTimeSlotResponse);
+            response["tID"] = t.tID;
+            response["startTime"] = earliest.Date > State.IndiaNow.Date ? FirstSlotHour * 100 : Math.Max(FirstSlotHour * 100, earliest.Hour * 100 + earliest.Minute);
+            connection.Send(response);
+        }
+
+        [Handles(Ids.GetTimeslotChangeRequestReasons)]
+        private void onTimeslotChangeReasons(Connection connection, Account account, JObject request)
+        {
+            JObject response = frame(connection, Ids.TimeslotChangeRequestReasonList);
+            response["tID"] = request["tID"];
+            response["reasonList"] = state.Seed["timeslotChangeReasons"].DeepClone();
+            connection.Send(response);
+        }
+
+        // A player asks the opponent for other slots: kept on the game and relayed to the opponent
+        [Handles(Ids.TimeSlotChangeRequest)]
+        private void onTimeSlotChange(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            Pairing game = t == null ? null : findGame(t, (int?)request["categoryID"] ?? 0, (int?)request["currentRound"] ?? 0, (int?)request["tableNumber"] ?? 0);
+            if (game == null || (game.white != account.playerId && game.black != account.playerId)) return;
+            game.requestedPlayer = account.playerId;
+            game.requestedSlots = (request["requestedSlotList"] ?? new JArray()).Select(x => (int)x).ToList();
+            game.requestReason = (string)request["requestReason"] ?? "";
+            foreach (Connection c in connectionsOf(game.white == account.playerId ? game.black : game.white))
+            {
+                JObject relay = (JObject)request.DeepClone();
+                relay["requestedPlayerID"] = account.playerId;
+                c.Send(relay);
+            }
+        }
+
+        // The opponent answers: an accepted slot becomes the game's time; the answer goes back to the one who asked
+        [Handles(Ids.TimeSlotChangeResponse)]
+        private void onTimeSlotChangeAnswer(Connection connection, Account account, JObject response)
+        {
+            Tournament t = tournamentOf(response);
+            Pairing game = t == null ? null : findGame(t, (int?)response["categoryID"] ?? 0, (int?)response["currentRound"] ?? 0, (int?)response["tableNumber"] ?? 0);
+            if (game == null || game.requestedPlayer == 0 || game.requestedPlayer == account.playerId) return;
+            long asker = game.requestedPlayer;
+            if ((bool?)response["accept"] ?? false)
+            {
+                game.startTime = roundStart(t, game) + ((int?)response["selectedSlot"] ?? 0) * 60000L;
+            }
+            game.requestedPlayer = 0;
+            game.requestedSlots = new List<int>();
+            game.requestReason = "";
+            foreach (Connection c in connectionsOf(asker))
+            {
+                c.Send((JObject)response.DeepClone());
+            }
+            foreach (Connection l in inLobby(t.tID))
+            {
+                l.Send(pairingList(l, t));
+            }
+        }
+
+        [Handles(Ids.CancelTimeSlotRequest)]
+        private void onCancelTimeSlot(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            Pairing game = t == null ? null : findGame(t, (int?)request["categoryID"] ?? 0, (int?)request["currentRound"] ?? 0, (int?)request["tableNumber"] ?? 0);
+            if (game == null || game.requestedPlayer != account.playerId) return;
+            game.requestedPlayer = 0;
+            game.requestedSlots = new List<int>();
+            game.requestReason = "";
+            foreach (Connection l in inLobby(t.tID).Union(new[] { connection }))
+            {
+                l.Send(pairingList(l, t));
+            }
         }
 }
 }

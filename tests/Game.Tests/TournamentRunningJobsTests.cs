@@ -185,5 +185,108 @@ namespace Game.Tests
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void AFinishedRowOpensItsGameAtTheTableWithTheTournamentsFacts()
+        {
+            using (Programs programs = new Programs())
+            {
+                string table = LastScreen(programs.Run(programs.Device(), ArbiterInLobby(1, Menu[0], Menu[1],
+                    "call PopupLayer/layer1/MenuPopUp OnMyWarsClick", "wait 2",
+                    "call PopupLayer/layer2/PairingPopup/BasePopupPrefab/popupView/pairingHolder/TournamentPairing/dynamicScrollPanel/referencePairingLink_0 OnCompletedGameClick", "wait 2", "show")));
+                Assert.Contains("TournamentGameInfoView(Clone)/tournamentName  \"Knights Weekend Rapid\"", table);
+                Assert.Contains("TournamentGameInfoView(Clone)/currentRound  \"Round\\n<color=#F9DE77>1</color>\"", table);
+                Assert.Contains("TournamentGameInfoView(Clone)/tableNumber  \"Table No.\\n<color=#F9DE77>1</color>\"", table);
+                Assert.Contains("DrawPopup(Clone)/BasePopupPrefab(Clone)/popupView/winTypeText  \"White Won\"", table);
+            }
+        }
+
+        [Fact]
+        public void AnArbiterAtAFinishedGamesTableSchedulesItAgain()
+        {
+            using (Programs programs = new Programs())
+            {
+                string[] screens = Screens(programs.Run(programs.Device(), ArbiterInLobby(1, Menu[0], Menu[1],
+                    "call PopupLayer/layer1/MenuPopUp OnMyWarsClick", "wait 2",
+                    "call PopupLayer/layer2/PairingPopup/BasePopupPrefab/popupView/pairingHolder/TournamentPairing/dynamicScrollPanel/referencePairingLink_0 OnCompletedGameClick", "wait 2",
+                    "call GameTableController OnBackButtonClicked", "wait 0.5", "show", "call PopupLayer/layer1/MenuPopUp OnMyWarsClick", "wait 1", "show",
+                    "call PopupLayer/layer2/ArbiterAfterGameTimeChangePopup OnScheduleButtonClick", "wait 0.5", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 1", "show")));
+                Assert.Contains("MenuPopUp(Clone)/BasePopupPrefab(Clone)/popupView/myWarsText  \"Reschedule the Game\"", screens[1]);
+                Assert.Contains("ArbiterAfterGameTimeChangePopup(Clone)/BasePopupPrefab(Clone)/popupView/whiteCustomTime  \"3 mins\"", screens[2]);
+                Assert.Contains("Toast/messageText  \"The game has been rescheduled successfully.\"", screens[3]);
+                Assert.Contains("TournamentInfoView(Clone)/roundsInfo  \"2 / 2\"", screens[3]);
+            }
+        }
+
+        /// <summary>A player of "Knights Monthly Swiss" (Kabir Nair, Diya Kapoor: board 2) opens it from My Academy's running list.</summary>
+        static string[] PlayerInLobby(string loginId, params string[] more)
+        {
+            return Then(Then(LogIn(loginId, "student1"), "call LobbyController/layer2/Player_buttons OnTournamentClick", "wait 2",
+                "call PopupLayer/layer2/TournamentListPopup SelectedRunning", "wait 1",
+                "call " + ListView + "/runningTournamentList/dynamicScrollPanel/tournamentListItems_0 OnTournamentItemClick", "wait 3"), more);
+        }
+
+        [Fact]
+        public void APlayerAsksForAnotherTimeSlotAndTheOpponentAcceptsIt()
+        {
+            const string Request = "PopupLayer/layer2/TimeslotChangeRequestPopup";
+            using (Programs programs = new Programs())
+            {
+                System.Diagnostics.Process diya = programs.Launch(programs.Device(), PlayerInLobby("diya@knights.test", "wait 25", "show",
+                    "call PopupLayer/layer2/TimeslotChangeResponsePopup OnAcceptTimeSlot", "wait 1.5", "show"));
+                Until(() => programs.ServerConsole.Contains("-> 1600017"));
+                string[] screens = Screens(programs.Run(programs.Device(), PlayerInLobby("kabir@knights.test",
+                    "call " + Pairing + "/referencePairingLink_1 OnTimeChangeClick", "wait 1.5", "call " + Request + " OnRequestOpponentClick", "wait 0.5", "show",
+                    "call " + Request + "/BasePopupPrefab/popupView/leftTimeSlot(Clone)[1] OnTimeSlotSelect",
+                    "call " + Request + "/BasePopupPrefab/popupView/predefinedMessageList OnRowClick", "call " + Request + " OnRequestOpponentClick", "wait 0.5", "show",
+                    "wait 14", "show")));
+                string[] asked = Screens(Finish(diya));
+                Assert.Contains("Toast/messageText  \"Please select time slots to request.\"", screens[1]);
+                Assert.Contains("InformationPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Request Success\"", screens[2]);
+                Assert.Contains("TimeslotChangeResponsePopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Time Change Request\"", asked[1]);
+                Assert.Contains("TimeslotChangeResponsePopup(Clone)/BasePopupPrefab(Clone)/popupView/acceptNewTimeSlotText  \"11:00AM\"", asked[1]);
+                Assert.Contains("InformationPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Open - Change Accepted\"", screens[3]);
+                // both rows: the round's start plus the accepted slot (two hours after the first)
+                string row = Regex.Match(screens[2], "referencePairingLink_1/currentTimeSlotText  \"(.*)\"").Groups[1].Value;
+                string moved = DateTime.ParseExact(row, "hh:mmtt", System.Globalization.CultureInfo.InvariantCulture).AddHours(2).ToString("hh:mmtt", System.Globalization.CultureInfo.InvariantCulture);
+                Assert.Contains("referencePairingLink_1/currentTimeSlotText  \"" + moved + "\"", screens[3]);
+                Assert.Contains("referencePairingLink_1/currentTimeSlotText  \"" + moved + "\"", asked[2]);
+            }
+        }
+
+        [Fact]
+        public void TheArbiterWatchesAllTheChosenTables()
+        {
+            const string Watch = "PopupLayer/layer2/TournamentWatchAllPlayersPopup(Clone)/BasePopupPrefab(Clone)/popupView/";
+            using (Programs programs = new Programs())
+            {
+                string screen = LastScreen(programs.Run(programs.Device(), ArbiterInLobby(0, Menu[0], Menu[1],
+                    "call PopupLayer/layer1/MenuPopUp OnWatchAllClick", "wait 1.5",
+                    "call PopupLayer/layer2/TournamentWatchAllTableSelectionPopup OnLoadClick", "wait 1", "show")));
+                Assert.Contains(Watch + "selectedCategoryTablesList  \"Open : 1-2\"", screen);
+                Assert.Contains(Watch + "scheduledViewList/normalScrollContent/teamPairingList/listHolder/pairingLinkSample(Clone)[1]/tableNumberText  \"Board Number : 2\"", screen);
+                Assert.Contains(Watch + "runningViewList/roundYetToStart  \"No Tables are currently running.\"", screen);
+                Assert.Contains(Watch + "scheduledNotifText  \"2\"", screen);
+            }
+        }
+
+        [Fact]
+        public void TheCheatReviewListsTheAppSwitchesOfARoundAndOfAPlayer()
+        {
+            const string Cheat = "PopupLayer/layer2/TournamentCheatDetectionPopup";
+            const string View = Cheat + "/BasePopupPrefab/popupView";
+            using (Programs programs = new Programs())
+            {
+                // round 2 opens first (nobody switched apps in it), then round 1, whose board 1 has Kabir's switch to a chess engine (seed)
+                string[] screens = Screens(programs.Run(programs.Device(), ArbiterInLobby(1, Menu[0], Menu[1],
+                    "call PopupLayer/layer1/MenuPopUp OnGoPremiumClick", "wait 1.5", "show",
+                    "call " + View + "/roundButtonList SelectedButton " + View + "/roundButtonList/buttonList", "wait 1",
+                    "call " + View + "/individualRoundScroller/dynamicScrollView/playerRoundReference_0 ClickedOnMe", "wait 1.5", "show")));
+                Assert.Contains("individualRoundScroller/emptyListText  \"No Player has opened any suspicious app in this Round.\"", screens[1]);
+                Assert.Contains("playerRoundReference_0/cheatCategoryRowList/openedApps  \"Chess Engine\"", screens[2]);
+                Assert.Contains("SinglePlayerCheatDetectionPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Kabir Nair\"", screens[2]);
+                Assert.Contains("pauseDataRow/myTimeRemaining  \"01:35\"", screens[2]);
+            }
+        }
     }
 }
