@@ -3,7 +3,7 @@ using static Game.Tests.Programs;
 
 namespace Game.Tests
 {
-    /// <summary>The start's typed input on a board set up by the app: same-named squares by their printed paths, presses and drags where they land.</summary>
+    /// <summary>The start's typed input on a board set up by the app: same-named squares by their printed paths, presses and drags where they land, a list's rows.</summary>
     public class StartTests
     {
         const string Board = "GameTableController/layer2/Board/";
@@ -28,12 +28,15 @@ namespace Game.Tests
             {
                 string output = programs.Run(programs.Device(), Then(RookOnA1(),
                     "click " + Board + "pawnsLayer/SinglePawn[7]", "wait 0.5", "show",
-                    "click " + Board + "squaresHolder/Square[56]", "wait 1", "show"));
+                    "click " + Board + "squaresHolder/Square[56]", "wait 1", "show",
+                    "call GameTableController/layer2/PuzzleSolver OnSubmitClick", "wait 2", "show"));
                 string[] screens = output.Split("--- screen ---");
                 // the rook's squares are highlighted, each reached by the indexed path that show prints
                 Assert.Contains("squaresHolder/Square(Clone)[56]/highlight", screens[1]);
                 Assert.DoesNotContain("squaresHolder/Square(Clone)[9]/highlight", screens[1]);
                 Assert.Contains(Notation + "  \"1. Ra8#\\n\"", screens[2]);
+                // the share list's prototype carries its row component (a GroupSelectionRow): one row a group or player
+                Assert.Contains("dynamicScrollView/itemPrototype_1/groupName  \"Evening Batch\"", screens[3]);
             }
         }
 
