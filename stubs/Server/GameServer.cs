@@ -403,7 +403,8 @@ namespace ServerStandIn
 
             sendAppUpgrade(connection, request);
 
-            // A running game or coaching session of the player to rejoin; the stand-in runs no arbiter calls
+            // A running game (a tournament's too: Arbiter.cs) or coaching session of the player to rejoin
+            startTournamentBoards();
             JObject currentGame = frame(connection, Ids.CurrentGameInfo);
             currentGame["boardId"] = state.Boards.FirstOrDefault(b => !b.ended && b.Players.Contains(account.playerId))?.boardId ?? 0; // a running game (Play.cs)
             currentGame["coachingID"] = state.RunningCoachingOf(account.playerId); // Coaching.cs

@@ -49,6 +49,7 @@ namespace ServerStandIn
         public List<JObject> chats = new List<JObject>();
         public long drawOfferTeam;
         public bool ended;
+        public bool paused; // an arbiter is called to the board (Arbiter.cs)
         public bool? winnerWhite;
         public int winType;
         public string endDate = "";
@@ -65,7 +66,7 @@ namespace ServerStandIn
         public long TimeLeft(bool ofWhite)
         {
             long time = ofWhite ? whiteTime : blackTime;
-            return ended || ofWhite != WhiteToMove ? time : time - (State.Now - turnStarted);
+            return ended || paused || ofWhite != WhiteToMove ? time : time - (State.Now - turnStarted);
         }
     }
 
@@ -172,6 +173,7 @@ namespace ServerStandIn
             chats["boardId"] = board.boardId;
             chats["chatList"] = new JArray(board.chats);
             connection.Send(chats);
+            sendTournamentGame(connection, board);
         }
 
         // The board's players and watchers online, each message framed for them

@@ -212,7 +212,7 @@ namespace ServerStandIn
             t.setup["resultDate"] = JavaDate(start.AddMinutes(gap * (categories.Max(c => (int)c["totalRounds"])) + 60));
             t.setup["template"] = template;
             t.setup["tournamentType"] = TournamentType((int)seed["pairingType"], categories, (JArray)seed["prizeCategories"]);
-            foreach (string flag in new[] { "allowDraw", "allowResign", "videoCallEnabled", "cheatDetectionEnabled", "isPrivate" })
+            foreach (string flag in new[] { "allowDraw", "allowResign", "videoCallEnabled", "cheatDetectionEnabled", "isPrivate", "isArbiterCallEnabled" })
             {
                 t.setup[flag] = seed[flag] ?? false;
             }
@@ -382,7 +382,7 @@ namespace ServerStandIn
             info["enableCheatDetection"] = t.setup["cheatDetectionEnabled"];
             info["pairingColourType"] = 0;
             info["resultScoreType"] = t.resultScoreType;
-            info["isArbiterCallEnabled"] = false;
+            info["isArbiterCallEnabled"] = t.setup["isArbiterCallEnabled"] ?? false;
             info["isDoubleRR"] = false;
             info["doubleRRPairingType"] = 0;
             return info;
