@@ -190,6 +190,8 @@ public static class PrefabTable
         Fact<TournamentWatchAllPlayersPopup>("selectedCategoryTablesList", new PrefabFact { Elements = 1 });
 
         // Arbiter calls
+        // The predefined messages popup copies its first row for each message (ArbiterCallPredefinedMessagePopup.createNewViewList)
+        Fact<ArbiterCallPredefinedMessagePopup>("predefinedMessageList", new PrefabFact { Elements = 1 });
 
         // Puzzles
         // Row prototypes of the puzzle lists and the share list (PuzzleScrollPanel.cs:42, PuzzleParticipantsSelectionPopup.cs:39)

@@ -200,11 +200,20 @@ namespace ServerStandIn
             board.paused = true;
         }
 
-        private static void resumeClocks(Board board)
+        private void resumeClocks(Board board)
         {
             if (!board.paused) return;
             board.paused = false;
             board.turnStarted = State.Now;
+            sendToBoard(board, c =>
+            {
+                JObject sync = frame(c, Ids.TimeSync);
+                sync["boardId"] = board.boardId;
+                sync["isWhiteToPlay"] = board.WhiteToMove;
+                sync["whiteTimeRemaining"] = board.whiteTime;
+                sync["blackTimeRemaining"] = board.blackTime;
+                return sync;
+            });
         }
 
         // What a player or watcher of a tournament board gets after the game (Play.cs sendGame): TournamentGameInfo, the board's open call
