@@ -192,6 +192,8 @@ public static class PrefabTable
         // Arbiter calls
         // The predefined messages popup copies its first row for each message (ArbiterCallPredefinedMessagePopup.createNewViewList)
         Fact<ArbiterCallPredefinedMessagePopup>("predefinedMessageList", new PrefabFact { Elements = 1 });
+        // The arbiter's popup of calls at the board copies its first panel for each call (ArbiterCallRequestInGameTablePopup.SetData)
+        Fact<ArbiterCallRequestInGameTablePopup>("requestPanelList", new PrefabFact { Elements = 1 });
 
         // Puzzles
         // Row prototypes of the puzzle lists and the share list (PuzzleScrollPanel.cs:42, PuzzleParticipantsSelectionPopup.cs:39)

@@ -77,10 +77,10 @@ namespace ServerStandIn
             return ArbiterCalls.Where(c => c.tID == tID && c.status == CallStatus.Ended).Select(c => c.callID).OrderBy(id => id).ToList();
         }
 
-        // The board's call not ended yet (one at a time), or null
-        public ArbiterCall OpenCallOf(long boardId)
+        // The board's calls not ended yet: waiting ones, and the one arbiters are in
+        public List<ArbiterCall> OpenCallsOf(long boardId)
         {
-            return ArbiterCalls.LastOrDefault(c => c.boardId == boardId && c.status != CallStatus.Ended);
+            return ArbiterCalls.Where(c => c.boardId == boardId && c.status != CallStatus.Ended).ToList();
         }
 
         public ArbiterCall FindCall(long tID, int callID)
@@ -241,8 +241,7 @@ namespace ServerStandIn
             info["allowDraw"] = t.setup["allowDraw"];
             info["allowResign"] = t.setup["allowResign"];
             connection.Send(info);
-            ArbiterCall call = state.OpenCallOf(board.boardId);
-            if (call != null)
+            foreach (ArbiterCall call in state.OpenCallsOf(board.boardId))
             {
                 connection.Send(framed(call.status == CallStatus.Requested ? Messages.ArbiterCallResponse(call) : Messages.OnGoingArbiterCall(call), connection));
             }
@@ -277,13 +276,14 @@ namespace ServerStandIn
         {
             Board board = playingBoard(connection, account, request);
             Tournament t = board == null ? null : tournamentOfBoard(board.boardId);
-            if (t == null || state.OpenCallOf(board.boardId) != null) return;
+            int callType = (int?)request["callType"] ?? 0;
+            if (t == null || state.ArbiterCalls.Any(c => c.boardId == board.boardId && c.status != CallStatus.Ended && c.callingPerson == account.playerId && c.callType == callType)) return;
             ArbiterCall call = new ArbiterCall
             {
                 tID = t.tID,
                 callID = state.NextCallId(t.tID),
                 boardId = board.boardId,
-                callType = (int?)request["callType"] ?? 0,
+                callType = callType,
                 callingPerson = account.playerId,
                 status = CallStatus.Requested,
                 moveNumber = board.moves.Count / 2 + 1,
@@ -317,6 +317,172 @@ namespace ServerStandIn
                 response["boardId"] = call.boardId;
                 return response;
             });
+        }
+    
+        private bool isArbiter(Tournament t, Account account)
+        {
+            return t != null && arbitersOf(t).Contains(account.playerId);
+        }
+
+        // An arbiter's message to a player of the board; the caller's answer ends a question that waits for it
+        [Handles(Ids.ArbiterMessageRespond)]
+        private void onArbiterMessageRespond(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            if (!isArbiter(t, account)) return;
+            long target = (long?)request["targetPlayer"] ?? 0;
+            foreach (Connection c in connectionsOf(target))
+            {
+                c.Send(framed(request, c));
+            }
+            ArbiterCall call = state.FindCall(t.tID, (int?)request["callID"] ?? 0);
+            if (call != null && call.status == CallStatus.Requested && call.callType > 0 && call.callingPerson == target)
+            {
+                endCall(call, account, new JObject { ["tID"] = t.tID, ["callID"] = call.callID, ["boardId"] = call.boardId, ["winType"] = -1,
+                    ["whiteTimeChangeInSecs"] = 0, ["blackTimeChangeInSecs"] = 0, ["conclusionMessage"] = (string)request["message"] ?? "" });
+            }
+        }
+
+        // An arbiter mutes a player for some seconds (the player's app lifts it then): to the muted player
+        [Handles(Ids.MuteTournamentPlayer)]
+        private void onMuteTournamentPlayer(Connection connection, Account account, JObject request)
+        {
+            if (!isArbiter(tournamentOf(request), account)) return;
+            foreach (Connection c in connectionsOf((long?)request["mutePlayer"] ?? 0))
+            {
+                c.Send(framed(request, c));
+            }
+        }
+
+        // An arbiter joins a call (callID 0: calls the board itself): on-going, the board held, its first arbiter in control
+        [Handles(Ids.ArbiterCallJoinRequest)]
+        private void onArbiterCallJoin(Connection connection, Account account, JObject request)
+        {
+            Tournament t = tournamentOf(request);
+            long boardId = (long?)request["boardId"] ?? 0;
+            Board board = state.Boards.FirstOrDefault(b => b.boardId == boardId && !b.ended);
+            int callID = (int?)request["callID"] ?? 0;
+            ArbiterCall call = callID == 0 ? state.OpenCallsOf(boardId).FirstOrDefault(c => c.status == CallStatus.OnGoing) : state.FindCall(t?.tID ?? 0, callID);
+            if (callID == 0 && call == null && board != null && isArbiter(t, account))
+            {
+                call = new ArbiterCall { tID = t.tID, callID = state.NextCallId(t.tID), boardId = boardId, callingPerson = account.playerId, moveNumber = board.moves.Count / 2 + 1, requestedAt = State.Now };
+                state.ArbiterCalls.Add(call);
+            }
+            if (!isArbiter(t, account) || board == null || call == null || call.status == CallStatus.Ended)
+            {
+                JObject failure = frame(connection, Ids.ArbiterCallJoinFailure);
+                failure["tID"] = request["tID"] ?? 0;
+                failure["callID"] = callID;
+                failure["boardId"] = boardId;
+                connection.Send(failure);
+                return;
+            }
+            if (call.status == CallStatus.Requested)
+            {
+                call.status = CallStatus.OnGoing;
+                call.joinedAt = State.Now;
+                pauseClocks(board);
+                call.whiteTimeRemaining = board.TimeLeft(true);
+                call.blackTimeRemaining = board.TimeLeft(false);
+            }
+            if (!call.attendingArbiters.Contains(account.playerId)) call.attendingArbiters.Add(account.playerId);
+            call.callingArbiters.Remove(account.playerId);
+            if (call.controllingArbiter == 0) call.controllingArbiter = account.playerId;
+            if (!board.watchers.Contains(account.playerId)) board.watchers.Add(account.playerId);
+            sendOnGoing(call);
+        }
+
+        private void sendOnGoing(ArbiterCall call)
+        {
+            sendToCall(call, c => framed(Messages.OnGoingArbiterCall(call), c));
+        }
+
+        // An arbiter in the call takes control of its conclusion
+        [Handles(Ids.ArbiterTakeControl)]
+        private void onArbiterTakeControl(Connection connection, Account account, JObject request)
+        {
+            ArbiterCall call = state.FindCall((long?)request["tID"] ?? 0, (int?)request["callID"] ?? 0);
+            if (call == null || call.status != CallStatus.OnGoing || !call.attendingArbiters.Contains(account.playerId)) return;
+            call.controllingArbiter = account.playerId;
+            sendOnGoing(call);
+        }
+
+        // An arbiter leaves the call: control passes to the next one in it; the call stays on-going for another to join
+        [Handles(Ids.ArbiterLeaveCall)]
+        private void onArbiterLeaveCall(Connection connection, Account account, JObject request)
+        {
+            ArbiterCall call = state.FindCall((long?)request["tID"] ?? 0, (int?)request["callID"] ?? 0);
+            if (call == null || call.status != CallStatus.OnGoing || !call.attendingArbiters.Remove(account.playerId)) return;
+            if (call.controllingArbiter == account.playerId) call.controllingArbiter = call.attendingArbiters.FirstOrDefault();
+            sendOnGoing(call);
+        }
+
+        // The controlling arbiter's choice (result, time changes, conclusion) and the resolution popup opened or closed: kept and relayed on the board
+        [Handles(Ids.ArbiterResolutionSelection)]
+        [Handles(Ids.ArbiterCallPopup)]
+        [Handles(Ids.ArbiterMute)]
+        private void onArbiterCallRelay(Connection connection, Account account, JObject request)
+        {
+            ArbiterCall call = state.FindCall((long?)request["tID"] ?? 0, (int?)request["callID"] ?? 0);
+            if (call == null || call.status != CallStatus.OnGoing || !call.attendingArbiters.Contains(account.playerId)) return;
+            if ((int)request["messageId"] == Ids.ArbiterResolutionSelection)
+            {
+                if (call.controllingArbiter != account.playerId) return;
+                call.resolution = request;
+            }
+            Board board = state.Boards.First(b => b.boardId == call.boardId);
+            foreach (Connection c in board.Players.Concat(board.watchers).Concat(call.attendingArbiters).Distinct().SelectMany(connectionsOf).Where(c => c != connection))
+            {
+                c.Send(framed(request, c));
+            }
+        }
+
+        // The controlling arbiter ends the call: the clocks changed and running again, or the game ended with the chosen result
+        [Handles(Ids.ArbiterEndCall)]
+        private void onArbiterEndCall(Connection connection, Account account, JObject request)
+        {
+            JObject selection = (JObject)request["resolutionSelection"] ?? new JObject();
+            ArbiterCall call = state.FindCall((long?)selection["tID"] ?? 0, (int?)selection["callID"] ?? 0);
+            if (call == null || call.status != CallStatus.OnGoing || call.controllingArbiter != account.playerId) return;
+            endCall(call, account, selection);
+        }
+
+        // ArbiterResult: draw, white wins, black wins, white forfeits, black forfeits, both forfeit
+        private static readonly bool?[] winnerWhiteOf = { null, true, false, false, true, null };
+        private static readonly int[] pairingStatusOf = { 4, 2, 3, 3, 2, 7 };
+
+        private void endCall(ArbiterCall call, Account arbiter, JObject selection)
+        {
+            Board board = state.Boards.First(b => b.boardId == call.boardId);
+            call.resolution = selection;
+            call.status = CallStatus.Ended;
+            call.endedAt = State.Now;
+            if (call.joinedAt == 0) call.joinedAt = call.endedAt;
+            if (!call.attendingArbiters.Contains(arbiter.playerId)) call.attendingArbiters.Add(arbiter.playerId);
+            pauseClocks(board);
+            board.whiteTime = Math.Max(0, board.whiteTime + ((long?)selection["whiteTimeChangeInSecs"] ?? 0) * 1000);
+            board.blackTime = Math.Max(0, board.blackTime + ((long?)selection["blackTimeChangeInSecs"] ?? 0) * 1000);
+            int winType = (int?)selection["winType"] ?? -1;
+            JObject end = Messages.Nested(Ids.ArbiterEndCall, -1);
+            end["boardId"] = call.boardId;
+            end["resolutionSelection"] = selection;
+            sendToCall(call, c => framed(end, c));
+            sendToCall(call, c => framed(Messages.ArbiterCallBoardHistory(state, board, call.tID), c));
+            JObject completed = Messages.Nested(Ids.CompletedCallIDList, -1);
+            completed["tID"] = call.tID;
+            completed["completedCallIDs"] = new JArray(state.CompletedCallIds(call.tID));
+            sendToCall(call, c => framed(completed, c));
+            if (winType >= 0 && winType < winnerWhiteOf.Length && !board.ended)
+            {
+                board.paused = false;
+                Pairing game = tournamentBoard(board.boardId)?.game;
+                if (game != null) game.gameStatus = pairingStatusOf[winType];
+                endGame(board, winnerWhiteOf[winType], 9); // WinType.ArbiterCall
+            }
+            else if (!state.OpenCallsOf(board.boardId).Any(c => c.callType == 0 || c.status == CallStatus.OnGoing))
+            {
+                resumeClocks(board); // the new clocks run from now
+            }
         }
     }
 }
