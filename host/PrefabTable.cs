@@ -194,6 +194,8 @@ public static class PrefabTable
         Fact<ArbiterCallPredefinedMessagePopup>("predefinedMessageList", new PrefabFact { Elements = 1 });
         // The arbiter's popup of calls at the board copies its first panel for each call (ArbiterCallRequestInGameTablePopup.SetData)
         Fact<ArbiterCallRequestInGameTablePopup>("requestPanelList", new PrefabFact { Elements = 1 });
+        // The call panel copies its first arbiter view for each arbiter in the call (OnGoingArbiterCallPanel.getArbiterView)
+        Fact<OnGoingArbiterCallPanel>("arbiterViewList", new PrefabFact { Elements = 1 });
 
         // Puzzles
         // Row prototypes of the puzzle lists and the share list (PuzzleScrollPanel.cs:42, PuzzleParticipantsSelectionPopup.cs:39)
