@@ -324,6 +324,17 @@ namespace ServerStandIn
             return t != null && arbitersOf(t).Contains(account.playerId);
         }
 
+        // A board's ended calls, for the resolution popup's history and the board history
+        [Handles(Ids.GetArbiterCallHistory)]
+        private void onGetArbiterCallHistory(Connection connection, Account account, JObject request)
+        {
+            long tID = (long?)request["tID"] ?? 0, boardId = (long?)request["boardId"] ?? 0;
+            JObject response = frame(connection, Ids.ArbiterCallHistoryResponse);
+            response["completedCalls"] = new JArray(state.ArbiterCalls.Where(c => c.tID == tID && c.boardId == boardId && c.status == CallStatus.Ended && !c.cancelled)
+                .Select(Messages.ArbiterCallHistory));
+            connection.Send(response);
+        }
+
         // An arbiter's message to a player of the board; the caller's answer ends a question that waits for it
         [Handles(Ids.ArbiterMessageRespond)]
         private void onArbiterMessageRespond(Connection connection, Account account, JObject request)
