@@ -328,7 +328,7 @@ public class OnGoingArbiterCallPanel : MonoBehaviour
         {
             ArbiterResolutionSelection resolutionSelection = getResolutionSelection();
             if ((int)(ArbiterCallData.Instance.GetOnGoingCall(GameTableController.Instance.BoardID).callResponse.whiteTimeRemaining / 1000
-                    - resolutionSelection.whiteTimeChangeInSecs - predefinedMessages.timeChangeValue) > predefinedMessages.minimumTimeToReduce)
+                    + resolutionSelection.whiteTimeChangeInSecs - predefinedMessages.timeChangeValue) > predefinedMessages.minimumTimeToReduce)
             {
                 resolutionSelection.whiteTimeChangeInSecs -= predefinedMessages.timeChangeValue;
                 setTimeValueChangeText(whiteTimeChangeValue, whiteTimeChangeValueShadow, resolutionSelection.whiteTimeChangeInSecs);
@@ -360,7 +360,7 @@ public class OnGoingArbiterCallPanel : MonoBehaviour
         {
             ArbiterResolutionSelection resolutionSelection = getResolutionSelection();
             if ((int)(ArbiterCallData.Instance.GetOnGoingCall(GameTableController.Instance.BoardID).callResponse.blackTimeRemaining / 1000
-                    - resolutionSelection.blackTimeChangeInSecs - predefinedMessages.timeChangeValue) > predefinedMessages.minimumTimeToReduce)
+                    + resolutionSelection.blackTimeChangeInSecs - predefinedMessages.timeChangeValue) > predefinedMessages.minimumTimeToReduce)
             {
                 resolutionSelection.blackTimeChangeInSecs -= predefinedMessages.timeChangeValue;
                 setTimeValueChangeText(blackTimeChangeValue, blackTimeChangeValueShadow, resolutionSelection.blackTimeChangeInSecs);
