@@ -1,0 +1,163 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using static Game.Tests.Programs;
+using Player = Game.Tests.CoachingJobsTests.Player;
+
+namespace Game.Tests
+{
+    public class ArbiterCallJobsTests
+    {
+        const string ListView = "PopupLayer/layer2/TournamentListPopup/BasePopupPrefab/popupView";
+        const string HandRaise = "call GameTableController/layer1/GameBottomBar OnHandRaiseClick";
+        const string Need = "PopupLayer/layer2/ArbiterCallPredefinedMessagePopup/BasePopupPrefab/popupView";
+        const string Request = "PopupLayer/layer2/ArbiterCallRequestInGameTablePopup/BasePopupPrefab/popupView/requestPanelList";
+        const string Resolution = "PopupLayer/layer2/ArbiterCallResolutionPopup/BasePopupPrefab/popupView/onGoingArbiterCall";
+        const string Timers = "GameTableController/layer2/Board(Clone)/timerLayer/";
+
+        /// <summary>The seed with Riya - Arjun (board 9001) running, Vikram Rao a second arbiter of "Knights Monthly Swiss", and a 3 s mute.</summary>
+        static string RunningBoardSeed()
+        {
+            string seed = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json"))
+                .Replace("[1002, 1003, 0, 9001]", "[1002, 1003, 1, 9001]").Replace("\"playerMuteTime\": 60", "\"playerMuteTime\": 3");
+            seed = new Regex("\"arbiters\": \\[ \\{ \"playerId\": 1004, \"arbiterType\": 0 \\}").Replace(seed, "$0, { \"playerId\": 1001, \"arbiterType\": 1 }", 1);
+            string path = Path.Combine(Path.GetTempPath(), "seed-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(path, seed);
+            return path;
+        }
+
+        static string[] Screens(string output) { return Regex.Split(output, "--- screen ---"); }
+
+        static string[] RiyaAtHerBoard(params string[] more)
+        {
+            return Then(Then(LogIn("riya@knights.test", "student1"), "wait 2", "call PopupLayer/layer2/TournamentRulesPopup OnAcceptRightMarkClick",
+                "call PopupLayer/layer2/TournamentRulesPopup OnAcceptButtonClick", "wait 2"), more);
+        }
+
+        /// <summary>The Chief Arbiter watches board 1 of "Knights Monthly Swiss" from its lobby.</summary>
+        static string[] ArbiterAtTheBoard(params string[] more)
+        {
+            return Then(Then(LogIn("arbiter@knights.test", "arbiter1"), "call LobbyController/layer2/Player_buttons OnTournamentClick", "wait 2",
+                "call PopupLayer/layer2/TournamentListPopup SelectedTopLeftButton " + ListView + "/leftButtonText", "call PopupLayer/layer2/TournamentListPopup SelectedRunning", "wait 1",
+                "call " + ListView + "/runningTournamentList/dynamicScrollPanel/tournamentListItems_0 OnTournamentItemClick", "wait 3",
+                "call TournamentLobbyController/layer2/TournamentPairing/dynamicScrollPanel/referencePairingLink_0 OnWatchClick", "wait 3"), more);
+        }
+
+        static JObject Call(long boardId, int callType) { return new JObject { ["messageId"] = 1400028, ["tID"] = 501, ["boardId"] = boardId, ["callType"] = callType }; }
+
+        [Fact]
+        public void APlayerCallsAnArbiterWaitsWithHerClocksStoppedAndCancels()
+        {
+            string seed = RunningBoardSeed();
+            try
+            {
+                using (Programs programs = new Programs(seed))
+                using (Player meena = new Player(programs, "arbiter@knights.test", "arbiter1"))
+                {
+                    string[] screens = Screens(programs.Run(programs.Device(), RiyaAtHerBoard(HandRaise, "wait 2", "show",
+                        "call " + Need + "/callArbiterMessage OnRowClick", "wait 1", "call PopupLayer/layer2/ConfirmationPopup OnNoClick", "wait 1",
+                        "call " + Need + "/callArbiterMessage OnRowClick", "wait 1", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 3", "show",
+                        "call GameTableController/layer2/Board/arbiterWaitingWindow OnCancelClick", "wait 2", "show")));
+                    Assert.Contains("GameTableController/layer1/TournamentGameInfoView(Clone)/tournamentName  \"Knights Monthly Swiss\"", screens[1]);
+                    Assert.Contains(Need.Replace("Popup/", "Popup(Clone)/").Replace("Prefab/", "Prefab(Clone)/") + "/callArbiterMessage/predefinedMessageText  \"Call an Arbiter\"", screens[1]);
+                    Assert.Contains("arbiterWaitingWindow/messageText  \"You are Calling an Arbiter.<size=30>\\n\\n</size>Queue No. 1\"", screens[2]);
+                    Assert.Contains(Timers + "Timer(Clone)/dullEffect\n", screens[2]); // white's clock stopped
+                    Assert.Contains(Timers + "Timer(Clone)/glowEffect\n", screens[3]); // and running again
+                    Assert.Single(Regex.Matches(programs.ServerConsole, "<- 1400028")); // "No Thank You!" sent nothing
+                    JObject call = meena.Wait(1400029).Single();
+                    Assert.Equal(new[] { 1L, 1002L, 0L }, new[] { (long)call["callID"], (long)call["callingPerson"], (long)call["callType"] });
+                    Assert.Equal(1, (int)meena.Wait(1400051).Single()["callID"]);
+                }
+            }
+            finally { File.Delete(seed); }
+        }
+
+        [Fact]
+        public void TheArbiterAtTheBoardAnswersAQuestionAndJoinsACall()
+        {
+            string seed = RunningBoardSeed();
+            try
+            {
+                using (Programs programs = new Programs(seed))
+                using (Player riya = new Player(programs, "riya@knights.test", "student1"))
+                {
+                    var meenaApp = programs.Launch(programs.Device(), ArbiterAtTheBoard("wait 5", "show", "call " + Request + " OnYesButtonClick", "wait 6", "show",
+                        "call " + Request + " OnJoinCallButtonClick", "wait 2", "show"));
+                    Until(() => programs.ServerConsole.Contains("<- 1400022"));
+                    riya.Send(Call(9001, 1)); // "May I go to the washroom?"
+                    Until(() => riya.Got(1400034).Count > 0);
+                    riya.Send(Call(9001, 0));
+                    string[] screens = Screens(Finish(meenaApp));
+                    Assert.Contains("requestPanelList/callingPersonName  \"Riya Sharma\"", screens[1]);
+                    Assert.Contains("requestPanelList/playerQuestionText  \"May I go to the washroom?\"", screens[1]);
+                    Assert.Equal("Yes, you can go!", (string)riya.Got(1400034).Single()["message"]); // the opponent is offline
+                    Assert.Contains("requestPanelList/playerQuestionText  \"is calling you to join the call.\"", screens[2]);
+                    Assert.DoesNotContain("ArbiterCallRequestInGameTablePopup", screens[3]);
+                    JObject onGoing = riya.Wait(1400030).Single();
+                    Assert.Equal(new[] { 1004L }, onGoing["attendingArbiters"].Select(a => (long)a));
+                    Assert.Equal(2, (int)onGoing["callResponse"]["callID"]);
+                }
+            }
+            finally { File.Delete(seed); }
+        }
+
+        [Fact]
+        public void TheArbiterMessagesThePlayersOnlyWithAMessageAndOneOfThemAndMutesOneForAWhile()
+        {
+            string seed = RunningBoardSeed();
+            try
+            {
+                using (Programs programs = new Programs(seed))
+                using (Player riya = new Player(programs, "riya@knights.test", "student1"))
+                {
+                    string[] screens = Screens(programs.Run(programs.Device(), ArbiterAtTheBoard(HandRaise, "wait 2",
+                        "call PopupLayer/layer2/ArbiterCallPredefinedMessagePopup OnSendMessageClick", "wait 0.5", "show",
+                        "call " + Need + "/blackPlayerView OnSelect", "call " + Need + "/whitePlayerView OnSelect", "wait 0.5", "show",
+                        "call " + Need + "/predefinedMessageList OnRowClick", "call PopupLayer/layer2/ArbiterCallPredefinedMessagePopup OnSendMessageClick", "wait 1",
+                        "call GameTableController/layer1/PlayerViewGame OnVoiceMuteClick", "wait 1", "show", "wait 3", "show")));
+                    Assert.Contains("Toast/messageText  \"Please select a message to send it to the players.\"", screens[1]);
+                    Assert.Contains("Toast/messageText  \"At least one player should be selected.\"", screens[2]);
+                    Assert.Equal("Riya Sharma, please do not disturb your opponent.", (string)riya.Wait(1400034).Single()["message"]);
+                    Assert.Contains("GameTableController/layer1/PlayerViewGame(Clone)/muteIcon\n", screens[3]);
+                    Assert.DoesNotContain("GameTableController/layer1/PlayerViewGame(Clone)/muteIcon\n", screens[4]); // the seed's playerMuteTime is over
+                    JObject mute = riya.Wait(1600048).Single();
+                    Assert.Equal(new[] { 1002L, 3L }, new[] { (long)mute["mutePlayer"], (long)mute["timeInSecs"] });
+                }
+            }
+            finally { File.Delete(seed); }
+        }
+
+        [Fact]
+        public void TheArbiterTakesTimeOffInTheCallAndEndsItAndThePlayersClocksRunAgain()
+        {
+            string seed = RunningBoardSeed();
+            try
+            {
+                using (Programs programs = new Programs(seed))
+                {
+                    var riyaApp = programs.Launch(programs.Device(), RiyaAtHerBoard(HandRaise, "wait 2", "call " + Need + "/callArbiterMessage OnRowClick", "wait 1",
+                        "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 30", "show", "wait 22", "show"));
+                    Until(() => programs.ServerConsole.Contains("<- 1400028"));
+                    string[] decrease = Enumerable.Repeat("call " + Resolution + " OnWhiteTimerDecrementClick", 20).ToArray();
+                    string[] screens = Screens(programs.Run(programs.Device(), ArbiterAtTheBoard(Then(Then(new[] { "call " + Request + " OnJoinCallButtonClick", "wait 2", HandRaise, "wait 2" },
+                        decrease), "wait 0.5", "show", "call " + Resolution + " OnWhiteTimerIncrementClick", "call " + Resolution + " OnBlockerClick", "wait 1", "show", "wait 15",
+                        "call " + Resolution + " OnEndCallClick", "wait 1", "show", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 2"))));
+                    string[] riya = Screens(Finish(riyaApp));
+                    Assert.Contains("Toast/messageText  \"You cannot reduce the time to go below 30 seconds.\"", screens[1]);
+                    Assert.Contains("Toast/messageText  \"Take Control to set conclusion for this call.\"", screens[2]);
+                    Assert.Contains("ConfirmationPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"End the Call?\"", screens[3]);
+                    Assert.Matches("onGoingArbiterCall/whiteTimeChangeValue  \"- [89]:[03]0m\"", riya[1]); // Riya's popup follows the arbiter's: 30 s back after the floor
+                    Assert.Contains("PopupLayer/accessBlocker\n", riya[1]);
+                    Assert.DoesNotContain("ArbiterCallResolutionPopup", riya[2]);
+                    Assert.DoesNotContain("PopupLayer/accessBlocker\n", riya[2]);
+                    Assert.Contains(Timers + "Timer(Clone)/glowEffect\n", riya[2]);
+                    Assert.Matches(Regex.Escape(Timers) + @"Timer\(Clone\)/timerText/countDownText  ""00:0[01]:", riya[2]); // 8 or 9 minutes taken off
+                }
+            }
+            finally { File.Delete(seed); }
+        }
+    }
+}
