@@ -18,11 +18,11 @@ namespace Game.Tests
         const string Resolution = "PopupLayer/layer2/ArbiterCallResolutionPopup/BasePopupPrefab/popupView/onGoingArbiterCall";
         const string Timers = "GameTableController/layer2/Board(Clone)/timerLayer/";
 
-        /// <summary>The seed with Riya - Arjun (board 9001) running, Vikram Rao a second arbiter of "Knights Monthly Swiss", and a 3 s mute.</summary>
+        /// <summary>The seed with Riya - Arjun (board 9001) and Kabir - Diya (9002) running, Vikram Rao a second arbiter of "Knights Monthly Swiss", and a 3 s mute.</summary>
         static string RunningBoardSeed()
         {
             string seed = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json"))
-                .Replace("[1002, 1003, 0, 9001]", "[1002, 1003, 1, 9001]").Replace("\"playerMuteTime\": 60", "\"playerMuteTime\": 3");
+                .Replace("[1002, 1003, 0, 9001]", "[1002, 1003, 1, 9001]").Replace("[1021, 1022, 0, 9002]", "[1021, 1022, 1, 9002]").Replace("\"playerMuteTime\": 60", "\"playerMuteTime\": 3");
             seed = new Regex("\"arbiters\": \\[ \\{ \"playerId\": 1004, \"arbiterType\": 0 \\}").Replace(seed, "$0, { \"playerId\": 1001, \"arbiterType\": 1 }", 1);
             string path = Path.Combine(Path.GetTempPath(), "seed-" + Guid.NewGuid().ToString("N") + ".json");
             File.WriteAllText(path, seed);
@@ -155,6 +155,103 @@ namespace Game.Tests
                     Assert.DoesNotContain("PopupLayer/accessBlocker\n", riya[2]);
                     Assert.Contains(Timers + "Timer(Clone)/glowEffect\n", riya[2]);
                     Assert.Matches(Regex.Escape(Timers) + @"Timer\(Clone\)/timerText/countDownText  ""00:0[01]:", riya[2]); // 8 or 9 minutes taken off
+                }
+            }
+            finally { File.Delete(seed); }
+        }
+
+        static JObject To(int messageId, int callID, long boardId = 9001) { return new JObject { ["messageId"] = messageId, ["tID"] = 501, ["callID"] = callID, ["boardId"] = boardId }; }
+
+        [Fact]
+        public void CallsAreNumberedPerTournamentGoToTheBoardAndItsArbitersAndOnlyTheirCallerCancelsThem()
+        {
+            string seed = RunningBoardSeed();
+            try
+            {
+                using (Programs programs = new Programs(seed))
+                using (Player meena = new Player(programs, "arbiter@knights.test", "arbiter1"))
+                using (Player vikram = new Player(programs, "coach@knights.test", "coach123"))
+                using (Player riya = new Player(programs, "riya@knights.test", "student1"))
+                using (Player arjun = new Player(programs, "arjun@knights.test", "student2"))
+                using (Player kabir = new Player(programs, "kabir@knights.test", "student1"))
+                {
+                    riya.Send(Call(9001, 0));
+                    riya.Send(Call(9001, 0)); // one call of a kind at a time
+                    kabir.Send(Call(9001, 0)); // not his board
+                    JObject first = meena.Wait(1400029).Single();
+                    Assert.Equal(1, (int)first["callID"]);
+                    Assert.Single(vikram.Wait(1400029));
+                    Assert.Single(arjun.Wait(1400029));
+                    Assert.Empty(kabir.Got(1400029));
+                    System.Threading.Thread.Sleep(1500);
+                    arjun.Send(To(1400050, 1)); // only the caller cancels
+                    riya.Send(To(1400050, 1));
+                    Assert.Equal(1, (int)meena.Wait(1400051).Single()["callID"]);
+                    JObject sync = riya.Wait(1400025).Last();
+                    Assert.Equal((long)first["whiteTimeRemaining"], (long)sync["whiteTimeRemaining"]); // the clocks stood still during the call
+
+                    kabir.Send(Call(9002, 2));
+                    riya.Send(Call(9001, 1));
+                    Assert.Equal(new[] { 2, 3 }, meena.Wait(1400029, 3).Skip(1).Select(c => (int)c["callID"]).OrderBy(id => id));
+                    Assert.Single(kabir.Wait(1400029)); // his own board's only
+                    meena.Send(new JObject { ["messageId"] = 1400044, ["tID"] = 501 });
+                    JObject state = meena.Wait(1400045).Single();
+                    Assert.Equal(new[] { 2, 3 }, state["pendingRequests"].Select(c => (int)c["callID"]).OrderBy(id => id));
+                }
+            }
+            finally { File.Delete(seed); }
+        }
+
+        [Fact]
+        public void ArbitersJoinTakeControlAndLeaveAndTheControllerEndsTheCallWithNewClocksOrAResult()
+        {
+            string seed = RunningBoardSeed();
+            try
+            {
+                using (Programs programs = new Programs(seed))
+                using (Player meena = new Player(programs, "arbiter@knights.test", "arbiter1"))
+                using (Player vikram = new Player(programs, "coach@knights.test", "coach123"))
+                using (Player riya = new Player(programs, "riya@knights.test", "student1"))
+                {
+                    riya.Send(Call(9001, 0));
+                    long white = (long)meena.Wait(1400029).Single()["whiteTimeRemaining"];
+                    riya.Send(To(1400035, 1)); // a player joins no call
+                    Assert.Single(riya.Wait(1400036));
+                    meena.Send(To(1400035, 1));
+                    vikram.Send(To(1400035, 1));
+                    JObject both = riya.Wait(1400030, 2)[1];
+                    Assert.Equal(new[] { 1004L, 1001L }, both["attendingArbiters"].Select(a => (long)a));
+                    Assert.Equal(1004, (long)both["controllingArbiter"]);
+                    vikram.Send(To(1400041, 1));
+                    Assert.Equal(1001, (long)riya.Wait(1400030, 3)[2]["controllingArbiter"]);
+                    JObject selection = To(1400039, 1);
+                    selection["winType"] = -1;
+                    selection["whiteTimeChangeInSecs"] = -30;
+                    selection["blackTimeChangeInSecs"] = 60;
+                    meena.Send(selection); // not in control: kept to herself
+                    vikram.Send(selection);
+                    Assert.Single(riya.Wait(1400039));
+                    vikram.Send(To(1400042, 1));
+                    JObject left = riya.Wait(1400030, 4)[3];
+                    Assert.Equal(new[] { 1004L }, left["attendingArbiters"].Select(a => (long)a));
+                    Assert.Equal(1004, (long)left["controllingArbiter"]);
+
+                    meena.Send(new JObject { ["messageId"] = 1400043, ["boardId"] = 9001, ["resolutionSelection"] = selection });
+                    Assert.Equal(1, (int)riya.Wait(1400043).Single()["resolutionSelection"]["callID"]);
+                    Assert.Equal(1, (int)riya.Wait(1400032).Single()["whiteCallCount"]);
+                    Assert.Equal(new[] { 1 }, riya.Wait(1400047).Single()["completedCallIDs"].Select(id => (int)id));
+                    JObject sync = riya.Wait(1400025).Last();
+                    Assert.Equal(new[] { white - 30000, 660000L }, new[] { (long)sync["whiteTimeRemaining"], (long)sync["blackTimeRemaining"] });
+                    meena.Send(new JObject { ["messageId"] = 1400048, ["tID"] = 501, ["boardId"] = 9001 });
+                    Assert.Equal(-30, (int)meena.Wait(1400049).Single()["completedCalls"].Single()["whiteTimeChangeInSecs"]);
+
+                    meena.Send(To(1400035, 0)); // the arbiter calls the board herself
+                    Assert.Equal(1004, (long)riya.Wait(1400030, 5)[4]["callResponse"]["callingPerson"]);
+                    JObject result = To(1400039, 2);
+                    result["winType"] = 3; // white forfeits
+                    meena.Send(new JObject { ["messageId"] = 1400043, ["boardId"] = 9001, ["resolutionSelection"] = result });
+                    JObject end = riya.Wait(1400017).Single();
+                    Assert.Equal(new[] { 2L, 9L }, new[] { (long)end["winnerId"], (long)end["winType"] }); // black wins by the arbiter's call
                 }
             }
             finally { File.Delete(seed); }
