@@ -958,6 +958,17 @@ namespace ServerStandIn
             return new JArray(reports.SelectMany(a => a["openedApps"] ?? new JArray()).Select(a => (string)a).Distinct());
         }
 
+        // A board of the cheat review as the nested message of that id: which board, category and table
+        private JObject cheatBoard(int id, (int category, int round, Pairing game, List<JObject> reports) b)
+        {
+            JObject board = Messages.Nested(id, -1);
+            board["boardID"] = b.game.boardId;
+            board["category"] = (string)state.Category(b.category)["categoryName"];
+            board["tableNo"] = b.game.table;
+            board["boardNo"] = b.game.table;
+            return board;
+        }
+
         [Handles(Ids.FullTournamentCheatRequest)]
         private void onFullTournamentCheat(Connection connection, Account account, JObject request)
         {
@@ -992,11 +1003,7 @@ namespace ServerStandIn
                 row["isSinglePlayerList"] = false;
                 row["roundCheatDetection"] = new JArray(switchedBoards(t, p).Where(b => b.round == round).Select(b =>
                 {
-                    JObject board = Messages.Nested(Ids.RoundCheatDetection, -1);
-                    board["boardID"] = b.game.boardId;
-                    board["category"] = (string)state.Category(b.category)["categoryName"];
-                    board["tableNo"] = b.game.table;
-                    board["boardNo"] = b.game.table;
+                    JObject board = cheatBoard(Ids.RoundCheatDetection, b);
                     board["noOfSwitch"] = b.reports.Count(a => (bool)a["isPause"]);
                     board["openedApps"] = openedApps(b.reports);
                     return board;
@@ -1017,12 +1024,8 @@ namespace ServerStandIn
             response["tID"] = t.tID;
             response["playerCategoryGameList"] = new JArray(switchedBoards(t, playerId).Where(b => b.round == round).Select(b =>
             {
-                JObject game = Messages.Nested(Ids.PlayerGameCheatDetection, -1);
-                game["boardID"] = b.game.boardId;
-                game["category"] = (string)state.Category(b.category)["categoryName"];
+                JObject game = cheatBoard(Ids.PlayerGameCheatDetection, b);
                 game["roundNo"] = b.round;
-                game["tableNo"] = b.game.table;
-                game["boardNo"] = b.game.table;
                 game["amIWhite"] = b.game.white == playerId;
                 game["opponent"] = state.FindAccount(b.game.white == playerId ? b.game.black : b.game.white)?.name ?? "";
                 game["result"] = b.game.gameStatus;
