@@ -185,9 +185,10 @@ namespace Game.Tests
                     Assert.Empty(kabir.Got(1400029));
                     System.Threading.Thread.Sleep(1500);
                     arjun.Send(To(1400050, 1)); // only the caller cancels
+                    int syncs = riya.Got(1400025).Count;
                     riya.Send(To(1400050, 1));
                     Assert.Equal(1, (int)meena.Wait(1400051).Single()["callID"]);
-                    JObject sync = riya.Wait(1400025).Last();
+                    JObject sync = riya.Wait(1400025, syncs + 1)[syncs];
                     Assert.Equal((long)first["whiteTimeRemaining"], (long)sync["whiteTimeRemaining"]); // the clocks stood still during the call
 
                     kabir.Send(Call(9002, 2));
@@ -218,6 +219,7 @@ namespace Game.Tests
                     riya.Send(To(1400035, 1)); // a player joins no call
                     Assert.Single(riya.Wait(1400036));
                     meena.Send(To(1400035, 1));
+                    riya.Wait(1400030);
                     vikram.Send(To(1400035, 1));
                     JObject both = riya.Wait(1400030, 2)[1];
                     Assert.Equal(new[] { 1004L, 1001L }, both["attendingArbiters"].Select(a => (long)a));
@@ -236,11 +238,12 @@ namespace Game.Tests
                     Assert.Equal(new[] { 1004L }, left["attendingArbiters"].Select(a => (long)a));
                     Assert.Equal(1004, (long)left["controllingArbiter"]);
 
+                    int syncs = riya.Got(1400025).Count;
                     meena.Send(new JObject { ["messageId"] = 1400043, ["boardId"] = 9001, ["resolutionSelection"] = selection });
                     Assert.Equal(1, (int)riya.Wait(1400043).Single()["resolutionSelection"]["callID"]);
                     Assert.Equal(1, (int)riya.Wait(1400032).Single()["whiteCallCount"]);
                     Assert.Equal(new[] { 1 }, riya.Wait(1400047).Single()["completedCallIDs"].Select(id => (int)id));
-                    JObject sync = riya.Wait(1400025).Last();
+                    JObject sync = riya.Wait(1400025, syncs + 1)[syncs];
                     Assert.Equal(new[] { white - 30000, 660000L }, new[] { (long)sync["whiteTimeRemaining"], (long)sync["blackTimeRemaining"] });
                     meena.Send(new JObject { ["messageId"] = 1400048, ["tID"] = 501, ["boardId"] = 9001 });
                     Assert.Equal(-30, (int)meena.Wait(1400049).Single()["completedCalls"].Single()["whiteTimeChangeInSecs"]);
