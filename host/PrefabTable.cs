@@ -115,6 +115,7 @@ public static class PrefabTable
         Fact<TeamPairing>("pairingLinkSample", new PrefabFact { Under = "listHolder" });
         Fact<TournamentLeaderboard>("referenceRank", new PrefabFact { Carries = typeof(RankRow) });
         Fact<TournamentLeaderboard>("referenceTeam", new PrefabFact { Carries = typeof(TeamLeaderboard) });
+        Fact<TeamLeaderboard>("rankList", new PrefabFact { Elements = 1, Under = "listHolder" }); // a team's player rows: onUpdateItem copies the first
         Fact<TournamentPrizeInfoView>("itemPrototype", new PrefabFact { Carries = typeof(PrizeCategoryView) });
         foreach (string tab in new[] { "leaderboard", "pairing", "prizes" })
             Resources.Facts[(typeof(TournamentBottomBar), tab + "SelectedImage")] = new PrefabFact { Hidden = true };
@@ -166,6 +167,7 @@ public static class PrefabTable
         Fact<PairingAnnouncementPopup>("mainPanelList", new PrefabFact { Elements = 3 });
         foreach (string list in new[] { "allPlayerList", "nonPlayedPlayerList", "excludedPlayerList", "pairingTimePanelList" })
             Resources.Facts[(typeof(PairingAnnouncementPopup), list)] = new PrefabFact { Elements = 1 };
+        Fact<RoundRobinPairingPopup>("categoryPairingList", new PrefabFact { Elements = 1 }); // a category's panel (SetData fills the first, copies it for more)
 
         // Cheat review: the two tab panels (showPopup places them), the rows of its lists, a category row per board and a round button to copy
         Fact<TournamentCheatDetectionPopup>("mainPanelList", new PrefabFact { Elements = 2 });
@@ -183,6 +185,7 @@ public static class PrefabTable
         Fact<TimeslotChangeRequestPopup>("predefinedMessageList", new PrefabFact { Elements = 1 });
         Fact<TimeslotChangeResponsePopup>("timeSlotList", new PrefabFact { Elements = 1 });
         Fact<RequestedTimeSlotDisplayPopup>("timeSlotList", new PrefabFact { Elements = 1 });
+        Fact<TimeslotChangeReasonPopup>("predefinedMessageList", new PrefabFact { Elements = 1 }); // a reject's reasons (SetData copies the first)
 
         // Watch all: a table selection panel with a category button to copy (getNewPanel, TableSelectionPanel's category buttons)
         Fact<TournamentWatchAllTableSelectionPopup>("tableSelectionPanelList", new PrefabFact { Elements = 1 });

@@ -1,4 +1,4 @@
-// Stand-in for the chess academy game server: tournaments (list, lobby, setup, arbiters, participants, exclusions, pairings, results, cheat review), answered from the state
+// Stand-in for the chess academy game server: tournaments (list, lobby, setup, arbiters, participants, teams, exclusions, pairings, results, cheat review), answered from the state
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,6 +47,7 @@ namespace ServerStandIn
         public const int GetAllTournamenCategoriesRequest = 1600092;
         public const int GetAllTournamentCategoriesResponse = 1600093;
         public const int LoadPlayersAfterTheRoundStart = 1600094;
+        public const int TournamentTeam = 1600013;
         public const int TournamentTeamList = 1600014;
         public const int TournamentRoundPairing = 1600030;
         public const int AllMyRoundsRequest = 1600031;
@@ -121,6 +122,8 @@ namespace ServerStandIn
         public Dictionary<long, List<int>> excluded = new Dictionary<long, List<int>>();
         // categoryID -> rounds -> games
         public Dictionary<int, List<List<Pairing>>> rounds = new Dictionary<int, List<List<Pairing>>>();
+        // A team tournament's (tType 1) teams per category: teamID, teamName and players (ids, captain and vice-captain first)
+        public Dictionary<int, List<JObject>> teams = new Dictionary<int, List<JObject>>();
         // boardId -> the players' app switch reports (AppSwitch messages, each with its playerId)
         public Dictionary<long, List<JObject>> appSwitches = new Dictionary<long, List<JObject>>();
 
@@ -242,6 +245,10 @@ namespace ServerStandIn
                         startTime = EpochMs(start.AddMinutes(gap * (round - 1)))
                     }).ToList();
                 }).ToList();
+            }
+            foreach (JProperty category in ((JObject)(seed["teams"] ?? new JObject())).Properties())
+            {
+                t.teams[int.Parse(category.Name)] = category.Value.Cast<JObject>().ToList();
             }
             foreach (JProperty board in ((JObject)(seed["appSwitches"] ?? new JObject())).Properties())
             {
@@ -418,11 +425,36 @@ namespace ServerStandIn
             player["tieBreakValues"] = new JArray();
             player["fideRating"] = 0;
             player["categoryName"] = t.Categories.First(c => (int)c["categoryID"] == categoryId);
-            player["teamID"] = 0;
+            player["teamID"] = t.teams.TryGetValue(categoryId, out List<JObject> teams) ? (int?)teams.FirstOrDefault(x => x["players"].Any(id => (long)id == playerId))?["teamID"] ?? 0 : 0;
             player["excludedRounds"] = new JArray(t.excluded.TryGetValue(playerId, out List<int> rounds) ? rounds : new List<int>());
             player["isStreak"] = false;
             player["amIPaused"] = false;
             return player;
+        }
+
+        // A team's points are its players' points; teams stand by points, then list order
+        private JArray teamList(Tournament t)
+        {
+            JArray list = new JArray();
+            foreach (KeyValuePair<int, List<JObject>> category in t.teams)
+            {
+                Func<JObject, float> teamPoints = team => team["players"].Sum(id => points(t, category.Key, (long)id));
+                List<JObject> order = category.Value.OrderByDescending(teamPoints).ThenBy(category.Value.IndexOf).ToList();
+                foreach (JObject seed in category.Value)
+                {
+                    JObject team = Messages.Nested(Ids.TournamentTeam, -1);
+                    team["teamID"] = seed["teamID"];
+                    team["teamName"] = seed["teamName"];
+                    team["initialStanding"] = category.Value.IndexOf(seed) + 1;
+                    team["currentStanding"] = order.IndexOf(seed) + 1;
+                    team["points"] = teamPoints(seed);
+                    team["players"] = seed["players"];
+                    team["c_vc"] = new JArray(seed["players"].Take(2));
+                    team["categoryID"] = category.Key;
+                    list.Add(team);
+                }
+            }
+            return list;
         }
 
         private JObject leaderboard(Connection connection, Tournament t)
@@ -534,6 +566,7 @@ namespace ServerStandIn
             lobby["enableWatchAll"] = t.setup["videoCallEnabled"];
             lobby["showPlayerPersonalData"] = t.arbiters.Any(a => (long)a["playerId"] == connection.Account.playerId);
             connection.Send(lobby);
+            if (t.teams.Count > 0) connection.Send(teams(connection, t));
             connection.Send(leaderboard(connection, t));
             connection.Send(pairingList(connection, t));
             connection.Send(prizeInfo(connection, t));
@@ -558,7 +591,7 @@ namespace ServerStandIn
                 }
                 return prizeCategory;
             }));
-            response["teamList"] = new JArray();
+            response["teamList"] = teamList(t);
             return response;
         }
 
@@ -851,6 +884,7 @@ namespace ServerStandIn
             }
             foreach (Connection c in lobby)
             {
+                if (t.teams.Count > 0) c.Send(teams(c, t));
                 c.Send(leaderboard(c, t));
             }
         }
@@ -894,10 +928,15 @@ namespace ServerStandIn
         {
             Tournament t = tournamentOf(request);
             if (t == null) return;
+            connection.Send(teams(connection, t));
+        }
+
+        private JObject teams(Connection connection, Tournament t)
+        {
             JObject response = frame(connection, Ids.TournamentTeamList);
             response["tID"] = t.tID;
-            response["teamList"] = new JArray();
-            connection.Send(response);
+            response["teamList"] = teamList(t);
+            return response;
         }
 
         // The results: the tournament completes and every lobby gets its winners
@@ -1101,6 +1140,7 @@ namespace ServerStandIn
             foreach (Connection l in inLobby(t.tID))
             {
                 l.Send(pairingList(l, t));
+                if (t.teams.Count > 0) l.Send(teams(l, t));
                 l.Send(leaderboard(l, t));
             }
         }

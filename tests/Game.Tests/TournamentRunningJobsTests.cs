@@ -18,7 +18,7 @@ namespace Game.Tests
         const string Certificates = "PopupLayer/layer2/TournamentCertificatePopup";
         static readonly string[] Menu = { "call TournamentLobbyController/layer1/menu_icon OnMenuClick", "wait 0.5" };
 
-        /// <summary>The arbiter opens a tournament of My Academy's running list: 0 the running Swiss, 1 the one in its last round.</summary>
+        /// <summary>The arbiter opens a tournament of My Academy's running list: 0 the running Swiss, 1 the one in its last round, 2 the team one.</summary>
         static string[] ArbiterInLobby(int row, params string[] more)
         {
             return Then(Then(LogIn("arbiter@knights.test", "arbiter1"), "call LobbyController/layer2/Player_buttons OnTournamentClick", "wait 2",
@@ -68,25 +68,65 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ThePairingChecksAskForPlayersAndATickedCategory()
+        public void ThePairingChecksAskForPlayersFittingRoundsAndATickedCategory()
         {
+            const string Type = "PopupLayer/layer2/TournamentPairingTypePopup";
+            const string Rounds = Type + "/BasePopupPrefab/popupView/categoryPanelList";
             using (Programs programs = new Programs())
             {
-                // (the arbiter first: the coach's new tournament would change the arbiter's list)
-                string unticked = LastScreen(programs.Run(programs.Device(), ArbiterInLobby(0, Menu[0], Menu[1],
+                // (the arbiter first: the coach's new tournament would change the arbiter's list); then 4 rounds for the Swiss's 4 players
+                string[] screens = Screens(programs.Run(programs.Device(), ArbiterInLobby(0, Menu[0], Menu[1],
                     "call PopupLayer/layer1/MenuPopUp OnPairingClick", "wait 2",
                     "call " + Announce + "/BasePopupPrefab/popupView/pairingTimePanelList OnDoPairingCheckClick",
-                    "call " + Announce + " OnStartPairingClick", "wait 0.5", "show")));
-                Assert.Contains("Toast/messageText  \"Please select at least 1 category's Do Pairing.\"", unticked);
+                    "call " + Announce + " OnStartPairingClick", "wait 0.5", "show",
+                    Menu[0], Menu[1], "call PopupLayer/layer1/MenuPopUp OnTournamentSetupClick", "wait 1",
+                    "call PopupLayer/layer2/TournamentSetupEditPopup/BasePopupPrefab/popupView/editPanel OnTournamentTypeClick", "wait 0.5",
+                    "type " + Rounds + "/numberOfRounds 4", "call " + Rounds + " OnNumberOfRoundsChanged", "call " + Type + " OnSaveClick", "wait 0.5",
+                    "call PopupLayer/layer2/TournamentSetupEditPopup OnUpdateTournamentClick", "wait 2",
+                    Menu[0], Menu[1], "call PopupLayer/layer1/MenuPopUp OnPairingClick", "wait 1", "show")));
+                Assert.Contains("Toast/messageText  \"Please select at least 1 category's Do Pairing.\"", screens[1]);
+                Assert.Contains("headerText  \"Players - Rounds Mismatch\"", screens[2]);
+                Assert.Contains("messageText  \"Category Open has 4 players, but the number of Rounds is 4.", screens[2]);
                 Assert.DoesNotContain("<- 1600091", programs.ServerConsole);
+                // A new round robin of 5 rounds: no players yet, then the Evening Batch's 6 fit its rounds
                 const string info = "PopupLayer/layer2/CreateTournamentPopup/BasePopupPrefab/popupView/tournamentInfoPanel";
-                string none = LastScreen(programs.Run(programs.Device(), Then(LogIn("coach@knights.test", "coach123"),
+                string[] coach = Screens(programs.Run(programs.Device(), Then(LogIn("coach@knights.test", "coach123"),
                     "call LobbyController/layer2/Player_buttons OnTournamentClick", "wait 2", "call PopupLayer/layer2/TournamentListPopup OnClickCreate", "wait 2",
-                    "type " + info + "/tournamentNameInput Knights Winter Swiss", "call " + info + " OnTournamentNameChanged",
+                    "call " + info + " OnTournamentTypeClick", "wait 0.5", "call " + Type + " OnTournamentTypeClick", "wait 0.5",
+                    "call PopupLayer/layer2/RangeSelectionPopup/BasePopupPrefab/popupView/listItem(Clone) OnSelect", "wait 0.5",
+                    "type " + Rounds + "/numberOfRounds 5", "call " + Rounds + " OnNumberOfRoundsChanged", "call " + Type + " OnSaveClick", "wait 0.5",
+                    "type " + info + "/tournamentNameInput Knights Winter League", "call " + info + " OnTournamentNameChanged",
                     "call PopupLayer/layer2/CreateTournamentPopup OnCreateTournamentClick", "wait 1",
                     "call PopupLayer/layer2/TournamentCreationConfirmationPopup OnConfirmButtonClick", "wait 3",
-                    Menu[0], Menu[1], "call PopupLayer/layer1/MenuPopUp OnPairingClick", "wait 1", "show")));
-                Assert.Contains("headerText  \"Add Players\"", none);
+                    Menu[0], Menu[1], "call PopupLayer/layer1/MenuPopUp OnPairingClick", "wait 1", "show",
+                    "call PopupLayer/layer2/TournamentAddParticipantsPopup/BasePopupPrefab/popupView/selectionViewList/dynamicScrollView/viewPrototype_0 OnClick",
+                    "call PopupLayer/layer2/TournamentAddParticipantsPopup OnAddParticipantsClick", "wait 2",
+                    Menu[0], Menu[1], "call PopupLayer/layer1/MenuPopUp OnPairingClick", "wait 1", "show",
+                    "call PopupLayer/layer2/RoundRobinPairingPopup OnStartPairingClick", "wait 2", "show")));
+                Assert.Contains("headerText  \"Add Players\"", coach[1]);
+                Assert.Contains("RoundRobinPairingPopup(Clone)/BasePopupPrefab(Clone)/popupView/categoryPairingList/doPairingText  \"Do 1st round pairing\"", coach[2]);
+                Assert.Contains("TournamentInfoView(Clone)/roundsInfo  \"1 / 5\"", coach[3]);
+            }
+        }
+
+        [Fact]
+        public void ATeamTournamentStandsAndAnnouncesItsWinnersByTeam()
+        {
+            const string Winners = "TournamentWinnersDisplay(Clone)/categoryContent/tournamentCategoryWinnerReference_";
+            using (Programs programs = new Programs())
+            {
+                // Knights Team Cup, round 1: Kabir (Kings) beat Arjun (Queens), Diya (Queens) drew with Anita (Kings)
+                string[] screens = Screens(programs.Run(programs.Device(), ArbiterInLobby(2, "call " + Bar + " SelectedLeaderboard", "wait 1", "show",
+                    Menu[0], Menu[1], "call PopupLayer/layer1/MenuPopUp OnResultsAnnouceClick", "wait 1", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 3", "show")));
+                Assert.Contains("TournamentInfoView(Clone)/playersJoined  \"4\"", screens[1]);
+                Assert.Contains("referenceTeam_0/teamNameText  \"1: Knights Kings\"", screens[1]);
+                Assert.Contains("referenceTeam_0/scoreText  \"1.5\"", screens[1]);
+                Assert.Contains("referenceTeam_0/listHolder/rankList(Clone)/nameText  \"Anita Desai\"", screens[1]);
+                Assert.Contains("referenceTeam_1/teamNameText  \"2: Knights Queens\"", screens[1]);
+                Assert.DoesNotContain("PlayerListToExcludePopup", screens[1]);
+                Assert.Contains(Winners + "0/winnerList/teamFirstWinnerHeader/playerName  \"Knights Kings\"", screens[2]);
+                Assert.Contains(Winners + "0/winnerList/teamFirstWinnerHeader/pointsGained  \"Points : 1.5 / 2\"", screens[2]);
+                Assert.Contains(Winners + "1/winnerList/teamSecondWinnerHeader/playerName  \"Knights Queens\"", screens[2]);
             }
         }
 
@@ -251,6 +291,31 @@ namespace Game.Tests
                 string moved = DateTime.ParseExact(row, "hh:mmtt", System.Globalization.CultureInfo.InvariantCulture).AddHours(2).ToString("hh:mmtt", System.Globalization.CultureInfo.InvariantCulture);
                 Assert.Contains("referencePairingLink_1/currentTimeSlotText  \"" + moved + "\"", screens[3]);
                 Assert.Contains("referencePairingLink_1/currentTimeSlotText  \"" + moved + "\"", asked[2]);
+            }
+        }
+
+        [Fact]
+        public void AnOpponentRefusesATimeSlotWithAReasonAndTheNextRequestIsWithdrawn()
+        {
+            const string Request = "PopupLayer/layer2/TimeslotChangeRequestPopup";
+            const string Reason = "PopupLayer/layer2/TimeslotChangeReasonPopup";
+            string[] ask = { "call " + Pairing + "/referencePairingLink_1 OnTimeChangeClick", "wait 1.5",
+                "call " + Request + "/BasePopupPrefab/popupView/leftTimeSlot(Clone)[1] OnTimeSlotSelect",
+                "call " + Request + "/BasePopupPrefab/popupView/predefinedMessageList OnRowClick", "call " + Request + " OnRequestOpponentClick", "wait 1" };
+            using (Programs programs = new Programs())
+            {
+                System.Diagnostics.Process diya = programs.Launch(programs.Device(), PlayerInLobby("diya@knights.test", "wait 25",
+                    "call PopupLayer/layer2/TimeslotChangeResponsePopup OnRejectTimeSlot", "wait 1", "call " + Reason + " OnSelectReasonClick", "wait 0.3", "show",
+                    "call " + Reason + "/BasePopupPrefab/popupView/predefinedMessageList(Clone)[1] OnRowClick", "call " + Reason + " OnSelectReasonClick", "wait 1"));
+                Until(() => programs.ServerConsole.Contains("-> 1600017"));
+                string[] screens = Screens(programs.Run(programs.Device(), PlayerInLobby("kabir@knights.test", Then(Then(ask, "wait 16", "show"), Then(ask,
+                    "call " + Pairing + "/referencePairingLink_1 OnTimeChangeClick", "wait 1", "call PopupLayer/layer2/RequestedTimeSlotDisplayPopup OnCancelTimeSlot", "wait 0.5",
+                    "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 1.5", "call " + Pairing + "/referencePairingLink_1 OnTimeChangeClick", "wait 1.5", "show")))));
+                Assert.Contains("Toast/messageText  \"Please select a reason for reschedule.\"", LastScreen(Finish(diya)));
+                Assert.Contains("InformationPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Open - Change Rejected\"", screens[1]);
+                Assert.Contains("Reason : Not feeling well.", screens[1]);
+                Assert.Contains("TimeslotChangeRequestPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Request for Reschedule\"", screens[2]);
+                Assert.Contains("<- 1600028", programs.ServerConsole);
             }
         }
 

@@ -103,7 +103,7 @@ public class TournamentLeaderboard : MonoBehaviour
         SnapToMyPosition();
         referenceRank.gameObject.SetActive(false);
         referenceTeam.gameObject.SetActive(false);
-        return playerList?.Count ?? 0;
+        return playerCount; // counted before createData takes the team players out of playerList
     }
 
     /// <summary>
