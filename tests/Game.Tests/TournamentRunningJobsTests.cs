@@ -34,7 +34,8 @@ namespace Game.Tests
             using (Programs programs = new Programs())
             {
                 string[] screens = Screens(programs.Run(programs.Device(), ArbiterInLobby(1, "show",
-                    "call " + Bar + " SelectedLeaderboard", "wait 1", "show", "call " + Bar + " SelectedPrizes", "wait 1", "show")));
+                    "call " + Bar + " SelectedLeaderboard", "wait 1", "show", "type TournamentLobbyController/layer1/TournamentInfoView/searchInput kabir",
+                    "call TournamentLobbyController/layer1/TournamentInfoView OnSearch kabir", "wait 0.5", "show", "call " + Bar + " SelectedPrizes", "wait 1", "show")));
                 Assert.Contains("TournamentInfoView(Clone)/tournamentName  \"Knights Weekend Rapid\"", screens[1]);
                 Assert.Contains("TournamentInfoView(Clone)/roundsInfo  \"2 / 2\"", screens[1]);
                 Assert.Contains("yourTableNumberText  \"You are the Chief Arbiter\"", screens[1]);
@@ -42,8 +43,10 @@ namespace Game.Tests
                 Assert.Contains("referenceRank_0/nameText  \"Arjun Mehta\"", screens[2]);
                 Assert.Contains("referenceRank_0/ratingText  \"1\"", screens[2]);
                 Assert.Contains("referenceRank_3/nameText  \"Kabir Nair\"", screens[2]);
-                Assert.Contains("itemPrototype_0/categoryName  \"Main Category\"", screens[3]);
-                Assert.Contains("prizeInfoRow(Clone)/cashPrize  \"₹ 1,000 + \"", screens[3]);
+                Assert.Contains("referenceRank_0/nameText  \"Kabir Nair\"", screens[3]);
+                Assert.DoesNotContain("referenceRank_1/", screens[3]);
+                Assert.Contains("itemPrototype_0/categoryName  \"Main Category\"", screens[4]);
+                Assert.Contains("prizeInfoRow(Clone)/cashPrize  \"₹ 1,000 + \"", screens[4]);
             }
         }
 
