@@ -72,7 +72,7 @@ public class CourseAnswerWindow : MonoBehaviour
 
         Board.Instance.ShowQuestionAndHint(titleStr, this.question.hint);
 
-        if(this.question.type != (int)CourseQuestionType.Evaluation)
+        if(this.question.type != (int)CourseQuestionType.Evaluation && this.question.type != (int)CourseQuestionType.MarkOnBoard) // MarkOnTheBoardAnswerWindow clears the squares and turns selection on itself
         {
             Scene0Controller.Instance.CallAfterDelay(0.1f, () => {
                 Board.Instance.IsBoardSquareSelection = false;

@@ -322,9 +322,13 @@ namespace ServerStandIn
                 return;
             }
             List<JObject> answers = ((JArray)question["answerList"] ?? new JArray()).Cast<JObject>().Where(a => ((int?)a["invalidMoveNo"] ?? 0) == 0).ToList();
-            JObject right = answers.FirstOrDefault(a => sameAnswer(a, trying));
+            // Identify Chessmen keeps the piece's value in variationName
+            string[] parts = (int)question["type"] == 6 ? new[] { "moveNames", "moveNotations", "variationName" } : new[] { "moveNames", "moveNotations" };
+            JObject right = answers.FirstOrDefault(a => parts.All(p => words(a[p]) == words(trying[p])));
             CourseWork work = state.WorkOf(account, qID);
-            if (right == null && work.status != 3)
+            // a wrong try gives a part that no right answer holds; nothing given, a line on its way, squares or options still being picked are none
+            string[] given = parts.Where(p => words(trying[p]) != "").ToArray();
+            if (right == null && work.status != 3 && given.Length > 0 && !answers.Any(a => given.All(p => words(trying[p]).Split(' ').All(w => words(a[p]).Split(' ').Contains(w)))))
             {
                 work.wrongAttempts.Add(trying);
             }
@@ -339,10 +343,9 @@ namespace ServerStandIn
         }
 
         // Answers compare word by word, in any order (marked squares, notations), and case aside
-        private static bool sameAnswer(JObject answer, JObject given)
+        private static string words(JToken text)
         {
-            Func<JToken, string> words = t => string.Join(" ", ((string)t ?? "").ToLowerInvariant().Split(' ', StringSplitOptions.RemoveEmptyEntries).OrderBy(w => w));
-            return words(answer["moveNames"]) == words(given["moveNames"]) && words(answer["moveNotations"]) == words(given["moveNotations"]);
+            return string.Join(" ", ((string)text ?? "").ToLowerInvariant().Split(' ', StringSplitOptions.RemoveEmptyEntries).OrderBy(w => w));
         }
 
         [Handles(Ids.SubmitCourseAnswerRequest)]
