@@ -326,9 +326,9 @@ namespace ServerStandIn
             string[] parts = (int)question["type"] == 6 ? new[] { "moveNames", "moveNotations", "variationName" } : new[] { "moveNames", "moveNotations" };
             JObject right = answers.FirstOrDefault(a => parts.All(p => words(a[p]) == words(trying[p])));
             CourseWork work = state.WorkOf(account, qID);
-            // a wrong try gives a part that no right answer holds; nothing given, a line on its way, squares or options still being picked are none
+            // a wrong try gives a part that no right answer holds; nothing given, a line on its way, squares, options or a notation still being picked are none
             string[] given = parts.Where(p => words(trying[p]) != "").ToArray();
-            if (right == null && work.status != 3 && given.Length > 0 && !answers.Any(a => given.All(p => words(trying[p]).Split(' ').All(w => words(a[p]).Split(' ').Contains(w)))))
+            if (right == null && work.status != 3 && given.Length > 0 && !answers.Any(a => given.All(p => words(trying[p]).Split(' ').All(w => words(a[p]).Split(' ').Any(x => x.StartsWith(w))))))
             {
                 work.wrongAttempts.Add(trying);
             }

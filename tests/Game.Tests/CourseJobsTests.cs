@@ -44,7 +44,7 @@ namespace Game.Tests
                     "call " + Rows + "folderList ClickedOnMe", "call " + Rows + "fileList ClickedOnMe", "wait 1", "show")));
                 Assert.Contains("headerText  \"My Database\"", screens[1]);
                 Assert.Contains("folderList/nameText  \"Knights Courses\"", screens[1]);
-                Assert.Contains("folderList/questionCountText  \"Total : 9\"", screens[1]);
+                Assert.Contains("folderList/questionCountText  \"Total : 12\"", screens[1]);
                 Assert.Contains("pathList  \"/<link=\"0\"> Knights Courses </link>/ Beginners\"", screens[2]);
                 Assert.Contains("fileList/nameText  \"First Steps\"", screens[2]);
                 Assert.Contains("headerText  \"Knights Courses\"", screens[3]);
@@ -203,7 +203,7 @@ namespace Game.Tests
                     "call " + Homework + "7 OnSolveClick", "wait 3", "type " + Answer + "RelativeValueAnswerWindow/whiteValue 38", "call " + Answer + "RelativeValueAnswerWindow OnSubmitClick", "wait 0.3", "show", CloseInformation,
                     "type " + Answer + "RelativeValueAnswerWindow/blackValue 39", "call " + Answer + "RelativeValueAnswerWindow OnAnswerInput", "call " + Answer + "RelativeValueAnswerWindow OnSubmitClick", "wait 0.3", "show")));
                 Assert.Contains("headerText  \"My Course\"", screens[1]);
-                Assert.Contains("folderList/questionCountText  \"0 / 8\"", screens[1]);
+                Assert.Contains("folderList/questionCountText  \"0 / 11\"", screens[1]);
                 Assert.Contains("fileList(Clone)/nameText  \"Openings\"", screens[2]);
                 Assert.Contains("fileList(Clone)/lockIcon", screens[2]);
                 Assert.Contains("itemProtoype_0/solveButtonText  \"Read\"", screens[3]);
@@ -224,6 +224,67 @@ namespace Game.Tests
             }
         }
 
+        const string Information = "popupView/messageText  ";
+        const string End = "call PopupLayer/layer2/ConfirmationPopup OnNoClick";
+
+        [Fact]
+        public void AStudentIdentifiesAChessmanMarksSquaresAndWritesANotation()
+        {
+            using (Programs programs = new Programs())
+            {
+                string identify = Answer + "IdentifyChessmenAnswerWindow", mark = Answer + "MarkOnTheBoardAnswerWindow", notation = Answer + "WriteBoardNotationAnswerWindow";
+                string square = "click GameTableController/layer2/Board/squaresHolder/Square"; // a1 = 0, h8 = 63
+                string[] screens = Screens(programs.Run(programs.Device(), Then(LogIn("riya@knights.test", "student1"), "call " + Rows + "folderList ClickedOnMe", "wait 0.3",
+                    "call " + Rows + "fileList ClickedOnMe", "wait 1", "call " + Homework + "6 OnSolveClick", "wait 3", "call " + identify + " OnSubmitClick", "wait 0.3", "show", CloseInformation,
+                    "call " + identify + "/pieceNameListHolder/buttonList(Clone) OnNotationSelect", "call " + identify + "/pieceRepresentationListHolder/buttonList(Clone) OnNotationSelect",
+                    "call " + identify + "/pieceValueListHolder/buttonList(Clone)[1] OnNotationSelect", "wait 0.5", "call " + identify + " OnSubmitClick", "wait 1", "show", End, "wait 3",
+                    "call " + Homework + "5 OnSolveClick", "wait 3", "call " + mark + " OnSubmitClick", "wait 0.3", "show", CloseInformation,
+                    square + "[27]", square + "[28]", square + "[44]", "wait 0.5", "call " + mark + " OnSubmitClick", "wait 0.3", "show", CloseInformation,
+                    square + "[44]", square + "[35]", square + "[36]", "wait 0.5", "call " + mark + " OnSubmitClick", "wait 1", End, "wait 3",
+                    "call " + Homework + "4 OnSolveClick", "wait 3", "call " + notation + "/filesButtonHolder/buttonList(Clone)[3] OnNotationSelect",
+                    "call " + notation + "/ranksButtonHolder/buttonList(Clone) OnNotationSelect", "wait 0.5", "call " + notation + " OnSubmitClick", "wait 0.3", "show", CloseInformation,
+                    "call " + notation + "/notationAnswerHolder/notationAnswerList OnBackDeleteClick", "call " + notation + "/ranksButtonHolder/buttonList OnNotationSelect", "wait 0.5",
+                    "call " + notation + " OnSubmitClick", "wait 1", End, "wait 3", "show")));
+                Assert.Contains(Information + "\"Please select the Chessmen Name.\"", screens[1]);
+                Assert.Contains("messageText  \"Your answer has been submitted.\"", screens[2]);
+                Assert.Contains(Information + "\"Please select the answer squares.\"", screens[3]);
+                Assert.Contains(Information + "\"You have given a wrong answer.\\n\\nTry Again!!\"", screens[4]);
+                Assert.Contains("notationAnswerList/notationText  \"e2\"", screens[5]);
+                Assert.Contains(Information + "\"You have given a wrong answer.\\n\\nTry Again!!\"", screens[5]);
+                // Picks on their way to the answer are no wrong tries; a wrong square or notation is one (-2)
+                Assert.Contains("itemProtoype_6/scoreValue  \"15\"", screens[6]);
+                Assert.Contains("itemProtoype_5/scoreValue  \"13\"", screens[6]);
+                Assert.Contains("itemProtoype_4/scoreValue  \"13\"", screens[6]);
+            }
+        }
+
+        [Fact]
+        public void AStudentSolvesAPuzzleReplaysAGameAndPlaysItsMove()
+        {
+            using (Programs programs = new Programs())
+            {
+                string puzzle = Answer + "PuzzleAnswerWindow/puzzleSolver", game = Answer + "GameAnswerWindow";
+                Func<int, int, string[]> move = (piece, square) => new[] { "call GameTableController/layer2/Board/pawnsLayer/SinglePawn[" + piece + "] ProcessMouseDown", "wait 0.3",
+                    "call GameTableController/layer2/Board/squaresHolder/Square[" + square + "] ProcessPointerClick", "wait 1.5" }; // pieces in FEN order, a1 = 0
+                string[] screens = Screens(programs.Run(programs.Device(), Then(LogIn("riya@knights.test", "student1"), Then(new[] { "call " + Rows + "folderList ClickedOnMe", "wait 0.3",
+                    "call " + Rows + "fileList(Clone)[1] ClickedOnMe", "wait 1", "call " + Homework + "0 OnSolveClick", "wait 3", "call " + puzzle + " OnSubmitClick", "wait 0.3", "show", CloseInformation },
+                    Then(move(16, 36), Then(new[] { "call " + puzzle + " OnSubmitClick", "wait 0.3", "show", CloseInformation, "call " + puzzle + "/variationParent/PuzzleVariationPanel OnDeleteClick", "wait 1" },
+                    Then(move(16, 53), Then(new[] { "call " + puzzle + " OnSubmitClick", "wait 1", End, "wait 3",
+                    "call " + Homework + "1 OnSolveClick", "wait 3", "call " + game + "/pgnHolder OnLeftArrowClick", "wait 0.5", "show", "call " + game + " OnSubmitClick", "wait 1", End, "wait 3",
+                    "call " + Homework + "2 OnSolveClick", "wait 3", "call " + game + "/puzzleSolver/variationParent/PuzzleVariationPanel OnEditClick", "wait 0.5" },
+                    Then(move(30, 26), "show", "call " + game + "/puzzleSolver OnSubmitClick", "wait 1", CloseInformation, "wait 3", "show")))))))));
+                Assert.Contains(Information + "\"Please provide solution for the puzzle\"", screens[1]);
+                Assert.Contains(Information + "\"The given answer is Invalid.\\nPlease either DELETE V-1 or CORRECT it.\"", screens[2]);
+                Assert.Contains("pgnHolder/pgnText  \"<color=#BBBBBB>", screens[3]);
+                Assert.Contains("<color=#FFFFFF><b><size=27>3. Bc4</size></b></color>", screens[3]); // one move back from the end
+                Assert.Contains("PuzzleVariationPanel(Clone)/whiteNotationText  \"1. Bc4\\n\"", screens[4]);
+                // the last of the file: "Finish"; the puzzle with one wrong try (-2), the game to learn and the game's move as answered
+                Assert.Contains("itemProtoype_0/scoreValue  \"13\"", screens[5]);
+                Assert.Contains("itemProtoype_1/scoreValue  \"15\"", screens[5]);
+                Assert.Contains("itemProtoype_2/scoreValue  \"15\"", screens[5]);
+            }
+        }
+
         [Fact]
         public void TheBatchDashboardShowsEachStudentsProgressInAFolderAndAFile()
         {
@@ -239,7 +300,7 @@ namespace Game.Tests
                 Assert.Contains("batchText  \"Batch : Evening Batch\"", screens[1]);
                 Assert.Contains("studentsListView/studentName  \"Riya Sharma\"", screens[1]);
                 Assert.Contains("studentsListView/scoreText  \"Score : 15\"", screens[1]);
-                Assert.Contains("studentsListView/percentCoveredText  \"12%\"", screens[1]);
+                Assert.Contains("studentsListView/percentCoveredText  \"9%\"", screens[1]);
                 Assert.Contains("studentsListView(Clone)/scoreText  \"Score : 0\"", screens[1]);
                 Assert.Contains("headerText  \"First Steps\"", screens[2]);
                 Assert.Contains("questionsListView/questionText  \"The centre\"", screens[2]);
