@@ -289,6 +289,7 @@ public class Square : MonoBehaviour {
                 {
                     AudioObject.Instance.PlayButtonClick();
                     var newPawn = Board.Instance.AddPuzzlePawn(Board.Instance.SelectedPawn.PawnName, Board.Instance.SelectedPawn.transform.localPosition);
+                    Board.Instance.SelectedPawn.PuzzlePawn = false; // placed on the board, as a dragged piece is (SinglePawn.MouseDrag)
                     Board.Instance.SelectedPawn.moveTo(this, false);
                     Board.Instance.SelectedPawn = newPawn;
                 }

@@ -160,6 +160,7 @@ public class SinglePawn : MonoBehaviour {
 			else {
 				AudioObject.Instance.PlayButtonClick ();
 				SinglePawn newPawn = Board.Instance.AddPuzzlePawn(Board.Instance.SelectedPawn.PawnName, Board.Instance.SelectedPawn.transform.localPosition);
+				Board.Instance.SelectedPawn.PuzzlePawn = false;
 				Board.Instance.SelectedPawn.moveTo(mySquare, false);
 				Board.Instance.SelectedPawn = newPawn;
 			}
