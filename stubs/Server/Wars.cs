@@ -121,8 +121,8 @@ namespace ServerStandIn
 
     public partial class GameServer
     {
-        // How long a war waits for its opponents
-        private const long warExpiry = 15 * 60 * 1000;
+        // How long a war waits for its opponents: the seed's warExpiryMinutes
+        private long warExpiry { get { return (long)(((double?)state.Seed["warExpiryMinutes"] ?? 15) * 60 * 1000); } }
 
         [Handles(Ids.NewGameCreationRequest)]
         private void onNewGameCreation(Connection connection, Account account, JObject message)

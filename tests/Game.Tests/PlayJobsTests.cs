@@ -186,6 +186,65 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APremoveMadeOnTheOpponentsTurnIsPlayedOnTheirMove()
+        {
+            using (Programs programs = new Programs())
+            {
+                var (coach, riya) = Game(programs,
+                    Steps("wait 1", Move(12, 36), "wait 0.3", "show", "wait 6", "show"),
+                    Steps("wait 3", Move(21, 21), "wait 3", "show"));
+                string[] coachScreens = Screens(coach);
+                Assert.Contains("Square(Clone)[52]/premoveHighlight", coachScreens[1]);
+                Assert.Contains("Square(Clone)[36]/premoveHighlight", coachScreens[1]);
+                Assert.DoesNotContain("notationItem(Clone)", coachScreens[1]);
+                Assert.Contains("notationItem(Clone)[1]/description  \"1... e5\"", coachScreens[2]);
+                Assert.Contains("notationItem(Clone)[1]/description  \"1... e5\"", riya);
+            }
+        }
+
+        [Fact]
+        public void PiecesPlacedFromThePickerMakeAPuzzleWhoseCastlingRightIsKept()
+        {
+            using (Programs programs = new Programs())
+            {
+                // Tap a picker, then a square; tap the picker left selected to drop it. Pickers: K Q R N B P (0-5); after Pick Black the king's is 6.
+                static string[] Place(int picker, int square) { return new[] { "click " + Board + "pawnsLayer/SinglePawn[" + picker + "]", "wait 0.3", "click " + Board + "squaresHolder/Square[" + square + "]", "wait 0.3" }; }
+                string[] screens = Screens(programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
+                    "call LobbyController/layer2/Player_buttons OnPuzzleClick", "wait 1", "call PopupLayer/layer2/PuzzlePopup OnCreatePuzzleClick", "wait 3",
+                    "call PopupLayer/layer2/UploadGamesMenuPopup OnEmptyBoardClick", "wait 0.5",
+                    Place(0, 4), "click " + Board + "pawnsLayer/SinglePawn[6]", "wait 0.3", Place(2, 7), "click " + Board + "pawnsLayer/SinglePawn[7]", "wait 0.3",
+                    "call GameTableController/layer2/Board OnPickPawnClick", "wait 0.3", Place(6, 60),
+                    "call GameTableController/layer2/Board OnCastlingClick", "wait 0.5", "show", "call PopupLayer/layer2/CastlingOptionsPopup hidePopup", "wait 0.3",
+                    "call GameTableController/layer2/PuzzleCreator OnSolveClick", "wait 1", "call GameTableController/layer2/Board makeMovePawnRequest e1g1 false false true", "wait 1", "show")));
+                Assert.Contains("popupView/whiteKingCheckmark", screens[1]);
+                Assert.DoesNotContain("popupView/whiteKingGreyout", screens[1]);
+                Assert.Contains("popupView/blackKingGreyout", screens[1]);
+                Assert.DoesNotContain("Improper Puzzle", screens[2]);
+                Assert.Contains("PuzzleVariationPanel(Clone)/whiteNotationText  \"1. O-O\\n\"", screens[2]);
+            }
+        }
+
+        [Fact]
+        public void TheAnalysisViewAddsTextAfterAMoveAndAsksBeforeAMoveMidGame()
+        {
+            using (Programs programs = new Programs())
+            {
+                const string holder = "call GameTableController/layer1/TeamGameChat/pgnHolder ";
+                const string computer = Panel + "/panelHolder/TeamSelectionPanel[2]/teamSelectionPanelDynamicScroll/itemPrototype_2 OnRowClick true";
+                string[] screens = Screens(programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
+                    "call LobbyController/layer2/Player_buttons OnCreateWarClick", "wait 2", "call " + Panel + " FightAComputerClicked", "wait 1", "call " + computer, "wait 1",
+                    "call PopupLayer/layer2/CreateWarPopUp OnPlayButtonClicked", "wait 3", Move(20, 28), "wait 1.5", Menu, "wait 0.5",
+                    "call PopupLayer/layer1/GameMenuPopup OnResign", "wait 0.5", "call PopupLayer/layer1/ConfirmationPopup OnYesClick", "wait 3",
+                    "call PopupLayer/layer2/LosePopup hidePopup", "wait 1", holder + "OnTextAfterClick", "wait 0.5", "show",
+                    "call PopupLayer/layer2/PGNAddTextPopup hidePopup", "wait 0.5", holder + "OnLeftArrowClick", "wait 0.5",
+                    "call GameTableController/layer2/Board makeMovePawnRequest e7e5 false false true", "wait 1", "show")));
+                Assert.Contains("PGNAddTextPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Text After the Move\"", screens[1]);
+                Assert.Contains("PGNAddTextPopup(Clone)/BasePopupPrefab(Clone)/popupView/moveText  \"a6\"", screens[1]);
+                Assert.Contains("ConfirmationPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"New Variation?\"", screens[2]);
+            }
+        }
+
+        [Fact]
         public void APgnFileIsListedFromTheUploadMenu()
         {
             using (Programs programs = new Programs())

@@ -88,6 +88,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWarPastItsExpiryCannotBeCancelled()
+        {
+            string seed = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "seed-" + System.Guid.NewGuid().ToString("N") + ".json");
+            System.IO.File.WriteAllText(seed, System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "seed.json"))
+                .Replace("\"warExpiryMinutes\": 15", "\"warExpiryMinutes\": 0.1"));
+            try
+            {
+                using (Programs programs = new Programs(seed))
+                {
+                    string screen = LastScreen(programs.Run(programs.Device(), Then(LogIn("riya@knights.test", "student1"), Then(VsEveningBatch(),
+                        "call " + CreateWar + " OnPlayButtonClicked", "wait 8", "call " + Search + " OnCancelButton", "wait 0.5",
+                        "call PopupLayer/topPopupLayer/ConfirmationPopup OnYesClick", "wait 1.5", "show"))));
+                    Assert.Contains("InformationPopup(Clone)/BasePopupPrefab(Clone)/popupView/messageText  \"Could not cancel the war\"", screen);
+                    Assert.Contains("OpponentsSearchPopup(Clone)/BasePopupPrefab(Clone)/popupView/team2Text  \"Evening Batch\"", screen);
+                }
+            }
+            finally { System.IO.File.Delete(seed); }
+        }
+
+        [Fact]
         public void AJoinerOfAWarWithOpenSlotsWithdraws()
         {
             using (Programs programs = new Programs())
