@@ -225,19 +225,29 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheAnalysisViewAddsTextAfterAMoveAndAsksBeforeAMoveMidGame()
+        public void TheBoardFlipsAndTheAnalysisViewAddsTextAfterAMoveAndAsksBeforeAMoveMidGame()
         {
             using (Programs programs = new Programs())
             {
                 const string holder = "call GameTableController/layer1/TeamGameChat/pgnHolder ";
                 const string computer = Panel + "/panelHolder/TeamSelectionPanel[2]/teamSelectionPanelDynamicScroll/itemPrototype_2 OnRowClick true";
-                string[] screens = Screens(programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
+                const string a1 = "where " + Board + "squaresHolder/Square";
+                string output = programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
                     "call LobbyController/layer2/Player_buttons OnCreateWarClick", "wait 2", "call " + Panel + " FightAComputerClicked", "wait 1", "call " + computer, "wait 1",
-                    "call PopupLayer/layer2/CreateWarPopUp OnPlayButtonClicked", "wait 3", Move(20, 28), "wait 1.5", Menu, "wait 0.5",
+                    "call PopupLayer/layer2/CreateWarPopUp OnPlayButtonClicked", "wait 3", Move(20, 28), "wait 1.5",
+                    a1, Menu, "wait 0.5", "call PopupLayer/layer1/GameMenuPopup OnFlipBoard", "wait 0.5", a1, Menu, "wait 0.5",
                     "call PopupLayer/layer1/GameMenuPopup OnResign", "wait 0.5", "call PopupLayer/layer1/ConfirmationPopup OnYesClick", "wait 3",
                     "call PopupLayer/layer2/LosePopup hidePopup", "wait 1", holder + "OnTextAfterClick", "wait 0.5", "show",
                     "call PopupLayer/layer2/PGNAddTextPopup hidePopup", "wait 0.5", holder + "OnLeftArrowClick", "wait 0.5",
-                    "call GameTableController/layer2/Board makeMovePawnRequest e7e5 false false true", "wait 1", "show")));
+                    "call GameTableController/layer2/Board makeMovePawnRequest e7e5 false false true", "wait 1", "show", a1, holder + "OnFlipClick", "wait 0.5", a1));
+                string[] screens = Screens(output);
+                // a1 goes to the far corner by the game menu, stays there in the analysis view, whose flip brings it back
+                MatchCollection at = Regex.Matches(output, "Square at \\((-?[\\d.]+), (-?[\\d.]+)");
+                Assert.Equal(4, at.Count);
+                Assert.StartsWith("-", at[0].Groups[1].Value);
+                Assert.DoesNotMatch("^-", at[1].Groups[1].Value);
+                Assert.DoesNotMatch("^-", at[2].Groups[1].Value);
+                Assert.StartsWith("-", at[3].Groups[1].Value);
                 Assert.Contains("PGNAddTextPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Text After the Move\"", screens[1]);
                 Assert.Contains("PGNAddTextPopup(Clone)/BasePopupPrefab(Clone)/popupView/moveText  \"a6\"", screens[1]);
                 Assert.Contains("ConfirmationPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"New Variation?\"", screens[2]);

@@ -58,6 +58,7 @@ namespace UnityEngine
                     case "wait": return float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture);
                     case "quit": Application.Quit(); return 0f;
                     case "click": Click(Target(words)); break;
+                    case "where": output.WriteLine(words[1] + " at " + Middle(Target(words))); break;
                     case "drag": Drag(line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)); break;
                     case "type": Type(Target(words), words.Length > 2 ? words[2] : ""); break;
                     case "toggle": Toggle(Target(words)); break;
