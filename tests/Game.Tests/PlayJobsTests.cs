@@ -186,19 +186,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APremoveMadeOnTheOpponentsTurnIsPlayedOnTheirMove()
+        public void APremoveMadeOnTheOpponentsTurnIsPlayedOnTheirMoveAndAVacationIsAnnounced()
         {
             using (Programs programs = new Programs())
             {
                 var (coach, riya) = Game(programs,
                     Steps("wait 1", Move(12, 36), "wait 0.3", "show", "wait 6", "show"),
-                    Steps("wait 3", Move(21, 21), "wait 3", "show"));
-                string[] coachScreens = Screens(coach);
+                    Steps("wait 3", Move(21, 21), "wait 3", "show", Menu, "wait 0.5", "call PopupLayer/layer1/GameMenuPopup OnVacation", "wait 0.5", "show",
+                        "call PopupLayer/layer1/ConfirmationPopup OnNoClick", "wait 1"));
+                string[] coachScreens = Screens(coach), riyaScreens = Screens(riya);
                 Assert.Contains("Square(Clone)[52]/premoveHighlight", coachScreens[1]);
                 Assert.Contains("Square(Clone)[36]/premoveHighlight", coachScreens[1]);
                 Assert.DoesNotContain("notationItem(Clone)", coachScreens[1]);
                 Assert.Contains("notationItem(Clone)[1]/description  \"1... e5\"", coachScreens[2]);
-                Assert.Contains("notationItem(Clone)[1]/description  \"1... e5\"", riya);
+                Assert.Contains("notationItem(Clone)[1]/description  \"1... e5\"", riyaScreens[1]);
+                // Away: the vacation's length is asked, and the line goes out
+                Assert.Contains("ConfirmationPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"On Vacation\"", riyaScreens[2]);
+                Assert.Contains("popupView/customNoText  \"7 Days\"", riyaScreens[2]);
+                Assert.Contains("<- 1100037", programs.ServerConsole);
             }
         }
 
@@ -255,21 +260,25 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APgnFileIsListedFromTheUploadMenu()
+        public void APgnFileIsListedFromTheUploadMenuAndItsGameOpensAsAPuzzle()
         {
             using (Programs programs = new Programs())
             {
                 string file = System.IO.Path.Combine(programs.Device() + "-pgn", "game.pgn");
                 System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
-                System.IO.File.WriteAllText(file, "[Event \"Practice\"]\n[White \"Riya Sharma\"]\n[Black \"Vikram Rao\"]\n[Result \"0-1\"]\n\n1. f3 e5 2. g4 Qh4# 0-1\n");
+                System.IO.File.WriteAllText(file, "[Event \"Back rank\"]\n[White \"Riya Sharma\"]\n[Black \"Vikram Rao\"]\n[Result \"1-0\"]\n[FEN \"6k1/5ppp/8/8/8/8/5PPP/R5K1 w - - 0 1\"]\n\n1. Ra8# 1-0\n");
                 System.Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", file); // the file the open dialog answers with
-                string screen = LastScreen(programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
+                string[] screens = Screens(programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
                     "call LobbyController/layer2/Player_buttons OnPuzzleClick", "wait 1", "call PopupLayer/layer2/PuzzlePopup OnCreatePuzzleClick", "wait 3",
-                    "call PopupLayer/layer2/UploadGamesMenuPopup OnUploadPGNClick", "wait 2", "show")));
+                    "call PopupLayer/layer2/UploadGamesMenuPopup OnUploadPGNClick", "wait 2", "show",
+                    "call PopupLayer/layer2/PGNListPopup/BasePopupPrefab/popupView/warsListHolder/WarsScrollPanel/dynamicScrollPanel/pgnLinkPrefabReference_0 OnCompletedGameClick", "wait 2", "show")));
+                string screen = screens[1];
                 System.Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", null);
                 System.IO.Directory.Delete(System.IO.Path.GetDirectoryName(file), true);
                 Assert.Contains("PGNListPopup(Clone)/BasePopupPrefab(Clone)/popupView/rangeText  \"1-1 of 1\"", screen);
                 Assert.Contains("pgnLinkPrefabReference_0/profilesHolder/PlayerViewNonGame(Clone)/playerName  \"Riya Sharma\"", screen);
+                Assert.Contains("Board(Clone)/puzzleQuestionText  \"White to Play and Checkmate with Medium Difficulty.\"", screens[2]);
+                Assert.Contains("PuzzleVariationPanel(Clone)/whiteNotationText  \"1. Ra8#\\n\"", screens[2]);
             }
         }
     }
