@@ -102,6 +102,7 @@ namespace ServerStandIn
         public long requestedPlayer; // a player's open time-slot change request: who asked, the slots (minutes after the day's first slot) and why
         public List<int> requestedSlots = new List<int>();
         public string requestReason = "";
+        public long whiteTime, blackTime; // an arbiter's replay: the clocks it starts with (ms; 0 the tournament's)
     }
 
     public class Tournament
@@ -1093,6 +1094,9 @@ namespace ServerStandIn
             {
                 game.gameStatus = 0;
                 game.startTime = (long)c["roundsTime"][round - 1] + ((long?)request["timeSlot"] ?? 0) * 60000L;
+                game.whiteTime = (long?)request["whiteTime"] ?? 0;
+                game.blackTime = (long?)request["blackTime"] ?? 0;
+                Console.WriteLine("table " + game.table + " of round " + round + " rescheduled, clocks " + game.whiteTime / 1000 + " s and " + game.blackTime / 1000 + " s");
             }
             JObject response = frame(connection, Ids.RematchResponse);
             response["tID"] = t.tID;
