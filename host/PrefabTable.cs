@@ -190,6 +190,8 @@ public static class PrefabTable
         Fact<TournamentWatchAllPlayersPopup>("selectedCategoryTablesList", new PrefabFact { Elements = 1 });
 
         // Arbiter calls
+        // Arbiter call monitor: its History tab slides between the boards' list and one board's history (ArbiterCallStatusListPopup.onDetailedHistoryClick)
+        Fact<ArbiterCallStatusListPopup>("historyPanelList", new PrefabFact { Holds = new[] { "completedCallsList", "detailedHistoryView" } });
 
         // Puzzles
         // Row prototypes of the puzzle lists and the share list (PuzzleScrollPanel.cs:42, PuzzleParticipantsSelectionPopup.cs:39)
