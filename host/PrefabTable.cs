@@ -189,9 +189,13 @@ public static class PrefabTable
         Fact<TableSelectionPanel>("categoryButtonList", new PrefabFact { Elements = 1 });
         Fact<TournamentWatchAllPlayersPopup>("selectedCategoryTablesList", new PrefabFact { Elements = 1 });
 
-        // Arbiter calls
-        // Arbiter call monitor: its History tab slides between the boards' list and one board's history (ArbiterCallStatusListPopup.onDetailedHistoryClick)
+        // Arbiter calls: the monitor, board history, inviting arbiters
+        // The monitor's History tab slides between the boards' list and one board's history (ArbiterCallStatusListPopup.onDetailedHistoryClick)
         Fact<ArbiterCallStatusListPopup>("historyPanelList", new PrefabFact { Holds = new[] { "completedCallsList", "detailedHistoryView" } });
+
+        // Arbiter calls
+        // The predefined messages popup copies its first row for each message (ArbiterCallPredefinedMessagePopup.createNewViewList)
+        Fact<ArbiterCallPredefinedMessagePopup>("predefinedMessageList", new PrefabFact { Elements = 1 });
 
         // Puzzles
         // Row prototypes of the puzzle lists and the share list (PuzzleScrollPanel.cs:42, PuzzleParticipantsSelectionPopup.cs:39)
