@@ -691,8 +691,9 @@ public class TeamPairing : UIBehaviour, IDynamicScrollViewItem
 	}
 
 	public bool SetNewArbiterCallPairing(ArbiterCallType arbiterCallType, PairingItem pairingItem, TournamentItem tournamentItem, TournamentInfo tournamentInfo,
-		List<TournamentTeam> teamList, bool replaceOld, bool sortAscending, bool isVideoWatch, string searchString)
+		List<TournamentTeam> teamList, bool replaceOld, bool sortAscending, bool isVideoWatch, string searchString, Dictionary<string, DateTime> roundStartTimes = null)
 	{
+		categoryRoundStartTimeList = roundStartTimes ?? categoryRoundStartTimeList; // a list shown empty got none from setData
 		if (tournamentItem.tType == (int)TournamentType.TeamChampionship &&
 			pairingDataList != null && pairingDataList.Count > 0 &&
 			pairingItem.tableNumber != pairingDataList[0].tableNumber)

@@ -1096,10 +1096,11 @@ public class TournamentPairing : MonoBehaviour {
         }
         else
         {
+			setupCategoryRoundStartTimeDictionary(new List<PairingItem> { pairingItem });
 			foreach (TeamPairing teamPairingView in teamPairingList)
 			{
 				if (teamPairingView.SetNewArbiterCallPairing(arbiterCallType, pairingItem, tournamentItem, tournamentInfo, teamList,
-					replaceOld, sortAscending, isVideoWatch, ""))
+					replaceOld, sortAscending, isVideoWatch, "", categoryRoundStartDictionary))
 				{
 					OnSearchInput(searchString, -1);
 					hideMessages();
@@ -1123,7 +1124,7 @@ public class TournamentPairing : MonoBehaviour {
 			}
 			currentTeamPairing.TeamList = this.teamList;
 			currentTeamPairing.SetNewArbiterCallPairing(arbiterCallType, pairingItem, tournamentItem, tournamentInfo, teamList,
-					replaceOld, sortAscending, isVideoWatch, "");
+					replaceOld, sortAscending, isVideoWatch, "", categoryRoundStartDictionary);
 			if (sortAscending)
 			{
 				teamPairingList.Sort(this.sortTeamPairingBasedOnSelectedTimeInAscending);
