@@ -399,7 +399,11 @@ namespace ServerStandIn
             if (!call.attendingArbiters.Contains(account.playerId)) call.attendingArbiters.Add(account.playerId);
             call.callingArbiters.Remove(account.playerId);
             if (call.controllingArbiter == 0) call.controllingArbiter = account.playerId;
-            if (!board.watchers.Contains(account.playerId)) board.watchers.Add(account.playerId);
+            if (!board.watchers.Contains(account.playerId))
+            {
+                board.watchers.Add(account.playerId);
+                sendGame(connection, board); // an arbiter joining from the lobby's monitor is taken to the board
+            }
             sendOnGoing(call);
         }
 
