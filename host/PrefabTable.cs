@@ -192,6 +192,8 @@ public static class PrefabTable
         // Arbiter calls: the monitor, board history, inviting arbiters
         // The monitor's History tab slides between the boards' list and one board's history (ArbiterCallStatusListPopup.onDetailedHistoryClick)
         Fact<ArbiterCallStatusListPopup>("historyPanelList", new PrefabFact { Holds = new[] { "completedCallsList", "detailedHistoryView" } });
+        // The invitation list fills its first arbiter row and copies it for more (ArbiterListPopup.getArbiterView)
+        Fact<ArbiterListPopup>("arbiterViewList", new PrefabFact { Elements = 1 });
 
         // Arbiter calls
         // The predefined messages popup copies its first row for each message (ArbiterCallPredefinedMessagePopup.createNewViewList)
