@@ -192,6 +192,8 @@ public static class PrefabTable
         // Arbiter calls: the monitor, board history, inviting arbiters
         // The monitor's History tab slides between the boards' list and one board's history (ArbiterCallStatusListPopup.onDetailedHistoryClick)
         Fact<ArbiterCallStatusListPopup>("historyPanelList", new PrefabFact { Holds = new[] { "completedCallsList", "detailedHistoryView" } });
+        // A board's history: its call rows from a prototype that carries ArbiterCallHistoryPanel (ArbiterCallBoardHistoryView.setHistoryList)
+        Fact<ArbiterCallBoardHistoryView>("historyPanelReference", new PrefabFact { Carries = typeof(ArbiterCallHistoryPanel) });
         // The invitation list fills its first arbiter row and copies it for more (ArbiterListPopup.getArbiterView)
         Fact<ArbiterListPopup>("arbiterViewList", new PrefabFact { Elements = 1 });
 
