@@ -186,21 +186,99 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APgnFileIsListedFromTheUploadMenu()
+        public void APremoveMadeOnTheOpponentsTurnIsPlayedOnTheirMoveAndAVacationIsAnnounced()
+        {
+            using (Programs programs = new Programs())
+            {
+                var (coach, riya) = Game(programs,
+                    Steps("wait 1", Move(12, 36), "wait 0.3", "show", "wait 6", "show"),
+                    Steps("wait 3", Move(21, 21), "wait 3", "show", Menu, "wait 0.5", "call PopupLayer/layer1/GameMenuPopup OnVacation", "wait 0.5", "show",
+                        "call PopupLayer/layer1/ConfirmationPopup OnNoClick", "wait 1"));
+                string[] coachScreens = Screens(coach), riyaScreens = Screens(riya);
+                Assert.Contains("Square(Clone)[52]/premoveHighlight", coachScreens[1]);
+                Assert.Contains("Square(Clone)[36]/premoveHighlight", coachScreens[1]);
+                Assert.DoesNotContain("notationItem(Clone)", coachScreens[1]);
+                Assert.Contains("notationItem(Clone)[1]/description  \"1... e5\"", coachScreens[2]);
+                Assert.Contains("notationItem(Clone)[1]/description  \"1... e5\"", riyaScreens[1]);
+                // Away: the vacation's length is asked, and the line goes out
+                Assert.Contains("ConfirmationPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"On Vacation\"", riyaScreens[2]);
+                Assert.Contains("popupView/customNoText  \"7 Days\"", riyaScreens[2]);
+                Assert.Contains("<- 1100037", programs.ServerConsole);
+            }
+        }
+
+        [Fact]
+        public void PiecesPlacedFromThePickerMakeAPuzzleWhoseCastlingRightIsKept()
+        {
+            using (Programs programs = new Programs())
+            {
+                // Tap a picker, then a square; tap the picker left selected to drop it. Pickers: K Q R N B P (0-5); after Pick Black the king's is 6.
+                static string[] Place(int picker, int square) { return new[] { "click " + Board + "pawnsLayer/SinglePawn[" + picker + "]", "wait 0.3", "click " + Board + "squaresHolder/Square[" + square + "]", "wait 0.3" }; }
+                string[] screens = Screens(programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
+                    "call LobbyController/layer2/Player_buttons OnPuzzleClick", "wait 1", "call PopupLayer/layer2/PuzzlePopup OnCreatePuzzleClick", "wait 3",
+                    "call PopupLayer/layer2/UploadGamesMenuPopup OnEmptyBoardClick", "wait 0.5",
+                    Place(0, 4), "click " + Board + "pawnsLayer/SinglePawn[6]", "wait 0.3", Place(2, 7), "click " + Board + "pawnsLayer/SinglePawn[7]", "wait 0.3",
+                    "call GameTableController/layer2/Board OnPickPawnClick", "wait 0.3", Place(6, 60),
+                    "call GameTableController/layer2/Board OnCastlingClick", "wait 0.5", "show", "call PopupLayer/layer2/CastlingOptionsPopup hidePopup", "wait 0.3",
+                    "call GameTableController/layer2/PuzzleCreator OnSolveClick", "wait 1", "call GameTableController/layer2/Board makeMovePawnRequest e1g1 false false true", "wait 1", "show")));
+                Assert.Contains("popupView/whiteKingCheckmark", screens[1]);
+                Assert.DoesNotContain("popupView/whiteKingGreyout", screens[1]);
+                Assert.Contains("popupView/blackKingGreyout", screens[1]);
+                Assert.DoesNotContain("Improper Puzzle", screens[2]);
+                Assert.Contains("PuzzleVariationPanel(Clone)/whiteNotationText  \"1. O-O\\n\"", screens[2]);
+            }
+        }
+
+        [Fact]
+        public void TheBoardFlipsAndTheAnalysisViewAddsTextAfterAMoveAndAsksBeforeAMoveMidGame()
+        {
+            using (Programs programs = new Programs())
+            {
+                const string holder = "call GameTableController/layer1/TeamGameChat/pgnHolder ";
+                const string computer = Panel + "/panelHolder/TeamSelectionPanel[2]/teamSelectionPanelDynamicScroll/itemPrototype_2 OnRowClick true";
+                const string a1 = "where " + Board + "squaresHolder/Square";
+                string output = programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
+                    "call LobbyController/layer2/Player_buttons OnCreateWarClick", "wait 2", "call " + Panel + " FightAComputerClicked", "wait 1", "call " + computer, "wait 1",
+                    "call PopupLayer/layer2/CreateWarPopUp OnPlayButtonClicked", "wait 3", Move(20, 28), "wait 1.5",
+                    a1, Menu, "wait 0.5", "call PopupLayer/layer1/GameMenuPopup OnFlipBoard", "wait 0.5", a1, Menu, "wait 0.5",
+                    "call PopupLayer/layer1/GameMenuPopup OnResign", "wait 0.5", "call PopupLayer/layer1/ConfirmationPopup OnYesClick", "wait 3",
+                    "call PopupLayer/layer2/LosePopup hidePopup", "wait 1", holder + "OnTextAfterClick", "wait 0.5", "show",
+                    "call PopupLayer/layer2/PGNAddTextPopup hidePopup", "wait 0.5", holder + "OnLeftArrowClick", "wait 0.5",
+                    "call GameTableController/layer2/Board makeMovePawnRequest e7e5 false false true", "wait 1", "show", a1, holder + "OnFlipClick", "wait 0.5", a1));
+                string[] screens = Screens(output);
+                // a1 goes to the far corner by the game menu, stays there in the analysis view, whose flip brings it back
+                MatchCollection at = Regex.Matches(output, "Square at \\((-?[\\d.]+), (-?[\\d.]+)");
+                Assert.Equal(4, at.Count);
+                Assert.StartsWith("-", at[0].Groups[1].Value);
+                Assert.DoesNotMatch("^-", at[1].Groups[1].Value);
+                Assert.DoesNotMatch("^-", at[2].Groups[1].Value);
+                Assert.StartsWith("-", at[3].Groups[1].Value);
+                Assert.Contains("PGNAddTextPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Text After the Move\"", screens[1]);
+                Assert.Contains("PGNAddTextPopup(Clone)/BasePopupPrefab(Clone)/popupView/moveText  \"a6\"", screens[1]);
+                Assert.Contains("ConfirmationPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"New Variation?\"", screens[2]);
+            }
+        }
+
+        [Fact]
+        public void APgnFileIsListedFromTheUploadMenuAndItsGameOpensAsAPuzzle()
         {
             using (Programs programs = new Programs())
             {
                 string file = System.IO.Path.Combine(programs.Device() + "-pgn", "game.pgn");
                 System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
-                System.IO.File.WriteAllText(file, "[Event \"Practice\"]\n[White \"Riya Sharma\"]\n[Black \"Vikram Rao\"]\n[Result \"0-1\"]\n\n1. f3 e5 2. g4 Qh4# 0-1\n");
+                System.IO.File.WriteAllText(file, "[Event \"Back rank\"]\n[White \"Riya Sharma\"]\n[Black \"Vikram Rao\"]\n[Result \"1-0\"]\n[FEN \"6k1/5ppp/8/8/8/8/5PPP/R5K1 w - - 0 1\"]\n\n1. Ra8# 1-0\n");
                 System.Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", file); // the file the open dialog answers with
-                string screen = LastScreen(programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
+                string[] screens = Screens(programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
                     "call LobbyController/layer2/Player_buttons OnPuzzleClick", "wait 1", "call PopupLayer/layer2/PuzzlePopup OnCreatePuzzleClick", "wait 3",
-                    "call PopupLayer/layer2/UploadGamesMenuPopup OnUploadPGNClick", "wait 2", "show")));
+                    "call PopupLayer/layer2/UploadGamesMenuPopup OnUploadPGNClick", "wait 2", "show",
+                    "call PopupLayer/layer2/PGNListPopup/BasePopupPrefab/popupView/warsListHolder/WarsScrollPanel/dynamicScrollPanel/pgnLinkPrefabReference_0 OnCompletedGameClick", "wait 2", "show")));
+                string screen = screens[1];
                 System.Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", null);
                 System.IO.Directory.Delete(System.IO.Path.GetDirectoryName(file), true);
                 Assert.Contains("PGNListPopup(Clone)/BasePopupPrefab(Clone)/popupView/rangeText  \"1-1 of 1\"", screen);
                 Assert.Contains("pgnLinkPrefabReference_0/profilesHolder/PlayerViewNonGame(Clone)/playerName  \"Riya Sharma\"", screen);
+                Assert.Contains("Board(Clone)/puzzleQuestionText  \"White to Play and Checkmate with Medium Difficulty.\"", screens[2]);
+                Assert.Contains("PuzzleVariationPanel(Clone)/whiteNotationText  \"1. Ra8#\\n\"", screens[2]);
             }
         }
     }
