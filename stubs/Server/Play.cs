@@ -170,7 +170,7 @@ namespace ServerStandIn
 
             JObject chats = frame(connection, Ids.GameChatList);
             chats["boardId"] = board.boardId;
-            chats["chatList"] = new JArray(board.chats);
+            chats["chatList"] = new JArray(board.chats.Where(c => seesChat(board, c, playerId)));
             connection.Send(chats);
         }
 
@@ -244,6 +244,7 @@ namespace ServerStandIn
                 response["blackTimeRemaining"] = board.blackTime;
                 return response;
             });
+            teamMovePlayed(board);
 
             // No legal move left: mate if the side to move is in check, else stalemate
             ChessMoveUtils.Position position = ChessMoveUtils.ParseFEN(board.Fen);
@@ -314,6 +315,17 @@ namespace ServerStandIn
             if (((int?)message["requestType"] ?? 0) == 2)
             {
                 endGame(board, !white, 2); // resigned
+                return;
+            }
+            offerDraw(board, white);
+        }
+
+        // A draw offered to the other side: a player alone answers it, a team votes on it (TeamPlay.cs)
+        private void offerDraw(Board board, bool white)
+        {
+            if ((white ? board.black : board.white).Count > 1)
+            {
+                offerTeamDraw(board, white);
                 return;
             }
             board.drawOfferTeam = white ? Board.WhiteTeamId : Board.BlackTeamId;
@@ -395,7 +407,11 @@ namespace ServerStandIn
             long boardId = (long?)message["boardId"] ?? 0;
             Board board = state.Boards.FirstOrDefault(b => b.boardId == boardId && b.Players.Concat(b.watchers).Contains(account.playerId));
             string text = (string)message["chatMessage"] ?? "";
-            if (board != null && text.Trim().Length > 0)
+            if (board != null && text.Trim().Length > 0 && ((long?)message["teamId"] ?? 0) != 0 && board.Players.Contains(account.playerId))
+            {
+                addTeamChat(board, account, teamIdOf(board, account.playerId), GameChatType.SimpleChat, text); // a line to my team (TeamPlay.cs)
+            }
+            else if (board != null && text.Trim().Length > 0)
             {
                 addGameChat(board, account, 1, text, message["teamId"] ?? 0, message["replyChatId"] ?? 0);
             }
