@@ -281,7 +281,7 @@ namespace Game.Tests
         }
     
         /// <summary>A logged-in player speaking the wire format to the server stand-in, where its own screen is not the job.</summary>
-        sealed class Player : System.IDisposable
+        internal sealed class Player : System.IDisposable
         {
             readonly TcpClient client;
             readonly StreamWriter writer;

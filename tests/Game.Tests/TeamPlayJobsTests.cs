@@ -1,8 +1,11 @@
 using System.Diagnostics;
 using System.Linq;
+using System.Threading;
+using Newtonsoft.Json.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 using static Game.Tests.Programs;
+using Player = Game.Tests.CoachingJobsTests.Player;
 
 namespace Game.Tests
 {
@@ -63,6 +66,64 @@ namespace Game.Tests
                 // The majority resigns for the team
                 Assert.Contains("winTypeText  \"Lost by Resignation\"", riyaScreens[3]);
                 Assert.Contains("winTypeText  \"Won by Resignation\"", coachScreens[3]);
+            }
+        }
+
+        /// <summary>Over the wire: only the team sees its lines and votes; an opponent's vote, two of four and a lapsed vote do nothing; the coach's draw offer is the team's vote.</summary>
+        [Fact]
+        public void OnlyATeamsMajorityActsAndItsLinesStayWithinTheTeam()
+        {
+            using (Programs programs = new Programs())
+            using (Player riya = new Player(programs, "riya@knights.test", "student1"))
+            using (Player coach = new Player(programs, "coach@knights.test", "coach123"))
+            using (Player arjun = new Player(programs, "arjun@knights.test", "student2"))
+            using (Player kabir = new Player(programs, "kabir@knights.test", "student1"))
+            using (Player diya = new Player(programs, "diya@knights.test", "student1"))
+            {
+                riya.Send(new JObject { ["messageId"] = 1500005, ["isRated"] = true, ["institutionId"] = 7, ["gameTemplate"] = new JObject { ["gameType"] = 3, ["duration"] = 300000, ["gameSubVariation"] = 3 } });
+                riya.Send(new JObject { ["messageId"] = 1200019, ["templateId"] = (long)riya.Wait(1500006)[0]["templateId"], ["groupIds"] = new JArray(71) });
+                riya.Wait(1200001);
+                coach.Send(new JObject { ["messageId"] = 1500007, ["gameLinkId"] = 1, ["joinTeamA"] = false });
+                foreach (Player member in new[] { arjun, kabir, diya })
+                {
+                    member.Send(new JObject { ["messageId"] = 1500007, ["gameLinkId"] = 1, ["joinTeamA"] = true });
+                }
+                long boardId = (long)riya.Wait(1400001)[0]["boardId"];
+                Assert.Equal(4, (int)riya.Got(1400001)[0]["maxPlayersInMyTeam"]);
+                JObject Vote(int chatId) { return new JObject { ["messageId"] = 1400015, ["boardId"] = boardId, ["chatId"] = chatId, ["vote"] = true }; }
+
+                riya.Send(new JObject { ["messageId"] = 1400010, ["boardId"] = boardId, ["teamId"] = 1, ["moveNames"] = "f2f3", ["moveNotations"] = "f3", ["isWhiteMove"] = true, ["canVote"] = true });
+                Assert.Equal(2, (int)arjun.Wait(1400014)[0]["chatType"]);
+                coach.Send(Vote(1));
+                riya.Send(Vote(1));
+                arjun.Send(Vote(1));
+                kabir.Send(new JObject { ["messageId"] = 1400012, ["boardId"] = boardId, ["teamId"] = 1, ["chatMessage"] = "Push the kingside" });
+                Assert.Equal(0, (int)riya.Wait(1400014, 2)[1]["chatType"]);
+                Assert.Equal(new long[] { 1002, 1003 }, diya.Wait(1400016, 2)[1]["votedPlayers"].Select(p => (long)p));
+                Thread.Sleep(300);
+                Assert.Empty(coach.Got(1400014));
+                Assert.Empty(coach.Got(1400016));
+                Assert.Empty(coach.Got(1400007));
+
+                kabir.Send(Vote(1));
+                Assert.Equal("f2f3", (string)coach.Wait(1400007)[0]["moveName"]);
+                Assert.Equal("f3", (string)riya.Wait(1400014, 3)[2]["moveNotations"]);
+                diya.Send(Vote(1)); // lapsed with the move
+                coach.Send(new JObject { ["messageId"] = 1400006, ["boardId"] = boardId, ["teamId"] = 2, ["moveName"] = "e7e5" });
+                coach.Send(new JObject { ["messageId"] = 1400008, ["boardId"] = boardId, ["teamId"] = 2, ["requestType"] = 1 });
+                JObject offer = riya.Wait(1400014, 5)[4];
+                Assert.Equal(5, (int)offer["chatType"]);
+                Assert.Equal(3, riya.Got(1400016).Count);
+                Assert.Empty(riya.Got(1400008));
+                foreach (Player member in new[] { riya, arjun, kabir })
+                {
+                    member.Send(Vote((int)offer["chatId"]));
+                }
+                Assert.Equal(5, (int)coach.Wait(1400017)[0]["winType"]);
+
+                // A player who joins the board again gets only the lines of all
+                coach.Send(new JObject { ["messageId"] = 1400018, ["boardId"] = boardId });
+                Assert.Empty(coach.Wait(1400013, 2)[1]["chatList"]);
             }
         }
     }
