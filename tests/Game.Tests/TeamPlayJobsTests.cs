@@ -99,7 +99,7 @@ namespace Game.Tests
                 arjun.Send(Vote(1));
                 kabir.Send(new JObject { ["messageId"] = 1400012, ["boardId"] = boardId, ["teamId"] = 1, ["chatMessage"] = "Push the kingside" });
                 Assert.Equal(0, (int)riya.Wait(1400014, 2)[1]["chatType"]);
-                Assert.Equal(new long[] { 1002, 1003 }, diya.Wait(1400016, 2)[1]["votedPlayers"].Select(p => (long)p));
+                Assert.Equal(new long[] { 1002, 1003 }, diya.Wait(1400016, 2)[1]["votedPlayers"].Select(p => (long)p).OrderBy(p => p));
                 Thread.Sleep(300);
                 Assert.Empty(coach.Got(1400014));
                 Assert.Empty(coach.Got(1400016));
