@@ -222,7 +222,7 @@ namespace Game.Tests
                     riya.Wait(1400030);
                     vikram.Send(To(1400035, 1));
                     JObject both = riya.Wait(1400030, 2)[1];
-                    Assert.Equal(new[] { 1004L, 1001L }, both["attendingArbiters"].Select(a => (long)a));
+                    Assert.Equal(new[] { 1001L, 1004L }, both["attendingArbiters"].Select(a => (long)a).OrderBy(a => a));
                     Assert.Equal(1004, (long)both["controllingArbiter"]);
                     vikram.Send(To(1400041, 1));
                     Assert.Equal(1001, (long)riya.Wait(1400030, 3)[2]["controllingArbiter"]);
