@@ -89,11 +89,11 @@ namespace ServerStandIn
         private Timer clockTimer;
 
         /// <summary>Starts a game between two teams of players on the template's time (wars, tournaments and coaching start theirs here).</summary>
-        public Board StartGame(List<long> white, List<long> black, JObject template, string initialFen, bool isRated, War war = null)
+        public Board StartGame(List<long> white, List<long> black, JObject template, string initialFen, bool isRated, War war = null, long boardId = 0)
         {
             Board board = new Board
             {
-                boardId = state.Boards.Count + 1,
+                boardId = boardId > 0 ? boardId : state.Boards.Count + 1, // a tournament's board keeps its pairing's id
                 white = white.ToList(),
                 black = black.ToList(),
                 template = template,
@@ -151,6 +151,7 @@ namespace ServerStandIn
             setup["isMoveTimeConsidered"] = board.template["isMoveTimeConsidered"] ?? false;
             setup["isPremoveEnabled"] = true;
             connection.Send(setup);
+            sendTournamentGameInfo(connection, board);
 
             JObject players = frame(connection, Ids.PlayerList);
             players["boardId"] = board.boardId;
@@ -442,6 +443,10 @@ namespace ServerStandIn
             if (board != null)
             {
                 sendGame(connection, board);
+            }
+            else
+            {
+                startTournamentGame(boardId, account);
             }
         }
 

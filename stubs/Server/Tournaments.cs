@@ -58,6 +58,7 @@ namespace ServerStandIn
         public const int RescheduleTableRequest = 1600062;
         public const int RescheduleTableResponse = 1600063;
         public const int RematchRequest = 1600064;
+        public const int TournamentGameInfo = 1400024;
         public const int AvailableTimeSlotRequest = 1600020;
         public const int AvailableTimeSlotResponse = 1600021;
         public const int TimeSlotChangeRequest = 1600022;
@@ -95,7 +96,7 @@ namespace ServerStandIn
         public long white;
         public long black;
         public int table;
-        public int gameStatus; // 0 not played yet; 2 white won, 3 black won, 4 draw (the app's scoring in ProfileViewPopUp)
+        public int gameStatus; // 0 not played yet; 1 running; 2 white won, 3 black won, 4 draw (the app's scoring in ProfileViewPopUp)
         public int winType;
         public long boardId;
         public long startTime; // epoch ms
@@ -1057,13 +1058,48 @@ namespace ServerStandIn
         private Board playedTournamentBoard(long boardId)
         {
             var found = tournamentBoard(boardId);
-            if (found == null || found.Value.game.gameStatus == 0) return null;
+            if (found == null || found.Value.game.gameStatus <= 1) return null;
             Pairing game = found.Value.game;
             JObject template = (JObject)found.Value.t.setup["template"];
             Board board = new Board { boardId = boardId, white = new List<long> { game.white }, black = new List<long> { game.black }, template = template, initialFen = (string)template["initialFen"], ended = true,
                 winnerWhite = game.gameStatus == 2 ? true : game.gameStatus == 3 ? (bool?)false : null, winType = game.winType };
             foreach (long player in board.Players) board.ratingBefore[player] = state.FindAccount(player).ratings.FirstOrDefault();
             return board;
+        }
+
+        // A running game of a round (a seed pairing of gameStatus 1): its board starts when one of its players comes to it, which brings both to the table (Play.cs onPlayerJoin)
+        private void startTournamentGame(long boardId, Account account)
+        {
+            var found = tournamentBoard(boardId);
+            if (found == null || found.Value.game.gameStatus != 1) return;
+            Pairing game = found.Value.game;
+            if (game.white == account.playerId || game.black == account.playerId)
+            {
+                StartGame(new List<long> { game.white }, new List<long> { game.black }, (JObject)found.Value.t.setup["template"], null, false, null, boardId);
+            }
+        }
+
+        // The tournament facts of a game at its table, before its players as the app orders them (BaseController.OnCompletedGameInfo): the table's video call reads them (Play.cs sendGame)
+        private void sendTournamentGameInfo(Connection connection, Board board)
+        {
+            var found = tournamentBoard(board.boardId);
+            if (found == null) return;
+            (Tournament t, int categoryId, int round, Pairing game) = found.Value;
+            JObject info = frame(connection, Ids.TournamentGameInfo);
+            info["tID"] = t.tID;
+            info["name"] = t.setup["name"];
+            info["roundNo"] = round;
+            info["tableNo"] = game.table;
+            info["boardNo"] = game.table;
+            info["categoryName"] = state.Category(categoryId)["categoryName"];
+            info["totalRounds"] = category(t, categoryId)["totalRounds"];
+            info["startDate"] = t.setup["startDate"];
+            info["videoEnabled"] = t.setup["videoCallEnabled"];
+            info["selectedTimeSlot"] = selectedTimeSlot(t, game);
+            info["pairingType"] = t.setup["tournamentType"]["tType"];
+            info["allowDraw"] = t.setup["allowDraw"];
+            info["allowResign"] = t.setup["allowResign"];
+            connection.Send(info);
         }
 
         // The tournament facts of a completed game's info (CompletedGameInfoResponse), when its board is a tournament's

@@ -281,7 +281,7 @@ namespace Game.Tests
         }
     
         /// <summary>A logged-in player speaking the wire format to the server stand-in, where its own screen is not the job.</summary>
-        sealed class Player : System.IDisposable
+        internal sealed class Player : System.IDisposable
         {
             readonly TcpClient client;
             readonly StreamWriter writer;
@@ -310,6 +310,31 @@ namespace Game.Tests
             public List<JObject> Got(int messageId) { lock (received) return received.Where(m => (int?)m["messageId"] == messageId).ToList(); }
 
             public void Dispose() { client.Dispose(); }
+        }
+
+        [Fact]
+        public void AStudentPicksAFurtherTaskAfterAskingAndSeesTheCoachEndTheSession()
+        {
+            const string Buttons = "GameTableController/layer1/TeamGameChat/taskPanel/taskQuestionWindow/questionListView/questionButtonList";
+            using (Programs programs = new Programs())
+            using (Player coach = new Player(programs, "coach@knights.test", "coach123"))
+            {
+                coach.Send(new JObject { ["messageId"] = 1800052, ["coachingID"] = 901 });
+                coach.Wait(1800013);
+                Process riya = programs.Launch(programs.Device(), Then(coachingList("riya@knights.test", "student1"), Running, "wait 8",
+                    "call " + Buttons + "(Clone) OnQuestionSelect", "wait 1", "show", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 5", "show"));
+                Thread.Sleep(5000);
+                Until(() => Regex.Matches(programs.ServerConsole, "<- 1800052").Count >= 2); // riya at the table
+                Thread.Sleep(3000);
+                // Two tasks: her table opens the first on its own; the second waits for her to pick it
+                coach.Send(new JObject { ["messageId"] = 1800031, ["coachingID"] = 901, ["taskList"] = new JArray(task("One"), task("Two")) });
+                coach.Wait(1800039, 2);
+                coach.Send(new JObject { ["messageId"] = 1800056, ["coachingID"] = 901 });
+                string[] screens = Regex.Split(Finish(riya), "--- screen ---");
+                Assert.Contains("headerText  \"Pick the Question?\"", screens[1]);
+                Assert.Contains("questionButtonList(Clone)/pickButton", screens[1]);
+                Assert.Contains("messageText  \"Vikram Rao has ended the coaching session.\"", screens[2]);
+            }
         }
 
         static JObject task(string title) { return new JObject { ["title"] = title, ["type"] = 2, ["fen"] = "8/8/8/8/8/8/8/8 w - - 0 1", ["assignedUsers"] = new JArray(1002), ["answerList"] = new JArray(new JObject { ["moveNames"] = "Y" }) }; }

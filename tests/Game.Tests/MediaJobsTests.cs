@@ -153,6 +153,28 @@ namespace Game.Tests
             }
             finally { File.Delete(seed); }
         }
+
+        [Fact]
+        public void AtALiveVideoTournamentTableTheOpponentsVolumeBarSetsTheCallsVolume()
+        {
+            const string Profile = "PopupLayer/layer2/ProfileViewPopUp";
+            using (Programs programs = new Programs())
+            using (CoachingJobsTests.Player kabir = new CoachingJobsTests.Player(programs, "kabir@knights.test", "student1"))
+            {
+                // Diya waits in the lobby; Kabir presses Play on their running game of "Knights Video Blitz" (seed), which brings both to the table
+                var diya = programs.Launch(programs.Device(), Then(LogIn("diya@knights.test", "student1"), "wait 8",
+                    "call GameTableController/layer1/PlayerViewGame[1] ProfilePicClicked", "wait 2", "show",
+                    "click " + Profile + "/BasePopupPrefab/popupView/volumeBar", "call " + Profile + " RemovingFromCloseButton", "wait 1", "show"));
+                Until(() => programs.ServerConsole.Contains("#2 -> 1100011"));
+                System.Threading.Thread.Sleep(1000);
+                kabir.Send(new Newtonsoft.Json.Linq.JObject { ["messageId"] = 1400018, ["boardId"] = 506101 });
+                string[] screens = Screens(Finish(diya));
+                Assert.Contains("GameTableController/layer1/WebRTCVideoCallLayer(Clone)\n", screens[1]);
+                Assert.Contains("PlayerViewGame(Clone)[1]/playerName  \"Kabir Nair\"", screens[1]);
+                Assert.Contains(Profile + "(Clone)/BasePopupPrefab(Clone)/popupView/volumeBar\n", screens[1]);
+                Assert.Contains("PlayerViewGame(Clone)[1]/halfVolumeIcon", screens[2]); // the press at the bar's middle: half the opponent's volume
+            }
+        }
     }
 
     [Collection("app")]
