@@ -49,6 +49,7 @@ namespace ServerStandIn
         public List<JObject> chats = new List<JObject>();
         public long drawOfferTeam;
         public bool ended;
+        public bool paused; // an arbiter is called to the board (Arbiter.cs)
         public bool? winnerWhite;
         public int winType;
         public string endDate = "";
@@ -65,7 +66,7 @@ namespace ServerStandIn
         public long TimeLeft(bool ofWhite)
         {
             long time = ofWhite ? whiteTime : blackTime;
-            return ended || ofWhite != WhiteToMove ? time : time - (State.Now - turnStarted);
+            return ended || paused || ofWhite != WhiteToMove ? time : time - (State.Now - turnStarted);
         }
     }
 
@@ -89,11 +90,11 @@ namespace ServerStandIn
         private Timer clockTimer;
 
         /// <summary>Starts a game between two teams of players on the template's time (wars, tournaments and coaching start theirs here).</summary>
-        public Board StartGame(List<long> white, List<long> black, JObject template, string initialFen, bool isRated, War war = null, long boardId = 0)
+        public Board StartGame(List<long> white, List<long> black, JObject template, string initialFen, bool isRated, War war = null)
         {
             Board board = new Board
             {
-                boardId = boardId > 0 ? boardId : state.Boards.Count + 1, // a tournament's board keeps its pairing's id
+                boardId = state.Boards.Count + 1,
                 white = white.ToList(),
                 black = black.ToList(),
                 template = template,
@@ -173,6 +174,7 @@ namespace ServerStandIn
             chats["boardId"] = board.boardId;
             chats["chatList"] = new JArray(board.chats);
             connection.Send(chats);
+            sendTournamentGame(connection, board);
         }
 
         // The board's players and watchers online, each message framed for them
@@ -443,10 +445,6 @@ namespace ServerStandIn
             if (board != null)
             {
                 sendGame(connection, board);
-            }
-            else
-            {
-                startTournamentGame(boardId, account);
             }
         }
 
