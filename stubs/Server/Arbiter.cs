@@ -216,8 +216,8 @@ namespace ServerStandIn
             });
         }
 
-        // What a player or watcher of a tournament board gets after the game (Play.cs sendGame): TournamentGameInfo, the board's open call
-        private void sendTournamentGame(Connection connection, Board board)
+        // What a player or watcher of a tournament board gets after its BoardSetup and before its players, as the app orders them (BaseController.OnCompletedGameInfo): TournamentGameInfo, which the table's video call reads (Play.cs sendGame)
+        private void sendTournamentGameInfo(Connection connection, Board board)
         {
             var found = tournamentBoard(board.boardId);
             if (found == null) return;
@@ -241,6 +241,11 @@ namespace ServerStandIn
             info["allowDraw"] = t.setup["allowDraw"];
             info["allowResign"] = t.setup["allowResign"];
             connection.Send(info);
+        }
+
+        // What a player or watcher of a tournament board gets after the game (Play.cs sendGame): the board's open call
+        private void sendTournamentGame(Connection connection, Board board)
+        {
             foreach (ArbiterCall call in state.OpenCallsOf(board.boardId))
             {
                 connection.Send(framed(call.status == CallStatus.Requested ? Messages.ArbiterCallResponse(call) : Messages.OnGoingArbiterCall(call), connection));

@@ -152,6 +152,7 @@ namespace ServerStandIn
             setup["isMoveTimeConsidered"] = board.template["isMoveTimeConsidered"] ?? false;
             setup["isPremoveEnabled"] = true;
             connection.Send(setup);
+            sendTournamentGameInfo(connection, board);
 
             JObject players = frame(connection, Ids.PlayerList);
             players["boardId"] = board.boardId;

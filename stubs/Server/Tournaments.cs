@@ -96,7 +96,7 @@ namespace ServerStandIn
         public long white;
         public long black;
         public int table;
-        public int gameStatus; // 0 not played yet; 2 white won, 3 black won, 4 draw (the app's scoring in ProfileViewPopUp)
+        public int gameStatus; // 0 not played yet; 1 running; 2 white won, 3 black won, 4 draw (the app's scoring in ProfileViewPopUp)
         public int winType;
         public long boardId;
         public long startTime; // epoch ms
@@ -1097,7 +1097,7 @@ namespace ServerStandIn
         private Board playedTournamentBoard(long boardId)
         {
             var found = tournamentBoard(boardId);
-            if (found == null || found.Value.game.gameStatus == 0) return null;
+            if (found == null || found.Value.game.gameStatus <= 1) return null;
             Pairing game = found.Value.game;
             JObject template = (JObject)found.Value.t.setup["template"];
             Board board = new Board { boardId = boardId, white = new List<long> { game.white }, black = new List<long> { game.black }, template = template, initialFen = (string)template["initialFen"], ended = true,

@@ -120,8 +120,12 @@ namespace Game.Tests
         /// <summary>The seed with its academy numbered 1, whose members' games at the table are video calls.</summary>
         static string AcademyOneSeed()
         {
-            string seed = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json"))
-                .Replace("\"institutionIdList\": [7]", "\"institutionIdList\": [1]").Replace("\"institutionId\": 7", "\"institutionId\": 1");
+            return SeedCopy(s => s.Replace("\"institutionIdList\": [7]", "\"institutionIdList\": [1]").Replace("\"institutionId\": 7", "\"institutionId\": 1"));
+        }
+
+        static string SeedCopy(Func<string, string> change)
+        {
+            string seed = change(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
             string path = Path.Combine(Path.GetTempPath(), "seed-" + Guid.NewGuid().ToString("N") + ".json");
             File.WriteAllText(path, seed);
             return path;
@@ -149,6 +153,28 @@ namespace Game.Tests
                     Assert.Equal(2, Regex.Matches(programs.ServerConsole, "-> 1100087").Count); // one VideoOptionRequest from each side
                     foreach (string output in new[] { coach, riya })
                         Assert.Contains("GameTableController/layer1/WebRTCVideoCallLayer(Clone)\n", LastScreen(output));
+                }
+            }
+            finally { File.Delete(seed); }
+        }
+
+        [Fact]
+        public void AtALiveVideoTournamentTableTheOpponentsVolumeBarSetsTheCallsVolume()
+        {
+            const string Profile = "PopupLayer/layer2/ProfileViewPopUp";
+            // Diya's game of "Knights Video Blitz" under way: she lands at its table on logging in
+            string seed = SeedCopy(s => s.Replace("[1021, 1022, 0, 506101]", "[1021, 1022, 1, 506101]"));
+            try
+            {
+                using (Programs programs = new Programs(seed))
+                {
+                    string[] screens = Screens(programs.Run(programs.Device(), Then(LogIn("diya@knights.test", "student1"), "wait 2",
+                        "call GameTableController/layer1/PlayerViewGame[1] ProfilePicClicked", "wait 2", "show",
+                        "click " + Profile + "/BasePopupPrefab/popupView/volumeBar", "call " + Profile + " RemovingFromCloseButton", "wait 1", "show")));
+                    Assert.Contains("GameTableController/layer1/WebRTCVideoCallLayer(Clone)\n", screens[1]);
+                    Assert.Contains("PlayerViewGame(Clone)[1]/playerName  \"Kabir Nair\"", screens[1]);
+                    Assert.Contains(Profile + "(Clone)/BasePopupPrefab(Clone)/popupView/volumeBar\n", screens[1]);
+                    Assert.Contains("PlayerViewGame(Clone)[1]/halfVolumeIcon", screens[2]); // the press at the bar's middle: half the opponent's volume
                 }
             }
             finally { File.Delete(seed); }
