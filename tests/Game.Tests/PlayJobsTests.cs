@@ -230,7 +230,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheBoardFlipsAndTheAnalysisViewAddsTextAfterAMoveAndAsksBeforeAMoveMidGame()
+        public void TheBoardFlipsAndTheAnalysisViewAddsTextAndAnAnnotationAfterAMoveAndAsksBeforeAMoveMidGame()
         {
             using (Programs programs = new Programs())
             {
@@ -243,7 +243,8 @@ namespace Game.Tests
                     a1, Menu, "wait 0.5", "call PopupLayer/layer1/GameMenuPopup OnFlipBoard", "wait 0.5", a1, Menu, "wait 0.5",
                     "call PopupLayer/layer1/GameMenuPopup OnResign", "wait 0.5", "call PopupLayer/layer1/ConfirmationPopup OnYesClick", "wait 3",
                     "call PopupLayer/layer2/LosePopup hidePopup", "wait 1", holder + "OnTextAfterClick", "wait 0.5", "show",
-                    "call PopupLayer/layer2/PGNAddTextPopup hidePopup", "wait 0.5", holder + "OnLeftArrowClick", "wait 0.5",
+                    "call PopupLayer/layer2/PGNAddTextPopup hidePopup", "wait 0.5", holder + "OnAnnotationClick", "wait 0.5",
+                    "call PopupLayer/layer2/AnnotationPopup/BasePopupPrefab/popupView/listItem OnSelect", "wait 0.5", holder + "OnLeftArrowClick", "wait 0.5",
                     "call GameTableController/layer2/Board makeMovePawnRequest e7e5 false false true", "wait 1", "show", a1, holder + "OnFlipClick", "wait 0.5", a1));
                 string[] screens = Screens(output);
                 // a1 goes to the far corner by the game menu, stays there in the analysis view, whose flip brings it back
@@ -256,6 +257,7 @@ namespace Game.Tests
                 Assert.Contains("PGNAddTextPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Text After the Move\"", screens[1]);
                 Assert.Contains("PGNAddTextPopup(Clone)/BasePopupPrefab(Clone)/popupView/moveText  \"a6\"", screens[1]);
                 Assert.Contains("ConfirmationPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"New Variation?\"", screens[2]);
+                Assert.Contains("1. a6 !</link>", screens[2]); // the "!" picked in the annotation popup follows the move
             }
         }
 
