@@ -159,10 +159,7 @@ namespace ServerStandIn
                         initialFen = (string)template["initialFen"], isRated = false,
                         whiteTime = (long)template["duration"], blackTime = (long)template["duration"], turnStarted = State.Now
                     });
-                    if (clockTimer == null)
-                    {
-                        clockTimer = new System.Threading.Timer(_ => { lock (state) { tickClocks(); } }, null, 1000, 1000);
-                    }
+                    startClocks();
                 }
         }
 
@@ -182,14 +179,6 @@ namespace ServerStandIn
         {
             Board board = state.Boards.First(b => b.boardId == call.boardId);
             sendToBoard(board, message, board.Players.Concat(board.watchers).Concat(arbitersOf(state.FindTournament(call.tID))));
-        }
-
-        private static JObject framed(JObject message, Connection connection)
-        {
-            JObject copy = (JObject)message.DeepClone();
-            copy["playerId"] = connection.Account.playerId;
-            copy["sessionId"] = connection.SessionId;
-            return copy;
         }
 
         // The clocks stop while an arbiter is called to the board, and run again from then on

@@ -110,10 +110,7 @@ namespace ServerStandIn
                 board.initialFen = ChessMoveUtils.ToFEN(ChessMoveUtils.ParseFEN(null));
             }
             state.Boards.Add(board);
-            if (clockTimer == null)
-            {
-                clockTimer = new Timer(_ => { lock (state) { tickClocks(); } }, null, 1000, 1000);
-            }
+            startClocks();
             foreach (long playerId in board.Players)
             {
                 foreach (Connection connection in connectionsOf(playerId))
@@ -184,6 +181,15 @@ namespace ServerStandIn
             {
                 connection.Send(message(connection));
             }
+        }
+
+        // A copy of the message for one connection: its player and session
+        private static JObject framed(JObject message, Connection connection)
+        {
+            JObject copy = (JObject)message.DeepClone();
+            copy["playerId"] = connection.Account.playerId;
+            copy["sessionId"] = connection.SessionId;
+            return copy;
         }
 
         private Board playingBoard(Connection connection, Account account, JObject message)
@@ -281,6 +287,15 @@ namespace ServerStandIn
         }
 
         // Each second: a flag that fell ends its game; every ten, the clocks go out to the players
+        // The clocks of all boards tick once a second, from the first game on
+        private void startClocks()
+        {
+            if (clockTimer == null)
+            {
+                clockTimer = new Timer(_ => { lock (state) { tickClocks(); } }, null, 1000, 1000);
+            }
+        }
+
         private void tickClocks()
         {
             foreach (Board board in state.Boards.Where(b => !b.ended).ToList())
@@ -293,17 +308,23 @@ namespace ServerStandIn
                 }
                 else if ((State.Now - board.turnStarted) / 1000 % 10 == 9)
                 {
-                    sendToBoard(board, c =>
-                    {
-                        JObject sync = frame(c, Ids.TimeSync);
-                        sync["boardId"] = board.boardId;
-                        sync["isWhiteToPlay"] = white;
-                        sync["whiteTimeRemaining"] = board.TimeLeft(true);
-                        sync["blackTimeRemaining"] = board.TimeLeft(false);
-                        return sync;
-                    });
+                    sendTimeSync(board);
                 }
             }
+        }
+
+        // The clocks as they stand, to the board
+        private void sendTimeSync(Board board)
+        {
+            sendToBoard(board, c =>
+            {
+                JObject sync = frame(c, Ids.TimeSync);
+                sync["boardId"] = board.boardId;
+                sync["isWhiteToPlay"] = board.WhiteToMove;
+                sync["whiteTimeRemaining"] = board.TimeLeft(true);
+                sync["blackTimeRemaining"] = board.TimeLeft(false);
+                return sync;
+            });
         }
 
         [Handles(Ids.GameEndRequest)]
@@ -410,11 +431,15 @@ namespace ServerStandIn
             long boardId = (long?)message["boardId"] ?? 0;
             Board board = state.Boards.FirstOrDefault(b => b.boardId == boardId && b.Players.Concat(b.watchers).Contains(account.playerId));
             string text = (string)message["chatMessage"] ?? "";
-            if (board != null && text.Trim().Length > 0 && ((long?)message["teamId"] ?? 0) != 0 && board.Players.Contains(account.playerId))
+            if (board == null || text.Trim().Length == 0)
+            {
+                return;
+            }
+            if (((long?)message["teamId"] ?? 0) != 0 && board.Players.Contains(account.playerId))
             {
                 addTeamChat(board, account, teamIdOf(board, account.playerId), GameChatType.SimpleChat, text); // a line to my team (TeamPlay.cs)
             }
-            else if (board != null && text.Trim().Length > 0)
+            else
             {
                 addGameChat(board, account, 1, text, message["teamId"] ?? 0, message["replyChatId"] ?? 0);
             }
@@ -431,7 +456,8 @@ namespace ServerStandIn
             }
         }
 
-        private void addGameChat(Board board, Account account, int chatType, string text, JToken teamId, JToken replyChatId)
+        // A line of the board's chat, to the players and watchers online (or only to those given)
+        private JObject addGameChat(Board board, Account account, int chatType, string text, JToken teamId, JToken replyChatId, Action<JObject> fill = null, IEnumerable<long> only = null)
         {
             JObject chat = Messages.Nested(Ids.GameChat, -1);
             chat["boardId"] = board.boardId;
@@ -443,14 +469,10 @@ namespace ServerStandIn
             chat["votedPlayers"] = new JArray();
             chat["replyChatId"] = replyChatId;
             chat["sentTime"] = State.Now;
+            fill?.Invoke(chat);
             board.chats.Add(chat);
-            sendToBoard(board, c =>
-            {
-                JObject copy = (JObject)chat.DeepClone();
-                copy["playerId"] = c.Account.playerId;
-                copy["sessionId"] = c.SessionId;
-                return copy;
-            });
+            sendToBoard(board, c => framed(chat, c), only);
+            return chat;
         }
 
         [Handles(Ids.PlayerJoin)]

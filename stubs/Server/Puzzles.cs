@@ -314,14 +314,10 @@ namespace ServerStandIn
             chat["chatOwner"] = playerPuzzle(account, work);
             chat["variation"] = isVariation ? puzzleVariation((JObject)message["variation"] ?? new JObject()) : null;
             posted.chats.Add(chat);
-            foreach (long id in posted.People)
-                foreach (Connection other in connectionsOf(id))
-                {
-                    JObject copy = (JObject)chat.DeepClone();
-                    copy["playerId"] = id;
-                    copy["sessionId"] = other.SessionId;
-                    other.Send(copy);
-                }
+            foreach (Connection other in posted.People.SelectMany(connectionsOf))
+            {
+                other.Send(framed(chat, other));
+            }
         }
 
         [Handles(Ids.EndDiscussionRequest)]

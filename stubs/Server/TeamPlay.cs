@@ -50,26 +50,11 @@ namespace ServerStandIn
         // A line for one team's players only
         private JObject addTeamChat(Board board, Account owner, long teamId, GameChatType chatType, string text, Action<JObject> fill = null)
         {
-            JObject chat = Messages.Nested(Ids.GameChat, -1);
-            chat["boardId"] = board.boardId;
-            chat["chatId"] = board.chats.Count + 1;
-            chat["teamId"] = teamId;
-            chat["chatType"] = (int)chatType;
-            chat["chatOwner"] = Messages.PlayerGame(owner, board.boardId);
-            chat["chatMessage"] = text;
-            chat["canVote"] = false;
-            chat["votedPlayers"] = new JArray();
-            chat["sentTime"] = State.Now;
-            fill?.Invoke(chat);
-            board.chats.Add(chat);
-            sendToBoard(board, c =>
+            return addGameChat(board, owner, (int)chatType, text, teamId, 0, chat =>
             {
-                JObject copy = (JObject)chat.DeepClone();
-                copy["playerId"] = c.Account.playerId;
-                copy["sessionId"] = c.SessionId;
-                return copy;
+                chat["canVote"] = false;
+                fill?.Invoke(chat);
             }, team(board, teamId));
-            return chat;
         }
 
         // A proposal the team votes on
