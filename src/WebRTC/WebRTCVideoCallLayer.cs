@@ -122,7 +122,7 @@ public class WebRTCVideoCallLayer : BaseVideoCallLayer
                     }                    
                 }
                 //Handle events until there are no more events
-                while (mediaNetwork.Dequeue(out netEvent))
+                while (mediaNetwork != null && mediaNetwork.Dequeue(out netEvent))
                 {
                     HandleNetworkEvent(netEvent);
                 }

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using CommonLib;
 using Messages;
@@ -178,6 +180,34 @@ namespace Game.Tests
                 }
             }
             finally { File.Delete(seed); }
+        }
+
+        [Fact]
+        public void AtATableWhoseSignallingServerIsDownTheCallRejoinsUntilItListensAndLeavingRemovesIt()
+        {
+            int port = AppFixture.FreePort();
+            // Diya at her running "Knights Video Blitz" game, its signalling server at a port where nothing listens yet
+            string seed = SeedCopy(s => s.Replace("[1021, 1022, 0, 506101]", "[1021, 1022, 1, 506101]").Replace("\"signalingServerPort\": 12776", "\"signalingServerPort\": " + port));
+            TcpListener signalling = new TcpListener(IPAddress.Loopback, port);
+            try
+            {
+                using (Programs programs = new Programs(seed))
+                {
+                    var diya = programs.Launch(programs.Device(), Then(LogIn("diya@knights.test", "student1"), "wait 12", "show",
+                        "call GameTableController OnBackButtonClicked", "wait 1", "call PopupLayer/layer1/MenuPopUp OnLogoutClick", "wait 1",
+                        "call PopupLayer/layer2/InformationPopup OnButtonClick", "wait 3", "show"));
+                    Until(() => programs.ServerConsole.Contains("-> 1100087"));
+                    System.Threading.Thread.Sleep(5000); // its first listening failed: the server init failure rejoins every 2 s
+                    signalling.Start();
+                    Until(() => signalling.Pending());
+                    Assert.True(signalling.Pending());
+                    string[] screens = Screens(Finish(diya));
+                    Assert.Contains("GameTableController/layer1/WebRTCVideoCallLayer(Clone)\n", screens[1]);
+                    Assert.Contains("TournamentLobbyController/", screens[2]);
+                    Assert.DoesNotContain("WebRTCVideoCallLayer", screens[2]);
+                }
+            }
+            finally { signalling.Stop(); File.Delete(seed); }
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for Byn.Awrtc (WebRTC video calls): a media network that listens but never reaches a peer; every outgoing connection reports ConnectionFailed.
+// Stand-in for Byn.Awrtc (WebRTC video calls): a media network that listens once its signalling server accepts a connection but never reaches a peer; every outgoing connection reports ConnectionFailed.
 using System;
 using System.Collections.Generic;
 

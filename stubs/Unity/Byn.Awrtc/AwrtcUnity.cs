@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using UnityEngine;
 
 namespace Byn.Awrtc.Unity
@@ -79,8 +81,9 @@ namespace Byn.Awrtc.Unity
     }
 
     /// <summary>
-    /// No signalling server or peer can be reached from here: listening on an address succeeds (ServerInitialized),
-    /// every outgoing connection ends in ConnectionFailed, so no remote media or data ever arrives.
+    /// Listening on an address connects to the signalling server's host and port (TCP): ServerInitialized once it accepts,
+    /// ServerInitFailed when it refuses or cannot be reached. No peer can be reached from here: every outgoing connection
+    /// ends in ConnectionFailed, so no remote media or data ever arrives.
     /// The local video is the frame last fed to the configured virtual device, if any.
     /// </summary>
     class StandInMediaNetwork : IMediaNetwork
@@ -93,6 +96,8 @@ namespace Byn.Awrtc.Unity
         MediaConfigurationState state = MediaConfigurationState.NoConfiguration;
         string configError;
         string serverAddress;
+        TcpClient signalling;
+        Task listening;
         short nextId = 1;
         bool mute;
         bool disposed;
@@ -111,13 +116,14 @@ namespace Byn.Awrtc.Unity
 
         public void StartServer(string address)
         {
-            if (serverAddress != null || string.IsNullOrEmpty(address) || string.IsNullOrEmpty(config.SignalingUrl))
+            if (serverAddress != null || string.IsNullOrEmpty(address) || !Uri.TryCreate(config.SignalingUrl, UriKind.Absolute, out Uri url))
             {
                 pending.Enqueue(new NetworkEvent(NetEventType.ServerInitFailed, ConnectionId.INVALID, null, address));
                 return;
             }
             serverAddress = address;
-            pending.Enqueue(new NetworkEvent(NetEventType.ServerInitialized, ConnectionId.INVALID, null, address));
+            signalling = new TcpClient();
+            listening = signalling.ConnectAsync(url.Host, url.Port);
         }
 
         public ConnectionId Connect(string address)
@@ -138,6 +144,13 @@ namespace Byn.Awrtc.Unity
                     || WebCamTexture.devices.Any(d => d.name == media.VideoDeviceName);
                 state = !media.Video || knownDevice ? MediaConfigurationState.Success : MediaConfigurationState.Failed;
                 if (state == MediaConfigurationState.Failed) configError = "Video device not found: " + media.VideoDeviceName;
+            }
+            if (listening != null && listening.IsCompleted)
+            {
+                bool reached = listening.Status == TaskStatus.RanToCompletion;
+                pending.Enqueue(new NetworkEvent(reached ? NetEventType.ServerInitialized : NetEventType.ServerInitFailed, ConnectionId.INVALID, null, serverAddress));
+                if (!reached) serverAddress = null;
+                listening = null;
             }
             while (pending.Count > 0) events.Enqueue(pending.Dequeue());
         }
@@ -165,6 +178,7 @@ namespace Byn.Awrtc.Unity
         {
             disposed = true;
             serverAddress = null;
+            signalling?.Dispose();
             pending.Clear();
             events.Clear();
         }
