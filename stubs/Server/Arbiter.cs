@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 
 namespace ServerStandIn
@@ -148,6 +149,7 @@ namespace ServerStandIn
         // The running games of the tournaments (a seed pairing of gameStatus 1): boards with the tournament's clocks, made once
         private void startTournamentBoards()
         {
+            startTimer ??= new Timer(_ => { lock (state) { startGamesAtTheirTime(); } }, null, 1000, 1000);
             foreach (Tournament t in state.Tournaments)
                 foreach (Pairing game in t.rounds.Values.SelectMany(r => r).SelectMany(g => g).Where(g => g.gameStatus == 1))
                 {
@@ -161,6 +163,25 @@ namespace ServerStandIn
                     });
                     startClocks();
                 }
+        }
+
+        // An unplayed game whose time comes while the server runs starts then (times already past at the start stay as the seed has them): its board as above,
+        // and its lobby's rows show it running, where its players' Play joins it (PlayerJoin, Play.cs)
+        private Timer startTimer;
+        private long startsCheckedAt = State.EpochMs(State.IndiaNow);
+
+        private void startGamesAtTheirTime()
+        {
+            long now = State.EpochMs(State.IndiaNow);
+            foreach (Tournament t in state.Tournaments)
+            {
+                List<Pairing> due = t.rounds.Values.SelectMany(r => r).SelectMany(g => g).Where(g => g.gameStatus == 0 && g.black > 0 && g.startTime > startsCheckedAt && g.startTime <= now).ToList();
+                if (due.Count == 0) continue;
+                due.ForEach(g => g.gameStatus = 1);
+                startTournamentBoards();
+                foreach (Connection l in inLobby(t.tID)) l.Send(pairingList(l, t));
+            }
+            startsCheckedAt = now;
         }
 
         private Tournament tournamentOfBoard(long boardId)

@@ -245,6 +245,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APlayersGameStartsAtItsTimeAndHerRowsPlayTakesHerToTheTable()
+        {
+            const string Board = "GameTableController/layer2/Board/";
+            string seed = Path.Combine(Path.GetTempPath(), "seed-" + Guid.NewGuid().ToString("N") + ".json"); // "Knights Monthly Swiss" starts at the next minute
+            File.WriteAllText(seed, new Regex("(\"Knights Monthly Swiss\", \"startInMinutes\": )-?\\d+").Replace(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")), "${1}1"));
+            try
+            {
+                using (Programs programs = new Programs(seed))
+                {
+                    string[] screens = Screens(programs.Run(programs.Device(), Then(LogIn("riya@knights.test", "student1"), "call LobbyController/layer2/Player_buttons OnTournamentClick", "wait 2",
+                        "call PopupLayer/layer2/TournamentRulesPopup OnAcceptRightMarkClick", "call PopupLayer/layer2/TournamentRulesPopup OnAcceptButtonClick", "call " + Bar + " SelectedPairing",
+                        "wait " + (61 - DateTime.UtcNow.Second), "show", "call " + Pairing + "/referencePairingLink_0 OnPlayClick", "wait 3",
+                        "call " + Board + "pawnsLayer/SinglePawn[20] ProcessMouseDown", "wait 0.3", "call " + Board + "squaresHolder/Square[28] ProcessPointerClick", "wait 1", "show")));
+                    Assert.Contains("TournamentPairing(Clone)/dynamicScrollPanel/referencePairingLink_0/playButton  [button]", screens[1]);
+                    Assert.Contains("TournamentGameInfoView(Clone)/currentRound  \"Round\\n<color=#F9DE77>1</color>\"", screens[2]);
+                    Assert.Contains("TournamentGameInfoView(Clone)/tableNumber  \"Table (Board)\\n<color=#F9DE77>1 (1)</color>\"", screens[2]);
+                    Assert.Contains("notationItem(Clone)/description  \"1. e4\"", screens[2]);
+                }
+            }
+            finally { File.Delete(seed); }
+        }
+
+        [Fact]
         public void AnArbiterAtAFinishedGamesTableSchedulesItAgain()
         {
             using (Programs programs = new Programs())
