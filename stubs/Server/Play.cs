@@ -56,10 +56,24 @@ namespace ServerStandIn
         public Dictionary<long, int> ratingBefore = new Dictionary<long, int>();
         public int ratingChange;
 
-        public string Fen { get { return ChessMoveUtils.GetFenList(initialFen, string.Join(" ", moves), false).LastOrDefault() ?? initialFen; } }
+        public string Fen { get { return FenAfter(moves.Count); } }
         public bool WhiteToMove { get { return ChessMoveUtils.ParseFEN(Fen).whiteToMove; } }
         public long Increment { get { return (long?)template["incrementTime"] ?? 0; } }
         public int ComputerLevel { get { return (int?)template["computerLevel"] ?? 0; } }
+
+        // The position after the first count moves: their last move FEN holds the colour of that move, the other side is to move
+        public string FenAfter(int count)
+        {
+            string last = ChessMoveUtils.GetFenList(initialFen, string.Join(" ", moves.Take(count)), false).LastOrDefault();
+            if (last == null)
+            {
+                return initialFen;
+            }
+            ChessMoveUtils.Position position = ChessMoveUtils.ParseFEN(last);
+            position.whiteToMove = !position.whiteToMove;
+            return ChessMoveUtils.ToFEN(position);
+        }
+
         public IEnumerable<long> Players { get { return white.Concat(black); } }
 
         // The clock of the side to move runs from the start of its turn

@@ -178,7 +178,7 @@ namespace ServerStandIn
                 chat["canVote"] = false;
             }
             int before = board.moves.Count - 1;
-            string fen = ChessMoveUtils.GetFenList(board.initialFen, string.Join(" ", board.moves.Take(before)), false).LastOrDefault() ?? board.initialFen;
+            string fen = board.FenAfter(before);
             ChessMoveUtils.Position position = ChessMoveUtils.ParseFEN(fen);
             string moveName = board.moves[before];
             foreach (long teamId in new[] { Board.WhiteTeamId, Board.BlackTeamId }.Where(t => team(board, t).Count > 1))

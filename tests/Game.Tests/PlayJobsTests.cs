@@ -257,7 +257,8 @@ namespace Game.Tests
                 Assert.Contains("PGNAddTextPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Text After the Move\"", screens[1]);
                 Assert.Contains("PGNAddTextPopup(Clone)/BasePopupPrefab(Clone)/popupView/moveText  \"a6\"", screens[1]);
                 Assert.Contains("ConfirmationPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"New Variation?\"", screens[2]);
-                Assert.Contains("1. a6 !</link>", screens[2]); // the "!" picked in the annotation popup follows the move
+                Assert.Contains("1. e4</", screens[2]); // White's move, selected
+                Assert.Contains("\">a6 !</link>", screens[2]); // Black's reply; the "!" picked in the annotation popup follows the move
             }
         }
 
@@ -316,7 +317,7 @@ namespace Game.Tests
         [Fact]
         public void NoLegalMoveIsMateInCheckAndStalemateOtherwise()
         {
-            ChessMoveUtils.Position mate = ChessMoveUtils.ParseFEN(ChessMoveUtils.GetFenList(null, "f2f3 e7e5 g2g4 d8h4", false)[3]);
+            ChessMoveUtils.Position mate = ChessMoveUtils.ParseFEN("rnb1kbnr/pppp1ppp/8/4p3/6Pq/5P2/PPPPP2P/RNBQKBNR w KQkq - 1 3");
             Assert.Empty(ChessMoveUtils.GetLegalMoves(mate));
             Assert.True(ChessMoveUtils.IsInCheck(mate, mate.whiteToMove));
             ChessMoveUtils.Position stalemate = ChessMoveUtils.ParseFEN("7k/5Q2/6K1/8/8/8/8/8 b - - 0 1");

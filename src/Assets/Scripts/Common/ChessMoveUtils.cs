@@ -58,13 +58,15 @@ public static class ChessMoveUtils
                 break;
             }
             fenList.Add(moveFen);
-            fen = moveFen;
+            Position after = ParseFEN(moveFen);
+            after.whiteToMove = !after.whiteToMove;     // the next move is played by the side to move
+            fen = ToFEN(after);
         }
         return fenList;
     }
 
     /// <summary>
-    /// The move FEN after playing a move (move name or notation) on fen; null if the move cannot be played.
+    /// The move FEN of playing a move (move name or notation) on fen, in the colour of the move; null if the move cannot be played.
     /// </summary>
     public static string GetMoveFEN(string fen, string move, bool isFirstMove, bool isSingleSideMove = false)
     {
@@ -76,6 +78,7 @@ public static class ChessMoveUtils
         }
         string notation = GetNotation(position, moveName);
         Position next = ApplyMove(position, moveName, isFirstMove, isSingleSideMove);
+        next.whiteToMove = !next.whiteToMove;       // a move FEN holds the colour of the move, as PGNLinkData's move lists and the Board read it
         return ToFEN(next) + " " + notation + " " + moveName + " -";
     }
 

@@ -47,12 +47,14 @@ public class BoardUtils
         }
         bool isWhiteMove = ChessMoveUtils.IsWhitePiece(position.squares[from]);
         fen[1] = isWhiteMove ? "w" : "b";
-        string moveFen = ChessMoveUtils.GetMoveFEN(Utilities.GetFENStringFromArray(fen), moveName, moveList.Count == 0, board.MoveSingleSideChessmen);
+        // the first move is played from a position; later ones (also from a selected move of a game) from the move FEN, whose move number they follow
+        string moveFen = ChessMoveUtils.GetMoveFEN(Utilities.GetFENStringFromArray(fen), moveName, fen.Length < 8 || fen[7] == null || fen[7].Length < 4, board.MoveSingleSideChessmen);
         if (moveFen == null)
         {
             return "";
         }
         string[] moveFenArray = moveFen.Split(' ');
+        moveFenArray[1] = "w".Equals(moveFenArray[1]) ? "b" : "w";     // the board's setup holds the side to move next
         moveName = moveFenArray[7];
         string notation = moveFenArray[6];
         bool isCapture = position.squares[to].Length > 0 || (position.squares[from].ToUpper() == "P" && from % 8 != to % 8);
@@ -108,7 +110,7 @@ public class BoardUtils
             moveList.Add(new string[] { "...", moveFen });
         }
         board.MoveColor = moveFenArray[1];
-        getLegalMoves(moveFen);
+        getLegalMoves(Utilities.GetFENStringFromArray(moveFenArray));
 
         ClearCheckHighlights(board.SquaresList);
         bool whiteToPlay = "w".Equals(moveFenArray[1]);
