@@ -44,7 +44,7 @@ namespace Game.Tests
                     "call " + Rows + "folderList ClickedOnMe", "call " + Rows + "fileList ClickedOnMe", "wait 1", "show")));
                 Assert.Contains("headerText  \"My Database\"", screens[1]);
                 Assert.Contains("folderList/nameText  \"Knights Courses\"", screens[1]);
-                Assert.Contains("folderList/questionCountText  \"Total : 12\"", screens[1]);
+                Assert.Contains("folderList/questionCountText  \"Total : 13\"", screens[1]);
                 Assert.Contains("pathList  \"/<link=\"0\"> Knights Courses </link>/ Beginners\"", screens[2]);
                 Assert.Contains("fileList/nameText  \"First Steps\"", screens[2]);
                 Assert.Contains("headerText  \"Knights Courses\"", screens[3]);
@@ -203,7 +203,7 @@ namespace Game.Tests
                     "call " + Homework + "7 OnSolveClick", "wait 3", "type " + Answer + "RelativeValueAnswerWindow/whiteValue 38", "call " + Answer + "RelativeValueAnswerWindow OnSubmitClick", "wait 0.3", "show", CloseInformation,
                     "type " + Answer + "RelativeValueAnswerWindow/blackValue 39", "call " + Answer + "RelativeValueAnswerWindow OnAnswerInput", "call " + Answer + "RelativeValueAnswerWindow OnSubmitClick", "wait 0.3", "show")));
                 Assert.Contains("headerText  \"My Course\"", screens[1]);
-                Assert.Contains("folderList/questionCountText  \"0 / 11\"", screens[1]);
+                Assert.Contains("folderList/questionCountText  \"0 / 12\"", screens[1]);
                 Assert.Contains("fileList(Clone)/nameText  \"Openings\"", screens[2]);
                 Assert.Contains("fileList(Clone)/lockIcon", screens[2]);
                 Assert.Contains("itemProtoype_0/solveButtonText  \"Read\"", screens[3]);
@@ -259,7 +259,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AStudentSolvesAPuzzleReplaysAGameAndPlaysItsMove()
+        public void AStudentSolvesAPuzzleReplaysAGamePlaysItsMoveAndAnalyzesAnother()
         {
             using (Programs programs = new Programs())
             {
@@ -270,18 +270,25 @@ namespace Game.Tests
                     "call " + Rows + "fileList(Clone)[1] ClickedOnMe", "wait 1", "call " + Homework + "0 OnSolveClick", "wait 3", "call " + puzzle + " OnSubmitClick", "wait 0.3", "show", CloseInformation },
                     Then(move(16, 36), Then(new[] { "call " + puzzle + " OnSubmitClick", "wait 0.3", "show", CloseInformation, "call " + puzzle + "/variationParent/PuzzleVariationPanel OnDeleteClick", "wait 1" },
                     Then(move(16, 53), Then(new[] { "call " + puzzle + " OnSubmitClick", "wait 1", End, "wait 3",
-                    "call " + Homework + "1 OnSolveClick", "wait 3", "call " + game + "/pgnHolder OnLeftArrowClick", "wait 0.5", "show", "call " + game + " OnSubmitClick", "wait 1", End, "wait 3",
+                    "call " + Homework + "1 OnSolveClick", "wait 3", "call " + game + "/pgnHolder OnLeftArrowClick", "wait 0.5", "call " + game + "/pgnHolder OnLeftArrowClick", "wait 0.5",
+                    "call " + game + "/pgnHolder OnRightArrowClick", "wait 1", "show", "call " + game + " OnSubmitClick", "wait 1", End, "wait 3",
                     "call " + Homework + "2 OnSolveClick", "wait 3", "call " + game + "/puzzleSolver/variationParent/PuzzleVariationPanel OnEditClick", "wait 0.5" },
-                    Then(move(30, 26), "show", "call " + game + "/puzzleSolver OnSubmitClick", "wait 1", CloseInformation, "wait 3", "show")))))))));
+                    Then(move(30, 26), Then(new[] { "show", "call " + game + "/puzzleSolver OnSubmitClick", "wait 1", End, "wait 3",
+                    "call " + Homework + "3 OnSolveClick", "wait 3", "click " + game + "/pgnHolder/pgnText", "wait 1" }, // the analysis move under the finger
+                    Then(move(7, 40), "show", "call " + game + "/puzzleSolver OnSubmitClick", "wait 1", CloseInformation, "wait 3", "show")))))))))));
                 Assert.Contains(Information + "\"Please provide solution for the puzzle\"", screens[1]);
                 Assert.Contains(Information + "\"The given answer is Invalid.\\nPlease either DELETE V-1 or CORRECT it.\"", screens[2]);
                 Assert.Contains("pgnHolder/pgnText  \"<color=#BBBBBB>", screens[3]);
-                Assert.Contains("<color=#FFFFFF><b><size=27>3. Bc4</size></b></color>", screens[3]); // one move back from the end
+                Assert.Contains("<color=#FFFFFF><b><size=27>3. Bc4</size></b></color>", screens[3]); // two moves back and one forward, replayed
+                Assert.DoesNotContain("New Variation?", screens[3]);
                 Assert.Contains("PuzzleVariationPanel(Clone)/whiteNotationText  \"1. Bc4\\n\"", screens[4]);
-                // the last of the file: "Finish"; the puzzle with one wrong try (-2), the game to learn and the game's move as answered
-                Assert.Contains("itemProtoype_0/scoreValue  \"13\"", screens[5]);
-                Assert.Contains("itemProtoype_1/scoreValue  \"15\"", screens[5]);
-                Assert.Contains("itemProtoype_2/scoreValue  \"15\"", screens[5]);
+                Assert.Contains("<size=27>3. Bb5</size>", screens[5]); // the game's analysis move, Black's reply to it as the answer
+                Assert.Contains("PuzzleVariationPanel(Clone)/blackNotationText  \"a6\\n\"", screens[5]);
+                // the last of the file: "Finish"; the puzzle with one wrong try (-2), the game to learn, the game's move and the analysis as answered
+                Assert.Contains("itemProtoype_0/scoreValue  \"13\"", screens[6]);
+                Assert.Contains("itemProtoype_1/scoreValue  \"15\"", screens[6]);
+                Assert.Contains("itemProtoype_2/scoreValue  \"15\"", screens[6]);
+                Assert.Contains("itemProtoype_3/scoreValue  \"15\"", screens[6]);
             }
         }
 
@@ -300,7 +307,7 @@ namespace Game.Tests
                 Assert.Contains("batchText  \"Batch : Evening Batch\"", screens[1]);
                 Assert.Contains("studentsListView/studentName  \"Riya Sharma\"", screens[1]);
                 Assert.Contains("studentsListView/scoreText  \"Score : 15\"", screens[1]);
-                Assert.Contains("studentsListView/percentCoveredText  \"9%\"", screens[1]);
+                Assert.Contains("studentsListView/percentCoveredText  \"8%\"", screens[1]);
                 Assert.Contains("studentsListView(Clone)/scoreText  \"Score : 0\"", screens[1]);
                 Assert.Contains("headerText  \"First Steps\"", screens[2]);
                 Assert.Contains("questionsListView/questionText  \"The centre\"", screens[2]);
