@@ -17,6 +17,7 @@ namespace Game.Tests
         const string Request = "PopupLayer/layer2/ArbiterCallRequestInGameTablePopup/BasePopupPrefab/popupView/requestPanelList";
         const string Resolution = "PopupLayer/layer2/ArbiterCallResolutionPopup/BasePopupPrefab/popupView/onGoingArbiterCall";
         const string Timers = "GameTableController/layer2/Board(Clone)/timerLayer/";
+        const string Window = "where GameTableController/layer2/Board/arbiterWaitingWindow/panelHolder";
 
         /// <summary>The seed with Riya - Arjun (board 9001) and Kabir - Diya (9002) running, Vikram Rao a second arbiter of "Knights Monthly Swiss", and a 3 s mute.</summary>
         static string RunningBoardSeed()
@@ -138,13 +139,13 @@ namespace Game.Tests
             {
                 using (Programs programs = new Programs(seed))
                 {
-                    var riyaApp = programs.Launch(programs.Device(), RiyaAtHerBoard(HandRaise, "wait 2", "call " + Need + "/callArbiterMessage OnRowClick", "wait 1",
-                        "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 30", "show", "wait 22", "show"));
+                    var riyaApp = programs.Launch(programs.Device(), RiyaAtHerBoard(Window, HandRaise, "wait 2", "call " + Need + "/callArbiterMessage OnRowClick", "wait 1",
+                        "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 30", "show", "wait 22", "show", Window));
                     Until(() => programs.ServerConsole.Contains("<- 1400028"));
                     string[] decrease = Enumerable.Repeat("call " + Resolution + " OnWhiteTimerDecrementClick", 20).ToArray();
-                    string[] screens = Screens(programs.Run(programs.Device(), ArbiterAtTheBoard(Then(Then(new[] { "call " + Request + " OnJoinCallButtonClick", "wait 2", HandRaise, "wait 2" },
+                    string[] screens = Screens(programs.Run(programs.Device(), ArbiterAtTheBoard(Then(Then(new[] { Window, "call " + Request + " OnJoinCallButtonClick", "wait 2", HandRaise, "wait 2" },
                         decrease), "wait 0.5", "show", "call " + Resolution + " OnWhiteTimerIncrementClick", "call " + Resolution + " OnBlockerClick", "wait 1", "show", "wait 15",
-                        "call " + Resolution + " OnEndCallClick", "wait 1", "show", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 2"))));
+                        "call " + Resolution + " OnEndCallClick", "wait 1", "show", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 2", Window))));
                     string[] riya = Screens(Finish(riyaApp));
                     Assert.Contains("Toast/messageText  \"You cannot reduce the time to go below 30 seconds.\"", screens[1]);
                     Assert.Contains("Toast/messageText  \"Take Control to set conclusion for this call.\"", screens[2]);
@@ -155,6 +156,8 @@ namespace Game.Tests
                     Assert.DoesNotContain("PopupLayer/accessBlocker\n", riya[2]);
                     Assert.Contains(Timers + "Timer(Clone)/glowEffect\n", riya[2]);
                     Assert.Matches(Regex.Escape(Timers) + @"Timer\(Clone\)/timerText/countDownText  ""00:0[01]:", riya[2]); // 8 or 9 minutes taken off
+                    Assert.Equal(Regex.Match(riya[0], "panelHolder at .*").Value, Regex.Match(riya[2], "panelHolder at .*").Value); // her waiting window is down again
+                    Assert.NotEqual(Regex.Match(screens[0], "panelHolder at .*").Value, Regex.Match(screens[3], "panelHolder at .*").Value); // and down at the arbiter's table
                 }
             }
             finally { File.Delete(seed); }
