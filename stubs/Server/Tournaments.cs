@@ -243,7 +243,7 @@ namespace ServerStandIn
                         gameStatus = g.Count() > 2 ? (int)g[2] : 0,
                         table = i + 1,
                         boardId = g.Count() > 3 ? (long)g[3] : t.tID * 1000 + round * 100 + i + 1,
-                        startTime = EpochMs(start.AddMinutes(gap * (round - 1)))
+                        startTime = EpochMs(start.AddMinutes(gap * (round - 1) + (g.Count() > 4 ? (int)g[4] : 0)))
                     }).ToList();
                 }).ToList();
             }

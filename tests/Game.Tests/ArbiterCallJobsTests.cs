@@ -22,7 +22,7 @@ namespace Game.Tests
         static string RunningBoardSeed()
         {
             string seed = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json"))
-                .Replace("[1002, 1003, 0, 9001]", "[1002, 1003, 1, 9001]").Replace("[1021, 1022, 0, 9002]", "[1021, 1022, 1, 9002]").Replace("\"playerMuteTime\": 60", "\"playerMuteTime\": 3");
+                .Replace("[1002, 1003, 0, 9001]", "[1002, 1003, 1, 9001]").Replace("[1021, 1022, 0, 9002,", "[1021, 1022, 1, 9002,").Replace("\"playerMuteTime\": 60", "\"playerMuteTime\": 3");
             seed = new Regex("\"arbiters\": \\[ \\{ \"playerId\": 1004, \"arbiterType\": 0 \\}").Replace(seed, "$0, { \"playerId\": 1001, \"arbiterType\": 1 }", 1);
             string path = Path.Combine(Path.GetTempPath(), "seed-" + Guid.NewGuid().ToString("N") + ".json");
             File.WriteAllText(path, seed);

@@ -271,7 +271,7 @@ namespace Game.Tests
                 Assert.DoesNotContain("description  \"Video\"", coach[1]);
                 Assert.Contains("\"Please enter the Question Title.\"", coach[2]);
                 Assert.Contains("questionTitle  \"1: Is the queen a major piece?\"", student[1]);
-                Assert.Contains("timerText/countDownText  \"00:10:00\"", student[1]);
+                Assert.Matches("timerText/countDownText  \"00:09:[0-5][0-9]\"", student[1]); // the task's 10 minutes running down
                 Assert.Contains("\"You have given a wrong answer.\\n\\nTry Again!!\"", student[2]);
                 Assert.Contains("\"Select at least one question to End.\"", coach[3]);
                 Assert.Contains("taskQuestionWindow/questionListView/questionButtonList/scoreText  \"Solved : ", coach[4]);

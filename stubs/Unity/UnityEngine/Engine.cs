@@ -167,7 +167,7 @@ namespace UnityEngine
             internal Timer(Action action, float delay) { this.action = action; due = Time.time + delay; }
         }
 
-        /// <summary>One frame of the player loop: Start, Update, coroutines, timers, LateUpdate, end of frame, destruction.</summary>
+        /// <summary>One frame of the player loop: Start, FixedUpdate (one step a frame), Update, coroutines, timers, LateUpdate, end of frame, destruction.</summary>
         public static void Frame()
         {
             Time.Advance();
@@ -181,6 +181,7 @@ namespace UnityEngine
                 .SelectMany(g => g.components.ToArray()).ToList();
             foreach (Component c in live)
                 if (Live(c) && Enabled(c) && started.Add(c)) Call(c, "Start");
+            foreach (Component c in live) if (Live(c) && Enabled(c)) Call(c, "FixedUpdate");
             foreach (Component c in live) if (Live(c) && Enabled(c)) Call(c, "Update");
 
             foreach (Timer t in timers.ToArray()) if (Time.time >= t.due) { timers.Remove(t); Guard(t.action); }
