@@ -49,7 +49,7 @@ namespace Game.Tests
                 System.IO.Directory.CreateDirectory(folder);
                 System.Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", folder); // the folder the export dialog answers with
                 var (coach, riya) = Game(programs,
-                    Steps("wait 1", "show", Move(20, 28), "wait 0.5", "show", "wait 1", Move(12, 36), "wait 6", Move(3, 31), "wait 3", "show"),
+                    Steps("wait 1", "show", Move(20, 28), "wait 1", "show", "wait 0.5", Move(12, 36), "wait 6", Move(3, 31), "wait 3", "show"),
                     Steps(Move(21, 21), "wait 0.3", "show", "wait 5.4", Move(22, 30), "wait 9", "show", "call PopupLayer/layer2/LosePopup hidePopup", "wait 1",
                         "call GameTableController/layer1/TeamGameChat/pgnHolder OnExportClick", "wait 0.5", "show"));
                 System.Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", null);
@@ -60,6 +60,9 @@ namespace Game.Tests
                 Assert.DoesNotContain("Square(Clone)[28]/highlight", coachScreens[2]);
                 Assert.DoesNotContain("notationItem(Clone)[1]", coachScreens[2]);
                 Assert.Matches("Timer\\(Clone\\)/timerText/countDownText  \"00:0[0-5]:\\d\\d\"", coachScreens[1]);
+                // the coach's clock runs between two screens 1.3 s apart (TimeSyncs come every 10 s)
+                const string CoachsClock = "Timer\\(Clone\\)\\[1\\]/timerText/countDownText  \"[^\"]*\"";
+                Assert.NotEqual(Regex.Match(coachScreens[1], CoachsClock).Value, Regex.Match(coachScreens[2], CoachsClock).Value);
                 Assert.Contains("winTypeText  \"Won by Checkmate\"", coachScreens[3]);
                 Assert.Contains("winnerProfileList/ratingChangeText  \"(1850 + 10)\"", coachScreens[3]);
                 Assert.Contains("winTypeText  \"Lost by Checkmate\"", riyaScreens[2]);
