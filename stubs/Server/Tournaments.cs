@@ -1170,16 +1170,17 @@ namespace ServerStandIn
             return (int)((game.startTime - roundStart(t, game)) / 60000);
         }
 
-        // The earliest slot a change may ask for: an hour from now (TournamentInfo.timeSlotChangeBefore), as HHMM
+        // The earliest slot a change may ask for: an hour from now (TournamentInfo.timeSlotChangeBefore), as HHMM of the slots' day (its first slot the player's round start)
         [Handles(Ids.AvailableTimeSlotRequest)]
         private void onAvailableTimeSlots(Connection connection, Account account, JObject request)
         {
             Tournament t = tournamentOf(request);
             if (t == null) return;
-            DateTime earliest = State.IndiaNow.AddMinutes(60);
+            Pairing game = t.rounds.Values.SelectMany(c => c).SelectMany(r => r).FirstOrDefault(g => g.gameStatus == 0 && (g.white == account.playerId || g.black == account.playerId));
+            int minutes = game == null ? 0 : (int)Math.Max(0, (State.EpochMs(State.IndiaNow.AddMinutes(60)) - roundStart(t, game) + 59999) / 60000);
             JObject response = frame(connection, Ids.AvailableTimeSlotResponse);
             response["tID"] = t.tID;
-            response["startTime"] = earliest.Date > State.IndiaNow.Date ? FirstSlotHour * 100 : Math.Max(FirstSlotHour * 100, earliest.Hour * 100 + earliest.Minute);
+            response["startTime"] = (FirstSlotHour + minutes / 60) * 100 + minutes % 60;
             connection.Send(response);
         }
 

@@ -303,7 +303,7 @@ namespace Game.Tests
                 Until(() => programs.ServerConsole.Contains("-> 1600017"));
                 string[] screens = Screens(programs.Run(programs.Device(), PlayerInLobby("kabir@knights.test",
                     "call " + Pairing + "/referencePairingLink_1 OnTimeChangeClick", "wait 1.5", "call " + Request + " OnRequestOpponentClick", "wait 0.5", "show",
-                    "call " + Request + "/BasePopupPrefab/popupView/leftTimeSlot(Clone)[1] OnTimeSlotSelect",
+                    "call " + Request + "/BasePopupPrefab/popupView/leftTimeSlot(Clone) OnTimeSlotSelect",
                     "call " + Request + "/BasePopupPrefab/popupView/predefinedMessageList OnRowClick", "call " + Request + " OnRequestOpponentClick", "wait 0.5", "show",
                     "wait 14", "show")));
                 string[] asked = Screens(Finish(diya));
@@ -326,15 +326,16 @@ namespace Game.Tests
             const string Request = "PopupLayer/layer2/TimeslotChangeRequestPopup";
             const string Reason = "PopupLayer/layer2/TimeslotChangeReasonPopup";
             string[] ask = { "call " + Pairing + "/referencePairingLink_1 OnTimeChangeClick", "wait 1.5",
-                "call " + Request + "/BasePopupPrefab/popupView/leftTimeSlot(Clone)[1] OnTimeSlotSelect",
+                "call " + Request + "/BasePopupPrefab/popupView/leftTimeSlot(Clone) OnTimeSlotSelect",
                 "call " + Request + "/BasePopupPrefab/popupView/predefinedMessageList OnRowClick", "call " + Request + " OnRequestOpponentClick", "wait 1" };
+            string[] again = ask.Select(a => a.Replace("leftTimeSlot(Clone)", "leftTimeSlot(Clone)[1]")).ToArray(); // reopened, the popup fills its slots by index: its first clone now stands for a hidden one
             using (Programs programs = new Programs())
             {
                 System.Diagnostics.Process diya = programs.Launch(programs.Device(), PlayerInLobby("diya@knights.test", "wait 25",
                     "call PopupLayer/layer2/TimeslotChangeResponsePopup OnRejectTimeSlot", "wait 1", "call " + Reason + " OnSelectReasonClick", "wait 0.3", "show",
                     "call " + Reason + "/BasePopupPrefab/popupView/predefinedMessageList(Clone)[1] OnRowClick", "call " + Reason + " OnSelectReasonClick", "wait 1"));
                 Until(() => programs.ServerConsole.Contains("-> 1600017"));
-                string[] screens = Screens(programs.Run(programs.Device(), PlayerInLobby("kabir@knights.test", Then(Then(ask, "wait 16", "show"), Then(ask,
+                string[] screens = Screens(programs.Run(programs.Device(), PlayerInLobby("kabir@knights.test", Then(Then(ask, "wait 16", "show"), Then(again,
                     "call " + Pairing + "/referencePairingLink_1 OnTimeChangeClick", "wait 1", "call PopupLayer/layer2/RequestedTimeSlotDisplayPopup OnCancelTimeSlot", "wait 0.5",
                     "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 1.5", "call " + Pairing + "/referencePairingLink_1 OnTimeChangeClick", "wait 1.5", "show")))));
                 Assert.Contains("Toast/messageText  \"Please select a reason for reschedule.\"", LastScreen(Finish(diya)));
