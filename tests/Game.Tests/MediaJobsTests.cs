@@ -272,7 +272,9 @@ namespace Game.Tests
             long me = PlayerInfo.Instance.playerId;
             TextWriter error = Console.Error;
             StringWriter log = new StringWriter();
-            GlobalData.Instance.SetVideoCallOption(new VideoOptionResponse { signalingServerURL = "127.0.0.1", path = "callapp" });
+            TcpListener signalling = new TcpListener(IPAddress.Loopback, 0); // the signalling server is up: the layer listens, its peers are out of reach
+            signalling.Start();
+            GlobalData.Instance.SetVideoCallOption(new VideoOptionResponse { signalingServerURL = "127.0.0.1", signalingServerPort = ((IPEndPoint)signalling.LocalEndpoint).Port, path = "callapp" });
             List<BasePlayerView> views = new List<BasePlayerView>();
             foreach (long id in new[] { 1002L, 1001L })
             {
@@ -303,6 +305,7 @@ namespace Game.Tests
             finally
             {
                 Console.SetError(error);
+                signalling.Stop();
                 PlayerInfo.Instance.playerId = me;
                 foreach (BasePlayerView view in views) UnityEngine.Object.Destroy(view.gameObject);
                 GlobalData.Instance.ClearVideoCallOption();
