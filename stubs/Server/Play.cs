@@ -61,17 +61,11 @@ namespace ServerStandIn
         public long Increment { get { return (long?)template["incrementTime"] ?? 0; } }
         public int ComputerLevel { get { return (int?)template["computerLevel"] ?? 0; } }
 
-        // The position after the first count moves: their last move FEN holds the colour of that move, the other side is to move
+        // The position after the first count moves
         public string FenAfter(int count)
         {
             string last = ChessMoveUtils.GetFenList(initialFen, string.Join(" ", moves.Take(count)), false).LastOrDefault();
-            if (last == null)
-            {
-                return initialFen;
-            }
-            ChessMoveUtils.Position position = ChessMoveUtils.ParseFEN(last);
-            position.whiteToMove = !position.whiteToMove;
-            return ChessMoveUtils.ToFEN(position);
+            return last == null ? initialFen : ChessMoveUtils.GetFenAfter(last);
         }
 
         public IEnumerable<long> Players { get { return white.Concat(black); } }
@@ -300,7 +294,6 @@ namespace ServerStandIn
             }
         }
 
-        // Each second: a flag that fell ends its game; every ten, the clocks go out to the players
         // The clocks of all boards tick once a second, from the first game on
         private void startClocks()
         {
@@ -310,6 +303,7 @@ namespace ServerStandIn
             }
         }
 
+        // Each second: a flag that fell ends its game; every ten, the clocks go out to the players
         private void tickClocks()
         {
             foreach (Board board in state.Boards.Where(b => !b.ended).ToList())

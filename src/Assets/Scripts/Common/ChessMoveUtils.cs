@@ -58,11 +58,19 @@ public static class ChessMoveUtils
                 break;
             }
             fenList.Add(moveFen);
-            Position after = ParseFEN(moveFen);
-            after.whiteToMove = !after.whiteToMove;     // the next move is played by the side to move
-            fen = ToFEN(after);
+            fen = GetFenAfter(moveFen);
         }
         return fenList;
+    }
+
+    /// <summary>
+    /// The position after a move, from its move FEN: the move FEN holds the colour of the move, the other side is to move.
+    /// </summary>
+    public static string GetFenAfter(string moveFen)
+    {
+        Position after = ParseFEN(moveFen);
+        after.whiteToMove = !after.whiteToMove;
+        return ToFEN(after);
     }
 
     /// <summary>
