@@ -151,7 +151,7 @@ namespace ServerStandIn
         {
             startTimer ??= new Timer(_ => { lock (state) { startGamesAtTheirTime(); } }, null, 1000, 1000);
             foreach (Tournament t in state.Tournaments)
-                foreach (Pairing game in t.rounds.Values.SelectMany(r => r).SelectMany(g => g).Where(g => g.gameStatus == 1))
+                foreach (Pairing game in t.Games.Where(g => g.gameStatus == 1))
                 {
                     if (state.Boards.Any(b => b.boardId == game.boardId)) continue;
                     JObject template = (JObject)t.setup["template"];
@@ -175,7 +175,7 @@ namespace ServerStandIn
             long now = State.EpochMs(State.IndiaNow);
             foreach (Tournament t in state.Tournaments)
             {
-                List<Pairing> due = t.rounds.Values.SelectMany(r => r).SelectMany(g => g).Where(g => g.gameStatus == 0 && g.black > 0 && g.startTime > startsCheckedAt && g.startTime <= now).ToList();
+                List<Pairing> due = t.Games.Where(g => g.gameStatus == 0 && g.black > 0 && g.startTime > startsCheckedAt && g.startTime <= now).ToList();
                 if (due.Count == 0) continue;
                 due.ForEach(g => g.gameStatus = 1);
                 startTournamentBoards();

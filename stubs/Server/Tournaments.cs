@@ -123,6 +123,7 @@ namespace ServerStandIn
         public Dictionary<long, List<int>> excluded = new Dictionary<long, List<int>>();
         // categoryID -> rounds -> games
         public Dictionary<int, List<List<Pairing>>> rounds = new Dictionary<int, List<List<Pairing>>>();
+        public IEnumerable<Pairing> Games { get { return rounds.Values.SelectMany(r => r).SelectMany(g => g); } }
         // A team tournament's (tType 1) teams per category: teamID, teamName and players (ids, captain and vice-captain first)
         public Dictionary<int, List<JObject>> teams = new Dictionary<int, List<JObject>>();
         // boardId -> the players' app switch reports (AppSwitch messages, each with its playerId)
@@ -1176,7 +1177,7 @@ namespace ServerStandIn
         {
             Tournament t = tournamentOf(request);
             if (t == null) return;
-            Pairing game = t.rounds.Values.SelectMany(c => c).SelectMany(r => r).FirstOrDefault(g => g.gameStatus == 0 && (g.white == account.playerId || g.black == account.playerId));
+            Pairing game = t.Games.FirstOrDefault(g => g.gameStatus == 0 && (g.white == account.playerId || g.black == account.playerId));
             int minutes = game == null ? 0 : (int)Math.Max(0, (State.EpochMs(State.IndiaNow.AddMinutes(60)) - roundStart(t, game) + 59999) / 60000);
             JObject response = frame(connection, Ids.AvailableTimeSlotResponse);
             response["tID"] = t.tID;
