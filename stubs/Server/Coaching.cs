@@ -115,6 +115,7 @@ namespace ServerStandIn
         public Dictionary<long, JObject> participants = new Dictionary<long, JObject>();
         public List<JObject> chatList = new List<JObject>();
         public List<JObject> variationList = new List<JObject>();
+        public long assignedAt = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); // a task never picked counts its time from here
 
         public int TaskID { get { return (int)task["taskID"]; } }
 
@@ -132,14 +133,14 @@ namespace ServerStandIn
     {
         private List<CoachingSession> coachingSessions;
 
-        // The seed's sessions start "startInMinutes" from now; "completed" ones ended after their duration
+        // The seed's sessions start "startInMinutes" from the server's start; "completed" ones ended after their duration
         public List<CoachingSession> CoachingSessions
         {
             get
             {
                 if (coachingSessions == null)
                 {
-                    DateTime now = DateTime.Now;
+                    DateTime now = Started.ToLocalTime();
                     now = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0);
                     coachingSessions = new List<CoachingSession>();
                     foreach (JObject seed in Seed["coachingSessions"] ?? new JArray())
@@ -792,7 +793,8 @@ namespace ServerStandIn
             }
             work["status"] = 3;
             work["submittedVariations"] = message["answer"] ?? new JArray();
-            work["timeTaken"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - ((long?)work["receivedTime"] ?? DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+            work["timeTaken"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - ((long?)work["receivedTime"] ?? task.assignedAt);
+            work["myScore"] = answerScore(task.task, ((JArray)work["submittedVariations"]).Count, ((JArray)work["wrongAttempts"]).Count, (long)work["timeTaken"], null);
             JObject response = frame(connection, Ids.SubmitTaskAnswerResponse);
             response["taskID"] = task.TaskID;
             response["coachingID"] = session.coachingID;

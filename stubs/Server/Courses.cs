@@ -370,26 +370,27 @@ namespace ServerStandIn
                 {
                     work.status = 3;
                     work.timeTaken = (long)(DateTime.UtcNow - work.picked).TotalMilliseconds;
-                    work.myScore = courseScore(question, work);
+                    DateTime published = state.CoursePublished.TryGetValue(work.qID, out DateTime at) ? at : state.Started;
+                    work.myScore = answerScore(question, work.submitted.Count, work.wrongAttempts.Count, work.timeTaken, (long)(work.picked - published).TotalMilliseconds);
                 }
                 response["nextQID"] = state.AssignedQuestions(account, file).Select(q => (long)q["qID"]).FirstOrDefault(id => id != qID && state.WorkOf(account, id).status != 3);
             }
             connection.Send(response);
         }
 
-        // The score, as CourseScoreCalculation tells the app: answers and wrong tries by the question's difficulty, a time bonus, and a bonus for picking it early
-        private int courseScore(JObject question, CourseWork work)
+        // The score, as CourseScoreCalculation tells the app: answers and wrong tries by the question's difficulty, a time bonus, and a bonus for picking it early.
+        // A coaching task (pickedAfter null) has no pick bonus and its first time bonus within its ideal time, as PuzzleParticipantRow reads an OnlineCoachingPlayer's score
+        private int answerScore(JObject question, int answers, int wrongTries, long timeTaken, long? pickedAfter)
         {
             JObject calculation = state.CourseScoreCalculation;
             JToken byType = calculation["scoreCalculationList"].FirstOrDefault(c => (int)c["questionType"] == (int)question["type"]) ?? calculation["scoreCalculationList"].First();
             JToken rating = byType["scoreCalculation"].FirstOrDefault(r => (int)r["difficultyLevel"] == ((int?)question["difficulty"] ?? 1)) ?? byType["scoreCalculation"].First();
-            int score = Math.Max(1, work.submitted.Count) * (int)rating["correctVariation"] + work.wrongAttempts.Count * (int)rating["wrontAttempt"];
-            List<long> times = rating["timeList"].ToObject<List<long>>();
+            int score = Math.Max(1, answers) * (int)rating["correctVariation"] + wrongTries * (int)rating["wrontAttempt"];
+            List<long> times = pickedAfter == null ? new List<long> { ((long?)question["idealTimeToSolve"] ?? 0) * 1000, 0 } : rating["timeList"].ToObject<List<long>>();
             List<int> bonuses = rating["timeBonusList"].ToObject<List<int>>();
             // the last limit of each list stands for "later": no bonus, as the app reads it back
-            score += times.Take(times.Count - 1).Select((t, i) => work.timeTaken <= t ? bonuses[i] : 0).FirstOrDefault(b => b > 0);
-            DateTime published = state.CoursePublished.TryGetValue(work.qID, out DateTime at) ? at : state.Started;
-            long pickedAfter = (long)(work.picked - published).TotalMilliseconds;
+            score += times.Take(times.Count - 1).Select((t, i) => timeTaken <= t ? bonuses[i] : 0).FirstOrDefault(b => b > 0);
+            if (pickedAfter == null) return score;
             List<long> pickTimes = calculation["pickTimeList"].ToObject<List<long>>();
             List<int> pickBonuses = calculation["pickTimeBonusList"].ToObject<List<int>>();
             score += pickTimes.Take(pickTimes.Count - 1).Select((t, i) => pickedAfter <= t ? pickBonuses[i] : 0).FirstOrDefault(b => b > 0);

@@ -181,7 +181,7 @@ namespace ServerStandIn
 
         private Tournament SeedTournament(JObject seed)
         {
-            DateTime now = IndiaNow;
+            DateTime now = Started.AddHours(5.5);
             DateTime start = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0).AddMinutes((int)seed["startInMinutes"]);
             int gap = (int)seed["roundGapMinutes"];
             Tournament t = new Tournament
@@ -374,8 +374,8 @@ namespace ServerStandIn
             info["numOfSelTimeSlot"] = 1;
             info["timeSlotChangeBefore"] = 60;
             info["timeSlotChangeAcceptBefore"] = 30;
-            info["startTime"] = 900;
-            info["endTime"] = 2100;
+            info["startTime"] = hhmm(startOf(t));
+            info["endTime"] = hhmm(startOf(t).AddHours(SlotDayHours));
             info["slotDifference"] = 60;
             info["showWishingVideo"] = t.showWishingVideo;
             info["videoEnabled"] = t.setup["videoCallEnabled"];
@@ -1153,8 +1153,14 @@ namespace ServerStandIn
             }
         }
 
-        // Time slots: a game's slot is its minutes after its round's start (as the rows show it: PairingLink adds it to the round's time)
-        private const int FirstSlotHour = 9; // TournamentInfo.startTime
+        // Time slots: a game's slot is its minutes after its round's start (as the rows show it: PairingLink adds it to the round's time); the app counts
+        // the slots' labels from TournamentInfo.startTime, so the slots' day starts at the tournament's time of day (its rounds' start) and lasts SlotDayHours
+        private const int SlotDayHours = 12;
+
+        private static int hhmm(DateTime time)
+        {
+            return time.Hour * 100 + time.Minute;
+        }
 
         private long roundStart(Tournament t, Pairing game)
         {
@@ -1171,7 +1177,7 @@ namespace ServerStandIn
             return (int)((game.startTime - roundStart(t, game)) / 60000);
         }
 
-        // The earliest slot a change may ask for: an hour from now (TournamentInfo.timeSlotChangeBefore), as HHMM of the slots' day (its first slot the player's round start)
+        // The earliest slot a change may ask for: an hour from now (TournamentInfo.timeSlotChangeBefore) counted on the player's round start, as HHMM of the slots' day
         [Handles(Ids.AvailableTimeSlotRequest)]
         private void onAvailableTimeSlots(Connection connection, Account account, JObject request)
         {
@@ -1181,7 +1187,7 @@ namespace ServerStandIn
             int minutes = game == null ? 0 : (int)Math.Max(0, (State.EpochMs(State.IndiaNow.AddMinutes(60)) - roundStart(t, game) + 59999) / 60000);
             JObject response = frame(connection, Ids.AvailableTimeSlotResponse);
             response["tID"] = t.tID;
-            response["startTime"] = (FirstSlotHour + minutes / 60) * 100 + minutes % 60;
+            response["startTime"] = hhmm(startOf(t).AddMinutes(minutes));
             connection.Send(response);
         }
 

@@ -76,12 +76,15 @@ namespace Game.Tests
             Process app = Start("ChessAcademy.dll", "\"" + settings + "\"", device);
             app.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
             app.StandardInput.Close();
+            outputs.Add(app, app.StandardOutput.ReadToEndAsync()); // read as it comes: a full pipe would stop the app's frames
             return app;
         }
 
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Process, System.Threading.Tasks.Task<string>> outputs = new System.Runtime.CompilerServices.ConditionalWeakTable<Process, System.Threading.Tasks.Task<string>>();
+
         public static string Finish(Process app)
         {
-            string output = app.StandardOutput.ReadToEnd();
+            string output = outputs.TryGetValue(app, out System.Threading.Tasks.Task<string> read) ? read.Result : app.StandardOutput.ReadToEnd();
             app.WaitForExit(60000);
             return output;
         }

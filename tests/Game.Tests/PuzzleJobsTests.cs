@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using Xunit;
 using static Game.Tests.Programs;
 
@@ -19,13 +18,6 @@ namespace Game.Tests
         const string BackRankMate = "6k1/5ppp/8/8/8/8/5PPP/R5K1 w - - 0 1";
 
         const string OpenPuzzles = "call LobbyController/layer2/Player_buttons OnPuzzleClick\nwait 1";
-
-        // The output of a program read while it runs (its screens would fill the pipe), once it has quit
-        static string Finish(Process app, Task<string> output)
-        {
-            app.WaitForExit(60000);
-            return output.Result;
-        }
 
         static string[] move(string moveName)
         {
@@ -55,7 +47,6 @@ namespace Game.Tests
                 Process student = programs.Launch(programs.Device(), Then(LogIn("riya@knights.test", "student1"), "wait 30", "show",
                     "call PopupLayer/layer2/PuzzlePopup OnSearchInput coach", "wait 0.5", "show",
                     "call PopupLayer/layer2/PuzzlePopup OnSearchInput zz", "wait 0.5", "show"));
-                Task<string> studentOutput = student.StandardOutput.ReadToEndAsync();
                 Until(() => programs.ServerConsole.Contains("#1 <- 1300004"));
                 string coach = programs.Run(programs.Device(), postBackRankMate(
                     "call " + Share + " OnPostPuzzleClick", "wait 0.5", "show", "call PopupLayer/layer2/InformationPopup OnButtonClick", "wait 0.5"));
@@ -68,7 +59,7 @@ namespace Game.Tests
                 Assert.Contains("puzzleLinkPrefabReference_0/puzzleNumberText  \"Puzzle : 1\"", screens[3]);
                 Assert.Matches("participantsCountText  \"Solving 0/[1-9][0-9]*\"", screens[3]);
 
-                string[] studentScreens = Regex.Split(Finish(student, studentOutput), "--- screen ---");
+                string[] studentScreens = Regex.Split(Finish(student), "--- screen ---");
                 Assert.Contains("PuzzleScrollPanel(Clone)[1]/puzzleScrollPanelDynamicScroll/puzzleLinkPrefabReference_0/result1Text  \"and Checkmate\"", studentScreens[1]);
                 Assert.Contains("solveButtonText  \"Solve\"", studentScreens[1]);
                 Assert.Contains("puzzleRequestsNotifText  \"1\"", studentScreens[1]);
@@ -136,12 +127,11 @@ namespace Game.Tests
                         "call GameTableController/layer1/ParticipantsButton OnClick", "wait 1", "show",
                         "wait 4", "type GameTableController/layer1/TeamGameChat/textEnter/chatInput Is Ra8 the only mate?",
                         "call GameTableController/layer1/TeamGameChat/textEnter OnSendClick", "wait 20", "show"));
-                Task<string> studentScreens = student.StandardOutput.ReadToEndAsync();
                 for (int i = 0; i < 4 && !programs.ServerConsole.Contains("-> 1300017"); i++) Until(() => programs.ServerConsole.Contains("-> 1300017"));
                 string coach = programs.Run(programs.Device(), Then(LogIn("coach@knights.test", "coach123"), OpenPuzzles,
                     "call " + Row + " OnButtonClick", "wait 10", "show",
                     "call GameTableController RequestPuzzleDiscussionEnd", "wait 0.5", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 2"));
-                string[] screens = Regex.Split(Finish(student, studentScreens), "--- screen ---");
+                string[] screens = Regex.Split(Finish(student), "--- screen ---");
                 Assert.Contains("puzzleQuestionText  \"Q 1: White to Play and Checkmate with Medium Difficulty.\"", screens[1]);
                 Assert.Contains("PuzzleVariationPanel(Clone)/invalidAnswer", screens[1]);
                 Assert.Contains("PuzzleVariationPanel(Clone)/validAnswer", screens[2]);

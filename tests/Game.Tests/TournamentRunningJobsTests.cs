@@ -310,11 +310,13 @@ namespace Game.Tests
                 Assert.Contains("Toast/messageText  \"Please select time slots to request.\"", screens[1]);
                 Assert.Contains("InformationPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Request Success\"", screens[2]);
                 Assert.Contains("TimeslotChangeResponsePopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Time Change Request\"", asked[1]);
-                Assert.Contains("TimeslotChangeResponsePopup(Clone)/BasePopupPrefab(Clone)/popupView/acceptNewTimeSlotText  \"11:00AM\"", asked[1]);
                 Assert.Contains("InformationPopup(Clone)/BasePopupPrefab(Clone)/headerText  \"Open - Change Accepted\"", screens[3]);
-                // both rows: the round's start plus the accepted slot (two hours; the seed's was three)
+                // the label picked, the accept message and both rows: the round's start plus the accepted slot (two hours; the seed's was three)
                 string row = Regex.Match(screens[2], "referencePairingLink_1/currentTimeSlotText  \"(.*)\"").Groups[1].Value;
                 string moved = DateTime.ParseExact(row, "hh:mmtt", System.Globalization.CultureInfo.InvariantCulture).AddHours(-1).ToString("hh:mmtt", System.Globalization.CultureInfo.InvariantCulture);
+                Assert.Contains("TimeslotChangeRequestPopup(Clone)/BasePopupPrefab(Clone)/popupView/leftTimeSlot(Clone)/timeSlotText  \"" + moved + "\"", screens[1]);
+                Assert.Contains("TimeslotChangeResponsePopup(Clone)/BasePopupPrefab(Clone)/popupView/acceptNewTimeSlotText  \"" + moved + "\"", asked[1]);
+                Assert.Contains("Your game starts at\\n" + moved, screens[3]);
                 Assert.Contains("referencePairingLink_1/currentTimeSlotText  \"" + moved + "\"", screens[3]);
                 Assert.Contains("referencePairingLink_1/currentTimeSlotText  \"" + moved + "\"", asked[2]);
             }
