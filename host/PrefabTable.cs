@@ -82,6 +82,8 @@ public static class PrefabTable
         Fact<TeamSelectionPanel>("itemPrototype", new PrefabFact { Carries = typeof(GroupSelectionRow) });
         Fact<WarsScrollPanel>("gameLinkPrefabReference", new PrefabFact { Carries = typeof(GameLinkPrefab) });
         Fact<WarsScrollPanel>("pgnLinkPrefabReference", new PrefabFact { Carries = typeof(PGNLinkPrefab) });
+        // The code sets only the empty message's text and shows or hides its holder (WarsScrollPanel.cs:135, :343)
+        Fact<WarsScrollPanel>("emptyMessage", new PrefabFact { Under = "emptyListHolder" });
         // OpponentsSearchPopup.SetData shows one or four players a team
         Fact<OpponentsSearchPopup>("teamAList", new PrefabFact { Elements = 4 });
         Fact<OpponentsSearchPopup>("teamBList", new PrefabFact { Elements = 4 });
@@ -216,6 +218,9 @@ public static class PrefabTable
         // PuzzleRatingDetailsPopup.setPuzzleScoreDetailsPanel)
         Fact<PuzzleParticipantsPopup>("puzzleParticipantList", new PrefabFact { Elements = 1 });
         Fact<PuzzleParticipantsPopup>("courseParticipantList", new PrefabFact { Elements = 1 });
+        // A row hides its score and its parts by hiding scoreHolder (PuzzleParticipantRow.cs:214)
+        foreach (string score in new[] { "totalScore", "variationCount", "variationScore", "wrongAttemptCount", "wrongAttemptScore", "timeCount", "timeScore", "timeTakenSign", "pickTimeCount", "pickTimeScore", "pickTimeSign" })
+            Fact<PuzzleParticipantRow>(score, new PrefabFact { Under = "scoreHolder" });
         Fact<ScoreCalculationDetailsPopup>("wrongAttempts", new PrefabFact { Elements = 1 });
         Fact<ScoreCalculationDetailsPopup>("submittedVariations", new PrefabFact { Elements = 1 });
         Fact<BoardViewScroller>("boardList", new PrefabFact { Elements = 1 });

@@ -242,9 +242,10 @@ namespace Game.Tests
                     "call " + ReviewView + "/studentList/playersList(Clone)[1] OnSelect", "wait 1", "show",
                     "call " + Review + " SelectedTournamentGames false", "wait 1", "show")));
                 Assert.Contains("studentList/playersList(Clone)[1]/nameText  \"Riya Sharma\"", screens[1]);
-                Assert.Contains("completedGamesList/emptyMessage  \"The selected user has not played any war between ", screens[1]);
+                Assert.Contains("completedGamesList/emptyListHolder/emptyMessage  \"The selected user has not played any war between ", screens[1]);
                 string row = "completedGamesList/dynamicScrollPanel/gameLinkPrefabReference_0/";
                 Assert.Contains(row + "resultText  \"0 - 1\"", screens[2]);
+                Assert.DoesNotContain("completedGamesList/emptyListHolder/emptyMessage", screens[2]); // no "no wars" beside her war
                 Assert.Contains(row + "profilesHolder/PlayerViewNonGame(Clone)/playerName  \"Riya Sharma\"", screens[2]);
                 Assert.Contains("studentTournamentList/tournamentName  \"Knights Rapid Cup\"", screens[3]);
                 Assert.Contains("categoryButtonList/buttonNameText  \"<b>Open</b>\\nPoints : <b>2 / 2</b>\"", screens[3]);

@@ -63,12 +63,13 @@ namespace Game.Tests
             }
         }
 
-        static string ForgotPassword(Programs programs, string loginId)
+        // The reply, then the screen after its button
+        static string[] ForgotPassword(Programs programs, string loginId)
         {
-            return LastScreen(programs.Run(programs.Device(),
+            return Regex.Split(programs.Run(programs.Device(),
                 "wait 2", "call " + RegistrationView + " LoginClicked", "wait 0.5", "call " + LoginView + " ForgotPasswordClicked", "wait 0.5",
                 "type LoginController/layer1/ForgotPasswordView/inputField " + loginId,
-                "call LoginController/layer1/ForgotPasswordView SubmitClicked", "wait 2", "show"));
+                "call LoginController/layer1/ForgotPasswordView SubmitClicked", "wait 2", "show", "call PopupLayer/layer2/InformationPopup OnButtonClick", "wait 1", "show"), "--- screen ---");
         }
 
         [Fact]
@@ -76,9 +77,14 @@ namespace Game.Tests
         {
             using (Programs programs = new Programs())
             {
-                Assert.Contains("A temporary password has been sent to\\n'arjun@knights.test'", ForgotPassword(programs, "arjun@knights.test"));
+                string[] sent = ForgotPassword(programs, "arjun@knights.test");
+                Assert.Contains("A temporary password has been sent to\\n'arjun@knights.test'", sent[1]);
                 Assert.Matches("mail to arjun@knights.test .*temporary password is \\w{8}", programs.ServerConsole);
-                Assert.Contains("\"Email ID doesn't exist!!\"", ForgotPassword(programs, "nobody@knights.test"));
+                // Its "Login" button goes on to the login view with the id filled in
+                Assert.Contains("LoginController/layer1/LoginView(Clone)/emailOrMobile  [input \"arjun@knights.test\"]", sent[2]);
+                string[] unknown = ForgotPassword(programs, "nobody@knights.test");
+                Assert.Contains("\"Email ID doesn't exist!!\"", unknown[1]);
+                Assert.DoesNotContain("LoginController/layer1/LoginView", unknown[2]);
             }
         }
 

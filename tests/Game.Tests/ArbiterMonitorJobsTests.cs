@@ -74,20 +74,23 @@ namespace Game.Tests
         [Fact]
         public void TheMonitorShowsACallLiveAndItsBoardsHistoryOnceEnded()
         {
-            string seed = RunningBoardSeed(false);
+            string seed = RunningBoardSeed(true);
             try
             {
                 using (Programs programs = new Programs(seed))
                 using (Player riya = new Player(programs, "riya@knights.test", "student1"))
                 {
+                    // Vikram, a second arbiter, keeps the monitor open while Meena ends the call
+                    System.Diagnostics.Process vikram = programs.Launch(programs.Device(), InLobby("coach@knights.test", "coach123", 0, Then(OpenMonitor, "wait 40", "show")));
+                    Until(() => programs.ServerConsole.Contains("<- 1400044"));
                     System.Diagnostics.Process meena = programs.Launch(programs.Device(), ArbiterInLobby(0, Then(OpenMonitor, "wait 2.5", "show",
                         "call " + Monitor + "/callRequestList" + Row + " OnJoinCallButtonClick", "wait 2", "call GameTableController/layer1/GameBottomBar OnHandRaiseClick", "wait 1",
                         "call " + Resolution + " OnEndCallClick", "wait 1.5", "call GameTableController OnBackButtonClicked", "wait 0.5", "call PopupLayer/layer1/MenuPopUp OnLogoutClick", "wait 2.5",
                         OpenMonitor[0], OpenMonitor[1], "show", "call " + Monitor + "/completedCallsList/dynamicScrollPanel/referencePairingLink_0 OnCallHistoryClick", "wait 1.5", "show")));
-                    Until(() => programs.ServerConsole.Contains("<- 1400044"));
+                    Until(() => Regex.Matches(programs.ServerConsole, "<- 1400044").Count > 1);
                     System.Threading.Thread.Sleep(5000);
                     riya.Send(RiyasCall());
-                    string[] screens = Screens(Finish(meena));
+                    string[] screens = Screens(Finish(meena)), watching = Screens(Finish(vikram));
                     Assert.Contains("bottomBar/buttonList[2]/notifText  \"1\"", screens[1]); // Requests, its button selected (last)
                     Assert.Contains("callRequestList" + Row + "/joinCallButtonTopText  \"Queue : 1\"", screens[1]);
                     Assert.Contains("onGoingCallsList/roundYetToStart  \"No Running Arbiter Calls.\"", screens[1]);
@@ -97,6 +100,9 @@ namespace Game.Tests
                     Assert.Contains("detailedHistoryView/whitePlayerCallCount  \"1\\nTime\"", screens[3]);
                     Assert.Contains("historyPanelReference_0/playerNameText  \"1. Riya Sharma\"", screens[3]);
                     Assert.Contains("historyPanelReference_0/attendedArbitersText  \"Arbiter(s) : Meena Iyer\"", screens[3]);
+                    Assert.Contains("completedCallsList/dynamicScrollPanel/referencePairingLink_0/leftProfilesHolder/PlayerViewNonGame(Clone)/playerName  \"Riya Sharma\"", watching[1]);
+                    Assert.Contains("completedCallsList/dynamicScrollPanel/referencePairingLink_0/leftArbiterCallTimesText  \"1 Call\"", watching[1]);
+                    Assert.DoesNotContain("No Arbiter Calls made by any so far.", watching[1]);
                 }
             }
             finally { File.Delete(seed); }

@@ -257,13 +257,16 @@ namespace Game.Tests
                         "call " + Types + "/BasePopupPrefab/popupView/qTypeList/qTypeView(Clone)[1] OnSelect", "call " + Types + " OnClickSave", "wait 0.5",
                         Title, "call " + Editor + " OnAssignClick", "wait 0.5", "show", CloseInformation,
                         Title + "Is the queen a major piece?", "call " + Editor + "/listHolder/YesNoQuestionWindow OnYesClick", "call " + Editor + " OnAssignClick", "wait 1",
-                        "call PopupLayer/layer2/CourseAssignPopup OnSelectAllClick", "call PopupLayer/layer2/CourseAssignPopup OnAssignClick", "wait 14",
+                        "call PopupLayer/layer2/CourseAssignPopup OnSelectAllClick", "call PopupLayer/layer2/CourseAssignPopup OnAssignClick", "wait 24",
                         "call " + TaskWindow + " OnTaskEditButtonClick", "wait 1", "call PopupLayer/layer2/PGNListPopup OnEndTaskClick", "wait 0.5", "show", CloseInformation,
                         "call PopupLayer/layer2/PGNListPopup/BasePopupPrefab/popupView/warsListHolder/WarsScrollPanel/dynamicScrollPanel/pgnLinkPrefabReference_0 OnPGNSelect",
-                        "call PopupLayer/layer2/PGNListPopup OnEndTaskClick", "wait 3", "show"),
+                        "call PopupLayer/layer2/PGNListPopup OnEndTaskClick", "wait 3", "show",
+                        // the window shows a task in one of its two panels by turns: the call reaches the active one
+                        "call " + TaskWindow + "/panelHolder/CompletedTaskPanel(Clone)/chatBox(Clone)/liveSolutionsPanel OnRankButtonClick",
+                        "call " + TaskWindow + "/panelHolder/CompletedTaskPanel(Clone)[1]/chatBox(Clone)/liveSolutionsPanel OnRankButtonClick", "wait 1", "show"),
                     Then(coachingList("riya@knights.test", "student1"), Running, "wait 12", "show",
                         "call " + TaskWindow + "/questionListView/questionButtonList OnQuestionSelect", "wait 1", "call " + Answer + " OnOptionSelect False", "wait 0.5", "call " + Answer + " OnSubmitClick", "wait 1", "show", CloseInformation,
-                        "call " + Answer + " OnOptionSelect True", "wait 0.5", "call " + Answer + " OnSubmitClick", "wait 14", "show"));
+                        "call " + Answer + " OnOptionSelect True", "wait 0.5", "call " + Answer + " OnSubmitClick", "wait 24", "show"));
                 string[] coach = Regex.Split(outputs[0], "--- screen ---"), student = Regex.Split(outputs[1], "--- screen ---");
                 // The editor offers no Theory or Video in a coaching session
                 Assert.Contains("qTypeView(Clone)[1]/description  \"Yes / No\"", coach[1]);
@@ -275,6 +278,14 @@ namespace Game.Tests
                 Assert.Contains("\"You have given a wrong answer.\\n\\nTry Again!!\"", student[2]);
                 Assert.Contains("\"Select at least one question to End.\"", coach[3]);
                 Assert.Contains("taskQuestionWindow/questionListView/questionButtonList/scoreText  \"Solved : ", coach[4]);
+                // Her score and its parts (one wrong try, in time), first in the ranking
+                const string Ranked = "PuzzleParticipantsPopup(Clone)/BasePopupPrefab(Clone)/popupView/puzzleParticipantList/";
+                Assert.Contains(Ranked + "rankText  \"1.\"", coach[5]);
+                Assert.Contains(Ranked + "playerName  \"Riya Sharma\"", coach[5]);
+                Assert.Contains(Ranked + "scoreHolder/totalScore  \"11\"", coach[5]);
+                Assert.Contains(Ranked + "scoreHolder/variationCount  \"( 1 * 10 )\"", coach[5]);
+                Assert.Contains(Ranked + "scoreHolder/wrongAttemptCount  \"( 1 * -2 )\"", coach[5]);
+                Assert.Contains(Ranked + "scoreHolder/timeScore  \"3\"", coach[5]);
                 // The ended task's discussion at the student's table
                 Assert.Contains("taskQuestionWindow/panelHolder/CompletedTaskPanel(Clone)/chatBox(Clone)", student[3]);
             }

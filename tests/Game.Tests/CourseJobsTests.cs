@@ -339,7 +339,10 @@ namespace Game.Tests
                 Assert.Contains("puzzleSolveStatus  \"Score = 15\\n", screens[1]);
                 Assert.Contains("chatText/message  \"Castling through check is illegal.\"", screens[2]);
                 Assert.Contains("courseParticipantList/playerName  \"Riya Sharma\"", screens[3]);
-                Assert.Contains("courseParticipantList/pickTimeScore  \"5\"", screens[3]);
+                Assert.Contains("courseParticipantList/scoreHolder/pickTimeScore  \"5\"", screens[3]);
+                // a student who has not started shows no score of his own or of the row copied before
+                Assert.Contains("courseParticipantList(Clone)/notSolvedText  \"Not Picked Yet\"", screens[3]);
+                Assert.DoesNotContain("courseParticipantList(Clone)/scoreHolder", screens[3]);
                 Assert.Contains("chatText/senderName  \"Riya Sharma\"", coachScreen);
                 Assert.Contains("chatText/message  \"Castling through check is illegal.\"", coachScreen);
             }

@@ -82,8 +82,9 @@ namespace Game.Tests
         {
             using (Programs programs = new Programs())
             {
-                string[] screens = Screens(programs.Run(programs.Device(), CoachCreating(Then(new[] {
-                    "call " + Create + " OnCreateTournamentClick", "wait 0.3", "show",
+                // the popup comes with the server's reply; the toast lasts 2 s of the app's time
+                string[] screens = Screens(programs.Run(programs.Device(), CoachCreating(Then(new[] { "wait 3",
+                    "call " + Create + " OnCreateTournamentClick", "wait 1", "show",
                     "type " + Info + "/tournamentNameInput Knights Winter Swiss", "call " + Info + " OnTournamentNameChanged",
                     "call " + Create + " OnCreateTournamentClick", "wait 1", "show",
                     "call PopupLayer/layer2/TournamentCreationConfirmationPopup OnConfirmButtonClick", "wait 3", "show" }))));

@@ -146,7 +146,7 @@ namespace Game.Tests
                     "call " + WarZone + " OnSearchInput computer", "wait 0.5",
                     "call " + Lists + "WarsScrollPanel[3]/dynamicScrollPanel/gameLinkPrefabReference_0 OnCompletedGameClick", "wait 3", "show"));
                 string[] screens = Screens(output);
-                Assert.Contains("WarsScrollPanel(Clone)/emptyMessage  \"No Running Wars.\\nTry creating a war.\"", screens[1]);
+                Assert.Contains("WarsScrollPanel(Clone)/emptyListHolder/emptyMessage  \"No Running Wars.\\nTry creating a war.\"", screens[1]);
                 Assert.Contains("opponentText  \"Level - 3\"", screens[2]);
                 Assert.Contains("ComputerViewGame(Clone)/playerName  \"3\"", screens[3]);
                 Assert.Contains(Board, screens[3]);

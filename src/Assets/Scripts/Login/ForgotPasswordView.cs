@@ -38,10 +38,6 @@ public class ForgotPasswordView : MonoBehaviour
                         mid += "\nPlease check the 'Spam' folder if you do not see it in the mail box.";
                     }
                     bottom = "Login";
-                    successPopup.SetCallback(() => {
-                        successPopup.hidePopup();
-                        LoginController.Instance.ShowLoginView();
-                    }, null);
                 }
                 else {
                     string type = isEmail ? "Email ID" : "Mobile number";
@@ -49,6 +45,12 @@ public class ForgotPasswordView : MonoBehaviour
                     mid = "<0> doesn't exist!!".Replace("<0>", type);
                 }
                 successPopup.SetMessage(main, mid, bottom);
+                if (bottom == "Login") {
+                    successPopup.SetCallback(() => {
+                        successPopup.hidePopup();
+                        LoginController.Instance.ShowLoginView();
+                    }, null);
+                }
                 successPopup.showPopup();
 
             };

@@ -998,6 +998,7 @@ public class TournamentPairing : MonoBehaviour {
         {
 			if(tournamentItem.tType == (int)TournamentDefines.TournamentType.INDIVIDUAL_CHAMPIONSHIP)
             {
+				setupCategoryRoundStartTimeDictionary(new List<PairingItem> { pairingItem });
 				bool isFound = false;
 				if (replaceOld)
 				{
