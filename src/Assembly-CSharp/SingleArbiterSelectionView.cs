@@ -98,7 +98,7 @@ public class SingleArbiterSelectionView : MonoBehaviour
                 }
                 
             }
-            monitoringTablesText.text = tableText.Substring(0, tableText.Length - 2);
+            monitoringTablesText.text = tableText.Length >= 2 ? tableText.Substring(0, tableText.Length - 2) : "Tables are NOT Assigned";
         }
         else
         {
