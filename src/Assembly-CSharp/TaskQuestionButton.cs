@@ -79,7 +79,7 @@ public class TaskQuestionButton : MonoBehaviour
 
         if (this.discussion.task.fen == null || this.discussion.task.fen.Length == 0)
         {
-            this.discussion.task.fen = "8/8/8/8/8/8/8/8 w - 0 1 - - -";
+            this.discussion.task.fen = GameConstants.EMPTY_BOARD;
         }
         setMySolution((int)TaskSolutionStatus.Solved);
         setupDiscussionMessage();
@@ -162,6 +162,7 @@ public class TaskQuestionButton : MonoBehaviour
             plr.receivedTime = System.DateTime.UtcNow.Ticks;
             playerIds.Add(plr.playerId);
             BasePlayer player = SQLConnection.Instance.GetPlayer(plr.playerId);
+            if (player == null) continue;
             plr.playerId = player.playerId;
             plr.name = player.name;
             plr.profilePicType = player.profilePicType;
@@ -176,6 +177,7 @@ public class TaskQuestionButton : MonoBehaviour
             if (!playerIds.Contains(playerId))
             {
                 BasePlayer player = SQLConnection.Instance.GetPlayer(playerId);
+                if (player == null) continue;
                 discussion.participants.Add(new OnlineCoachingPlayer()
                 {
                     playerId = player.playerId,
