@@ -74,7 +74,7 @@ public class TournamentCreationConfirmationPopup : BasePopup
         {
             arbiters += arbiter.name+", ";
         }
-        arbitersList.text = arbiters.Substring(0, arbiters.Length - 2);
+        arbitersList.text = arbiters.Length >= 2 ? arbiters.Substring(0, arbiters.Length - 2) : arbiters;
 
         float preferredCategoriesHeight = categoriesValue.preferredHeight + 15;
         if(preferredCategoriesHeight < MIN_CATEGORY_PREFERRED_HEIGHT)
