@@ -257,7 +257,7 @@ public class BasePopup : MonoBehaviour {
 			}
 
 			if(popupPrefab) {
-				popupPrefab.popupSize = value;
+				popupPrefab.popupSize = popupSize;
 			}
 		}
 	}
