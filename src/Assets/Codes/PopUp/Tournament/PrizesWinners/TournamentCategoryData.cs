@@ -50,6 +50,8 @@ public class TournamentCategoryData
         foreach (var prizeItem in prizeList)
         {
             TournamentPlayer player = prizeItem.player;
+            if (player == null)
+                continue;
 
             if (player.points.ToString().Contains(this.searchString) ||
                     player.currentStanding.ToString().Contains(this.searchString) ||
