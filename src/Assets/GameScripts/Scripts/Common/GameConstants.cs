@@ -95,7 +95,7 @@ public class GameConstants
     public const string NO_EN_PASSANT = "No En Passant";
 
     public const string INITIAL_BOARD = "rnbqkbnr/pppppppp/8/8/8/8/PPPPPPPP/RNBQKBNR w KQkq - 0 1 - - -";
-    public const string EMPTY_BOARD = "8/8/8/8/8/8/8/8 w - 0 1 - - -";
+    public const string EMPTY_BOARD = "8/8/8/8/8/8/8/8 w - - 0 1 - - -";
 
     public const int BOARD_SETUP_INDEX = 0;
     public const int MOVE_COLOR_INDEX = 1;
