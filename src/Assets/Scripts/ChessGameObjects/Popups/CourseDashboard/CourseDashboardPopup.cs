@@ -293,7 +293,7 @@ public class CourseDashboardPopup : CourseListPopup
         var playerList = setStudentView(playerDictionary, totalParticipants);
 
         var oldView = questionsListView.Count;
-        var newView = fileDashboard.questionList.Count;
+        var newView = fileDashboard.questionList != null ? fileDashboard.questionList.Count : 0;
         var minimum = oldView < newView ? oldView : newView;
         for (var i = 0; i < minimum; i++)
         {
@@ -305,7 +305,7 @@ public class CourseDashboardPopup : CourseListPopup
             questionsListView.Add(view);
             setFileDashboardView(view, fileDashboard.questionList[i], playerList, perQuestionPlayerData[i]);
         }
-        totalQuestionsText.text = "" + fileDashboard.questionList.Count;
+        totalQuestionsText.text = "" + newView;
         handleDetailedView();
     }
 
@@ -355,7 +355,7 @@ public class CourseDashboardPopup : CourseListPopup
         var playerDictionary = new Dictionary<long, DashboardPlayerCourse>();
         var questionsAssigned = 0;
         var totalQuestions = 0;
-        if (displayLevel != null)
+        if (displayLevel != null && folderDashboard.fileList != null)
         {
             foreach (var level in displayLevel)
             {
@@ -365,6 +365,7 @@ public class CourseDashboardPopup : CourseListPopup
                     {
                         totalQuestions += level.Key.totalQuestions;
                         questionsAssigned += folder.questionsAssigned;
+                        if (folder.studentsList != null)
                         foreach (var player in folder.studentsList)
                         {
                             if (!playerDictionary.ContainsKey(player.playerId))
