@@ -58,7 +58,7 @@ public class CourseQuestionTypePopup : BasePopup
             newQType.SetData(feature.courseQuestionType[i], (MessageDataConstants.CourseQuestionType)i, onQuestionTypeSelect);
         }
 
-        if (GameTableController.Instance.IsOnlineCoaching)
+        if (BaseController.Instance is GameTableController && GameTableController.Instance.IsOnlineCoaching)
         {
             count -= 2; //remove Theory and Video
             for (int i = 0; i < count; i++)
