@@ -554,7 +554,7 @@ public static class ChessMoveUtils
 
     private static string stripNotation(string notation)
     {
-        return notation.Replace("0-0", "O-O").Replace("+", "").Replace("#", "").Replace("!", "").Replace("?", "").Replace("=", "");
+        return notation.Replace("0-0-0", "O-O-O").Replace("0-0", "O-O").Replace("+", "").Replace("#", "").Replace("!", "").Replace("?", "").Replace("=", "");
     }
 
     /// <summary>
