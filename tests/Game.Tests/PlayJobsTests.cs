@@ -266,6 +266,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APgnGameKeepsItsMovesAfterMoreThanAHundredComments()
+        {
+            using (Programs programs = new Programs())
+            {
+                string file = System.IO.Path.Combine(programs.Device() + "-pgn", "game.pgn");
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
+                string comments = string.Join(" ", Enumerable.Range(1, 101).Select(i => "{note " + i + "}"));
+                System.IO.File.WriteAllText(file, "[Event \"Back rank\"]\n[Result \"1-0\"]\n[FEN \"6k1/5ppp/8/8/8/8/5PPP/R5K1 w - - 0 1\"]\n\n" + comments + " 1. Ra8# 1-0\n");
+                System.Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", file);
+                string screen = LastScreen(programs.Run(programs.Device(), Steps(LogIn("riya@knights.test", "student1"),
+                    "call LobbyController/layer2/Player_buttons OnPuzzleClick", "wait 1", "call PopupLayer/layer2/PuzzlePopup OnCreatePuzzleClick", "wait 3",
+                    "call PopupLayer/layer2/UploadGamesMenuPopup OnUploadPGNClick", "wait 2",
+                    "call PopupLayer/layer2/PGNListPopup/BasePopupPrefab/popupView/warsListHolder/WarsScrollPanel/dynamicScrollPanel/pgnLinkPrefabReference_0 OnCompletedGameClick", "wait 2", "show")));
+                System.Environment.SetEnvironmentVariable("CHESS_FILE_DIALOG_PATH", null);
+                System.IO.Directory.Delete(System.IO.Path.GetDirectoryName(file), true);
+                Assert.Contains("PuzzleVariationPanel(Clone)/whiteNotationText  \"1. Ra8#\\n\"", screen);
+            }
+        }
+
+        [Fact]
         public void APgnFileIsListedFromTheUploadMenuAndItsGameOpensAsAPuzzle()
         {
             using (Programs programs = new Programs())

@@ -240,7 +240,17 @@ public class
 
         if (QuestionType == CourseQuestionType.None)
         {
+            BaseSelectedSquares selectedSquares = SelectedSquares;
+            List<BaseArrow> arrows = new List<BaseArrow>(ArrowList);
+            List<BasePuzzleVariation> answers = new List<BasePuzzleVariation>(CourseAnswers);
+            List<long> groups = SharedGroups;
+            SharedGroups = new List<long>();
             SetData(question.pgn, qID, fileID);
+            LoadedCourseQuestion = question;
+            if (SelectedSquares == null) SelectedSquares = selectedSquares;
+            if (ArrowList.Count == 0) ArrowList.AddRange(arrows);
+            if (CourseAnswers.Count == 0) CourseAnswers.AddRange(answers);
+            SharedGroups = groups;
         }
         else
         {
@@ -439,7 +449,7 @@ public class
                                 {
                                     try
                                     {
-                                        getPlayer(WhiteTeamPlayers, j).fide[2] = val2[j].Length > 0 ? int.Parse(val2[j]) : 0;
+                                        getPlayer(WhiteTeamPlayers, j).rating = val2[j].Length > 0 ? int.Parse(val2[j]) : 0;
                                     }
                                     catch (System.Exception e)
                                     {
@@ -511,7 +521,7 @@ public class
                                 {
                                     try
                                     {
-                                        getPlayer(BlackTeamPlayers, j).fide[2] = val2[j].Length > 0 ? int.Parse(val2[j]) : 0;
+                                        getPlayer(BlackTeamPlayers, j).rating = val2[j].Length > 0 ? int.Parse(val2[j]) : 0;
                                     }
                                     catch (System.Exception e)
                                     {
@@ -854,7 +864,7 @@ public class
                                     if (!subVariation[1][i].ToString().Split(ValueConstants.SPACE_SPLIT_OPTION, System.StringSplitOptions.RemoveEmptyEntries)[6].Equals(notations[moveIndex]))
                                         break;
 
-                                    generateMovesListRecursivelyFromCourse(answerVariation, moveIndex, moveList[1][validMoveIndex].ToString(), false, subVariation, initialVisitState);
+                                    generateMovesListRecursivelyFromCourse(answerVariation, moveIndex, validMoveIndex >= 0 ? moveList[1][validMoveIndex].ToString() : moveFen, validMoveIndex < 0 && isMainVariationFirstMove, subVariation, initialVisitState);
                                     return;
                                 }
                             }
@@ -1075,7 +1085,7 @@ public class
         while (index < dataLen)
         {
             loopCount++;
-            if (loopCount > 100) break;
+            if (loopCount > dataLen) break;
 
             int annotationStart = rawMovesData.IndexOf("{", index);
             int variationStart = rawMovesData.IndexOf("(", index);
@@ -1280,7 +1290,7 @@ public class
 
                 tempList[0].Insert(0, TAG_ANNOTATION);
                 tempList[1].Insert(0, "Analyze Here");
-                tempList[2].Insert(0, true);
+                tempList[2].Insert(0, NodeVisitState.VisitedForStudents);
             }
         }
     }
@@ -2027,6 +2037,10 @@ public class
                 {
                     task.puzzleResult = 3;
                 }
+                else if (Result == WinTeam.None)
+                {
+                    task.puzzleResult = 0;
+                }
                 else if (IsWhiteToPlay && Result == WinTeam.TeamA || !IsWhiteToPlay && Result == WinTeam.TeamB)
                 {
                     task.puzzleResult = 1;
@@ -2408,6 +2422,7 @@ public class
 
         newData.GameVariant = GameVariant;
         newData.GameType = GameType;
+        newData.GameLearnType = GameLearnType;
 
         newData.QuestionTitle = QuestionTitle;
         newData.QuestionType = QuestionType;
