@@ -251,6 +251,10 @@ public class BaseNativeCall
             {
                 Debug.Log("***** InvalidOperationException was caught!");
             }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                Debug.Log("***** Win32Exception was caught!");
+            }
         }
         foreach (var item in runningProcess.Keys)
         {
