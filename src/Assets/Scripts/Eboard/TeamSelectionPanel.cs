@@ -419,6 +419,9 @@ public class TeamSelectionPanel : MonoBehaviour
     private void clearAll()
     {
         isSinglePlayerList = false;
+        rowDataList.Clear();
+        filteredRowDataList.Clear();
+        selectedGroup = null;
     }
 
     void OnDestroy()
