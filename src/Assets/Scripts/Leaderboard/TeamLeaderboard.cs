@@ -19,7 +19,7 @@ public class TeamLeaderboard : UIBehaviour, IDynamicScrollViewItem
     public void onUpdateItem(int index, DynamicScrollViewData data)
     {
         teamData = (TeamLeaderboardData)data;
-        teamData.playersList.Sort(sortPlayers);
+        if (teamData.playersList != null) teamData.playersList.Sort(sortPlayers);
         myTeamBackground.SetActive(teamData.isMyTeam);
         teamData.searchString = teamData.searchString.ToLower();
         verticalLayout.spacing = 10.0f;
