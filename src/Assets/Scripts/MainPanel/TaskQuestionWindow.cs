@@ -720,7 +720,7 @@ public class TaskQuestionWindow : MonoBehaviour
     {
         get
         {
-            if (questionCreation != null)
+            if (questionCreation != null && questionCreation.gameObject.activeSelf)
             {
                 return questionCreation.HasSelectedAboveFirstMove;
             }
@@ -745,7 +745,7 @@ public class TaskQuestionWindow : MonoBehaviour
     {
         get
         {
-            if (questionCreation != null)
+            if (questionCreation != null && questionCreation.gameObject.activeSelf)
             {
                 return questionCreation.HasAnalysisMove;
             }
