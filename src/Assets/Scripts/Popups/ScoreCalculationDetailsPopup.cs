@@ -228,6 +228,7 @@ public class ScoreCalculationDetailsPopup : BasePopup
         for (int i = viewsLength; i < dataLength; ++i)
         {
             MoveSuggestion variationView = Instantiate<MoveSuggestion>(variationViews[0]);
+            variationViews.Add(variationView);
             variationView.transform.SetParent(variationViews[0].transform.parent, false);
             variationView.gameObject.SetActive(true);
             variationView.SetVariationData(variationData[i], isWhiteMove, null, false, (MessageDataConstants.CourseQuestionType)questionType, 55);
