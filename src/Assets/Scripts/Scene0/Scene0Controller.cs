@@ -195,8 +195,8 @@ public class Scene0Controller : MonoBehaviour
         {
             foreach (string pair in url.Substring(queryStart + 1).Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                string[] keyValue = pair.Split('=');
-                launchData[keyValue[0].Trim()] = keyValue.Length > 1 ? keyValue[1].Trim() : "";
+                string[] keyValue = pair.Split(new[] { '=' }, 2);
+                launchData[keyValue[0].Trim()] = keyValue.Length > 1 ? Uri.UnescapeDataString(keyValue[1].Trim()) : "";
             }
         }
         return launchData;
