@@ -213,7 +213,9 @@ public class TaskQuestionListView : MonoBehaviour
 						}
 						else if(player.status == (int)PlayerTaskStatus.trying)
 						{
-							player.timeTaken += (DateTime.UtcNow.Ticks - player.receivedTime)/TimeSpan.TicksPerMillisecond;
+							long nowTicks = DateTime.UtcNow.Ticks;
+							player.timeTaken += (nowTicks - player.receivedTime)/TimeSpan.TicksPerMillisecond;
+							player.receivedTime = nowTicks;
 						}
 					}
 					button.SetData(button.TaskDiscussion);
