@@ -36,6 +36,8 @@ public class TeamGameChat : MonoBehaviour
 
     private ChatGroup selectedBatch;
 
+    private float? theoryPanelBaseTop;
+
     private void Awake()
     {
         instance = this;
@@ -134,7 +136,9 @@ public class TeamGameChat : MonoBehaviour
                 topPanelHeight += questionBatchHeight;
 
                 RectTransform rectTransform = (RectTransform)theoryPanel.transform;
-                rectTransform.offsetMax = new Vector2(rectTransform.offsetMax.x, rectTransform.offsetMax.y - questionBatchHeight);
+                if (theoryPanelBaseTop == null)
+                    theoryPanelBaseTop = rectTransform.offsetMax.y;
+                rectTransform.offsetMax = new Vector2(rectTransform.offsetMax.x, theoryPanelBaseTop.Value - questionBatchHeight);
 
                 participantPanelHeight -= questionBatchHeight;
             }
