@@ -622,11 +622,15 @@ public class PairingAnnouncementPopup : BasePopup
                 doPairingRequest.timeInMinsList);
         }
 
+        int panelIndex = 0;
         foreach (var category in tournamentInfo.categoryList)
         {
+            if (category.currentRound >= category.totalRounds)
+                continue;
+
             if (doPairingRequest.categoryIdList.Contains(category.categoryID))
             {
-                int index = doPairingRequest.categoryIdList.IndexOf(category.categoryID);
+                int index = panelIndex;
                 int totalExcludedPlayers = excludedPlayerList[index].TotalPlayers;
                 foreach (var catResponse in leaderboardResponse.categoryList)
                 {
@@ -651,6 +655,8 @@ public class PairingAnnouncementPopup : BasePopup
                     }
                 }
             }
+
+            panelIndex++;
         }
 
         if (doPairingRequest.categoryCurrentRound.Count == 0)
