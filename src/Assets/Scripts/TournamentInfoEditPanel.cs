@@ -137,10 +137,11 @@ public class TournamentInfoEditPanel : MonoBehaviour {
 			if (cat.roundsTime[0] == previousStartDate || cat.roundsTime[0] < startTime)
 			{
 				cat.roundsTime[0] = startTime;
+				long prevRoundTime = previousStartDate;
 				for (int i = 1; i < cat.totalRounds; ++i)
 				{
-					previousStartDate = Utilities.GetNearestDateTime(previousStartDate + roundNextStartInterval, 5, 3);
-					if (previousStartDate == cat.roundsTime[i] || cat.roundsTime[i - 1] >= cat.roundsTime[i])
+					prevRoundTime = Utilities.GetNearestDateTime(prevRoundTime + roundNextStartInterval, 5, 3);
+					if (prevRoundTime == cat.roundsTime[i] || cat.roundsTime[i - 1] >= cat.roundsTime[i])
                     {
 						cat.roundsTime[i] = Utilities.GetNearestDateTime(cat.roundsTime[i - 1] + roundNextStartInterval, 5, 3);
                     }
@@ -157,12 +158,14 @@ public class TournamentInfoEditPanel : MonoBehaviour {
 			}
 		}
 
-		tournamentSetup.endDate = Utilities.ConvertDateToJavaDate(Utilities.GetDateTime(endTime));
+		if (endTime > 0)
+			tournamentSetup.endDate = Utilities.ConvertDateToJavaDate(Utilities.GetDateTime(endTime));
 		tournamentSetup.resultDate = Utilities.ConvertDateToJavaDate(Utilities.GetDateTime(resultTime));
 	}
 
     public void OnDurationChanged() {
-        int duration = int.Parse(durationInput.text);
+        int duration;
+        int.TryParse(durationInput.text, out duration);
         if(duration < 1)
         {
             Toast.Instance.ShowToast("Duration should be greater than zero.", 2);
@@ -173,7 +176,8 @@ public class TournamentInfoEditPanel : MonoBehaviour {
     }
 
     public void OnIncrementChanged() {
-        int increment = int.Parse(incrementInput.text);
+        int increment;
+        int.TryParse(incrementInput.text, out increment);
         if (increment < 0)
         {
             Toast.Instance.ShowToast("Increment cannot be less than zero.", 2);
@@ -184,7 +188,10 @@ public class TournamentInfoEditPanel : MonoBehaviour {
     }
 
     public void OnWalkoverChanged() {
-        long currentWalkoverTime = int.Parse(walkoverMinsInput.text) * 60000L + int.Parse(walkoverSecsInput.text) * 1000L;
+        int walkoverMins, walkoverSecs;
+        int.TryParse(walkoverMinsInput.text, out walkoverMins);
+        int.TryParse(walkoverSecsInput.text, out walkoverSecs);
+        long currentWalkoverTime = walkoverMins * 60000L + walkoverSecs * 1000L;
         if(currentWalkoverTime > tournamentSetup.template.duration)
         {
             Toast.Instance.ShowToast("Walkover time cannot be greater than the duration.", 2);
