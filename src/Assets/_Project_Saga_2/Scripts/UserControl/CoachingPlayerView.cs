@@ -143,6 +143,7 @@ public class CoachingPlayerView : BasePlayerView
 
     private void startRaiseHandAnimation()
     {
+        killRaiseHandAnimation();
         transform.SetAsFirstSibling();
         ViewUtils.SetAlpha(glowPanel, 0);
         ViewUtils.SetAlpha(raiseHandIcon, 1);
