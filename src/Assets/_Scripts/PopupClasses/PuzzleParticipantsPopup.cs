@@ -261,6 +261,7 @@ public class PuzzleParticipantsPopup : BasePopup
         showBatchesView(false);
 
         HeaderText = selectedStudent.name;
+        Coroutine historyRoutine = null;
 
         if (taskHistory != null)
         {
@@ -281,7 +282,7 @@ public class PuzzleParticipantsPopup : BasePopup
                 }
             }
 
-            StartCoroutine(setIndividualPlayerDiscussionCoroutine(playerQuestionList, playerGameList, ratingCalculationList));
+            historyRoutine = StartCoroutine(setIndividualPlayerDiscussionCoroutine(playerQuestionList, playerGameList, ratingCalculationList));
         }
 
         if (runningTaskList != null)
@@ -294,8 +295,17 @@ public class PuzzleParticipantsPopup : BasePopup
                 ratingCalculationList.Add(Utilities.GetPuzzleRatingCalculation(q));
             }
 
-            StartCoroutine(setIndividualPlayerUnsolvedCoroutine(runningTaskList, playerGameList, ratingCalculationList));
+            StartCoroutine(runAfter(historyRoutine, setIndividualPlayerUnsolvedCoroutine(runningTaskList, playerGameList, ratingCalculationList)));
         }
+    }
+
+    private IEnumerator runAfter(Coroutine previous, IEnumerator next)
+    {
+        if (previous != null)
+        {
+            yield return previous;
+        }
+        yield return StartCoroutine(next);
     }
 
     private IEnumerator setIndividualPlayerDiscussionCoroutine(List<TaskDiscussion> playerQuestionList, List<OnlineCoachingPlayer> playerGameList, List<PuzzleRatingCalculation> ratingCalculationList)
