@@ -121,7 +121,7 @@ public partial class PairingLink : UIBehaviour, Mosframe.IDynamicScrollViewItem
 
 	public virtual void SetData(TournamentPairing myParent, PairingItem pairingItem, TournamentItem tournamentItem, TournamentInfo tournamentInfo, bool showRoundNo, int currentRound, Dictionary<string, DateTime> categoryRoundStartTimeList, bool isCurrentRound, bool isVideoWatch, bool showCategory, string searchString, MessageDataConstants.ArbiterCallType arbiterCallType, CommonUtils.GenericCallbackWithData onHistoryClickCallback)
 	{
-		if(isVideoWatch)
+		if(isVideoWatch && videoCall == null)
 		{
 			videoCall = new VideoCallHandler();
 		}
@@ -707,10 +707,10 @@ public partial class PairingLink : UIBehaviour, Mosframe.IDynamicScrollViewItem
 				player.transform.localPosition = new Vector3(xPos, yPos);
 				ViewUtils.SetWidth(player.transform, holderWidth);
 
+				xPos = -xPos;
 				if (pRef == 1)
 				{
 					yPos = -yPos;
-					xPos = -xPos;
 				}
 			}
 		}
