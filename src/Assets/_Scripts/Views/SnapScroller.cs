@@ -92,6 +92,11 @@ public class SnapScroller: MonoBehaviour
         alphaFactor = 0.7f / (itemHeight * 2);
 
         int initialValue = totalItems/2 + (totalItems % 2) - 1;
+        if (initialValue < 0)
+        {
+            clearAll();
+            return;
+        }
         autoScrollToTheValue(initialValue);
     }
 
