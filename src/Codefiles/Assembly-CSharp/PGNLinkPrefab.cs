@@ -210,7 +210,12 @@ public class PGNLinkPrefab : UIBehaviour, IDynamicScrollViewItem
 				boardImage.gameObject.SetActive(false);
 				string videoURL = ViewUtils.GetYouTubeVideoID(pgnLinkData.CourseAnswers[0].moveNames);
 				titleText = "<b>Video - " + pgnLinkData.Index + " :</b> " + pgnLinkData.QuestionTitle;
+				PGNLinkData requestedData = pgnLinkData;
 				BaseController.Instance.StartCoroutine(ImageHandler.Instance.DownloadImage("https://img.youtube.com/vi/" + videoURL + "/default.jpg", (Sprite sprite) => {
+					if(pgnLinkData != requestedData)
+					{
+						return;
+					}
 					clearAllPawns();
 					pawnImage.sprite = sprite;
 					Vector2 pawnSize = new Vector2(sprite.rect.width, sprite.rect.height);
@@ -541,7 +546,7 @@ public class PGNLinkPrefab : UIBehaviour, IDynamicScrollViewItem
 
 		for (int i = 1; i < pawnCount; i++)
 		{
-			Destroy(pawnList[i]);
+			Destroy(pawnList[i].gameObject);
 		}
 		pawnList.Clear();
 		pawnList.Add(pawnImage);
@@ -550,7 +555,7 @@ public class PGNLinkPrefab : UIBehaviour, IDynamicScrollViewItem
 
 		for (int i = 1; i < markCount; i++)
 		{
-			Destroy(markSquareList[i]);
+			Destroy(markSquareList[i].gameObject);
 		}
 		markSquareList.Clear();
 		markSquareList.Add(markSquareImage);
