@@ -14,6 +14,7 @@ public class ParticipantsPanel : MonoBehaviour {
     private ParticipantView participantView;
 
     List<ParticipantView> playerList = new List<ParticipantView>();
+    int listVersion;
 
     float myWidth;
 
@@ -125,6 +126,7 @@ public class ParticipantsPanel : MonoBehaviour {
     }
 
     IEnumerator CreatePlayerList<T>(List<T> playersData, PuzzleRatingCalculation ratingCalculation) where T : BaseSolvePlayer {
+        int version = ++listVersion;
         int totalData = playersData.Count;
         int totalParticipants = playerList.Count;
         int min = totalData < totalParticipants ? totalData : totalParticipants;
@@ -133,11 +135,13 @@ public class ParticipantsPanel : MonoBehaviour {
         }
         for (int i = 0; i < min; i++) {
             yield return null;
+            if (version != listVersion) yield break;
             playerList[i].SetPlayerData(playersData[i], ratingCalculation);
             playerList[i].gameObject.SetActive(true);
         }
         for (int i = totalParticipants; i < totalData; i++) {
             yield return null;
+            if (version != listVersion) yield break;
             ParticipantView pInfo = Instantiate(participantView);
             pInfo.transform.SetParent(participantView.transform.parent, false);
             pInfo.gameObject.SetActive(true);
