@@ -147,7 +147,16 @@ public class CustomVideoPlayer : MonoBehaviour
     {
         PopupLayer.Instance.ShowBusyCursor(0.0f, PopupLayer.BusyCursorType.PlayerJoin);
 
-        await youtubePlayer.PlayVideoAsync();
+        try
+        {
+            await youtubePlayer.PlayVideoAsync();
+        }
+        catch (System.Exception e)
+        {
+            Debug.LogException(e);
+            PopupLayer.Instance.HideBusyCursor(PopupLayer.BusyCursorType.PlayerJoin);
+            return;
+        }
         videoDisplay.texture = videoPlayer.texture;
 
         videoTotalTime.text = Utilities.GetLeftOverTimeDisplay((long)(youtubePlayer.VideoPlayer.length * 1000), true, true, true);
@@ -160,13 +169,8 @@ public class CustomVideoPlayer : MonoBehaviour
         setPlayPause();
 
         onVideoAspectRatio(videoPlayer.texture.height * 1.0f / videoPlayer.texture.width);
-        videoPlayer.loopPointReached += delegate
-        {
-            if(videoEndCallback != null)
-            {
-                videoEndCallback();
-            }
-        };
+        videoPlayer.loopPointReached -= onLoopPointReached;
+        videoPlayer.loopPointReached += onLoopPointReached;
 
         headerText.text = metadata.Metadata.Title;
         if (onHeaderCallback != null)
@@ -175,6 +179,14 @@ public class CustomVideoPlayer : MonoBehaviour
         }
 
         PopupLayer.Instance.HideBusyCursor(PopupLayer.BusyCursorType.PlayerJoin);
+    }
+
+    private void onLoopPointReached(VideoPlayer source)
+    {
+        if(videoEndCallback != null)
+        {
+            videoEndCallback();
+        }
     }
 
     private void onVideoAspectRatio(object aspectRatio)
@@ -226,6 +238,7 @@ public class CustomVideoPlayer : MonoBehaviour
         if (youtubePlayer.VideoPlayer != null) { 
             youtubePlayer.VideoPlayer.Stop();
         }
-        setPlayPause();
+        playIcon.SetActive(true);
+        pauseIcon.SetActive(false);
     }
 }
