@@ -127,7 +127,7 @@ public class DashboardAnswerView : MonoBehaviour
         int pickTimeCount = scoreData.pickTimeList.Count;
         if (answerData.publishTime == scoreData.pickTimeList[pickTimeCount - 1])
         {
-            pickTimeBonus = scoreData.pickTimeBonusList[answerTimeTakenCount - 1];
+            pickTimeBonus = scoreData.pickTimeBonusList[pickTimeCount - 1];
         }
         else
         {
@@ -188,6 +188,7 @@ public class DashboardAnswerView : MonoBehaviour
             newMs.transform.SetParent(variationViews[0].transform.parent, false);
             newMs.gameObject.SetActive(true);
             newMs.SetVariationData(variationData[idx], isWhiteMove, null, false, questionType);
+            variationViews.Add(newMs);
         }
 
         for (int idx = minCount; idx < prevCount; idx++)
