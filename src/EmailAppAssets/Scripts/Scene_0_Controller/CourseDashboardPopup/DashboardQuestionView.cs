@@ -34,6 +34,10 @@ public class DashboardQuestionView : MonoBehaviour
         {
             gameQuestionType  = (MessageDataConstants.GameQuestionType)question.question.puzzleResult;
         }
+        else
+        {
+            gameQuestionType = default(MessageDataConstants.GameQuestionType);
+        }
         questionText.text = this.question.title;
         setQuestionView(isWhiteToPlay);
     }
@@ -72,8 +76,13 @@ public class DashboardQuestionView : MonoBehaviour
             string videoId = ViewUtils.GetYouTubeVideoID(question.answerList[0].moveNames);
             questionBoard.enabled = false;
             ViewUtils.SetXPos(questionBoard.transform, 0);
+            CourseQuestion requestedQuestion = this.question;
             BaseController.Instance.StartCoroutine(ImageHandler.Instance.DownloadImage("https://img.youtube.com/vi/" + videoId + "/default.jpg", (Sprite sprite) =>
             {
+                if (this.question != requestedQuestion)
+                {
+                    return;
+                }
                 Vector2 v = new Vector2(sprite.rect.width, sprite.rect.height);
                 float size = v.x / v.y;
                 v.y = questionBoard.rectTransform.sizeDelta.y;
@@ -137,6 +146,7 @@ public class DashboardQuestionView : MonoBehaviour
         {
             MoveSuggestion newMs = Instantiate(variationViews[0]);
             newMs.transform.SetParent(variationViews[0].transform.parent, false);
+            variationViews.Add(newMs);
             newMs.gameObject.SetActive(true);
             newMs.SetVariationData(variationData[counter], isWhiteMove, null, false, questionType);
             counter++;
