@@ -134,7 +134,7 @@ public class AppUpdatePopup : BasePopup {
             confpopup.CloseWithBackButton = false;
             confpopup.CloseWithOutsideClick = false;
             confpopup.SetCallback(() => {
-                StartCoroutine(downloadBuild());
+                Scene0Controller.Instance.StartCoroutine(downloadBuild());
             }, () => {
                 if (forcedUpdate)
                     Utilities.SendSupportMail("App Update Error : " + request.error);
