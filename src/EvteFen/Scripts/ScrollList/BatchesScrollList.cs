@@ -20,6 +20,7 @@ public class BatchesScrollList : MonoBehaviour {
         this.rowSelectionType = rowSelectionType;
         this.groupClickCallback = groupClickCallback;
 
+        dynamicScrollViewList.Clear();
         foreach (ChatGroup chatGrp in SQLConnection.Instance.GetChatGroupList(SQLiteConstants.UserGroupType.OnlyNonSingleUserGroup, GlobalData.Instance.CurrentInstitutionID, -1)) {
             GroupSelectionRowData data = new GroupSelectionRowData();
             data.chatGroup = chatGrp;
