@@ -31,10 +31,10 @@ public class AddProgressPopup : BasePopup {
 
 		if (DateTime.Now.ToShortDateString ().Contains ("/")) {
 			string [] dateArray = DateTime.Now.ToShortDateString ().Split ('/');
-			setDateText (dateArray [1], ValueConstants.MONTH_LIST [int.Parse (dateArray [0]) - 1], dateArray [2]);
+			setDateText (DateTime.Now.Day.ToString (), ValueConstants.MONTH_LIST [DateTime.Now.Month - 1], DateTime.Now.Year.ToString ());
 		} else {
 			string [] dateArray = DateTime.Now.ToShortDateString ().Split ('-');
-			setDateText (dateArray [0], ValueConstants.MONTH_LIST [int.Parse (dateArray [1]) - 1], dateArray [2]);
+			setDateText (DateTime.Now.Day.ToString (), ValueConstants.MONTH_LIST [DateTime.Now.Month - 1], DateTime.Now.Year.ToString ());
 		}
 
 		otherHomeworkItemViewList.Add (otherHomeworkItemView);
@@ -176,6 +176,10 @@ public class AddProgressPopup : BasePopup {
 	public void OnUpdateMyDataClick () {
 		AudioObject.Instance.PlayButtonClick ();
 
+		if (myHomeworkDetails == null) {
+			return;
+		}
+
 		//Checking for offline data which is already existing and shouldn't be updated
 		int dateDiffToAdd = GlobalData.Instance.GetStoredSocketMessage<ABFeatures> ().hwDaysToAdd;
 		if (myHomeworkDetails.dateDiff >= dateDiffToAdd) {
@@ -220,7 +224,7 @@ public class AddProgressPopup : BasePopup {
 
 	public override void hidePopup () {
 		base.hidePopup ();
-		if (!hasChanges (chessEraHomeworkItemViewList, myHomeworkDetails.appItemList) && !hasChanges (otherHomeworkItemViewList, myHomeworkDetails.offlineItemList)) {
+		if (myHomeworkDetails == null || (!hasChanges (chessEraHomeworkItemViewList, myHomeworkDetails.appItemList) && !hasChanges (otherHomeworkItemViewList, myHomeworkDetails.offlineItemList))) {
 			//No changes are present
 			//Destroy the gameobject
 			Destroy (gameObject);
