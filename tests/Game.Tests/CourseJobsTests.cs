@@ -363,7 +363,8 @@ namespace Game.Tests
                     "call LobbyController OnAddProgressPopup", "wait 1.5", "show", "call " + popup + " OnUpdateMyDataClick", "wait 0.5", "show", CloseInformation },
                     Then(setTime("otherHomeworkItemView", time, "23", "30"), Then(setTime("otherHomeworkItemView(Clone)", time + "[1]", "01", "00"),
                     Then(new[] { "call " + popup + " OnUpdateMyDataClick", "wait 0.5", "show", CloseInformation }, Then(setTime("otherHomeworkItemView", time + "[2]", "01", "30"),
-                    "call " + popup + " OnUpdateMyDataClick", "wait 1", "show", CloseInformation, "call LobbyController OnAddProgressPopup", "wait 1.5", "show"))))))));
+                    "call " + popup + " OnUpdateMyDataClick", "wait 1", "show", CloseInformation, "call LobbyController OnAddProgressPopup", "wait 1.5", "show",
+                    "type " + items + "otherHomeworkItemView/ratingProgress", "call " + popup + " OnUpdateMyDataClick", "wait 1", "show"))))))));
                 Assert.Contains("otherHomeworkItemView/itemName  \"Puzzles\"", screens[1]);
                 Assert.Contains("otherHomeworkItemView(Clone)[1]/itemName  \"Course\"", screens[1]);
                 Assert.Contains("messageText  \"There are no changes to update.\"", screens[2]);
@@ -372,6 +373,7 @@ namespace Game.Tests
                 Assert.Contains("messageText  \"Your homework has been updated successfully.\"", screens[4]);
                 Assert.Contains("otherHomeworkItemView/timeSpent  \"01h 30m\"", screens[5]);
                 Assert.Contains("otherHomeworkItemView(Clone)/timeSpent  \"01h 00m\"", screens[5]);
+                Assert.Contains("messageText  \"There are no changes to update.\"", screens[6]); // a cleared rating counts as none
             }
         }
 

@@ -181,10 +181,15 @@ public class HomeworkItemView : MonoBehaviour {
 				type = itemType,
 				remarks = description.text,
 				timeSpent = getTimeSpent (timeSpent.text),
-				rating = int.Parse (ratingProgress.text),
-				count = int.Parse (playCount.text)
+				rating = parseOrZero (ratingProgress.text),
+				count = parseOrZero (playCount.text)
 			};
 		}
+	}
+
+	private static int parseOrZero (string text) {
+		int value;
+		return int.TryParse (text, out value) ? value : 0;
 	}
 
 	private long getTimeSpent (string timeText) {
