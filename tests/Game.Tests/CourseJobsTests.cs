@@ -93,7 +93,7 @@ namespace Game.Tests
                     "call PopupLayer/layer2/MoveCourseListNodePopup/BasePopupPrefab/popupView/folderList(Clone) ClickedOnMe", "wait 0.3",
                     "call PopupLayer/layer2/MoveCourseListNodePopup OnSaveHereClick", "wait 1", "show",
                     "call " + Rows + "folderList ClickedOnMe", "wait 0.3", "show")));
-                Assert.Contains("folderList/nameText  \"Rook Endgames\"", screens[1]);
+                Assert.Contains("folderList(Clone)/nameText  \"Rook Endgames\"", screens[1]); // renamed, it takes its place by name after Knights Courses
                 Assert.Contains("MoveCourseListNodePopup(Clone)/BasePopupPrefab(Clone)/popupView/folderList(Clone)/nameText  \"Rook Endgames\"", screens[2]);
                 Assert.DoesNotContain("MoveCourseListNodePopup(Clone)/BasePopupPrefab(Clone)/popupView/folderList(Clone)[1]", screens[2]);
                 Assert.Contains("pathList  \"/ Rook Endgames\"", screens[3]);

@@ -333,7 +333,7 @@ public class CourseListPopup : BasePopup
                         return true;
                     }
 
-                    if (parentPath.IndexOf(fileStructureNode.path, System.StringComparison.CurrentCultureIgnoreCase) == 0)
+                    if (parentPath.IndexOf(fileStructureNode.path, System.StringComparison.Ordinal) == 0)
                     {
                         pathName = pathName + "/<link=\"" + fileStructureNode.path + "\"> " + fileStructureNode.nodeName + " </link>";
                         return iterateIntoFolders(parentPath, (SortedDictionary<FileStructureNode, object>)data.Value);
@@ -675,7 +675,7 @@ public class CourseListPopup : BasePopup
                 else
                 {
                     FileStructureNode node = (FileStructureNode)data.Value;
-                    if (node != null)
+                    if (node != null && node != data.Key)
                     {
                         node.path = newPath + node.path.Substring(originalPath.Length);
                     }
@@ -781,7 +781,17 @@ public class CourseListPopup : BasePopup
     private void renameCallback(CourseBaseFile courseBaseFile, string newName)
     {
         var node = courseBaseFile.Data;
+        object value = null;
+        bool inLevel = displayLevel != null && displayLevel.TryGetValue(node, out value);
+        if (inLevel)
+        {
+            displayLevel.Remove(node);
+        }
         node.nodeName = newName;
+        if (inLevel)
+        {
+            displayLevel.Add(node, value);
+        }
         var updateRequest = new UpdateNodeRequest();
         updateRequest.node = node;
         MessageHandler.Instance.SendMessage(updateRequest);
