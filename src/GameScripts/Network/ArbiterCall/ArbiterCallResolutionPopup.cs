@@ -154,7 +154,7 @@ public class ArbiterCallResolutionPopup : BasePopup
         {
             var onGoingCall = ArbiterCallData.Instance.GetOnGoingCall(boardId);
             var myPlayer = CommonLib.PlayerInfo.Instance.playerId;
-            if(onGoingCall.controllingArbiter == myPlayer)
+            if(onGoingCall != null && onGoingCall.controllingArbiter == myPlayer)
             {
                 ArbiterCallPopup callPopup = new ArbiterCallPopup();
                 callPopup.tID = onGoingCall.callResponse.tID;
