@@ -589,8 +589,8 @@ public class TeamPairing : UIBehaviour, IDynamicScrollViewItem
 			{
 				foreach (PairingLink view in pairingViewList)
 				{
-					if (selectedTimeSlot < 0 ||
-						(view.PairingData != null && view.PairingData.selectedTimeSlot < selectedTimeSlot))
+					if (view.PairingData != null &&
+						(selectedTimeSlot < 0 || view.PairingData.selectedTimeSlot < selectedTimeSlot))
 					{
 						selectedTimeSlot = view.PairingData.selectedTimeSlot;
 					}
