@@ -105,6 +105,8 @@ public class TournamentResultPopup : BasePopup
             {
                 foreach (PrizeItem prizeItem in prizeCategory.prizeList)
                 {
+                    if (prizeItem.player == null)
+                        continue;
                     if (isArbiter || viewerIDList.Contains(prizeItem.player.playerId))
                     {
                         if (!PlayerList.Contains(prizeItem.player.playerId))
@@ -157,7 +159,7 @@ public class TournamentResultPopup : BasePopup
     private void refreshView()
     {
         clearAll();
-        int countPrizeCategory = resultResponse.prizeCategoryList.Count;
+        int countPrizeCategory = resultResponse.prizeCategoryList != null ? resultResponse.prizeCategoryList.Count : 0;
 
         List<PrizeCategory> displayThesePrizes = new List<PrizeCategory>();
         int playerCount = 0;
