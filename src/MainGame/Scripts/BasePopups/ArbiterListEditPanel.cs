@@ -9,10 +9,29 @@ public class ArbiterListEditPanel : MonoBehaviour
     [SerializeField]
     List<SingleArbiterSelectionView> arbiterViewList;
     bool showTablesToMonitor = true;
+    SingleArbiterSelectionView arbiterViewTemplate;
+
+    SingleArbiterSelectionView CreateArbiterView()
+    {
+        SingleArbiterSelectionView arbiterView = GameObject.Instantiate(arbiterViewTemplate, arbiterViewTemplate.transform.parent, false);
+        arbiterView.gameObject.SetActive(true);
+        return arbiterView;
+    }
+
+    void removeArbiterView(SingleArbiterSelectionView arbiterView)
+    {
+        arbiterViewList.Remove(arbiterView);
+        if (arbiterView == arbiterViewTemplate)
+            arbiterView.gameObject.SetActive(false);
+        else
+            GameObject.Destroy(arbiterView.gameObject);
+    }
 
     public void SetData(List<TournamentArbiter> arbiterList, bool showTablesToMonitor)
     {
         arbiterList.Sort(Utilities.SortArbiters);
+        if (arbiterViewTemplate == null)
+            arbiterViewTemplate = arbiterViewList[0];
 
         this.showTablesToMonitor = showTablesToMonitor;
         int arbiterViewCount = arbiterViewList.Count;
@@ -29,7 +48,7 @@ public class ArbiterListEditPanel : MonoBehaviour
         // create mappings for remaining
         for(int i=mappingCount;i< arbiterCount;i++)
         {
-            SingleArbiterSelectionView arbiterView = GameObject.Instantiate(arbiterViewList[0], arbiterViewList[0].transform.parent, false);
+            SingleArbiterSelectionView arbiterView = CreateArbiterView();
             arbiterView.SetData(arbiterList[i], showTablesToMonitor, arbiterTypeChangeCallback, deleteArbiterCallback);
             arbiterViewList.Add(arbiterView);
         }
@@ -37,8 +56,7 @@ public class ArbiterListEditPanel : MonoBehaviour
         // remove un assigned views
         for(int i=arbiterCount;i<arbiterViewCount;i++)
         {
-            GameObject.Destroy(arbiterViewList[arbiterCount].gameObject);
-            arbiterViewList.RemoveAt(arbiterCount);
+            removeArbiterView(arbiterViewList[arbiterCount]);
         }
     }
 
@@ -70,8 +88,7 @@ public class ArbiterListEditPanel : MonoBehaviour
         {
             if (deleteArbiter.Equals(arbiter))
             {
-                arbiterViewList.Remove(arbiter);
-                GameObject.Destroy(arbiter.gameObject);
+                removeArbiterView(arbiter);
                 break;
             }
         }
@@ -121,7 +138,7 @@ public class ArbiterListEditPanel : MonoBehaviour
                         tablesToMonitor = null
                     };
 
-                    SingleArbiterSelectionView arbiterView = GameObject.Instantiate(arbiterViewList[0], arbiterViewList[0].transform.parent, false);
+                    SingleArbiterSelectionView arbiterView = CreateArbiterView();
                     arbiterView.SetData(arbiter, showTablesToMonitor, arbiterTypeChangeCallback, deleteArbiterCallback);
                     arbiterViewList.Add(arbiterView);
                 }
