@@ -28,6 +28,7 @@ public class TimeslotChangeReasonPopup : BasePopup
         {
             predefinedMessageList[i].SetData(reasonList.reasonList[i], onPredefinedReasonClick);
             predefinedMessageList[i].IsSelected = false;
+            predefinedMessageList[i].gameObject.SetActive(true);
         }
 
         for (int i = existingCount; i < showCount; ++i)
@@ -40,7 +41,8 @@ public class TimeslotChangeReasonPopup : BasePopup
 
         for (int i = showCount; i < existingCount; ++i)
         {
-            predefinedMessageList.Clear();
+            predefinedMessageList[i].IsSelected = false;
+            predefinedMessageList[i].gameObject.SetActive(false);
         }
 
         float popupHeight = BASE_HEIGHT + ((showCount - 1) / 2) * ADDITIONAL_ROW_HEIGHT;
