@@ -102,6 +102,7 @@ public class TimeslotChangeRequestPopup : BasePopup
 
         for (int i = 0; i < maxCount; ++i)
         {
+            predefinedMessageList[i].gameObject.SetActive(true);
             predefinedMessageList[i].SetData(reasonList.reasonList[i], onPredefinedReasonClick);
             predefinedMessageList[i].IsSelected = false;
         }
@@ -116,7 +117,8 @@ public class TimeslotChangeRequestPopup : BasePopup
 
         for (int i = showCount; i < existingCount; ++i)
         {
-            predefinedMessageList.Clear();
+            predefinedMessageList[i].IsSelected = false;
+            predefinedMessageList[i].gameObject.SetActive(false);
         }
     }
 
