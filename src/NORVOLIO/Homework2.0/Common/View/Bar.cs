@@ -20,7 +20,7 @@ public class Bar : MonoBehaviour
         barDataTextInside.text = barName + " : " + (isTime ? Utilities.GetTimeDisplayInHoursAndMins(currentValue) : currentValue.ToString());
         barDataTextOutside.text = barDataTextInside.text;
         barDataTextInside.color = isTextWhite ? Color.white : Color.black;
-        float value = currentValue * 1.0f / maxValue;
+        float value = maxValue == 0 ? 0f : currentValue * 1.0f / maxValue;
         ViewUtils.SetWidth(barImage.transform, value * BAR_MAX_WIDTH);
         ViewUtils.SetXPos(barDataTextInside.transform, 10);
         ViewUtils.SetXPos(barDataTextOutside.transform, 10);
