@@ -42,6 +42,7 @@ public class PuzzleRatingDetailsPopup : BasePopup
             HeaderText = "Score Calculation Details";
 
         // Filtering out difficulty
+        ratingCalculationList = new List<PuzzleRatingCalculation>(ratingCalculationList);
         for (int i = 0, count = ratingCalculationList.Count; i < count; i++)
         {
             if (ratingCalculationList[i].difficultyLevel != difficultyLevel)
