@@ -95,6 +95,8 @@ public class MoveSuggestion : MonoBehaviour
         questionType = MessageDataConstants.CourseQuestionType.None;
         showPlayButtons = true;
         enableSuggestion();
+        playImage.gameObject.SetActive(true);
+        pauseImage.gameObject.SetActive(false);
 
         senderName.text = suggestionChat.chatOwner.name;
         RefreshVote();
@@ -535,7 +537,7 @@ public class MoveSuggestion : MonoBehaviour
 
     public void StopMovePlay()
     {
-        if (playImage.gameObject.activeSelf) //stopped already
+        if (playImage.gameObject.activeSelf && !isResume) //stopped already
         {
             return;
         }
@@ -621,6 +623,11 @@ public class MoveSuggestion : MonoBehaviour
     private void clearAll()
     {
         BARE_PANEL_HEIGHT = 55;
+        suggestionChat = null;
+        submittedVariation = null;
+        submittedAnswer = null;
+        taskAnswer = null;
+        courseAnswer = null;
         if (senderName != null)
         {
             senderName.text = "";
