@@ -34,6 +34,7 @@ public class CourseAssignPopup : BasePopup
     public void SetData(FileStructureNode courseFile, bool isLoadingFromPGN, List<PGNLinkData> courseQuestionList, GenericCallbackWithData assignCallback = null, GenericCallbackWithData unassignCallback = null)
     {
         questionIDList.Clear();
+        selectedGroupList.Clear();
         this.assignCallback = assignCallback;
         this.unassignCallback = unassignCallback;
         this.isLoadingFromPGNFile = isLoadingFromPGN;
@@ -94,6 +95,7 @@ public class CourseAssignPopup : BasePopup
         }
         courseQuestionList = null;
         questionIDList.Clear();
+        selectedGroupList.Clear();
         fileType = node.fileType;
         this.deleteCallback = deleteCallback;
         selectedQuestionsHolder.SetActive(false);
