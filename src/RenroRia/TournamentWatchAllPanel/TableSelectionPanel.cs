@@ -153,6 +153,7 @@ public class TableSelectionPanel : MonoBehaviour
 					{
 						selectedCategory = tournamentInfo.categoryList[i];
 						tablesToMonitor.categoryId = selectedCategory.categoryID;
+						selectedPairingList = null;
 						if (pairingCategoryList != null)
 						{
 							int len2 = pairingCategoryList.Count;
@@ -263,7 +264,7 @@ public class TableSelectionPanel : MonoBehaviour
 	{
 		AudioObject.Instance.PlayButtonClick();
 		TournamentWatchAllTableButtonsPopup tableButtonsPopup = PrefabHandler.Instance.getSingleTonPrefabs<TournamentWatchAllTableButtonsPopup>(PopupLayer.Instance.Layer2, true);
-		tableButtonsPopup.SetData(selectedCategory.categoryName, selectedPairingList.pairingList.Count, tablesToMonitor.tablesFrom,
+		tableButtonsPopup.SetData(selectedCategory.categoryName, selectedPairingList != null ? selectedPairingList.pairingList.Count : 0, tablesToMonitor.tablesFrom,
 			tablesToMonitor.tablesTo, () =>
 			{
 				validateFromAndTo(tableButtonsPopup.SelectedFrom, tableButtonsPopup.SelectedTo);
