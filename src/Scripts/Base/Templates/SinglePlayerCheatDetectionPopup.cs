@@ -346,6 +346,11 @@ public class SinglePlayerCheatDetectionPopup : BasePopup
             button.transform.GetChild(0).gameObject.SetActive(button.Equals(selectedRoundButton));
         }
 
+        if (selectedRoundButton == null)
+        {
+            return;
+        }
+
         int selectedRound = int.Parse(selectedRoundButton.GetComponentInChildren<Text>().text);
         snapToMyPosition(selectedRoundButton);
 
@@ -383,8 +388,8 @@ public class SinglePlayerCheatDetectionPopup : BasePopup
                             , false, false, appData.myTimeRemaining >= 3600000L);
                     }
                 }
+                displayRound(value);
             }
-            displayRound(value);
         }
     }
 
