@@ -299,7 +299,7 @@ public static class ViewUtils
             }
 
             Vector2 panelPosition = panels[i].localPosition;
-            if (currentPanel == null && panelPosition.y > GameConstants.TOP_END && panelPosition.x < GameConstants.BOTTOM_END)
+            if (currentPanel == null && panelPosition.y > GameConstants.BOTTOM_END && panelPosition.y < GameConstants.TOP_END)
             {
                 currentPanel = panels[i];
                 currentPageIndex = i;
