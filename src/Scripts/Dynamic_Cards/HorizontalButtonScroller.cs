@@ -44,9 +44,13 @@ public class HorizontalButtonScroller : MonoBehaviour {
                 buttonList.Add(Bn);
 			}
 		} else if (requiredBnCount < prevBnCount) {
-			for (int i = requiredBnCount; i < prevBnCount; i++) {
-                Destroy(buttonList[requiredBnCount].gameObject);
-                buttonList.RemoveAt(requiredBnCount);
+			int keepBnCount = (requiredBnCount > 0) ? requiredBnCount : 1;
+			for (int i = keepBnCount; i < prevBnCount; i++) {
+                Destroy(buttonList[keepBnCount].gameObject);
+                buttonList.RemoveAt(keepBnCount);
+			}
+			if (requiredBnCount == 0) {
+				buttonList[0].gameObject.SetActive(false);
 			}
 		}
         selectButton(null, false);
