@@ -38,7 +38,12 @@ public class NotationButtonHolder : MonoBehaviour
         int num2 = (count < num) ? count : num;
         for (int i = 0; i < num2; i++)
         {
+            buttonList[i].gameObject.SetActive(true);
             buttonList[i].SetData(notationNameList[i], onButtonSelect, !singleButtonSelection);
+        }
+        for (int k = num; k < count; k++)
+        {
+            buttonList[k].gameObject.SetActive(false);
         }
         for (int j = count; j < num; j++)
         {
