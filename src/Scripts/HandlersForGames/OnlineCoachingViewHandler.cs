@@ -381,6 +381,9 @@ public class OnlineCoachingViewHandler : BaseGameViewHandler
                 GameTableController.Instance.SetSingleFullScreenBG();
                 Board.Instance.SetBoardPosition(0, 0);
                 Board.Instance.SetVideoHolder(pgnData.CourseAnswers[0].moveNames);
+                GameTableController.Instance.ControllingCoachID = controllingCoachID;
+                GameTableController.Instance.SetLiveCoaching(isLiveCoaching, GameTableController.Instance.AmIControllingCoach, GameTableController.Instance.AmIControllingCoach);
+                handleAllPanels();
                 return;
             }
             else
