@@ -71,7 +71,7 @@ class CountDownTimer : MonoBehaviour {
 
     //Time remaining in millisecond in count down
     public long CountdownTimeInMilli {
-        get { calculateTime(); return countdownTimeInMilli; }
+        get { return countdownTimeInMilli; }
         set {
             startDateTimeInMilli = DateTime.UtcNow.Ticks;
             countdownTimeInMilli = value;
@@ -83,7 +83,7 @@ class CountDownTimer : MonoBehaviour {
 
     //Time remaining in millisecond in count up
     public long CountUpTimeInMilli {
-        get { calculateTime(); return countdownTimeInMilli; }
+        get { return countdownTimeInMilli; }
         set {
             startDateTimeInMilli = DateTime.UtcNow.Ticks;
             countdownTimeInMilli = value;
