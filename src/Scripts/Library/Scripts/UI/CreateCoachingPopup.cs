@@ -136,6 +136,7 @@ public class CreateCoachingPopup : BasePopup
         titleText.text = "Coaching Session";
         plainTitleText.text = titleText.text;
         plainTitleText.gameObject.SetActive(false);
+        titleText.gameObject.SetActive(true);
 
         setCurrentStartDate("");
         setDuration(3600000);
