@@ -164,10 +164,17 @@ public class OnGoingArbiterCallPanel : MonoBehaviour
             if (!onGoingCall.attendingArbiters.Contains(arbiterView.PlayerID))
             {
                 arbiterView.ClearPlayer();
-                Destroy(arbiterView.gameObject);
-                arbiterViewList.Remove(arbiterView);
-                i--;
-                arbiterViewListCount--;
+                if (arbiterViewList.Count > 1)
+                {
+                    Destroy(arbiterView.gameObject);
+                    arbiterViewList.Remove(arbiterView);
+                    i--;
+                    arbiterViewListCount--;
+                }
+                else
+                {
+                    arbiterView.gameObject.SetActive(false);
+                }
             }
         }
         foreach (var player in arbiterViewList)
@@ -567,7 +574,7 @@ public class OnGoingArbiterCallPanel : MonoBehaviour
 
     void sendResolutionChangeMessage(ArbiterResolutionSelection resolutionSelection)
     {
-        if (ArbiterCallData.Instance.GetOnGoingCall(GameTableController.Instance.BoardID).controllingArbiter == PlayerInfo.Instance.playerId)
+        if (ArbiterCallData.Instance.GetOnGoingCall(GameTableController.Instance.BoardID)?.controllingArbiter == PlayerInfo.Instance.playerId)
         {
             MessageHandler.Instance.SendMessage(resolutionSelection, false);
         }
