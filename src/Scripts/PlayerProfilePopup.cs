@@ -111,7 +111,7 @@ public class PlayerProfilePopup : BasePopup
 
             for (int i = 0; i < selectableObjects.Count; i++)
             {
-                int iterationIndex = (i + nextIndex) % (selectableObjects.Count);
+                int iterationIndex = (i + nextIndex + selectableObjects.Count) % (selectableObjects.Count);
                 if (canSelect(selectableObjects[iterationIndex]))
                 {
                     next = selectableObjects[iterationIndex];
@@ -131,7 +131,7 @@ public class PlayerProfilePopup : BasePopup
                 }
             }
         }
-        if (!PrefabHandler.Instance.IsOpen<InformationPopup>())
+        if (!PrefabHandler.Instance.IsOpen<InformationPopup>() && saveButton.activeSelf)
         {
             if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))
             {
@@ -213,6 +213,7 @@ public class PlayerProfilePopup : BasePopup
                 bool promoteToCoach = (singlePlayerProfile != null && singlePlayerProfile.profile != null &&
                     singlePlayerProfile.profile.userType > 1);
 
+                saveButton.SetActive(false);
                 addStudentButton.SetActive(!promoteToCoach);
                 addCoachButton.SetActive(!promoteToCoach);
                 addCoachOnlyButton.SetActive(promoteToCoach);
@@ -253,15 +254,15 @@ public class PlayerProfilePopup : BasePopup
         {
             if (myprofileresponse.gender.Equals(maleText.text))
             {
-                OnMaleSelected();
+                genderSelected(maleButton);
             }
             else if (myprofileresponse.gender.Equals(femaleText.text))
             {
-                OnFemalSelected();
+                genderSelected(femaleButton);
             }
             else
             {
-                OnMaleSelected();
+                genderSelected(maleButton);
             }
         }
 

@@ -56,8 +56,11 @@ namespace Game.Tests
                 string[] screens = Screens(programs.Run(programs.Device(), AsAdmin(
                     "call " + Members + "itemPrototype_3 OnProfileEditClick", "wait 2", "type " + Profile + "/BasePopupPrefab/popupView/city Mumbai",
                     "call " + Profile + " OnSaveClick", "wait 2", "call " + Members + "itemPrototype_3 OnProfileEditClick", "wait 2", "show",
-                    "call " + Profile + " OnResetPasswordClick", "wait 0.5", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 2", "show")));
+                    "call " + Profile + " OnResetPasswordClick", "wait 0.5", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 2", "show",
+                    "call " + Profile + " hidePopup", "wait 1", "call " + Members + "itemPrototype_2 OnProfileEditClick", "wait 2", "show")));
                 Assert.Contains("popupView/city  [input \"Mumbai\"]", screens[1]);
+                Assert.Contains("popupView/playerName  [input \"Kabir Nair\"]", screens[3]);
+                Assert.Contains("popupView/maleButton  [x]", screens[3]); // the popup that showed Riya shows his own gender
                 string temporary = Regex.Match(screens[2], "Password '(\\w+)' has been copied to the clipboard").Groups[1].Value;
                 Assert.Contains("popupView/resetPasswordText  \"Password\\n" + temporary + "\"", screens[2]);
 
