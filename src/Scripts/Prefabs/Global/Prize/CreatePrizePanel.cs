@@ -60,7 +60,10 @@ public class CreatePrizePanel : MonoBehaviour {
     }
 
     public void OnNumberOfPrizesChange() {
-        int numberOfPrize = int.Parse(totalPrizesInput.text);
+        int numberOfPrize;
+        if (!int.TryParse(totalPrizesInput.text, out numberOfPrize)) {
+            return;
+        }
         if (numberOfPrize < 0) {
             Toast.Instance.ShowToast("You cannot select the number of prizes in negative.", 5.0f, Toast.DisplayPosition.Middle);
             totalPrizesInput.text = prizeCategory.prizeList.Count + "";
