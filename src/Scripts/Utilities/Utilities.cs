@@ -1802,7 +1802,7 @@ internal class Utilities
                         if (qDifficulty.Equals(abSetting.puzzleDifficultyLevel[mScore.difficultyLevel - 1]))
                         {
                             scoreTime[0] = (int)(mScore.timeList[0] / (ValueConstants.SECS_IN_MILLI * 60));
-                            scoreTime[1] = (int)(mScore.timeList[0] % ValueConstants.SECS_IN_MILLI);
+                            scoreTime[1] = (int)((mScore.timeList[0] / ValueConstants.SECS_IN_MILLI) % 60);
                             break;
                         }
                     }
