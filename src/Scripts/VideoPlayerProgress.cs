@@ -22,6 +22,7 @@ public class VideoPlayerProgress : MonoBehaviour, IBeginDragHandler, IDragHandle
 	// Use this for initialization
 	void Start () {
 		float width = thumb.sizeDelta.x;
+		thumbHalfWidth = width * 0.5f;
 	}
 	
 	// Update is called once per frame
@@ -68,7 +69,7 @@ public class VideoPlayerProgress : MonoBehaviour, IBeginDragHandler, IDragHandle
 		if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(myRectTransform, cursorPosition, null, out localCursor)) return;
 		Rect rect = myRectTransform.rect;
 
-		float progress = (localCursor.x - rect.x - thumb.sizeDelta.x * 0.5f) / (rect.width - thumb.sizeDelta.x);
+		float progress = Mathf.Clamp01((localCursor.x - rect.x - thumb.sizeDelta.x * 0.5f) / (rect.width - thumb.sizeDelta.x));
 		videoPlayer.time = VideoPlayerLength * progress;
 		showProgress(progress);
 	}
