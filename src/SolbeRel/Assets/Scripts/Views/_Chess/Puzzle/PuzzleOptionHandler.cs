@@ -166,6 +166,11 @@ public class PuzzleSolver : MonoBehaviour
                     var v = 0;
                     while (count < moveValues.Length)
                     {
+                        if (v >= currList.Count)
+                        {
+                            matches = false;
+                            break;
+                        }
                         if (!currList[v][0].Equals("..."))
                         {
                             if (!currList[v][0].Split(ValueConstants.SPACE_SPLIT_OPTION, System.StringSplitOptions.RemoveEmptyEntries)[7].Equals(moveValues[count++]))
