@@ -229,7 +229,8 @@ public class TournamentPairingTypePopup : BasePopup
     {
         selectedTournamentTime = tournamentTime;
         tournamentTimeValue.text = selectedTournamentTime.ToString("HH:mm");
-        DateTime endTime = tournamentStartDate.AddHours(tournamentTime.Hour);
+        int wholeDays = (tournamentTime.Year == 1) ? (tournamentTime.Date - DateTime.MinValue).Days : 0;
+        DateTime endTime = tournamentStartDate.AddDays(wholeDays).AddHours(tournamentTime.Hour);
         endTime = endTime.AddMinutes(tournamentTime.Minute);
         tournamentSetup.endDate = Utilities.ConvertDateToJavaDate(endTime);
     }
