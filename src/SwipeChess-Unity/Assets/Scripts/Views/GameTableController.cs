@@ -1750,6 +1750,7 @@ public class GameTableController : BaseController
             else if (moveTimeCount == 1)
             {
                 timeLeftPlayerOne = gameEndMessage.moveTimeList[0];
+                timeLeftPlayerTwo = fullTimeForAGame;
             }
             else
             {
