@@ -113,6 +113,7 @@ public class TournamentWinnersDisplay : MonoBehaviour
 		}
 
         categoryDataList.Sort((team1, team2) => team1.tournamentTeam.currentStanding.CompareTo(team2.tournamentTeam.currentStanding));
+        categoryDisplayList.Sort((team1, team2) => team1.tournamentTeam.currentStanding.CompareTo(team2.tournamentTeam.currentStanding));
 
         setupCategoryScroller();
 	}
@@ -128,7 +129,7 @@ public class TournamentWinnersDisplay : MonoBehaviour
 		{
 			foreach (PrizeItem prize in prizeList)
 			{
-				if (prize.player.playerId == playerId)
+				if (prize.player != null && prize.player.playerId == playerId)
 				{
 					if (team.c_vc[0] == playerId)
 					{
