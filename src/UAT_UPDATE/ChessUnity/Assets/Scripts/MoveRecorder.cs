@@ -82,7 +82,7 @@ public class MoveRecorder : MonoBehaviour
 
     public void OnStopClick()
     {
-        if (playImage.gameObject.activeSelf)
+        if (playImage.gameObject.activeSelf && !isResume)
         {
             return;
         }
