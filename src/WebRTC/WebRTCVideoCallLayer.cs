@@ -526,6 +526,7 @@ public class WebRTCVideoCallLayer : BaseVideoCallLayer
                         Append(videoCall.VideoPlayerParent.PlayerName + " : Call ended");
                         videoCall.VideoPlayerParent.IsLive = false;
                         videoCall.UpdateTexture((IFrame)null);
+                        videoCall.ConnectionId = ConnectionId.INVALID;
                         if (IsSpectator || videoCall.VideoPlayerParent.PlayerID < PlayerInfo.Instance.playerId)
                         {
                             connectTo(videoCall.VideoPlayerParent.PlayerID);
@@ -579,7 +580,7 @@ public class WebRTCVideoCallLayer : BaseVideoCallLayer
                 }
             }
 
-            if (connectionCount % connectionCountThreshold == 0)
+            if (connectionCount > 0 && connectionCount % connectionCountThreshold == 0)
             {
                 Scene0Controller.Instance.CallAfterDelay(1f, () =>
                 {

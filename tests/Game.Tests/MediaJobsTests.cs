@@ -294,7 +294,7 @@ namespace Game.Tests
                 AppFixture.Frames(30 * 145);
                 int tried = failed();
                 AppFixture.Frames(30 * 30);
-                Assert.Equal(3, first); // connectToAll's tries
+                Assert.Equal(1, first); // connectToAll tries each peer once
                 Assert.Equal(first + 10, tried); // one every ten seconds, ten times
                 Assert.Equal(tried, failed());
                 Assert.DoesNotContain("[exception]", log.ToString());
