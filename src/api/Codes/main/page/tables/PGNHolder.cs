@@ -731,7 +731,7 @@ public class PGNHolder : MonoBehaviour
                             addAnnotationText(text, newText, moveList, insertIndex, linkID, (PGNLinkData.NodeVisitState) moveList[2][i]);
                             updateCoachPGN();
                         }
-                        else
+                        else if (text.Length > 0)
                         {
                             moveList[2][insertIndex] = moveList[2][i];
                         }
@@ -764,9 +764,12 @@ public class PGNHolder : MonoBehaviour
     {
         if (newText.Length == 0)
         {
-            moveList[0].RemoveAt(insertIndex);
-            moveList[1].RemoveAt(insertIndex);
-            moveList[2].RemoveAt(insertIndex);
+            if (text.Length > 0)
+            {
+                moveList[0].RemoveAt(insertIndex);
+                moveList[1].RemoveAt(insertIndex);
+                moveList[2].RemoveAt(insertIndex);
+            }
         }
         else if (text.Length == 0)
         {
@@ -821,7 +824,7 @@ public class PGNHolder : MonoBehaviour
                     MessageHandler.Instance.SendMessage(moveNAG);
                 }
 
-                if (!currentSymbol.Equals(selectedSymbol))
+                if (!currentSymbol.Equals("-".Equals(selectedSymbol) ? "" : selectedSymbol))
                 {
                     AddPgnNAG(selectedSymbol);
                     updateCoachPGN();
@@ -859,7 +862,7 @@ public class PGNHolder : MonoBehaviour
         insert = insert.Replace(pgnText.SelectedLinkID, newSelection);
         if ("-".Equals(selectedSymbol))
         {
-            insert = insert.Replace(" " + currentSymbol, "");
+            if (currentSymbol.Length > 0) insert = insert.Replace(" " + currentSymbol, "");
         }
         else if (currentSymbol == null || currentSymbol.Length == 0)
         {
