@@ -107,7 +107,10 @@ public class CourseAnswerWindow : MonoBehaviour
     private void addQuestionView()
     {
         if (window != null)
+        {
             Destroy(window.gameObject);
+            window = null;
+        }
 
         switch ((CourseQuestionType)question.type)
         {
