@@ -13,21 +13,29 @@ public class ChatsPrototype : UIBehaviour, IDynamicScrollViewItem {
 
     public void onUpdateItem( int index, DynamicScrollViewData data ) {
         SingleChat singleChat = (data as SingleChatListWindowData).singleChat;
+        mychatView.gameObject.SetActive(false);
+        myOpponentChatView.gameObject.SetActive(false);
+        groupChatView.gameObject.SetActive(false);
+        gameLinkPrefab.gameObject.SetActive(false);
         switch ((MessageDataConstants.SingleChatType)singleChat.chatType) {
             case MessageDataConstants.SingleChatType.SimpleChat:
                 if (singleChat.chatOwner.playerId == PlayerInfo.Instance.playerId)
                 {
+                    mychatView.gameObject.SetActive(true);
                     mychatView.SetData(singleChat);
                 }
                 else
                 {
+                    myOpponentChatView.gameObject.SetActive(true);
                     myOpponentChatView.SetData(singleChat);
                 }
                 break;
             case MessageDataConstants.SingleChatType.GroupCreated:
+                groupChatView.gameObject.SetActive(true);
                 groupChatView.SetData(singleChat);
                 break;
             case MessageDataConstants.SingleChatType.GameLink:
+                gameLinkPrefab.gameObject.SetActive(true);
                 gameLinkPrefab.SetGameLink(singleChat.gameLink, false);
                 break;
             default:
