@@ -73,6 +73,7 @@ public class SingleChatListWindow : MonoBehaviour {
                 break;
 
             case MessageDataConstants.SingleChatType.GameLink:
+            case MessageDataConstants.SingleChatType.GameLinkStatusChange:
                 addGameLink(singleChat);
                 break;
 
@@ -162,7 +163,7 @@ public class SingleChatListWindow : MonoBehaviour {
         int count = gameLinkPrefabList.Count;
         for (int i = 0; i < count; i++) {
             if (gameLinkPrefabList[i].gameObject.activeSelf) {
-                if (gameLinkPrefabList[i].GameLinkID != singleChat.gameLink.gameLinkId) {
+                if (gameLinkPrefabList[i].GameLinkID != singleChat.gameLink?.gameLinkId) {
                     continue;
                 } else {
                     gameLinkPrefab = gameLinkPrefabList[i];
