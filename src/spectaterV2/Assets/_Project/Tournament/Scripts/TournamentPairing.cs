@@ -134,6 +134,7 @@ public class TournamentPairing : MonoBehaviour {
 		this.pairingDisplayCompleteCallback = pairingDisplayCompleteCallback;
 		setDynamicScrollingViewPortAndContent();
 		this.roundList.Clear();
+		pairingDataList.Clear();
 
 		int listCount = this.pairingListResponse.categoryList.Count;
 		for (int i = 0; i < listCount; i++)
@@ -1322,7 +1323,8 @@ public class TournamentPairing : MonoBehaviour {
 			{
 				foreach (PairingItem item in itemList)
 				{
-					xmlRows += getResultRow(round, item.teamAPlayers[0].playerId, item.teamBPlayers[0].playerId, item.gameStatus);
+					xmlRows += getResultRow(round, item.teamAPlayers[0].playerId,
+						item.teamBPlayers != null && item.teamBPlayers.Count > 0 ? item.teamBPlayers[0].playerId : 0, item.gameStatus);
 				}
 			}
 		}
@@ -1341,7 +1343,8 @@ public class TournamentPairing : MonoBehaviour {
 			{
 				foreach (PairingItem item in datas.pairingList)
 				{
-					xmlRows += getResultRow(round, item.teamAPlayers[0].playerId, item.teamBPlayers[0].playerId, item.gameStatus);
+					xmlRows += getResultRow(round, item.teamAPlayers[0].playerId,
+						item.teamBPlayers != null && item.teamBPlayers.Count > 0 ? item.teamBPlayers[0].playerId : 0, item.gameStatus);
 				}
 			}
 		}
@@ -1357,7 +1360,8 @@ public class TournamentPairing : MonoBehaviour {
 			{
 				foreach (PairingItem item in itemList)
 				{
-					xmlRows += getResultRow(round, item.teamAPlayers[0].initialStanding, item.teamBPlayers[0].initialStanding, item.gameStatus);
+					xmlRows += getResultRow(round, item.teamAPlayers[0].initialStanding,
+						item.teamBPlayers != null && item.teamBPlayers.Count > 0 ? item.teamBPlayers[0].initialStanding : 0, item.gameStatus);
 				}
 			}
 		}
@@ -1376,7 +1380,8 @@ public class TournamentPairing : MonoBehaviour {
 			{
 				foreach (PairingItem item in datas.pairingList)
 				{
-					xmlRows += getResultRow(round, item.teamAPlayers[0].initialStanding, item.teamBPlayers[0].initialStanding, item.gameStatus);
+					xmlRows += getResultRow(round, item.teamAPlayers[0].initialStanding,
+						item.teamBPlayers != null && item.teamBPlayers.Count > 0 ? item.teamBPlayers[0].initialStanding : 0, item.gameStatus);
 				}
 			}
 		}
