@@ -200,6 +200,7 @@ public class TournamentWinnerRowData {
         if (searchString == null || searchString.Length <= 0 || prizeItem == null) return true;
 
         TournamentPlayer player = prizeItem.player;
+        if (player == null) return false;
         return player.points.ToString().Contains(searchString) ||
         player.currentStanding.ToString().Contains(searchString) ||
         player.name.ToLower().Contains(searchString);
