@@ -176,9 +176,9 @@ public class TournamentDynamicPrizeWinner : dynamicscroll.DynamicScrollObject<To
             return;
 
         var player = RowData.prizeItem.player;
-        if (player.points.ToString().Contains(searchString) ||
+        if (player != null && (player.points.ToString().Contains(searchString) ||
             player.currentStanding.ToString().Contains(searchString) ||
-            player.name.ToLower().Contains(searchString))
+            player.name.ToLower().Contains(searchString)))
             gameObject.SetActive(true);
         else
             gameObject.SetActive(false);
