@@ -24,6 +24,7 @@ public class TeamLeaderboardData : Mosframe.DynamicScrollViewData
             return true;
         }
 
+        if (playersList != null)
         foreach (TournamentPlayer rec in playersList)
         {
             if (rec.name.ToLower().Contains(this.searchString))
