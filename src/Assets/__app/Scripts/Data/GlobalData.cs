@@ -45,8 +45,8 @@ public class GlobalData
 		int count = queryParams.Length;
 		for (int index = 0; index < count; index++)
 		{
-			var keyValue = queryParams[index].Split('=');
-			string value = keyValue.Length>1 && keyValue[1] != null ? keyValue[1] : "";
+			var keyValue = queryParams[index].Split(new[] { '=' }, 2);
+			string value = keyValue.Length>1 && keyValue[1] != null ? Uri.UnescapeDataString(keyValue[1]) : "";
 			currentConfig[keyValue[0].Trim()] = value.Trim();
 		}
 	}
