@@ -289,7 +289,7 @@ public class PuzzleVariationPanel : MonoBehaviour
 	}
 
 	public void OnContinueStop(bool forceStop = false) {
-		if (!forceStop && playImage.gameObject.activeSelf) {
+		if (!forceStop && playImage.gameObject.activeSelf && !isResume) {
 			return;
 		}
 		DOTween.KillAll (true);
