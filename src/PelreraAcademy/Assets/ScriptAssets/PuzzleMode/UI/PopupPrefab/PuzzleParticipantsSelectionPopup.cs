@@ -42,6 +42,7 @@ public class PuzzleParticipantsSelectionPopup : BasePopup
 
     private void refreshPlayers(List<ChatGroup> groupDataList, List<BasePlayer> playerDataList)
     {
+        dynmaicScrollViewList.Clear();
         for (int i = 0; i < groupDataList.Count; i++)
         {
             GroupSelectionRowData rowdata = new GroupSelectionRowData();
