@@ -136,7 +136,9 @@ public class PuzzleParticipantRow : MonoBehaviour
         } else if (type == MessageDataConstants.CourseQuestionType.Video) {
             var videoURLID = ViewUtils.GetYouTubeVideoID(runningTask.answerList[0].moveNames);
             BaseController.Instance.StartCoroutine(ImageHandler.Instance.DownloadImage("https://img.youtube.com/vi/" +
-                                                                                       videoURLID + "/default.jpg", setTumbnail));
+                                                                                       videoURLID + "/default.jpg", sprite => {
+                if ((CurrentRunningQuestion ?? CurrentDiscussionQuestion?.task) == runningTask) setTumbnail(sprite);
+            }));
 
         } else {
             boardHolder.SetActive(true);
