@@ -211,6 +211,7 @@ public class TournamentCheatDetectionPopup : BasePopup
         set
         {
             tournamentRoundAppDataResponseList.Add(value);
+            if (value.playerList != null)
             value.playerList.Sort((player1, player2) =>
                 {
                     int noOfSwitch1 = 0;
