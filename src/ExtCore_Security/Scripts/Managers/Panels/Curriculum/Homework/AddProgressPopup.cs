@@ -29,13 +29,7 @@ public class AddProgressPopup : BasePopup {
 	protected override void Awake () {
 		base.Awake ();
 
-		if (DateTime.Now.ToShortDateString ().Contains ("/")) {
-			string [] dateArray = DateTime.Now.ToShortDateString ().Split ('/');
-			setDateText (DateTime.Now.Day.ToString (), ValueConstants.MONTH_LIST [DateTime.Now.Month - 1], DateTime.Now.Year.ToString ());
-		} else {
-			string [] dateArray = DateTime.Now.ToShortDateString ().Split ('-');
-			setDateText (DateTime.Now.Day.ToString (), ValueConstants.MONTH_LIST [DateTime.Now.Month - 1], DateTime.Now.Year.ToString ());
-		}
+		setDateText (DateTime.Now.Day.ToString (), ValueConstants.MONTH_LIST [DateTime.Now.Month - 1], DateTime.Now.Year.ToString ());
 
 		otherHomeworkItemViewList.Add (otherHomeworkItemView);
 		chessEraHomeworkItemViewList.Add (chessEraHomeworkItemView);
