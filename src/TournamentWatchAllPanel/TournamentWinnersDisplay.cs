@@ -150,12 +150,13 @@ public class TournamentWinnersDisplay : MonoBehaviour
 						};
 					}
 
-					prize.trophy = false;
-					prize.cashPrize = 0;
-					prize.goodiesName = "";
-					prize.goodiesImage = "";
+					PrizeItem playerPrize = new PrizeItem() { position = prize.position, certificate = prize.certificate, player = prize.player };
+					playerPrize.trophy = false;
+					playerPrize.cashPrize = 0;
+					playerPrize.goodiesName = "";
+					playerPrize.goodiesImage = "";
 
-					teamPrizeList.Add(prize);
+					teamPrizeList.Add(playerPrize);
 					prizeList.Remove(prize);
 					break;
 				}

@@ -120,7 +120,9 @@ namespace Game.Tests
             {
                 // Knights Team Cup, round 1: Kabir (Kings) beat Arjun (Queens), Diya (Queens) drew with Anita (Kings)
                 string[] screens = Screens(programs.Run(programs.Device(), ArbiterInLobby(2, "call " + Bar + " SelectedLeaderboard", "wait 1", "show",
-                    Menu[0], Menu[1], "call PopupLayer/layer1/MenuPopUp OnResultsAnnouceClick", "wait 1", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 3", "show")));
+                    Menu[0], Menu[1], "call PopupLayer/layer1/MenuPopUp OnResultsAnnouceClick", "wait 1", "call PopupLayer/layer2/ConfirmationPopup OnYesClick", "wait 3", "show",
+                    "call PopupLayer/layer2/TournamentResultPopup/BasePopupPrefab/popupView/contentHolder/TournamentInfoView OnCategoryClick", "wait 1",
+                    "call PopupLayer/layer2/RangeSelectionPopup/BasePopupPrefab/popupView/listItem OnSelect", "wait 2", "show")));
                 Assert.Contains("TournamentInfoView(Clone)/playersJoined  \"4\"", screens[1]);
                 Assert.Contains("referenceTeam_0/teamNameText  \"1: Knights Kings\"", screens[1]);
                 Assert.Contains("referenceTeam_0/scoreText  \"1.5\"", screens[1]);
@@ -130,6 +132,8 @@ namespace Game.Tests
                 Assert.Contains(Winners + "0/winnerList/teamFirstWinnerHeader/playerName  \"Knights Kings\"", screens[2]);
                 Assert.Contains(Winners + "0/winnerList/teamFirstWinnerHeader/pointsGained  \"Points : 1.5 / 2\"", screens[2]);
                 Assert.Contains(Winners + "1/winnerList/teamSecondWinnerHeader/playerName  \"Knights Queens\"", screens[2]);
+                // the same category picked again keeps the team's prize
+                Assert.Contains(Winners + "0/winnerList/teamFirstWinnerHeader/cashPrize  \"₹ 2,000 + \"", screens[3]);
             }
         }
 
