@@ -95,7 +95,7 @@ public class CoachingSelectedGroupView : UIBehaviour, IDynamicScrollViewItem
                 }
             }
         }
-        ShowList(coaches, canSelect, false, true, null);
+        ShowList(coaches, false, canSelect, true, null);
     }
 
     public void ShowList(List<BasePlayer> userList, bool selectMe, bool canSelect, bool selectMultiple = true, CoachingSelectingUserView.UserSelectCallback playerSelectionChangeCallback = null)
